@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+using TordeLio.OBTARO.DAL.Interfaces;
+using TordeLio.OBTARO.DataEntities;
+using TordeLio.OBTARO.Model.Model;
+using Newtonsoft.Json;
+
+namespace TordeLio.OBTARO.DAL.Impls
+{
+    /// <summary>
+    /// Data access for equipment readings. It follows the same upsert rules as the tank readings,
+    /// keyed by equipment ID, reading date and reading number.
+    /// </summary>
+    public class EquipmentReadingObjectDAL : IEquipmentReadingManagementDAL
+    {
+        public void UpdateMany(IEnumerable<EquipmentReading> objs)
+        {
+            DataUtils.BulkUpdate<EquipmentReading>(objs, "EquipmentReading");
+        }
+
+        /// <summary>
+        /// Returns the input sequence when rows were written, or null when SaveChanges reports zero
+        /// changes.
+        /// </summary>
+        public IEnumerable<EquipmentReading> CreateMany(IEnumerable<EquipmentReading> objs, bool isFromRestore = false, bool isFromSync = false)
+        {
+            IEnumerable<EquipmentReading> reVal = null;
+            using (var db = new mainEntities())
+            {
+                // Restore bulk-inserts as given: no duplicate check and no ColorCodeBlob refresh.
+                if (isFromRestore)
+                {
+                    DataUtils.BulkInsert<EquipmentReading>(objs, "EquipmentReading");
+                    reVal = objs;
+                    return reVal;
+                }
+
+                List<EquipmentReading> curOldRecords = new List<EquipmentReading>();
+                if (!isFromSync)
+                {
+                    // Existing rows are preloaded only for the earliest reading's equipment and
+                    // from its date onward. A batch spanning several equipment IDs would miss
+                    // matches for the others and insert duplicates. An empty batch throws here.
+                    var minEntity = objs.OrderBy(x => x.ReadingDate).First();
+                    DateTime beginDate = minEntity.ReadingDate;
+                    long eqID = minEntity.EquipmentID;
+                    curOldRecords = db.EquipmentReading.AsNoTracking().Where(x => x.EquipmentID == eqID && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
+                }
+
+                foreach (var curObj in objs)
+                {
+                    var appEntry = curObj;
+                    EquipmentReading cmpObj = null;
+
+                    // Must run before the entity is attached so the JSON blob is included in the
+                    // insert or update.
+                    appEntry.ColorCodeBlob = JsonConvert.SerializeObject(appEntry.ColorCodeDict);
+
+                    if (!isFromSync)
+                    {
+                        cmpObj = curOldRecords.FirstOrDefault(x => ((x.ReadingDate == appEntry.ReadingDate) && (x.ReadingNumber.Equals(appEntry.ReadingNumber)) && (x.EquipmentID == appEntry.EquipmentID)));
+                    }
+                    else
+                    {
+                        // Sync input is not assumed to share one equipment ID, so each reading
+                        // runs its own query.
+                        cmpObj = db.EquipmentReading.AsNoTracking().FirstOrDefault(x => ((x.ReadingDate == appEntry.ReadingDate) && (x.ReadingNumber.Equals(appEntry.ReadingNumber)) && (x.EquipmentID == appEntry.EquipmentID)));
+                    }
+
+                    if (cmpObj == null)
+                    {
+                        (db as DbContext).Entry(appEntry).State = System.Data.Entity.EntityState.Added;
+                        db.EquipmentReading.Add(appEntry);
+                    }
+                    else
+                    {
+                        // Adopting the existing PK makes this an update. The AsNoTracking lookups
+                        // leave no tracked entity with the same key, so the context holds one
+                        // instance per key.
+                        appEntry.PK = cmpObj.PK;
+                        (db as DbContext).Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
+                    }
+                }
+
+                int insertCount = (db as DbContext).SaveChanges();
+                if (insertCount > 0)
+                {
+                    reVal = objs;
+                }
+            }
+            return reVal;
+        }
+
+        public EquipmentReading Create(EquipmentReading curObj)
+        {
+            EquipmentReading reVal = null;
+
+            using (var db = new mainEntities())
+            {
+                db.EquipmentReading.Add(curObj);
+                (db as DbContext).Entry(curObj).State = System.Data.Entity.EntityState.Added;
+                int insertCount = (db as DbContext).SaveChanges();
+                if (insertCount > 0)
+                {
+                    reVal = curObj;
+                }
+            }
+
+            return reVal;
+        }
+
+        public IEnumerable<EquipmentReading> GetAll()
+        {
+            IEnumerable<EquipmentReading> listOfEntities = null;
+            using (var db = new mainEntities())
+            {
+                // An empty table yields null rather than an empty list.
+                if (db.EquipmentReading.Count() > 0)
+                {
+                    listOfEntities = db.EquipmentReading.Distinct().ToList();
+                }
+            }
+            return listOfEntities;
+        }
+
+        public EquipmentReading GetEntityFromDB(EquipmentReading objs)
+        {
+            EquipmentReading dbObj = null;
+            using (var db = new mainEntities())
+            {
+                dbObj = db.EquipmentReading.FirstOrDefault(x => x.PK == objs.PK);
+            }
+            return dbObj;
+        }
+
+        public bool Delete(EquipmentReading obj)
+        {
+            using (var db = new mainEntities())
+            {
+                // Matches on the natural key rather than PK. The method reports true whether or
+                // not a row was removed.
+                var curEntity = db.EquipmentReading.FirstOrDefault(x => x.EquipmentID == obj.EquipmentID && x.ReadingDate == obj.ReadingDate && x.ReadingNumber == obj.ReadingNumber);
+                if (curEntity != null)
+                {
+                    db.EquipmentReading.Remove(curEntity);
+                    (db as DbContext).SaveChanges();
+                }
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,140 @@
+using DataUtils = TordeLio.OBTARO.Common.Utils.DataUtils;
+using Newtonsoft.Json;
+using TordeLio.OBTARO.DAL.Interfaces;
+using TordeLio.OBTARO.Model.Model;
+using System.Collections.Generic;
+using System.Linq;
+using TordeLio.OBTARO.DataEntities;
+using TordeLio.OBTARO.Common.Utils;
+using System;
+
+namespace TordeLio.OBTARO.DAL.Impls
+{
+    public class LACTMeterReadingDAL : IMeter_LactMeterReadingDAL
+    {
+        public void UpdateMany(IEnumerable<LactMeterReading> objs)
+        {
+            DataUtils.BulkUpdate(objs, "LactMeterReading");
+        }
+
+        public IEnumerable<LactMeterReading> CreateMany(IEnumerable<LactMeterReading> objs, bool isFromRestore = false, bool isFromSync = false)
+        {
+            IEnumerable<LactMeterReading> retVal = null;
+            using (mainEntities dbContext = new mainEntities())
+            {
+                if (!isFromRestore)
+                {
+                    List<LactMeterReading> appEntries = new List<LactMeterReading>();
+                    if (!isFromSync)
+                    {
+                        LactMeterReading firstObj = objs.OrderBy(x => x.ReadingDate).First();
+                        DateTime beginDate = firstObj.ReadingDate;
+                        long eqID = firstObj.MeterID;
+                        appEntries = dbContext.LactMeterReading.AsNoTracking().Where(x => x.MeterID == eqID && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
+                    }
+
+                    foreach (LactMeterReading appEntry in objs)
+                    {
+                        appEntry.ColorCodeBlob = JsonConvert.SerializeObject(appEntry.ColorCodeDict);
+                        LactMeterReading dbAppEntry = null;
+                        if (!isFromSync)
+                        {
+                            dbAppEntry = appEntries.FirstOrDefault(x => (x.ReadingDate == appEntry.ReadingDate
+                                                                        && x.ReadingNumber.Equals(appEntry.ReadingNumber)
+                                                                        && x.MeterID == appEntry.MeterID));
+                        }
+                        else
+                        {
+                            dbAppEntry = dbContext.LactMeterReading.AsNoTracking().FirstOrDefault(x => (x.ReadingDate == appEntry.ReadingDate
+                                                                        && x.ReadingNumber.Equals(appEntry.ReadingNumber)
+                                                                        && x.MeterID == appEntry.MeterID));
+                        }
+
+
+                        if (dbAppEntry != null)
+                        {
+                            appEntry.PK = dbAppEntry.PK;
+                            dbContext.Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
+                        }
+                        else
+                        {
+                            dbContext.Entry(appEntry).State = System.Data.Entity.EntityState.Added;
+                            dbContext.LactMeterReading.Add(appEntry);
+                        }
+                    }
+
+                    if (dbContext.SaveChanges() > 0)
+                    {
+                        retVal = objs;
+                    }
+                }
+                else
+                {
+                    DataUtils.BulkInsert(objs, "LactMeterReading");
+                    retVal = objs;
+                }
+            }
+
+            return retVal;
+        }
+
+        public LactMeterReading Create(LactMeterReading curObj)
+        {
+            LactMeterReading createdMeterEntry = null;
+            using (mainEntities dbContext = new mainEntities())
+            {
+                dbContext.Configuration.ValidateOnSaveEnabled = true;
+                dbContext.LactMeterReading.Add(curObj);
+                dbContext.Entry(curObj).State = System.Data.Entity.EntityState.Added;
+                if (dbContext.SaveChanges() > 0)
+                {
+                    createdMeterEntry = curObj;
+                }
+            }
+
+            return createdMeterEntry;
+        }
+
+
+        public IEnumerable<LactMeterReading> GetAll()
+        {
+            IEnumerable<LactMeterReading> current = null;
+            using (mainEntities dbContext = new mainEntities())
+            {
+                if (dbContext.LactMeterReading.Count() > 0)
+                {
+                    current = dbContext.LactMeterReading.Distinct().ToList();
+                }
+            }
+            return current;
+        }
+
+        public LactMeterReading GetEntityFromDB(LactMeterReading objs)
+        {
+            LactMeterReading retVal = null;
+            using (mainEntities dbContext = new mainEntities())
+            {
+                retVal = dbContext.LactMeterReading.FirstOrDefault(x => x.PK == objs.PK);
+            }
+
+            return retVal;
+        }
+
+        public bool Delete(LactMeterReading obj)
+        {
+            using (mainEntities dbContext = new mainEntities())
+            {
+                LactMeterReading curObj = dbContext.LactMeterReading.FirstOrDefault(x => (x.MeterID == obj.MeterID
+                                                                    && x.ReadingDate == obj.ReadingDate
+                                                                    && x.ReadingNumber == obj.ReadingNumber));
+                if(curObj != null)
+                {
+                    dbContext.LactMeterReading.Remove(curObj);
+                    dbContext.SaveChanges();
+                }
+            }
+
+            return true;
+        }
+    }
+}

@@ -1,0 +1,169 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+
+namespace TordeLio.OBTARO.DataEntities
+{
+    /// <summary>
+    /// Reading of an orifice meter, kept with its sync, finalize and audit flags and with
+    /// user-defined extra fields; the per-field colour codes are stored as JSON in ColorCodeBlob.
+    /// </summary>
+    public class OrficeMeterReading
+    {
+        /// <summary>
+        /// Cache behind ColorCodeDict; stays null until the getter first runs or a value is set.
+        /// </summary>
+        Dictionary<string, Byte> _colorCodeDict;
+
+        public long PK { get; set; }
+        public string UUID { get; set; }
+        public Int64 MeterID { get; set; }
+        /// <summary>
+        /// Stored form of ColorCodeDict. It is left out of JSON, so the colour codes do not travel
+        /// in serialized output.
+        /// </summary>
+        [JsonIgnore]
+        public string ColorCodeBlob { get; set; }
+        public Int64? CalculationTypeID { get; set; }
+        public Int64? DataInputMethodID { get; set; }
+        public Int64? AuthorityLevelID { get; set; }
+        public long? FinalizedBy { get; set; }
+        /// <summary>
+        /// Flags such as this are nullable Int64 values, not bool, so a null (never set) can be
+        /// told apart from 0.
+        /// </summary>
+        public Int64? IsFinalized { get; set; }
+        public Int64 ReadingNumber { get; set; }
+        public DateTime ReadingDate { get; set; }
+        /// <summary>
+        /// Kept as a string apart from ReadingDate, so no time-of-day format is enforced here.
+        /// </summary>
+        public string ReadingTime { get; set; }
+
+        public Int64? ShouldSync { get; set; }
+        public Int64? ColorCode { get; set; }
+        public Int64? ChartTypeID { get; set; }
+        public Int64? IsCompleted { get; set; }
+        public Int64? OrficeMeterReadingID { get; set; }
+        public Int64? PSIFlagID { get; set; }
+        public decimal? AtmosphericPressure { get; set; }
+        public decimal? BTUFactor { get; set; }
+        public decimal? DifferentialRange { get; set; }
+        public decimal? OrficeDiameter { get; set; }
+        public decimal? PipeDiameter { get; set; }
+        public decimal? StaticRange { get; set; }
+        public decimal? Volume { get; set; }
+        public decimal? VolumeBTU { get; set; }
+        public string Comments { get; set; }
+
+        public Int64? ModifiedBy { get; set; }
+        public Int64? IsDeleted { get; set; }
+        public Int64? IsSyncedToServer { get; set; }
+        public Int64? CreatedBy { get; set; }
+        
+        /// <summary>
+        /// ModifiedOn and CreatedOn are read and written through JsonUTCDateConverter, the only
+        /// dates on this type with a custom converter.
+        /// </summary>
+        [JsonConverter(typeof(JsonUTCDateConverter))]
+        public DateTime? ModifiedOn { get; set; }
+        [JsonConverter(typeof(JsonUTCDateConverter))]
+        public DateTime? CreatedOn { get; set; }
+        public decimal? UserDecimal1 { get; set; }
+        public decimal? UserDecimal2 { get; set; }
+        public decimal? UserDecimal3 { get; set; }
+        public decimal? UserDecimal4 { get; set; }
+        public decimal? UserDecimal5 { get; set; }
+        public Int64? UserInteger1 { get; set; }
+        public Int64? UserInteger2 { get; set; }
+        public Int64? UserInteger3 { get; set; }
+        public Int64? UserInteger4 { get; set; }
+        public Int64? UserInteger5 { get; set; }
+        public string UserString1 { get; set; }
+        public string UserString2 { get; set; }
+        public string UserString3 { get; set; }
+        public string UserString4 { get; set; }
+        public string UserString5 { get; set; }
+        public Int64? UserPicklist1 { get; set; }
+        public Int64? UserPicklist2 { get; set; }
+        public Int64? UserPicklist3 { get; set; }
+        public Int64? UserPicklist4 { get; set; }
+        public Int64? UserPicklist5 { get; set; }
+        public DateTime? UserDate1 { get; set; }
+        public DateTime? UserDate2 { get; set; }
+        public DateTime? UserDate3 { get; set; }
+        public DateTime? UserDate4 { get; set; }
+        public Int64? UserLookup1 { get; set; }
+        public Int64? UserLookup2 { get; set; }
+        public Int64? UserLookup3 { get; set; }
+        public Int64? UserLookup4 { get; set; }
+        public Int64? UserLookup5 { get; set; }
+        public Int64? UserBit1 { get; set; }
+        public Int64? UserBit2 { get; set; }
+        public Int64? UserBit3 { get; set; }
+        public Int64? UserBit4 { get; set; }
+        public Int64? UserBit5 { get; set; }
+
+        /// <summary>
+        /// The UserButton fields are skipped by JSON, unlike the other user-defined fields.
+        /// </summary>
+        [JsonIgnore]
+        public Int64? UserButton1 { get; set; }
+        [JsonIgnore]
+        public Int64? UserButton2 { get; set; }
+        [JsonIgnore]
+        public Int64? UserButton3 { get; set; }
+        [JsonIgnore]
+        public Int64? UserButton4 { get; set; }
+        [JsonIgnore]
+        public Int64? UserButton5 { get; set; }
+
+        public DateTime? UserDate5 { get; set; }
+
+        
+        /// <summary>
+        /// Colour code per field name, parsed once from ColorCodeBlob and cached. A null, empty or
+        /// whitespace blob, or one that parses to null, gives an empty dictionary rather than null,
+        /// so callers can index it without a null check. A malformed blob or a value outside 0..255
+        /// makes the deserializer throw here.
+        /// </summary>
+        [JsonIgnore]
+        public Dictionary<string,Byte> ColorCodeDict
+        {
+            get
+            {
+                // The cache is filled only on first read; a later change to ColorCodeBlob is not
+                // picked up while the cache is set.
+                if(this._colorCodeDict == null)
+                {
+                    if(!String.IsNullOrWhiteSpace(this.ColorCodeBlob))
+                    {
+                        var tempDict = JsonConvert.DeserializeObject<Dictionary<string, Byte>>(this.ColorCodeBlob);
+                        // The JSON text "null" deserializes to null, so it is swapped for an empty
+                        // dictionary.
+                        if(tempDict != null)
+                        {
+                            this._colorCodeDict = tempDict;
+                        }
+                        else
+                        {
+                            this._colorCodeDict = new Dictionary<string, Byte>();
+                        }
+                    }
+                    else
+                    {
+                        this._colorCodeDict = new Dictionary<string, Byte>();
+                    }
+                }
+
+                return this._colorCodeDict;
+            }
+            // Setting this does not write ColorCodeBlob; the blob must be rebuilt separately for
+            // the new codes to be stored. Setting null makes the next read parse the blob again.
+            set
+            {
+                this._colorCodeDict = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using Newtonsoft.Json.Linq;
+using TordeLio.OBTARO.Common.Utils.Enumerations;
+using TordeLio.OBTARO.RestAPI.RestModels;
+
+namespace TordeLio.OBTARO.RestAPI.Json
+{
+    /// <summary>
+    /// Chooses the concrete reading class for parsing. The class depends on the reading type given
+    /// when the converter is built, not on anything in the JSON.
+    /// </summary>
+    public class JsonSpecsConvertor : JsonCreationConverter<ReadingType>
+    {
+        /// <summary>
+        /// Set once per converter, so one instance parses only one kind of reading. A mixed array
+        /// needs a separate converter for each kind.
+        /// </summary>
+        public ReadingObjectType ReadingType { get; set; }
+
+        public JsonSpecsConvertor(ReadingObjectType readingObjectType)
+        {
+            ReadingType = readingObjectType;
+        }
+
+        /// <summary>
+        /// objectType and jsonObject are ignored; every object gets the same class, whatever its
+        /// fields say.
+        /// </summary>
+        protected override ReadingType Create(System.Type objectType, JObject jsonObject)
+        {
+            switch (ReadingType)
+            {
+                case ReadingObjectType.WellReading:
+                    return new WellReading();
+                case ReadingObjectType.WellTestReading:
+                    return new WellTestReading();
+                case ReadingObjectType.DownTimeEvent:
+                    return new DownTimeEvent();
+                case ReadingObjectType.SinglePhaseOilTankReading:
+                    return new SinglePhaseOilTankReading();
+                case ReadingObjectType.SinglePhaseWaterTankReading:
+                    return new SinglePhaseWaterTankReading();
+                case ReadingObjectType.DualPhaseOilWaterTankReading:
+                    return new DualPhaseOilWaterTankReading();
+                case ReadingObjectType.EquipmentReading:
+                    return new EquipmentReading();
+                case ReadingObjectType.TankRunTicket:
+                    return new TankRunTicket();
+                case ReadingObjectType.DigitalMeterGasReading:
+                    return new DigitalMeterGASReading();
+                case ReadingObjectType.DigitalMeterOilWaterReading:
+                    return new DigitalMeterOilWaterReading();
+                // The enum name LACTMeterTicket maps to the class MeterLactTicket; the names
+                // differ, so check both when adding types.
+                case ReadingObjectType.LACTMeterTicket:
+                    return new MeterLactTicket();
+                case ReadingObjectType.OdometerMeterReading:
+                    return new OdometerMeterReading();
+                // LACTMeterReading is a different class from MeterLactTicket, even though the
+                // names look alike.
+                case ReadingObjectType.LACTMeterReading:
+                    return new LACTMeterReading();
+                case ReadingObjectType.DecimalReading:
+                    return new ReadingDecimal();
+                case ReadingObjectType.StringReading:
+                    return new ReadingString();
+                case ReadingObjectType.TextReading:
+                    return new ReadingText();
+                case ReadingObjectType.IntegerReading:
+                    return new ReadingInteger();
+                case ReadingObjectType.DateTimeReading:
+                    return new ReadingDatetime();
+                case ReadingObjectType.BitReading:
+                    return new ReadingBit();
+                case ReadingObjectType.CustomReading:
+                    return new CustomReading();
+                // Any enum value not listed gives null. What the JsonCreationConverter base class
+                // then does with null is up to that class, so add a case for every new reading
+                // type.
+                default:
+                    return null;
+            }
+        }
+
+    }
+}

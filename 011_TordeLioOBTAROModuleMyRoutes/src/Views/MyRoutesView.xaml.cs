@@ -1,0 +1,130 @@
+using System.Windows.Input;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using TordeLio.OBTAROModule.MyRoutes.ViewModels;
+using TordeLio.OBTAROModule.MyRoutes.Properties;
+using System.Windows.Input;
+using System.Text.RegularExpressions;
+using System.Configuration;
+using TordeLio.OBTARO.Common.Utils;
+using TordeLio.OBTARO.Infrastructure;
+using System.Diagnostics;
+
+namespace TordeLio.OBTAROModule.MyRoutes.Views
+{
+    public partial class MyRoutesView : UserControl, IView
+    {
+        public MyRoutesView(IMyRoutesViewViewModel vm)
+        {
+            InitializeComponent();
+            ViewModel = vm;
+
+            // A missing or invalid setting leaves this false, so the picker stays enabled.
+            bool IsHideDateSelectorInRoutes = false;
+            // Convert.ToBoolean reads a missing setting as false but throws on text that is not a
+            // boolean.
+            if (Convert.ToBoolean(ConfigurationManager.AppSettings["AllowCustomStartDate"]))
+                RdngsDateSelector.Visibility = Visibility.Visible;
+            else
+                RdngsDateSelector.Visibility = Visibility.Collapsed;
+
+            bool.TryParse(ConfigurationManager.AppSettings["HideDateSelectorInRoutes"], out IsHideDateSelectorInRoutes);
+            if (IsHideDateSelectorInRoutes)
+                startDatePicker.IsEnabled = false;
+
+            var vmWithTypeCasting = vm as MyRoutesViewViewModel;
+            multiTeamSelector.Visibility = Visibility.Collapsed;
+            // Assumes the resolved view model is MyRoutesViewViewModel; any other implementation
+            // makes this cast null and the access throws.
+            if (Convert.ToBoolean(ConfigurationManager.AppSettings["MultipleTeamViewEnabled"]) && vmWithTypeCasting.GlobalConfig.IsMobileAdminUser)
+            {
+                vmWithTypeCasting.IsTeamViewEnabledFromRole = true;
+                multiTeamSelector.Visibility = Visibility.Visible;
+            }      
+                 
+        }
+
+        public IViewModel ViewModel
+        {
+            get { return (IViewModel)DataContext; }
+            set { DataContext = value; }
+        }
+        #region Text With Only Digit
+
+        private void NumberValidationTextBox(object sender, TextCompositionEventArgs e)
+        {
+            // Blocks any typed text containing a non-digit; pasted text does not go through this
+            // check.
+            if (!string.IsNullOrWhiteSpace(e.Text))
+            {
+                Regex regex = new Regex("[^0-9]+");
+                e.Handled = regex.IsMatch(e.Text);
+            }
+        }
+        #endregion
+
+        private void numReadings_LostFocus(object sender, RoutedEventArgs e)
+        {
+            TextBox txtBox = sender as TextBox;
+            MyRoutesViewViewModel viewModel = (MyRoutesViewViewModel)DataContext;
+            try
+            {
+                // Empty or zero falls back to 7 days; text too large for int falls to the catch
+                // and also becomes 7.
+                if (string.IsNullOrWhiteSpace(txtBox.Text) || int.Parse(txtBox.Text) == 0)
+                {
+                    txtBox.Text = "7";
+                }
+                // Caps the day count at 35, so 40 becomes 35 after the alert.
+                if (int.Parse(txtBox.Text) > 35)
+                {
+                    // The busy flag is set with the loader hidden so the page is blocked during
+                    // the alert without showing a spinner, then both are restored.
+                    viewModel.IsBusy= true;
+                    viewModel.ShowLoader= false;
+                    CustomMessageBoxView.Show("You can fetch data for maximum 35 days at one time.",
+                                                Properties.Resources.Alert_Btn, MessageBoxButton.OK, Properties.Resources.OKBtn,-1, Properties.Resources.Cancel_Btn);
+                    txtBox.Text = "35";
+                    viewModel.ShowLoader = true;
+                    viewModel.IsBusy = false;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(ex.ToString(), EventLogEntryType.Information);
+                txtBox.Text = "7";
+            }
+        }
+
+        private void startDatePicker_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
+        {
+            DatePicker dtpic = sender as DatePicker;
+            // Clearing the date is not allowed; it snaps back to today, which raises this event
+            // again with a value.
+            if (!dtpic.SelectedDate.HasValue)
+            {
+                dtpic.SelectedDate = DateTime.Now.Date;      
+            }            
+        }
+
+        private void startDatePicker_CalendarOpened(object sender, RoutedEventArgs e)
+        {
+            DatePicker dtpic = sender as DatePicker;
+            MyRoutesViewViewModel vm = (MyRoutesViewViewModel)dtpic.DataContext;
+            // Moves the last selectable date up to today when the stored end is from an earlier
+            // day, such as after running past midnight.
+            if (dtpic.DisplayDateEnd.HasValue)
+            {
+                if (dtpic.DisplayDateEnd.Value.Date != DateTime.Now.Date)
+                {
+                    dtpic.DisplayDateEnd = DateTime.Now;
+                    // Only with no routes selected is the selection reset to today.
+                    if (vm != null && vm.SelectedRoutes.Count == 0)
+                        dtpic.SelectedDate = DateTime.Now;
+                }
+
+            }
+        }
+    }
+}
