@@ -5,8 +5,9 @@ using TordeLio.OBTARO.Model;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.DAL;
 using TordeLio.OBTARO.DataEntities;
+using TordeLio.OBTARO.Common.Requests;
 
-namespace TordeLio.OBTARO.DAL
+namespace TordeLio.OBTARO.DAL.Impls
 {
 	/// <summary>
 	/// Data access for text readings. Each method opens and disposes its own context, so no tracked
@@ -169,6 +170,37 @@ namespace TordeLio.OBTARO.DAL
 				response = dataContext.TextReading.Where(x => x.ReadingID.Value == objs.ReadingID.Value).ToList();
 			}
 			return response;
+		}
+
+		/// <summary>
+		/// Values of given readings (ReadingIDs, or StopReadingIDs as the CustType and StopTotal
+		/// modes pass them) are read through the shared StringConsts child query. Otherwise the
+		/// values are found through their CustomReading, with the RequestContext filters on it,
+		/// null meaning "don't filter": stop object, stop object type, stop and the ReadingDate
+		/// day range. Both ways leave out values of deleted readings.
+		/// </summary>
+		public IEnumerable<TextReading> GetMany(RequestContext rctx)
+		{
+			if (rctx.ReadingIDs != null || rctx.StopReadingIDs != null)
+			{
+				string ids = rctx.ReadingIDs != null ? ReadingFilters.IdList(rctx.ReadingIDs) : ReadingFilters.IdList(rctx.StopReadingIDs);
+				return ids.Length == 0 ? new List<TextReading>() : DataUtils.GetData<TextReading>(string.Format(StringConsts.CustomReadingChildMultipleReadingsQuery, "TextReading", ids));
+			}
+
+			DateTime? fromDate, toDate;
+			ReadingFilters.DateRange(rctx, out fromDate, out toDate);
+			using (var dataContext = new Model.Model.mainEntities())
+			{
+				return (from a in dataContext.TextReading
+						join r in dataContext.CustomReading on a.ReadingID equals r.ReadingID
+						where (rctx.StopObjectID == null || r.StopObjectID == rctx.StopObjectID)
+							  && (rctx.StopObjectTypeID == null || r.ObjectTypeID == rctx.StopObjectTypeID)
+							  && (rctx.StopID == null || r.StopID == rctx.StopID)
+							  && (fromDate == null || r.ReadingDate >= fromDate)
+							  && (toDate == null || r.ReadingDate < toDate)
+							  && (r.IsDeleted == null || r.IsDeleted == 0) && r.ReadingNumber > 0
+						select a).Distinct().ToList();
+			}
 		}
 	}
 }

@@ -18,6 +18,33 @@ namespace TordeLio.OBTARO.DAL
         /// sit in a Database folder next to the DLL.
         /// </summary>
         public static string directory = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location.ToString());
+
+        /// <summary>
+        /// Creates the database Database\OBTARO_Windows.sqlite under directory when it is missing,
+        /// from the schema script Database\OBTARO_Windows.sql shipped beside this assembly.
+        /// </summary>
+        public static void CreateDatabaseIfMissing()
+        {
+            string databaseFile = Path.Combine(directory, "Database", "OBTARO_Windows.sqlite");
+            if (File.Exists(databaseFile))
+            {
+                return;
+            }
+            string schemaFile = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Database", "OBTARO_Windows.sql");
+            Directory.CreateDirectory(Path.GetDirectoryName(databaseFile));
+
+            SQLiteConnectionStringBuilder build = new SQLiteConnectionStringBuilder();
+            build.DataSource = databaseFile;
+            using (SQLiteConnection conn = new SQLiteConnection(build.ConnectionString))
+            {
+                conn.Open();
+                using (SQLiteCommand command = conn.CreateCommand())
+                {
+                    command.CommandText = File.ReadAllText(schemaFile);
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
        
 
         /// <summary>
@@ -167,7 +194,7 @@ namespace TordeLio.OBTARO.DAL
         /// <typeparam name="T">Entity class represents the Table in the database.</typeparam>
         /// <param name="records">List of records to be inserted.</param>
         /// <param name="entity">Name of the entity</param>
-        public static void BulkInsert<T>(IEnumerable<T> records, string entity)
+        public static void BulkInsert<T>(this IEnumerable<T> records, string entity)
         {
             try
             {

@@ -1,5 +1,4 @@
 using System;
-using TordeLio.OBTARO.DataEntities;
 namespace TordeLio.OBTARO.DataEntities
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Linq;
-using TordeLio.OBTARO.DataEntities;
 
 namespace TordeLio.OBTARO.Model.ModelExt
 {

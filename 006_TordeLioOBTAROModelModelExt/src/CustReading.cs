@@ -1,5 +1,3 @@
-using TordeLio.OBTARO.DataEntities;
-
 namespace TordeLio.OBTARO.Model.ModelExt
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Common.Utils;
 
 namespace TordeLio.OBTARO.Model.ModelExt
 {

@@ -10,7 +10,7 @@ namespace TordeLio.OBTARO.RestAPI
     using Newtonsoft.Json.Linq;
     using TordeLio.OBTARO.Common.Responses;
     using TordeLio.OBTARO.Common.Utils;
-    using TordeLio.OBTARO.Common.Utils.Enumerations;
+    using static TordeLio.OBTARO.Common.Utils.Enumerations;
     using System;
     using System.Collections.Generic;
     using System.Configuration;

@@ -9,7 +9,7 @@ using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Model.ModelExt;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using System.Collections.Generic;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.RestAPI.Json;

@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using System.Windows.Markup;
 
 namespace TordeLio.OBTARO.Windows
 {

@@ -1,5 +1,3 @@
-using Microsoft.Practices.Prism;
-using Microsoft.Practices.Prism.Logging;
 using System;
 using System.Configuration;
 using System.Linq;
@@ -7,9 +5,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using TordeLio.OBTARO.Infrastructure;
 using System.Timers;
-using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.BL;
-using TordeLio.OBTARO.Model;
 using Microsoft.HockeyApp;
 
 namespace TordeLio.OBTARO.Windows

@@ -1,6 +1,8 @@
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
+using Unity.Injection;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTAROModule.Login.Views;
 using TordeLio.OBTAROModule.Login.ViewModels;
@@ -53,7 +55,7 @@ namespace TordeLio.OBTAROModule.Login
                 this.Container.RegisterType(typeof(ADFSLoginView));
             // One view model instance lives as long as the container, so the login,
             // forgot-password and reset-password views all share the same state.
-            this.Container.RegisterType<ILoginViewViewModel, LoginViewViewModel>((LifetimeManager)new ContainerControlledLifetimeManager(), new InjectionMember[0]);
+            this.Container.RegisterType<ILoginViewViewModel, LoginViewViewModel>(new ContainerControlledLifetimeManager(), new InjectionMember[0]);
             this.Container.RegisterTypeForNavigation<ForgotPasswordView>();
             this.Container.RegisterTypeForNavigation<ResetPasswordView>();
         }

@@ -1,11 +1,10 @@
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using TordeLio.OBTAROModule.MyRoutes.Views;
 using TordeLio.OBTAROModule.MyRoutes.ViewModels;
-using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.BL.FDGBL;
 
 namespace TordeLio.OBTAROModule.MyRoutes
 {

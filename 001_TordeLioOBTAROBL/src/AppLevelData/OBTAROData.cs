@@ -9,10 +9,14 @@ using TordeLio.OBTARO.Model.ModelExt;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.BL.Impls;
 using System.ComponentModel;
-using Microsoft.Practices.Unity;
+using Unity;
 using Tordelio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Utils;
 using System.Configuration;
+using Route = TordeLio.OBTARO.DataEntities.Route;
+using Stop = TordeLio.OBTARO.DataEntities.Stop;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
+using StopObjectEvent = TordeLio.OBTARO.DataEntities.StopObjectEvent;
 
 namespace TordeLio.OBTARO.BL.AppLevelData
 {
@@ -314,7 +318,7 @@ namespace TordeLio.OBTARO.BL.AppLevelData
             // Objects count as duplicates only when both ID and type ID match, so one ID with two
             // types stays as two entries.
             LocalStopObjects = new ObservableCollection<StopObject>(
-                       stopObjs.DistinctBy(x => new { x.StopObjectID, x.StopObjectTypeID }));
+                       CollectionUtils.DistinctBy(stopObjs, x => new { x.StopObjectID, x.StopObjectTypeID }));
 
 
             //for stop object events

@@ -1,6 +1,5 @@
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.BL.Properties;
-using TordeLio.OBTARO.Common.Exceptions;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;
@@ -8,8 +7,6 @@ using TordeLio.OBTARO.Common.Validation;
 using TordeLio.OBTARO.DAL.Impls;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Model.Requests;
-using TordeLio.OBTARO.Model.Responses;
 using System;
 
 using System.Collections.Generic;

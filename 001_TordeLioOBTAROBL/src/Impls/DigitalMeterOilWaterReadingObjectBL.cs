@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Microsoft.Practices.Unity;
 
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Requests;

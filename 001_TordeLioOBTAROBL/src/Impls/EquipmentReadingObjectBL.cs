@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TordeLio.OBTARO.BL.Interfaces;
-using TordeLio.OBTARO.Common.Exceptions;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;

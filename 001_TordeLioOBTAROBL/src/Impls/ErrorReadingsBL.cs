@@ -2,7 +2,6 @@ using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.DAL.Impls;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Common.Exceptions; 
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;

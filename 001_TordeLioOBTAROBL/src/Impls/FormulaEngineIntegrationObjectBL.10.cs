@@ -9,6 +9,7 @@ using TordeLio.OBTARO.DAL.Impls;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.Model.ModelExt;
 using TordeLio.OBTARO.Common.Requests;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTARO.BL.Impls
 {

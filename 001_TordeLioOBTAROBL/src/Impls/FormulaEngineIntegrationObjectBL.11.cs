@@ -1,30 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TordeLio.OBTARO.BL.Implementation;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTARO.Extensions;
-using TordeLio.OBTARO.Model.ModelConfiguration;
-using TordeLio.OBTARO.Extensions.Exceptions;
 using TordeLio.OBTARO.DAL.Interfaces;
-using TordeLio.OBTARO.BL.Impls.Exceptions;
 using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.BL.Impls
 {
-    public class FormulaEngineIntegrationObjectBL : IFormulaEngineIntegrationObjectBL
+    public partial class FormulaEngineIntegrationObjectBL : IFormulaEngineIntegrationObjectBL
     {
-        private IAttributeInfoManagementDAL _AttrInfoDAL;
-
-        private ICustomStringReadingsDAL _CustomStringRDAL;
-
-        private ICustomDecimalReadingsDAL _CustomDecimalRDAL;
-
-        private ICustomIntegerReadingsDAL _CustomIntRDAL;
-
         /// <summary>
         /// Returns the boxed value of a custom attribute for one reading, or null when the
         /// attribute, its header or its value is missing; nvarchar attributes give an empty string

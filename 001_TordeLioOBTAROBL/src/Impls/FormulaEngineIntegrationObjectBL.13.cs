@@ -8,11 +8,13 @@ using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Constants;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
 using Tordelio.OBTARO.FormulaEngine.Interfaces;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
+using ObjectType = TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType;
 
 namespace TordeLio.OBTARO.BL.Impls
 {

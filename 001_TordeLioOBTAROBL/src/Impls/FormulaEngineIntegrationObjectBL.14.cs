@@ -11,10 +11,11 @@ using System.Text.RegularExpressions;
 using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
 using Tordelio.OBTARO.FormulaEngine.Interfaces;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 #endregion
 

@@ -1,18 +1,11 @@
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.DataEntities.Admin.Param;
-using TordeLio.OBTARO.FormulaEngine;
-using TordeLio.OBTARO.FormulaEngine.Parser;
-using TordeLio.OBTARO.FormulaEngine.Parser.EvaluateionObjects;
 using TordeLio.OBTARO.Model.ModelExt;
-using sm = TordeLio.OBTARO.Model;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Practices.Unity;
-using TordeLio.OBTARO.DataEntities.Admin;
 namespace TordeLio.OBTARO.BL.Impls
 {
     /// <summary>
@@ -275,10 +268,6 @@ namespace TordeLio.OBTARO.BL.Impls
         private static string[] Operators = { "!", "%", "^", "*", "-", "+", "==",
                                    "{", "}", "|", "/", ";", ":", "\"", "'", "?", "<", ">", ",",
                                    "(", ")", "<=", ">=" };
-        /// <summary>
-        /// Keywords which we need to parse out
-        /// </summary>
-        private static HashSet<string> MathKeyWords = null;
 
         /// <summary>
         /// Cached attribute names into memory, for efficiency grabs.

@@ -6,14 +6,12 @@ using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Impls;
-using Microsoft.Practices.Unity;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTARO.FormulaEngine;
-using TordeLio.OBTARO.FormulaEngine.DataEntities;
 using TordeLio.OBTARO.Common.Requests;
 using Microsoft.SqlServer.Server;
 using System.Data;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTARO.BL.Impls
 {

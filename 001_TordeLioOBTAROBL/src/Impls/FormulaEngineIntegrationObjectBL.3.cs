@@ -8,6 +8,7 @@ using TordeLio.OBTARO.Common;
 using Tordelio.OBTARO.FormulaEngine;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTARO.BL.Impls
 {

@@ -1,5 +1,4 @@
 using TordeLio.OBTARO.BL.AppLevelData;
-using TordeLio.OBTARO.BL.CommonUtils;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
@@ -9,6 +8,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Linq;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTARO.BL.Impls
 {
@@ -326,9 +326,8 @@ namespace TordeLio.OBTARO.BL.Impls
                     // The values are saved into the reading objects but not written through the
                     // DAL here. Past readings are not overridden, and existing values are not
                     // retained.
-                    if (CarryForward(subReadings[i - 1], subReadings.ElementAt(i), rdngType, obtaRoData, fullReadings, overrideForPastReadings: false, saveInReading: true, writeReadingDAL: false, isFromFormulaEngine: true, forFE_authLevelID: authLevelID, retainExisting: false, meterTypeID: null,
-                        forFE_isAuthLevelOn: false, allAttrs: allAttrs, allRdngTypes: obtaRoData.ReadingTypes.ToList<ReadingType>(), drRdngData: null, forUpdate: true, sobj: sobj,
-                        forBatchEdit: false))
+                    if (CarryForward(subReadings[i - 1], subReadings.ElementAt(i), rdngType, obtaRoData, fullReadings, overrideExisting: false, authLevelID: authLevelID,
+                        isAuthLevelOn: false, allAttrs: allAttrs, allRdngTypes: obtaRoData.ReadingTypes.ToList<ReadingType>(), sobj: sobj))
                     {
                         // The result is true if any single pair changed a value. A later pair that
                         // changes nothing does not reset it.
@@ -341,8 +340,8 @@ namespace TordeLio.OBTARO.BL.Impls
                     // Only the last reading, which is the current one, is pushed on to the
                     // readings after it. Unlike the pairwise step, this push writes through the
                     // DAL.
-                    PushMassCF(subReadings.Last<object>(), fullReadings, obtaRoData, rdngType, saveInReading: true, writeReadingDAL: true, forFE_authLevelID: authLevelID,
-                        forFE_isAuthLevelOn: false, allAttrs: allAttrs, stopObject: sobj);
+                    PushMassCF(subReadings.Last<object>(), fullReadings, obtaRoData, rdngType, authLevelID: authLevelID,
+                        isAuthLevelOn: false, allAttrs: allAttrs, sobj: sobj);
                 }
 
                 // The message shows the current reading's date and the first sorted reading's

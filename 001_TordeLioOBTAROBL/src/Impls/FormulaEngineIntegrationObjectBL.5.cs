@@ -3,19 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.DAL.DALWrappers;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTARO.Model.ModelExt.Interface;
 using TordeLio.OBTARO.Model;
 using System.Data;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.Common.Logging;
-using TordeLio.OBTARO.Common.Configuration;
-using TordeLio.OBTARO.Model.ModelExt.Impl;
 using TordeLio.OBTARO.BL.AppLevelData;
-using TordeLio.OBTARO.DataEntities.Exceptions;
-using TordeLio.OBTARO.FormulaEngine;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTARO.BL.Impls
 {

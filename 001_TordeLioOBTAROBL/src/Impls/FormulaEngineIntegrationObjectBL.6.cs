@@ -1,7 +1,5 @@
 using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Interfaces;
-using TordeLio.OBTARO.Common.Enums;
-using TordeLio.OBTARO.Common.Exceptions;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
@@ -10,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTARO.BL.Impls
 {

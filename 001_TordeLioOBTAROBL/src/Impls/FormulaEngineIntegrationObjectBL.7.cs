@@ -6,20 +6,14 @@ using TordeLio.OBTARO.DAL;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.BL.Interfaces;
-using TordeLio.OBTARO.BL.RulesEngine;
-using TordeLio.OBTARO.BL.Transaction;
 using TordeLio.OBTARO.BL.AppLevelData;
-using TordeLio.OBTARO.Model.Interfaces;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Common.DataObjects;
-using TordeLio.OBTARO.CustomExceptions;
-using TordeLio.OBTARO.FormulaEngine;
 using System.Collections;
 using TordeLio.OBTARO.Model;
 using TordeLio.OBTARO.Model.ModelExt;
 using TordeLio.OBTARO.Common.Requests;
-using TordeLio.OBTARO.Common.Queues;
-using TordeLio.OBTARO.BL.Managers;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTARO.BL.Impls
 {

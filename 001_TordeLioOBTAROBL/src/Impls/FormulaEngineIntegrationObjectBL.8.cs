@@ -6,8 +6,6 @@ namespace TordeLio.OBTARO.BL.Impls
     using System.Collections.Generic;
     using System.Linq;
     using Interfaces;
-    using TordeLio.OBTARO.Common.Extensions;
-    using TordeLio.OBTARO.Common.Unity;
     using TordeLio.OBTARO.Common.Utils;
     using TordeLio.OBTARO.DataEntities;
     using Tordelio.OBTARO.FormulaEngine.Interfaces;
@@ -127,8 +125,8 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             Decimal result = 0;
             // Only the calendar day matters, so the time part is dropped here. Every filter below
-            // compares LastModifiedDate.Value.Date against this value, and a reading with a null
-            // LastModifiedDate throws.
+            // compares the date part of the reading's date (RecordDate for well tests, TicketDate
+            // for tickets) against this value, and a reading with a null date throws.
             dateTime = dateTime.Date;
 
             // Only an IsCustom value of exactly 0 counts as built-in. A null IsCustom, or any
@@ -147,7 +145,7 @@ namespace TordeLio.OBTARO.BL.Impls
                         // through reflection and unboxed as Decimal. A property of any other
                         // runtime type throws, and the caller turns that throw into 0.
                         var readings = (stopReadingsDict[readingType] as List<WellReading>).Where(x => x.WellID.Equals(stopID) && 
-                                       x.LastModifiedDate.Value.Date == dateTime);
+                                       x.ReadingDate.Value.Date == dateTime);
                         foreach (var reading in readings)
                         {
                             var attrbVal = ObjReflectionHelper.GetValueForProperty(reading, attrInfo.AttributeName);
@@ -160,7 +158,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     else if (readingType.EntityRealName.Equals("WellTestReading", StringComparison.CurrentCultureIgnoreCase))
                     {
                         var readings = (stopReadingsDict[readingType] as List<WellTest>).Where(x => x.WellID.Equals(stopID) &&
-                                        x.LastModifiedDate.Value.Date == dateTime);
+                                        x.RecordDate.Value.Date == dateTime);
                         foreach (var reading in readings)
                         {
                             var attrbVal = ObjReflectionHelper.GetValueForProperty(reading, attrInfo.AttributeName);
@@ -176,7 +174,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     if (readingType.EntityRealName.Equals("SinglePhaseOilTankReading", StringComparison.CurrentCultureIgnoreCase))
                     {
                         var readings = (stopReadingsDict[readingType] as List<SinglePhaseOilTankReading>).Where(x => x.TankID.Equals(stopID) &&
-                                        x.LastModifiedDate.Value.Date == dateTime);
+                                        x.ReadingDate.Date == dateTime);
                         foreach (var reading in readings)
                         {
                             var attrbVal = ObjReflectionHelper.GetValueForProperty(reading, attrInfo.AttributeName);
@@ -189,7 +187,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     else if (readingType.EntityRealName.Equals("SinglePhaseWaterTankReading", StringComparison.CurrentCultureIgnoreCase))
                     {
                         var readings = (stopReadingsDict[readingType] as List<SinglePhaseWaterTankReading>).Where(x => x.TankID.Equals(stopID) &&
-                                        x.LastModifiedDate.Value.Date == dateTime);
+                                        x.ReadingDate.Date == dateTime);
 
                         foreach (var reading in readings)
                         {
@@ -203,7 +201,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     else if (readingType.EntityRealName.Equals("DualPhaseOilWaterTankReading", StringComparison.CurrentCultureIgnoreCase))
                     {
                         var readings = (stopReadingsDict[readingType] as List<DualPhaseOilWaterTankReading>).Where(x =>
-                                        x.TankID.Equals(stopID) && x.LastModifiedDate.Value.Date == dateTime);
+                                        x.TankID.Equals(stopID) && x.ReadingDate.Date == dateTime);
 
                         foreach (var reading in readings)
                         {
@@ -217,7 +215,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     else if (readingType.EntityRealName.Equals("TankRunTicket", StringComparison.CurrentCultureIgnoreCase))
                     {
                         var readings = (stopReadingsDict[readingType] as List<TankRunTicket>).Where(x => x.StopID.Equals(stopID) &&
-                                       x.LastModifiedDate.Value.Date == dateTime);
+                                       x.TicketDate.Value.Date == dateTime);
 
                         foreach (var reading in readings)
                         {
@@ -233,8 +231,8 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     if (readingType.EntityRealName.Equals("DigitalMeterGASReading", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        var readings = (stopReadingsDict[readingType] as List<DigitalMeterGasReading>).Where(x => x.MeterID.Equals(stopID) &&
-                                        x.LastModifiedDate.Value.Date == dateTime);
+                        var readings = (stopReadingsDict[readingType] as List<DigitalMeterGasReading>).Where(x => x.DigitalMeterID.Equals(stopID) &&
+                                        x.ReadingDate.Date == dateTime);
 
                         foreach (var reading in readings)
                         {
@@ -247,8 +245,8 @@ namespace TordeLio.OBTARO.BL.Impls
                     }
                     else if (readingType.EntityRealName.Equals("DigitalMeterOilWaterReading", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        var readings = (stopReadingsDict[readingType] as List<DigitalMeterOilWaterReading>).Where(x => x.MeterID.Equals(stopID) &&
-                                        x.LastModifiedDate.Value.Date == dateTime);
+                        var readings = (stopReadingsDict[readingType] as List<DigitalMeterOilWaterReading>).Where(x => x.DigitalMeterID.Equals(stopID) &&
+                                        x.ReadingDate.Date == dateTime);
 
                         foreach (var reading in readings)
                         {
@@ -262,7 +260,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     else if (readingType.EntityRealName.Equals("LACTMeterReading", StringComparison.CurrentCultureIgnoreCase))
                     {
                         var readings = (stopReadingsDict[readingType] as List<LactMeterReading>).Where(x => x.MeterID.Equals(stopID) &&
-                                        x.LastModifiedDate.Value.Date == dateTime);
+                                        x.ReadingDate.Date == dateTime);
 
                         foreach (var reading in readings)
                         {
@@ -276,7 +274,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     else if (readingType.EntityRealName.Equals("MeterLACTTicket", StringComparison.CurrentCultureIgnoreCase))
                     {
                         var readings = (stopReadingsDict[readingType] as List<MeterLactTicket>).Where(x => x.StopID.Equals(stopID) &&
-                                        x.LastModifiedDate.Value.Date == dateTime);
+                                        x.TicketDate.Value.Date == dateTime);
 
                         foreach (var reading in readings)
                         {
@@ -291,7 +289,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 else if (readingType.EntityRealName.Equals("EquipmentReading", StringComparison.CurrentCultureIgnoreCase))
                 {
                     var readings = (stopReadingsDict[readingType] as List<EquipmentReading>).Where(x => x.EquipmentID.Equals(stopID) &&
-                                    x.LastModifiedDate.Value.Date == dateTime);
+                                    x.ReadingDate.Date == dateTime);
 
                     foreach (var reading in readings)
                     {
@@ -316,11 +314,13 @@ namespace TordeLio.OBTARO.BL.Impls
                     {
                         // Integer readings are summed as Int64 and widened to Decimal on return.
                         // An AttributeDataType other than "int" or "decimal" gives 0.
-                        return customRdngs[dateTime].Item2.Where(x => x.StopID.Equals(stopID)).Sum(x => (Int64)x.Value);
+                        // The child rows carry no StopID: FillStopTotalReadingValues keeps only the children of
+                        // parent CustomReadings with this StopID, so every row here belongs to the stop.
+                        return customRdngs[dateTime].Item2.Sum(x => (Int64)x.Value);
                     }
                     if (attrInfo.AttributeDataType.Equals("decimal", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        return customRdngs[dateTime].Item1.Where(x => x.StopID.Equals(stopID)).Sum(x => (Decimal)x.Value);
+                        return customRdngs[dateTime].Item1.Sum(x => (Decimal)x.Value);
                     }
                 }
             }

@@ -1,7 +1,5 @@
 using TordeLio.OBTARO.BL.Interfaces;
-using TordeLio.OBTARO.Common.CommonData;
 using TordeLio.OBTARO.Common.Enums;
-using TordeLio.OBTARO.Common.Extensions;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.DAL.Interfaces;
@@ -11,7 +9,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using TordeLio.OBTARO.Common.EntityFramework;
 
 namespace TordeLio.OBTARO.BL.Impls
 {

@@ -10,17 +10,14 @@ using Tordelio.OBTARO.FormulaEngine.Interfaces;
 using TordeLio.OBTARO.DAL.Impls;
 using TordeLio.OBTARO.DAL;
 using TordeLio.OBTARO.DAL.Interfaces;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTARO.Model.Models;
-using TordeLio.OBTARO.Common.Interfaces;
-using TordeLio.OBTARO.Common.Configuration;
-using TordeLio.OBTARO.Model.Interfaces;
-using TordeLio.OBTARO.BL.ReadingInfoConfiguration;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
+using ObjectType = TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType;
 
 namespace TordeLio.OBTARO.BL.Impls
 {
@@ -263,7 +260,7 @@ namespace TordeLio.OBTARO.BL.Impls
                             // formatting formulas.
                             if (!string.IsNullOrWhiteSpace(affectedAtr.FormattingFormula) && !calculatedValidations.ContainsKey(affectedAtr))
                             {
-                                var actionType = objFIOBL.EvaluateFormattingFormula(rdng, affectedAtr, obtaroData, objID, objReadings, ignoreFormatFormula: true, attrs: attrs, metaList: metaList, sobj: sobj);
+                                var actionType = objFIOBL.EvaluateFormattingFormula(rdng, affectedAtr, obtaroData, objID, objReadings, allAttrs: attrs, metaList: metaList, sobj: sobj);
                                 // Any action type whose name contains "clear" empties the value
                                 // before it is recorded. Matching on the name means a new clearing
                                 // action is picked up without changing this check.
@@ -452,7 +449,7 @@ namespace TordeLio.OBTARO.BL.Impls
             }
 
             //Remove Duplicate Attribute Infos
-            dependentAttrs = dependentAttrs.DistinctBy(x => x.AttributeID).ToList();
+            dependentAttrs = CollectionUtils.DistinctBy(dependentAttrs, x => x.AttributeID).ToList();
 
             if (dependentAttrs != null && dependentAttrs.Count() > 0)
             {
@@ -481,10 +478,10 @@ namespace TordeLio.OBTARO.BL.Impls
                             readingType,
                             obtaroData,
                             isFromFill: isFromFill,
-                            isFromCarryForward: isFromCarryForward,
+                            isFromCarryforward: isFromCarryForward,
                             attrInfos: attrInfos,
                             isFromOverwriteCF: isFromOverwriteCF,
-                            isFromAuto: isFromAuto,
+                            isFromAutoCF: isFromAuto,
                             sobj: sobj,
                             fromInterpolation: fromInterpolation
                             );

@@ -1,9 +1,8 @@
 using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Interfaces;
-using TordeLio.OBTARO.Common.Exceptions;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.Model.ModelExt;
@@ -11,7 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Microsoft.Practices.ObjectBuilder2;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTARO.BL.Impls
 {    

@@ -7,9 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.DAL.Interfaces;
-using Microsoft.Practices.Unity;
 using TordeLio.OBTARO.DAL.Impls;
-using TordeLio.OBTARO.Model.Impls;
 using TordeLio.OBTARO.Model;
 
 

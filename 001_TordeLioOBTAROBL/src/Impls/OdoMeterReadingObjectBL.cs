@@ -1,12 +1,10 @@
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.Common.Messaging;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Validation;
 using System;
 using System.Collections.Generic;
-using TordeLio.OBTARO.Common.Configuration;
 using System.Linq;
 using TordeLio.OBTARO.DataEntities;
 

@@ -4,6 +4,7 @@ namespace TordeLio.OBTARO.BL.Impls
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Linq;
     using TordeLio.OBTARO.BL.Interfaces;
     using TordeLio.OBTARO.Common.Requests;
     using TordeLio.OBTARO.Common.Responses;
@@ -188,6 +189,77 @@ namespace TordeLio.OBTARO.BL.Impls
             catch (Exception exception)
             {
                 obtaroApiResult = ApiResultHelper.GetResult<IEnumerable<AttributeInfo>>(false, string.Empty, exception, objAttrs);
+            }
+            return obtaroApiResult;
+        }
+
+        /// <summary>
+        /// Create one AttributeInfo
+        /// </summary>
+        /// <param name="obj">AttributeInfo</param>
+        /// <returns>AttributeInfo saved</returns>
+        public OBTAROApiResult<AttributeInfo> Create(AttributeInfo obj)
+        {
+            OBTAROApiResult<AttributeInfo> obtaroApiResult = null;
+            AttributeInfo objAttr = null;
+            IReadingAttributeManagementDAL objAttrDataAccess = new ReadingAttributeDAL();
+
+            try
+            {
+                // The single attribute goes through the same bulk create as CreateMany.
+                var objAttrs = objAttrDataAccess.Create(new List<AttributeInfo> { obj });
+                objAttr = objAttrs == null ? null : objAttrs.FirstOrDefault();
+                obtaroApiResult = ApiResultHelper.GetResult<AttributeInfo>(true, string.Empty, string.Empty, objAttr);
+            }
+            catch (Exception exception)
+            {
+                obtaroApiResult = ApiResultHelper.GetResult<AttributeInfo>(false, string.Empty, exception, objAttr);
+            }
+            return obtaroApiResult;
+        }
+
+        /// <summary>
+        /// Update AttributeInfo
+        /// </summary>
+        /// <param name="objs">List of AttributeInfo</param>
+        /// <returns>List of AttributeInfo updated</returns>
+        public OBTAROApiResult<IEnumerable<AttributeInfo>> Update(IEnumerable<AttributeInfo> objs)
+        {
+            OBTAROApiResult<IEnumerable<AttributeInfo>> obtaroApiResult = null;
+            IEnumerable<AttributeInfo> objAttrs = null;
+            IReadingAttributeManagementDAL objAttrDataAccess = new ReadingAttributeDAL();
+
+            try
+            {
+                objAttrs = objAttrDataAccess.Update(objs);
+                obtaroApiResult = ApiResultHelper.GetResult<IEnumerable<AttributeInfo>>(true, string.Empty, string.Empty, objAttrs);
+            }
+            catch (Exception exception)
+            {
+                obtaroApiResult = ApiResultHelper.GetResult<IEnumerable<AttributeInfo>>(false, string.Empty, exception, objAttrs);
+            }
+            return obtaroApiResult;
+        }
+
+        /// <summary>
+        /// Delete AttributeInfo by attribute ids
+        /// </summary>
+        /// <param name="objs">List of attribute ids</param>
+        /// <returns>Count of the last deletion saved</returns>
+        public OBTAROApiResult<int> DeleteMany(IEnumerable<int> objs)
+        {
+            OBTAROApiResult<int> obtaroApiResult = null;
+            int recCount = 0;
+            IReadingAttributeManagementDAL objAttrDataAccess = new ReadingAttributeDAL();
+
+            try
+            {
+                recCount = objAttrDataAccess.Delete(objs);
+                obtaroApiResult = ApiResultHelper.GetResult<int>(true, string.Empty, string.Empty, recCount);
+            }
+            catch (Exception exception)
+            {
+                obtaroApiResult = ApiResultHelper.GetResult<int>(false, string.Empty, exception, recCount);
             }
             return obtaroApiResult;
         }

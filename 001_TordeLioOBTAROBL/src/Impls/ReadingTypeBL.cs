@@ -8,6 +8,7 @@ using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Common.Validation;
 using System.Collections.Generic;
+using System.Linq;
 using System;
 
 namespace TordeLio.OBTARO.BL.Impls
@@ -78,6 +79,34 @@ namespace TordeLio.OBTARO.BL.Impls
                 result = ApiResultHelper.GetResult<IEnumerable<ReadingType>>(false, string.Empty, ex, lResult, 0, 0);
             }
 
+            return result;
+        }
+
+        public OBTAROApiResult<IEnumerable<ReadingType>> GetReadingTypes(OBTAROBaseObject obj)
+        {
+            OBTAROApiResult<IEnumerable<ReadingType>> result = null;
+            IEnumerable<ReadingType> lResult = null;
+            IReadingTypeManagementDAL dal = new ReadingTypeDAL();
+            // Only a stop object carries an object type and subtype; any other object gives -1
+            // for both and fails the check below.
+            var stopObj = obj as Model.ModelExt.StopObject;
+            int objTypeID = (int)(stopObj != null && stopObj.StopObjectTypeID.HasValue ? stopObj.StopObjectTypeID.Value : -1);
+            int objSubTypeID = (int)(stopObj != null && stopObj.ObjectSubTypeID.HasValue ? stopObj.ObjectSubTypeID.Value : -1);
+            ValidationDetailedInfo validateResult = ValidateInput(objTypeID, objSubTypeID);
+            if (validateResult.Result == false)
+            {
+                result = ApiResultHelper.GetResult<IEnumerable<ReadingType>>(false, string.Empty, validateResult.LErrorMsg, lResult, 0, 0);
+                return result;
+            }
+            try
+            {
+                lResult = dal.GetAllReadingTypes().Where(x => x.ObjectTypeID == objTypeID && x.ObjectSubTypeID == objSubTypeID).ToList();
+                result = ApiResultHelper.GetResult<IEnumerable<ReadingType>>(true, string.Empty, string.Empty, lResult, 0, 0);
+            }
+            catch (Exception ex)
+            {
+                result = ApiResultHelper.GetResult<IEnumerable<ReadingType>>(false, string.Empty, ex, lResult, 0, 0);
+            }
             return result;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Data;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.DAL.Interfaces;
@@ -8,7 +9,6 @@ using TordeLio.OBTARO.DAL.Impls;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Common.Validation;
-using TordeLio.OBTARO.Common.Extensions;
 using TordeLio.OBTARO.Common.Requests;
 using Tordelio.OBTARO.FormulaEngine.Interfaces;
 using System.Text.RegularExpressions;
@@ -474,8 +474,8 @@ namespace TordeLio.OBTARO.BL.Impls
                         }
                         else
                         {
-                            var attr = allAttrs.Where(x => x.AttributeEntityName.ToLower().Equals(rtKey) &&
-                                    attrs.Exists(a => x.AttributeName.ToLower().Equals(a))).DistinctBy(y => y.AttributeID.Value);
+                            var attr = CollectionUtils.DistinctBy(allAttrs.Where(x => x.AttributeEntityName.ToLower().Equals(rtKey) &&
+                                    attrs.Exists(a => x.AttributeName.ToLower().Equals(a))), y => y.AttributeID.Value);
                             var attrDecimals = attr.Where(x => x.AttributeDataType.ToLower().Equals("decimal"));
                             var attrInts = attr.Where(x => x.AttributeDataType.ToLower().Equals("int"));
                             string attrDecimalAggregatedIds = attrDecimals.Select(a => a.AttributeID.ToString()).Distinct().Aggregate((x, y) => x + ',' + y);

@@ -10,7 +10,6 @@ namespace TordeLio.OBTARO.BL.Impls
     using TordeLio.OBTARO.Common.Responses;
     using TordeLio.OBTARO.Common.Requests;
     using TordeLio.OBTARO.Common.Utils;
-    using TordeLio.OBTARO.Common.Enums;
     using TordeLio.OBTARO.Common.Validation;
     using TordeLio.OBTARO.BL.Properties;
 

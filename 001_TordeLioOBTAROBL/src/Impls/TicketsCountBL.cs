@@ -7,7 +7,6 @@ using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.Common.Enums;
 using TordeLio.OBTARO.Common.Validation;
 using TordeLio.OBTARO.BL.Properties;
 

@@ -5,7 +5,6 @@ namespace TordeLio.OBTARO.BL.Impls
     using System;
     using System.Collections.Generic;
 
-    using Common.Entities;
     using Common.Responses;
     using Common.Utils;
     using Common.Validation;

@@ -1,4 +1,3 @@
-using Microsoft.Practices.Unity;
 using System.Linq;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Requests;

@@ -7,7 +7,6 @@ namespace TordeLio.OBTARO.BL.Impls
     using System.Data;
     using System.Linq;
 
-    using Common.Entities;
     using Common.Responses;
     using Common.Utils;
     using Common.Validation;

@@ -1,4 +1,3 @@
-using TordeLio.OBTARO.BL.ApplicationLogic;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.DataEntities;

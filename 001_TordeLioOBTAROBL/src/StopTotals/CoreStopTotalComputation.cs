@@ -2,7 +2,6 @@ using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DAL.Impls;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Model.StopTotals;
 using Tordelio.OBTARO.FormulaEngine.Interfaces;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.DAL;
@@ -161,7 +160,7 @@ namespace TordeLio.OBTARO.BL.StopTotals
                     }
                     else
                     {
-                        var attrsOfRType = stpTotalParams.AllAttrs.Where(x => x.AttributeEntityName.ToLower().Equals(rtKey) && attrs.Exists(a=>x.AttributeName.ToLower().Equals(a))).DistinctBy(y=>y.AttributeID.Value);
+                        var attrsOfRType = CollectionUtils.DistinctBy(stpTotalParams.AllAttrs.Where(x => x.AttributeEntityName.ToLower().Equals(rtKey) && attrs.Exists(a=>x.AttributeName.ToLower().Equals(a))), y=>y.AttributeID.Value);
                         var attrsOfRTypeDecimal = attrsOfRType.Where(x => x.AttributeDataType.ToLower().Equals("decimal"));
                         var attrIDsConcatDecimal = attrsOfRTypeDecimal.Select(a => a.AttributeID.ToString()).Distinct().Aggregate((x, y) => x + "," + y);
                         string queryDecimals = "select rt.stopid, rt.readingdate, dr.attributeID, dr.value from CustomReading rt \r\n                                                    join DecimalReading dr on rt.readingid = dr.readingid\r\n                                                    where rt.readingentityid = " + rdngType.EntityID.Value.ToString() + " and dr.AttributeID in (" + attrIDsConcatDecimal +

@@ -216,10 +216,10 @@ namespace TordeLio.OBTARO.BL.StopTotals
                             // Custom attributes are matched by entity name and lowercase attribute
                             // name. DistinctBy on AttributeID stops the same attribute from being
                             // counted twice.
-                            List<AttributeInfo> neededAttrsForStpTot = stpTotalParams.AllAttrs
+                            List<AttributeInfo> neededAttrsForStpTot = CollectionUtils.DistinctBy(stpTotalParams.AllAttrs
                                 .Where(x => x.AttributeEntityName.ToLower().Equals(rtKey) && attrListStr.Split(',').ToList()
-                                .Exists(a => x.AttributeName.ToLower().Equals(a)))
-                                .DistinctBy(y => y.AttributeID.Value).ToList();
+                                .Exists(a => x.AttributeName.ToLower().Equals(a))),
+                                y => y.AttributeID.Value).ToList();
 
                             var neededDecAttrs = neededAttrsForStpTot.Where(x => x.AttributeDataType.ToLower().Equals("decimal"));
                             var neededIntAttrs = neededAttrsForStpTot.Where(x => x.AttributeDataType.ToLower().Equals("int"));

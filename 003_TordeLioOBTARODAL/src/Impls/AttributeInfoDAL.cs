@@ -4,9 +4,6 @@ using System.Linq;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.Model.Model;
-using TordeLio.OBTARO.Common.ArcGIS;
-using TordeLio.OBTARO.Common.CommonTypes;
-using TordeLio.OBTARO.Common.Configuration;
 using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.DAL.Impls

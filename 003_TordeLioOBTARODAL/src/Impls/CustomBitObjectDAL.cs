@@ -4,6 +4,7 @@ using System.Linq;
 using System.Data.Entity;
 using TordeLio.OBTARO.Model.Model;
 using TordeLio.OBTARO.DataEntities;
+using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -154,6 +155,37 @@ namespace TordeLio.OBTARO.DAL.Impls
                 result = con.BitReading.Where(x => x.ReadingID.Value == objs.ReadingID.Value).ToList();
             }
             return result;
+        }
+
+        /// <summary>
+        /// Values of given readings (ReadingIDs, or StopReadingIDs as the CustType and StopTotal
+        /// modes pass them) are read through the shared StringConsts child query. Otherwise the
+        /// values are found through their CustomReading, with the RequestContext filters on it,
+        /// null meaning "don't filter": stop object, stop object type, stop and the ReadingDate
+        /// day range. Both ways leave out values of deleted readings.
+        /// </summary>
+        public IEnumerable<BitReading> GetMany(RequestContext rctx)
+        {
+            if (rctx.ReadingIDs != null || rctx.StopReadingIDs != null)
+            {
+                string ids = rctx.ReadingIDs != null ? ReadingFilters.IdList(rctx.ReadingIDs) : ReadingFilters.IdList(rctx.StopReadingIDs);
+                return ids.Length == 0 ? new List<BitReading>() : DataUtils.GetData<BitReading>(string.Format(StringConsts.CustomReadingChildMultipleReadingsQuery, "BitReading", ids));
+            }
+
+            DateTime? fromDate, toDate;
+            ReadingFilters.DateRange(rctx, out fromDate, out toDate);
+            using (var con = new TordeLio.OBTARO.Model.Model.mainEntities())
+            {
+                return (from a in con.BitReading
+                        join r in con.CustomReading on a.ReadingID equals r.ReadingID
+                        where (rctx.StopObjectID == null || r.StopObjectID == rctx.StopObjectID)
+                              && (rctx.StopObjectTypeID == null || r.ObjectTypeID == rctx.StopObjectTypeID)
+                              && (rctx.StopID == null || r.StopID == rctx.StopID)
+                              && (fromDate == null || r.ReadingDate >= fromDate)
+                              && (toDate == null || r.ReadingDate < toDate)
+                              && (r.IsDeleted == null || r.IsDeleted == 0) && r.ReadingNumber > 0
+                        select a).Distinct().ToList();
+            }
         }
     }
 }

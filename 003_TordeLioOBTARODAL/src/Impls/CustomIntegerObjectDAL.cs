@@ -9,6 +9,7 @@ using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.Model;
 using TordeLio.OBTARO.DAL;
+using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -140,6 +141,37 @@ namespace TordeLio.OBTARO.DAL.Impls
                 returnVal =  ns.IntegerReading.Where(x => x.ReadingID.Value == objs.ReadingID.Value).ToList();
             }
             return returnVal;
+        }
+
+        /// <summary>
+        /// Values of given readings (ReadingIDs, or StopReadingIDs as the CustType and StopTotal
+        /// modes pass them) are read through the shared StringConsts child query. Otherwise the
+        /// values are found through their CustomReading, with the RequestContext filters on it,
+        /// null meaning "don't filter": stop object, stop object type, stop and the ReadingDate
+        /// day range. Both ways leave out values of deleted readings.
+        /// </summary>
+        public IEnumerable<IntegerReading> GetMany(RequestContext rctx)
+        {
+            if (rctx.ReadingIDs != null || rctx.StopReadingIDs != null)
+            {
+                string ids = rctx.ReadingIDs != null ? ReadingFilters.IdList(rctx.ReadingIDs) : ReadingFilters.IdList(rctx.StopReadingIDs);
+                return ids.Length == 0 ? new List<IntegerReading>() : DataUtils.GetData<IntegerReading>(string.Format(StringConsts.CustomReadingChildMultipleReadingsQuery, "IntegerReading", ids));
+            }
+
+            DateTime? fromDate, toDate;
+            ReadingFilters.DateRange(rctx, out fromDate, out toDate);
+            using (var ns = new mainEntities())
+            {
+                return (from a in ns.IntegerReading
+                        join r in ns.CustomReading on a.ReadingID equals r.ReadingID
+                        where (rctx.StopObjectID == null || r.StopObjectID == rctx.StopObjectID)
+                              && (rctx.StopObjectTypeID == null || r.ObjectTypeID == rctx.StopObjectTypeID)
+                              && (rctx.StopID == null || r.StopID == rctx.StopID)
+                              && (fromDate == null || r.ReadingDate >= fromDate)
+                              && (toDate == null || r.ReadingDate < toDate)
+                              && (r.IsDeleted == null || r.IsDeleted == 0) && r.ReadingNumber > 0
+                        select a).Distinct().ToList();
+            }
         }
     }
 }

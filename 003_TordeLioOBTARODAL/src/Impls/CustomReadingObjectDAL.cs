@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
+using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -134,6 +135,69 @@ namespace TordeLio.OBTARO.DAL.Impls
             }
 
             return retObj;
+        }
+
+        /// <summary>
+        /// get readings for the request; the shared StringConsts queries serve the usual requests
+        /// and leave out deleted rows and rows without a reading number: without a mode, one stop
+        /// object of one type for one reading type, a list of stop objects for one reading type,
+        /// or a list of reading types; in ForDate mode, a list of reading types of one stop object
+        /// on that day. Otherwise the RequestContext filters apply, null meaning "don't filter":
+        /// stop object, stop object type, reading type(s), stop, route (through the stop), the
+        /// ReadingDate day range, and ShouldSync for the Sync, Count and NoSync modes.
+        /// </summary>
+        /// <param name="rctx"></param>
+        /// <returns></returns>
+        public IEnumerable<CustomReading> GetMany(RequestContext rctx)
+        {
+            DateTime? fromDate, toDate;
+            ReadingFilters.DateRange(rctx, out fromDate, out toDate);
+            if (rctx.Mode == null && rctx.FromDate == null && rctx.ToDate == null)
+            {
+                if (rctx.StopObjectID != null && rctx.StopObjectTypeID != null && rctx.ReadingTypeID != null)
+                {
+                    return DataUtils.GetData<object, CustomReading>(StringConsts.CustomReadingQuery, new { rctx.StopObjectTypeID, ReadingEntityID = rctx.ReadingTypeID, rctx.StopObjectID });
+                }
+                if (rctx.StopObjectIDs != null && rctx.ReadingTypeID != null)
+                {
+                    string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
+                    return ids.Length == 0 ? new List<CustomReading>() : DataUtils.GetData<object, CustomReading>(string.Format(StringConsts.CustomReadingMultipleObjectsQuery, ids), new { ReadingEntityID = rctx.ReadingTypeID });
+                }
+                if (rctx.ReadingTypeIDs != null && rctx.StopObjectID == null && rctx.StopID == null && rctx.RouteID == null)
+                {
+                    string ids = ReadingFilters.IdList(rctx.ReadingTypeIDs);
+                    return ids.Length == 0 ? new List<CustomReading>() : DataUtils.GetData<CustomReading>(string.Format(StringConsts.CustomReadingMultipleReadingTypesQuery, ids));
+                }
+            }
+            if (rctx.Mode == StringConsts.ForDateMode && rctx.StopObjectID != null && rctx.ReadingTypeIDs != null)
+            {
+                string ids = ReadingFilters.IdList(rctx.ReadingTypeIDs);
+                var readings = ids.Length == 0 ? new List<CustomReading>() : DataUtils.GetData<CustomReading>(string.Format(StringConsts.CustomReadingMultipleReadingTypesForObjectQuery, ids, rctx.StopObjectID.Value));
+                return readings.Where(x => fromDate == null || (x.ReadingDate >= fromDate && x.ReadingDate < toDate)).ToList();
+            }
+
+            long? shouldSync = ReadingFilters.ShouldSync(rctx);
+            bool anyType = rctx.ReadingTypeIDs == null;
+            List<long?> typeIDs = rctx.ReadingTypeIDs ?? new List<long?>();
+            using (var dbContext = new mainEntities())
+            {
+                var query = dbContext.CustomReading.Where(x => (rctx.StopObjectID == null || x.StopObjectID == rctx.StopObjectID)
+                                                    && (rctx.StopObjectTypeID == null || x.ObjectTypeID == rctx.StopObjectTypeID)
+                                                    && (rctx.ReadingTypeID == null || x.ReadingEntityID == rctx.ReadingTypeID)
+                                                    && (anyType || typeIDs.Contains(x.ReadingEntityID))
+                                                    && (rctx.StopID == null || x.StopID == rctx.StopID)
+                                                    && (fromDate == null || x.ReadingDate >= fromDate)
+                                                    && (toDate == null || x.ReadingDate < toDate)
+                                                    && (shouldSync == null || x.ShouldSync == shouldSync));
+                if (rctx.RouteID != null)
+                {
+                    query = from x in query
+                            join s in dbContext.Stop on x.StopID equals s.StopID
+                            where s.RouteID == rctx.RouteID
+                            select x;
+                }
+                return query.Distinct().ToList();
+            }
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ using DbFunctions = System.Data.Entity.DbFunctions;
 using System;
 using TordeLio.OBTARO.Common;
 using System.Data;
-using System.Data.SqlClient;
+using TordeLio.OBTARO.Common.Requests;
 
 
 namespace TordeLio.OBTARO.DAL.Impls
@@ -182,6 +182,37 @@ namespace TordeLio.OBTARO.DAL.Impls
             }
 
             return retobjs;
+        }
+
+        /// <summary>
+        /// Values of given readings (ReadingIDs, or StopReadingIDs as the CustType and StopTotal
+        /// modes pass them) are read through the shared StringConsts child query. Otherwise the
+        /// values are found through their CustomReading, with the RequestContext filters on it,
+        /// null meaning "don't filter": stop object, stop object type, stop and the ReadingDate
+        /// day range. Both ways leave out values of deleted readings.
+        /// </summary>
+        public IEnumerable<StringReading> GetMany(RequestContext rctx)
+        {
+            if (rctx.ReadingIDs != null || rctx.StopReadingIDs != null)
+            {
+                string ids = rctx.ReadingIDs != null ? ReadingFilters.IdList(rctx.ReadingIDs) : ReadingFilters.IdList(rctx.StopReadingIDs);
+                return ids.Length == 0 ? new List<StringReading>() : DataUtils.GetData<StringReading>(string.Format(StringConsts.CustomReadingChildMultipleReadingsQuery, "StringReading", ids));
+            }
+
+            DateTime? fromDate, toDate;
+            ReadingFilters.DateRange(rctx, out fromDate, out toDate);
+            using (var dbContext = new mainEntities())
+            {
+                return (from a in dbContext.StringReading
+                        join r in dbContext.CustomReading on a.ReadingID equals r.ReadingID
+                        where (rctx.StopObjectID == null || r.StopObjectID == rctx.StopObjectID)
+                              && (rctx.StopObjectTypeID == null || r.ObjectTypeID == rctx.StopObjectTypeID)
+                              && (rctx.StopID == null || r.StopID == rctx.StopID)
+                              && (fromDate == null || r.ReadingDate >= fromDate)
+                              && (toDate == null || r.ReadingDate < toDate)
+                              && (r.IsDeleted == null || r.IsDeleted == 0) && r.ReadingNumber > 0
+                        select a).Distinct().ToList();
+            }
         }
     }
 }

@@ -7,6 +7,7 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 using System.Linq;
+using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -165,6 +166,48 @@ namespace TordeLio.OBTARO.DAL.Impls
                 }//end if
             }
             return true;
+        }
+
+        /// <summary>
+        /// Without a mode, a list of meters (StopObjectIDs) or one meter (StopObjectID) is read
+        /// through the shared StringConsts queries, which leave out deleted rows and rows without
+        /// a reading number. Otherwise the RequestContext filters apply, null meaning "don't
+        /// filter": route and stop through the StopObject and Stop rows of the meter, the ReadingDate
+        /// day range, and ShouldSync for the Sync, Count and NoSync modes.
+        /// </summary>
+        public IEnumerable<DigitalMeterOilWaterReading> GetMany(RequestContext rctx)
+        {
+            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            {
+                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
+                return ids.Length == 0 ? new List<DigitalMeterOilWaterReading>() : DataUtils.GetData<DigitalMeterOilWaterReading>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "DigitalMeterOilWaterReading", "Meter", "DigitalMeterID", ids));
+            }
+            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
+            {
+                return DataUtils.GetData<object, DigitalMeterOilWaterReading>(string.Format(StringConsts.CoreReadingQuery, "DigitalMeterOilWaterReading", "Meter", "DigitalMeterID"), new { rctx.StopObjectID });
+            }
+
+            DateTime? fromDate, toDate;
+            ReadingFilters.DateRange(rctx, out fromDate, out toDate);
+            long? shouldSync = ReadingFilters.ShouldSync(rctx);
+            using (var dbContext = new mainEntities())
+            {
+                var query = dbContext.DigitalMeterOilWaterReading.Where(x => (rctx.StopObjectID == null || x.DigitalMeterID == rctx.StopObjectID)
+                                                && (fromDate == null || x.ReadingDate >= fromDate)
+                                                && (toDate == null || x.ReadingDate < toDate)
+                                                && (shouldSync == null || x.ShouldSync == shouldSync));
+                if (rctx.RouteID != null || rctx.StopID != null)
+                {
+                    query = from x in query
+                            join so in dbContext.StopObject on (long?)x.DigitalMeterID equals so.StopObjectID
+                            join s in dbContext.Stop on so.StopID equals s.StopID
+                            where so.StopObjectTypeID == 2
+                                  && (rctx.RouteID == null || s.RouteID == rctx.RouteID)
+                                  && (rctx.StopID == null || s.StopID == rctx.StopID)
+                            select x;
+                }
+                return query.Distinct().ToList();
+            }
         }
     }
 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
+using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -111,6 +112,27 @@ namespace TordeLio.OBTARO.DAL.Impls
 
             }
             return -1;
+        }
+
+        /// <summary>
+        /// Downtime events carry their own route and stop, so every RequestContext filter applies
+        /// to the event's columns, null meaning "don't filter": well (StopObjectID), stop, route,
+        /// the ProductionDate day range, and ShouldSync for the Sync, Count and NoSync modes.
+        /// </summary>
+        public IEnumerable<DownTimeEvent> GetMany(RequestContext rctx)
+        {
+            DateTime? fromDate, toDate;
+            ReadingFilters.DateRange(rctx, out fromDate, out toDate);
+            long? shouldSync = ReadingFilters.ShouldSync(rctx);
+            using (mainEntities ctx = new mainEntities())
+            {
+                return ctx.DownTimeEvents.Where(x => (rctx.StopObjectID == null || x.WellID == rctx.StopObjectID)
+                                                && (rctx.StopID == null || x.StopID == rctx.StopID)
+                                                && (rctx.RouteID == null || x.RouteID == rctx.RouteID)
+                                                && (fromDate == null || x.ProductionDate >= fromDate)
+                                                && (toDate == null || x.ProductionDate < toDate)
+                                                && (shouldSync == null || x.ShouldSync == shouldSync)).Distinct().ToList();
+            }
         }
 
     }

@@ -1,4 +1,3 @@
-using DataUtils = TordeLio.OBTARO.Common.Utils.DataUtils;
 using Newtonsoft.Json;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.Model.Model;
@@ -7,6 +6,7 @@ using System.Linq;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Common.Utils;
 using System;
+using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -135,6 +135,48 @@ namespace TordeLio.OBTARO.DAL.Impls
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Without a mode, a list of meters (StopObjectIDs) or one meter (StopObjectID) is read
+        /// through the shared StringConsts queries, which leave out deleted rows and rows without
+        /// a reading number. Otherwise the RequestContext filters apply, null meaning "don't
+        /// filter": route and stop through the StopObject and Stop rows of the meter, the ReadingDate
+        /// day range, and ShouldSync for the Sync, Count and NoSync modes.
+        /// </summary>
+        public IEnumerable<LactMeterReading> GetMany(RequestContext rctx)
+        {
+            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            {
+                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
+                return ids.Length == 0 ? new List<LactMeterReading>() : DataUtils.GetData<LactMeterReading>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "LactMeterReading", "Meter", "MeterID", ids));
+            }
+            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
+            {
+                return DataUtils.GetData<object, LactMeterReading>(string.Format(StringConsts.CoreReadingQuery, "LactMeterReading", "Meter", "MeterID"), new { rctx.StopObjectID });
+            }
+
+            DateTime? fromDate, toDate;
+            ReadingFilters.DateRange(rctx, out fromDate, out toDate);
+            long? shouldSync = ReadingFilters.ShouldSync(rctx);
+            using (var dbContext = new mainEntities())
+            {
+                var query = dbContext.LactMeterReading.Where(x => (rctx.StopObjectID == null || x.MeterID == rctx.StopObjectID)
+                                                && (fromDate == null || x.ReadingDate >= fromDate)
+                                                && (toDate == null || x.ReadingDate < toDate)
+                                                && (shouldSync == null || x.ShouldSync == shouldSync));
+                if (rctx.RouteID != null || rctx.StopID != null)
+                {
+                    query = from x in query
+                            join so in dbContext.StopObject on (long?)x.MeterID equals so.StopObjectID
+                            join s in dbContext.Stop on so.StopID equals s.StopID
+                            where so.StopObjectTypeID == 2
+                                  && (rctx.RouteID == null || s.RouteID == rctx.RouteID)
+                                  && (rctx.StopID == null || s.StopID == rctx.StopID)
+                            select x;
+                }
+                return query.Distinct().ToList();
+            }
         }
     }
 }

@@ -8,6 +8,7 @@ namespace TordeLio.OBTARO.DAL.Impls
     using System.Collections.Generic;
     using System.Data.Entity;
     using System.Linq;
+    using TordeLio.OBTARO.Common.Requests;
 
     public class MeterLACTTicketReadingDAL : IMeter_LactTicketReadingDAL
     {
@@ -156,6 +157,48 @@ namespace TordeLio.OBTARO.DAL.Impls
                 }
             }
             return retReading;
+        }
+
+        /// <summary>
+        /// Without a mode, a list of meters (StopObjectIDs) or one meter (StopObjectID) is read
+        /// through the shared StringConsts queries, which leave out deleted rows and rows without
+        /// a reading number. Otherwise the RequestContext filters apply, null meaning "don't
+        /// filter": route and stop through the StopObject and Stop rows of the meter, the TicketDate
+        /// day range, and ShouldSync for the Sync, Count and NoSync modes.
+        /// </summary>
+        public IEnumerable<MeterLactTicket> GetMany(RequestContext rctx)
+        {
+            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            {
+                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
+                return ids.Length == 0 ? new List<MeterLactTicket>() : DataUtils.GetData<MeterLactTicket>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "MeterLactTicket", "Meter", "MeterID", ids));
+            }
+            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
+            {
+                return DataUtils.GetData<object, MeterLactTicket>(string.Format(StringConsts.CoreReadingQuery, "MeterLactTicket", "Meter", "MeterID"), new { rctx.StopObjectID });
+            }
+
+            DateTime? fromDate, toDate;
+            ReadingFilters.DateRange(rctx, out fromDate, out toDate);
+            long? shouldSync = ReadingFilters.ShouldSync(rctx);
+            using (var dbContext = new mainEntities())
+            {
+                var query = dbContext.MeterLactTicket.Where(x => (rctx.StopObjectID == null || x.MeterID == rctx.StopObjectID)
+                                                && (fromDate == null || x.TicketDate >= fromDate)
+                                                && (toDate == null || x.TicketDate < toDate)
+                                                && (shouldSync == null || x.ShouldSync == shouldSync));
+                if (rctx.RouteID != null || rctx.StopID != null)
+                {
+                    query = from x in query
+                            join so in dbContext.StopObject on (long?)x.MeterID equals so.StopObjectID
+                            join s in dbContext.Stop on so.StopID equals s.StopID
+                            where so.StopObjectTypeID == 2
+                                  && (rctx.RouteID == null || s.RouteID == rctx.RouteID)
+                                  && (rctx.StopID == null || s.StopID == rctx.StopID)
+                            select x;
+                }
+                return query.Distinct().ToList();
+            }
         }
     }
 }

@@ -1,6 +1,5 @@
 namespace TordeLio.OBTARO.DAL.Impls
 {
-    using TordeLio.OBTARO.Common.Exceptions;
     using TordeLio.OBTARO.Common.Requests;
     using TordeLio.OBTARO.DataEntities;
     using TordeLio.OBTARO.DAL.Interfaces;
@@ -112,6 +111,24 @@ namespace TordeLio.OBTARO.DAL.Impls
                 // SingleOrDefault throws when more than one pointer shares the StopObjectID.
                 ObjectImagePointer target = context.ObjectImagePointer.Where(x => x.StopObjectID.Value.Equals(reqCxt.StopObjectID.Value)).SingleOrDefault();
                 return target;
+            }
+        }
+
+        /// <summary>
+        /// RequestLevel "All" returns every pointer, unless a Sync, Count or NoSync mode asks for
+        /// ShouldSync. Otherwise the RequestContext filters apply, null meaning "don't filter":
+        /// route, stop and stop object.
+        /// </summary>
+        public IEnumerable<ObjectImagePointer> GetMany(RequestContext rctx)
+        {
+            long? shouldSync = ReadingFilters.ShouldSync(rctx);
+            bool all = shouldSync == null && rctx.RequestLevel == "All";
+            using (mainEntities context = new mainEntities())
+            {
+                return context.ObjectImagePointer.Where(x => all || ((rctx.RouteID == null || x.RouteID == rctx.RouteID)
+                                                    && (rctx.StopID == null || x.StopID == rctx.StopID)
+                                                    && (rctx.StopObjectID == null || x.StopObjectID == rctx.StopObjectID)
+                                                    && (shouldSync == null || x.ShouldSync == shouldSync))).Distinct().ToList();
             }
         }
 

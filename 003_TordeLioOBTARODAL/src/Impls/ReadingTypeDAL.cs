@@ -1,16 +1,13 @@
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Model.Context;
 using TordeLio.OBTARO.Model.Model;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TordeLio.OBTARO.DataEntities.Lookup.Metadata;
 using System.Data;
 using System.Data.Entity.Migrations;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.DataEntities.Readings;
 using System.Data.Entity;
 
 namespace TordeLio.OBTARO.DAL.Impls
@@ -605,6 +602,24 @@ namespace TordeLio.OBTARO.DAL.Impls
             }
 
             return outputObj;
+        }
+
+        /// <summary>
+        /// A child reading type is opened from a button of its parent: the parent's attribute has
+        /// a picklist whose metadata code is the child's display name (the same link
+        /// SetFlagForChildReadingTypes follows). Returns the active parents of the given types.
+        /// </summary>
+        public IEnumerable<DataEntities.ReadingType> GetParentReadingTypes(IEnumerable<DataEntities.ReadingType> objs)
+        {
+            List<string> childNames = objs.Select(x => x.EntityDisplayName).Where(x => x != null).Distinct().ToList();
+            using (var context = new mainEntities())
+            {
+                return (from a in context.AttributeInfo
+                        join m in context.MetaData on a.PicklistOptionSetID equals m.MetaDataList
+                        join r in context.ReadingType on a.ReadingTypeID equals r.EntityID
+                        where childNames.Contains(m.Code) && r.IsActive.Value == 1
+                        select r).Distinct().ToList();
+            }
         }
 
         /// <summary>

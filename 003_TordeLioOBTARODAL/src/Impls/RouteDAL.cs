@@ -11,7 +11,6 @@ using System.Reflection;
 using TordeLio.OBTARO.Model.Model;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.DAL.Interfaces;
-using TordeLio.OBTARO.Common.Exceptions;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -120,6 +119,21 @@ namespace TordeLio.OBTARO.DAL.Impls
                 route = context.Route.Where(x => x.RouteID.Value.Equals(reqCxt.RouteID.Value)).SingleOrDefault();               
             }
             return route;
+        }
+
+        /// <summary>
+        /// Routes downloaded for a user carry that user as LastReaderID. A null UserID or RouteID
+        /// does not filter, so an empty request returns every route.
+        /// </summary>
+        public IEnumerable<Route> GetRoutes(RequestContext reqCxt)
+        {
+            IEnumerable<Route> routes = null;
+            using (mainEntities context = new mainEntities())
+            {
+                routes = context.Route.Where(x => (reqCxt.UserID == null || x.LastReaderID == reqCxt.UserID)
+                                               && (reqCxt.RouteID == null || x.RouteID == reqCxt.RouteID)).Distinct().ToList();
+            }
+            return routes;
         }
 
         public IEnumerable<Route> Update(IEnumerable<Route> objs)

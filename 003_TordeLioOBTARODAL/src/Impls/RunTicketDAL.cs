@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Data.SqlClient;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.Model.Model;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Common.Configuration;
-using TordeLio.OBTARO.Common.CommonTypes;
-using TordeLio.OBTARO.Common.Utils.Logging;
 using System.Transactions;
 using System.Data;
 using System.Data.Entity;
 using System.Linq.Expressions;
 using Newtonsoft.Json;
+using TordeLio.OBTARO.Common.Requests;
 
 
 namespace TordeLio.OBTARO.DAL.Impls
@@ -255,6 +252,48 @@ namespace TordeLio.OBTARO.DAL.Impls
 
             return tkt;
 
+        }
+
+        /// <summary>
+        /// Without a mode, a list of tanks (StopObjectIDs) or one tank (StopObjectID) is read
+        /// through the shared StringConsts queries, which leave out deleted rows and rows without
+        /// a reading number. Otherwise the RequestContext filters apply, null meaning "don't
+        /// filter": route and stop through the StopObject and Stop rows of the tank, the TicketDate
+        /// day range, and ShouldSync for the Sync, Count and NoSync modes.
+        /// </summary>
+        public IEnumerable<TankRunTicket> GetMany(RequestContext rctx)
+        {
+            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            {
+                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
+                return ids.Length == 0 ? new List<TankRunTicket>() : DataUtils.GetData<TankRunTicket>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "TankRunTicket", "Tank", "TankID", ids));
+            }
+            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
+            {
+                return DataUtils.GetData<object, TankRunTicket>(string.Format(StringConsts.CoreReadingQuery, "TankRunTicket", "Tank", "TankID"), new { rctx.StopObjectID });
+            }
+
+            DateTime? fromDate, toDate;
+            ReadingFilters.DateRange(rctx, out fromDate, out toDate);
+            long? shouldSync = ReadingFilters.ShouldSync(rctx);
+            using (var dbContext = new mainEntities())
+            {
+                var query = dbContext.TankRunTicket.Where(x => (rctx.StopObjectID == null || x.TankID == rctx.StopObjectID)
+                                                && (fromDate == null || x.TicketDate >= fromDate)
+                                                && (toDate == null || x.TicketDate < toDate)
+                                                && (shouldSync == null || x.ShouldSync == shouldSync));
+                if (rctx.RouteID != null || rctx.StopID != null)
+                {
+                    query = from x in query
+                            join so in dbContext.StopObject on (long?)x.TankID equals so.StopObjectID
+                            join s in dbContext.Stop on so.StopID equals s.StopID
+                            where so.StopObjectTypeID == 3
+                                  && (rctx.RouteID == null || s.RouteID == rctx.RouteID)
+                                  && (rctx.StopID == null || s.StopID == rctx.StopID)
+                            select x;
+                }
+                return query.Distinct().ToList();
+            }
         }
     }
 }

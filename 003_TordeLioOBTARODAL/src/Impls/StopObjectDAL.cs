@@ -141,7 +141,7 @@ namespace TordeLio.OBTARO.DAL.Impls
             return tmpList.AsEnumerable();
         }
 
-        [Microsoft.VisualStudio.TestTools.UnitTesting.Description("gets stop objects by StopObjectID")]
+        [System.ComponentModel.Description("gets stop objects by StopObjectID")]
         public IEnumerable<StopObject> GetManyByObjectID(RequestContext reqCxt)
         {
             var retObj = default(IEnumerable<StopObject>);
@@ -155,7 +155,7 @@ namespace TordeLio.OBTARO.DAL.Impls
         }
 
 
-        [Microsoft.VisualStudio.TestTools.UnitTesting.Description("Gets Stop Objects by StopObjectTypeID")]
+        [System.ComponentModel.Description("Gets Stop Objects by StopObjectTypeID")]
         public IEnumerable<StopObject> GetStopObjectsByObjectTypeID(RequestContext requestContext)
         {
             var retObj = default(IEnumerable<StopObject>);

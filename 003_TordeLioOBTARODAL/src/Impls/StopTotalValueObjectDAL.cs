@@ -7,7 +7,6 @@ using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Common.Requests;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
-using TordeLio.OBTARO.Common.Logger;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -89,6 +88,23 @@ namespace TordeLio.OBTARO.DAL.Impls
                      select sto).Distinct().ToList();
             }
             return results;
+        }
+
+        /// <summary>
+        /// The stop total of one stop, for one attribute (AttributeID) on the day of FromDate. A
+        /// null AttributeID or FromDate does not filter. Returns null when no value is stored.
+        /// </summary>
+        public StopTotalValue GetStopTotalValue(RequestContext reqCxt)
+        {
+            DateTime? fromDate = reqCxt.FromDate.HasValue ? reqCxt.FromDate.Value.Date : (DateTime?)null;
+            DateTime? toDate = reqCxt.FromDate.HasValue ? reqCxt.FromDate.Value.Date.AddDays(1) : (DateTime?)null;
+            using (var dbContext = new mainEntities())
+            {
+                return dbContext.StopTotalValue.Where(x => x.StopID == reqCxt.StopID
+                                                        && (reqCxt.AttributeID == null || x.AttributeID == reqCxt.AttributeID)
+                                                        && (fromDate == null || (x.StopTotalDate >= fromDate && x.StopTotalDate < toDate)))
+                                               .OrderByDescending(x => x.StopTotalDate).FirstOrDefault();
+            }
         }
 
         /// <summary>

@@ -60,6 +60,18 @@ namespace TordeLio.OBTARO.DAL.Impls
             return objResp;
         }
 
+        /// <summary>
+        /// A tank is down when its stop object (type 3) carries the IsObjectDown flag, the flag the
+        /// program sets on stop objects that are down.
+        /// </summary>
+        public bool IsTankDown(long tankID)
+        {
+            using (OBTARO.Model.Model.mainEntities ctx = new OBTARO.Model.Model.mainEntities())
+            {
+                return ctx.StopObject.Any(x => x.StopObjectID == tankID && x.StopObjectTypeID == 3 && x.IsObjectDown == 1);
+            }
+        }
+
         [DescriptionAttribute("Filters - TankID + IsActive")]
         public IEnumerable<Tank> GetMany(RequestContext reqCxt)
         {

@@ -137,6 +137,26 @@ namespace TordeLio.OBTARO.DAL.Impls
         }
 
         /// <summary>
+        /// RequestLevel "All" returns every pointer, unless a Sync, Count or NoSync mode asks for
+        /// ShouldSync. Otherwise the RequestContext filters apply, null meaning "don't filter":
+        /// route, stop, stop object, ticket and ticket type.
+        /// </summary>
+        public IEnumerable<TicketImagePointer> GetMany(RequestContext rctx)
+        {
+            long? shouldSync = ReadingFilters.ShouldSync(rctx);
+            bool all = shouldSync == null && rctx.RequestLevel == "All";
+            using (mainEntities context = new mainEntities())
+            {
+                return context.TicketImagePointer.Where(x => all || ((rctx.RouteID == null || x.RouteID == rctx.RouteID)
+                                                    && (rctx.StopID == null || x.StopID == rctx.StopID)
+                                                    && (rctx.StopObjectID == null || x.StopObjectID == rctx.StopObjectID)
+                                                    && (rctx.TicketID == null || x.TicketID == rctx.TicketID)
+                                                    && (rctx.TicketTypeID == null || x.TicketTypeID == rctx.TicketTypeID)
+                                                    && (shouldSync == null || x.ShouldSync == shouldSync))).Distinct().ToList();
+            }
+        }
+
+        /// <summary>
         /// Deletes a ticket image entity based on the given ticket ID and ticket type.  Also will delete the image in the file repository by the pointer stored in the entity.
         /// </summary>
         /// <param name="ticketId">the inputed ticket ID</param>

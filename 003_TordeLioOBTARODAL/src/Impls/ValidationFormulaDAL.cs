@@ -80,8 +80,7 @@ namespace TordeLio.OBTARO.DAL.Impls
         {
             // Each call defines a new run-only dynamic assembly in the current AppDomain, and it
             // stays loaded until the AppDomain unloads.
-            TypeBuilder typeBuilder = AppDomain
-                .CurrentDomain
+            TypeBuilder typeBuilder = AssemblyBuilder
                 .DefineDynamicAssembly(new AssemblyName(assemblyName), AssemblyBuilderAccess.Run)
                 .DefineDynamicModule(moduleName)
                 .DefineType(typeName, TypeAttributes.Public);

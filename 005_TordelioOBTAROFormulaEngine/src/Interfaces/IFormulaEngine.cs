@@ -16,13 +16,22 @@ namespace Tordelio.OBTARO.FormulaEngine.Interfaces
 
     /// <summary>
     /// Selects how a missing value is replaced before evaluation; the numeric values 0 to 2
-    /// identify the options.
+    /// identify the options. The other names are the callers' names for the same options.
     /// </summary>
     public enum NullHandlingOptions
     {
         None = 0,
         NullAsZero = 1,
-        Int32MinValue = 2
+        Int32MinValue = 2,
+        LeaveAsIs = None,
+        ReturnZero = NullAsZero,
+        DefaultAs0 = NullAsZero,
+        UseDefaultValue = NullAsZero,
+        /// <summary>
+        /// Set on the validation engine, which is called without null handling; the engine replaces
+        /// nothing (HandleNulls leaves the context as it is).
+        /// </summary>
+        ExcludeRecord = 3
     }
 
     public interface IFormulaEngineFactory

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using TordeLio.OBTARO.BL.Operations.Interface;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Common.Utils.DBUtils;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.Common.Utils.Exceptions;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.DataEntities.ModelExtensions;

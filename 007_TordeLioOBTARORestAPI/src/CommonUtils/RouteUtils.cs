@@ -1,5 +1,5 @@
 using TordeLio.OBTARO.BL.AppLevelData;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
 using System;

@@ -9,7 +9,7 @@ using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
 

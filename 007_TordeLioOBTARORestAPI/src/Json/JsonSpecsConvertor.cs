@@ -1,5 +1,5 @@
 using Newtonsoft.Json.Linq;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.RestAPI.RestModels;
 
 namespace TordeLio.OBTARO.RestAPI.Json

@@ -1,16 +1,13 @@
 using Amazon;
 using Amazon.CognitoIdentity;
-using Amazon.Runtime;
 using Amazon.S3;
 using Amazon.S3.Transfer;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.DataEntities;
 using System;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Amazon.S3.Model;
 
 namespace TordeLio.OBTARO.Windows.Utils
 {

@@ -5,14 +5,12 @@ using Microsoft.AspNet.SignalR.Client;
 using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.BL.Interfaces;
-using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -36,7 +34,7 @@ using TordeLio.OBTARO.RestAPI.Interfaces;
 using ModelExt = TordeLio.OBTARO.Model.ModelExt;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.DAL.Impls;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace TordeLio.OBTARO.Windows.ViewModels
 {
@@ -53,7 +51,7 @@ namespace TordeLio.OBTARO.Windows.ViewModels
         private string copyrightText;
         private string viewName;
         private object searchedItem;
-        public IFDGData obtaroDataGlobal;
+        public IFDGData obtaroDataGlobal { get; set; }
         private readonly IDynamicRouteHelper dynamicRouteHelper; 
         private readonly IPushMessagesHelper pushMessagesHelper; 
         private readonly IUnityContainer containerUnity;
@@ -176,7 +174,9 @@ namespace TordeLio.OBTARO.Windows.ViewModels
                 ShowLoader = true;
             }, "MakeShellIdle");
             Messenger.Default.Register<string>(this, (a) => ReloadNotifications = true, "ReloadNotifications");
-            Messenger.Default.Register<string>(this, (a) => IsBuildDownloaded = true, "BuildDownloaded");
+            Messenger.Default.Register<bool>(this, (a) => IsBuildDownloaded = a, "BuildDownloaded");
+            Messenger.Default.Register<string>(this, (a) => Navigate(new Tuple<string, object>(RegionNames.ContentRegion, new Uri("LoginView", UriKind.Relative))), "Logout");
+            Messenger.Default.Register<string>(this, (a) => Navigate(new Tuple<string, object>(RegionNames.ContentRegion, new Uri("WorkspaceView", UriKind.Relative))), "NavigateToWorkspace");
         }
 
         private void UpdateToNewVersion()

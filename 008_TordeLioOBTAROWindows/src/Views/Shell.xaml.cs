@@ -1,9 +1,7 @@
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.DAL;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.Windows.Properties;
 using TordeLio.OBTARO.Windows.UserControls;
 using TordeLio.OBTARO.Windows.ViewModels;
 using System;
@@ -11,13 +9,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Input;
-using Telerik.Windows.Controls;
 using RadWindow = System.Windows.Window;
-using System.Windows.Controls;
-using TordeLio.OBTARO.BL.Interfaces;
 
 namespace TordeLio.OBTARO.Windows.Views
 {

@@ -4,7 +4,6 @@ using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Responses;
-using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTAROModule.Analytics.Model;
 using System;

@@ -1,33 +1,25 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
+using Unity.Injection;
 using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTAROModule.Login.Properties;
-using TordeLio.OBTAROModule.Login.Services;
 using TordeLio.OBTAROModule.Login.Views;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Configuration;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Threading;
 using TordeLio.OBTARO.Common.Responses;
-using TordeLio.OBTARO.Common.Helpers.Constants;
-using TordeLio.OBTARO.Model;
-using TordeLio.OBTARO.Common.Helpers;
 using TordeLio.OBTARO.Common.Utils;
 
 namespace TordeLio.OBTAROModule.Login.ViewModels
@@ -53,7 +45,7 @@ namespace TordeLio.OBTAROModule.Login.ViewModels
         private bool _showLoginError;
         private string _errorMsg;
         private TordeLio.OBTARO.BL.Interfaces.ILoginAuth _loginAuth;
-        private Microsoft.Practices.Unity.IUnityContainer _container;
+        private Unity.IUnityContainer _container;
         private Microsoft.Practices.Prism.Events.IEventAggregator _eventAggregator;
         private readonly Microsoft.Practices.Prism.Regions.IRegionManager _manager;
 

@@ -465,6 +465,15 @@ namespace TordeLio.OBTAROModule.MyRoutes.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Restoring the selected routes from the server.
+        /// </summary>
+        public static string MRM_RestoringCertainRoutesTxt {
+            get {
+                return ResourceManager.GetString("MRM_RestoringCertainRoutesTxt", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to &lt;Div /&gt; Restore of Master Data success.
         /// </summary>
         public static string MRM_RestoreMasterDataCompletedTxt {

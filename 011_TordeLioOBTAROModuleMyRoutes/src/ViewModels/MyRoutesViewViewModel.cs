@@ -1,6 +1,6 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.BL.Interfaces;
@@ -16,9 +16,7 @@ using TordeLio.OBTARO.Model.ModelExt;
 using TordeLio.OBTARO.RestAPI;
 using TordeLio.OBTARO.RestAPI.CommonUtils;
 using TordeLio.OBTARO.RestAPI.Interfaces;
-using TordeLio.OBTARO.RestAPI.RestModels;
 using TordeLio.OBTAROModule.MyRoutes.Properties;
-using TordeLio.OBTAROModule.MyRoutes.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -26,7 +24,6 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Configuration;
 using System.Diagnostics;
-using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -34,9 +31,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using ReadingType = TordeLio.OBTARO.DataEntities.ReadingType;
 using Route = TordeLio.OBTARO.DataEntities.Route;
-using Stop = TordeLio.OBTARO.DataEntities.Stop;
+using StopObjectEvent = TordeLio.OBTARO.DataEntities.StopObjectEvent;
 using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
@@ -1474,7 +1470,7 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
 
             foreach (var route in getRoutesResult.Result.Routes)
             {
-                route.LastReaderID = LoginSession.UserID;
+                route.LastReaderID = obtaroData.LoggedInUser;
                 route.ReadingDisplayCount = NumOfReadingDays;
                 // The display date rolls forward to today only when the last restore fell on the
                 // same day as the stored display date and that day is not today. Otherwise the
@@ -1640,8 +1636,8 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
                 var requestContext = new RequestContext()
                 {
                     Mode = "StopTotalBulk",
-                    startDate = stpTotalParams.StartDate.Value,
-                    endDate = stpTotalParams.EndDate.Value,
+                    startDate = stpTotalParams.StartDate,
+                    endDate = stpTotalParams.EndDate,
                 };
 
                 Logger.Log("New stoptotal computation ..", EventLogEntryType.Information);
@@ -1654,12 +1650,15 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
 
                 requestContext.stpsByRoutes = stpsByRoutes;
 
-                var stopTotalValuesResult = ((NewStopTotalComputation)_stopTotalComp).ComputeStopTotalsBulk(requestContext);
+                // The totals of the window for the stops of the selected routes, by day.
+                var stopTotalValuesResult = _stopTotalComp.ComputeStopTotals(stpTotalParams).Result
+                    .Where(x => requestContext.stpsByRoutes.Values.Any(y => y.Contains(x.StopID)))
+                    .GroupBy(x => x.StopTotalDate.Value.Date).ToDictionary(x => x.Key, x => x.ToList());
 
-                DateTime sdate = stpTotalParams.StartDate.Value;
+                DateTime sdate = stpTotalParams.StartDate;
 
                 // Totals are saved one day at a time. Days missing from the result are skipped.
-                while (sdate.Date <= stpTotalParams.EndDate.Value.Date)
+                while (sdate.Date <= stpTotalParams.EndDate.Date)
                 {
                     if (stopTotalValuesResult.ContainsKey(sdate.Date))
                     {

@@ -3,8 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using TordeLio.OBTAROModule.MyRoutes.ViewModels;
-using TordeLio.OBTAROModule.MyRoutes.Properties;
-using System.Windows.Input;
 using System.Text.RegularExpressions;
 using System.Configuration;
 using TordeLio.OBTARO.Common.Utils;

@@ -1,5 +1,4 @@
 using TordeLio.OBTAROModule.Toolbar.ViewModels;
-using TordeLio.OBTAROModule.Toolbar.Properties;
 using TordeLio.OBTARO.Infrastructure;
 using System;
 using System.Configuration;

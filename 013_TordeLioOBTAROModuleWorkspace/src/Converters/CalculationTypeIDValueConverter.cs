@@ -9,7 +9,7 @@ using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 
 namespace TordeLio.OBTAROModule.Workspace.Converters {
     /// <summary>

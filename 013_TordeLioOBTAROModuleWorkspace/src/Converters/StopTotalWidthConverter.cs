@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Data;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.Model.ModelExt;
 namespace TordeLio.OBTAROModule.Workspace.Converters
 {

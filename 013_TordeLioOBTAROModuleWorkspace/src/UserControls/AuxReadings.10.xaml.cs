@@ -3,7 +3,7 @@ using TordeLio.OBTARO.BL;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.Common.Utils.Events;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.RestAPI;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common.Responses;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model;
 using TordeLio.OBTARO.Model.ModelExt;

@@ -5,7 +5,7 @@ using TordeLio.OBTARO.Common.Enumerations;
 using TordeLio.OBTARO.Common.Extensions;
 using TordeLio.OBTARO.Common.ClientEnums;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model;

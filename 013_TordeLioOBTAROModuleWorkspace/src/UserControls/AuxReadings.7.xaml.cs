@@ -14,7 +14,7 @@ using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.DataEntities.ImageAnnotation;
 using System.Collections;
 using TordeLio.OBTARO.Common.Exceptions.UIExceptions;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using Telerik.Windows.Controls;
 using TordeLio.OBTARO.DataEntities.Init;
 using TordeLio.OBTAROModule.Workspace.ViewModels;

@@ -7,7 +7,7 @@ using System.Windows.Media;
 using TordeLio.OBTARO.BL;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model.ModelExt;

@@ -18,7 +18,7 @@ using TordeLio.OBTAROModule.Workspace.ViewModels;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Model.ModelExt;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using System.Windows.Threading;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
@@ -73,18 +73,18 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                 // handler and adds the other. This way the button never ends up
                                 // with both Close_Click and TankScreenClose_Click, or the same one
                                 // twice.
-                                if (!CancelButton.Content.Equals(Resources.Close_Btn))
+                                if (!CancelButton.Content.Equals(Properties.Resources.Close_Btn))
                                 {
-                                    CancelButton.Content = Resources.Close_Btn;
+                                    CancelButton.Content = Properties.Resources.Close_Btn;
                                     CancelButton.Click -= TankScreenClose_Click;
                                     CancelButton.Click += Close_Click;
                                 }
                             }
                             else
                             {
-                                if (!CancelButton.Content.Equals(Resources.SaveAndClose_Btn))
+                                if (!CancelButton.Content.Equals(Properties.Resources.SaveAndClose_Btn))
                                 {
-                                    CancelButton.Content = Resources.SaveAndClose_Btn;
+                                    CancelButton.Content = Properties.Resources.SaveAndClose_Btn;
                                     CancelButton.Click -= Close_Click;
                                     CancelButton.Click += TankScreenClose_Click;
                                 }
@@ -95,9 +95,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         {
                             // A missing date counts as editable, so Save and Close stays
                             // available.
-                            if (!CancelButton.Content.Equals(Resources.SaveAndClose_Btn))
+                            if (!CancelButton.Content.Equals(Properties.Resources.SaveAndClose_Btn))
                             {
-                                CancelButton.Content = Resources.SaveAndClose_Btn;
+                                CancelButton.Content = Properties.Resources.SaveAndClose_Btn;
                                 CancelButton.Click -= Close_Click;
                                 CancelButton.Click += TankScreenClose_Click;
                             }
@@ -115,18 +115,18 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                             DateTime dt = DateTime.Now;
                             if (dt.Date.CompareTo(wt.TicketDate.Value.Date.AddDays(_rdngType.EditableDays.Value)) == 1)
                             {
-                                if (!CancelButton.Content.Equals(Resources.Close_Btn))
+                                if (!CancelButton.Content.Equals(Properties.Resources.Close_Btn))
                                 {
-                                    CancelButton.Content = Resources.Close_Btn;
+                                    CancelButton.Content = Properties.Resources.Close_Btn;
                                     CancelButton.Click -= TankScreenClose_Click;
                                     CancelButton.Click += Close_Click;
                                 }
                             }
                             else
                             {
-                                if (!CancelButton.Content.Equals(Resources.SaveAndClose_Btn))
+                                if (!CancelButton.Content.Equals(Properties.Resources.SaveAndClose_Btn))
                                 {
-                                    CancelButton.Content = Resources.SaveAndClose_Btn;
+                                    CancelButton.Content = Properties.Resources.SaveAndClose_Btn;
                                     CancelButton.Click -= Close_Click;
                                     CancelButton.Click += TankScreenClose_Click;
                                 }
@@ -134,9 +134,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         }
                         else
                         {
-                            if (!CancelButton.Content.Equals(Resources.SaveAndClose_Btn))
+                            if (!CancelButton.Content.Equals(Properties.Resources.SaveAndClose_Btn))
                             {
-                                CancelButton.Content = Resources.SaveAndClose_Btn;
+                                CancelButton.Content = Properties.Resources.SaveAndClose_Btn;
                                 CancelButton.Click -= Close_Click;
                                 CancelButton.Click += TankScreenClose_Click;
                             }

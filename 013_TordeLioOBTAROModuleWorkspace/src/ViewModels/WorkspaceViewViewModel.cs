@@ -8,7 +8,7 @@ using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.BL;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model;
-using TordeLio.OBTARO.Common.Utils.Enumerations;
+using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using System.ComponentModel;
 using System.Threading;
 using System.Globalization;

@@ -1,4 +1,4 @@
-namespace TordeLio.OBTAROModule.Workspace.Resources.ResourcesFiles {
+namespace TordeLio.OBTAROModule.Workspace.ResourcesFiles {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>

@@ -30,7 +30,9 @@ namespace TordeLio.OBTARO.Common.Utils
         /// <summary>
         /// This is a helper method that returns the distinct items from a list based on the values for the specified property
         /// </summary>
-        public static IEnumerable<TSource> DistinctBy<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
+        // Called as CollectionUtils.DistinctBy(...): not an extension, since System.Linq's DistinctBy
+        // (the same behaviour) would make every x.DistinctBy(...) ambiguous.
+        public static IEnumerable<TSource> DistinctBy<TSource, TKey>(IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
         {
             // The first element for each key wins and source order is kept. keySelector runs
             // lazily, during enumeration.
@@ -42,6 +44,14 @@ namespace TordeLio.OBTARO.Common.Utils
                     yield return element;
                 }
             }
+        }
+
+        /// <summary>
+        /// Distinct items, two items being equal when their selected keys are equal.
+        /// </summary>
+        public static IEnumerable<TSource> Distinct<TSource, TKey>(this IEnumerable<TSource> source, Func<TSource, TKey> keySelector)
+        {
+            return System.Linq.Enumerable.Distinct(source, new LambdaEqualityComparer<TSource, TKey>(keySelector));
         }
 
         /// <summary>

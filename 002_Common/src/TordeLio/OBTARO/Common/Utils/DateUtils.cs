@@ -7,7 +7,7 @@ namespace TordeLio.OBTARO.Common.Utils
         /// <summary>
         /// Retrieves the reading date with the time specified
         /// </summary>
-        public static DateTime GetRdngDateWithTimePortion(DateTime rdngDate, string rdngTime)
+        public static DateTime GetRdngDateWithTimePortion(this DateTime rdngDate, string rdngTime)
         {
             // Midnight means "no time", so rdngTime is added, e.g. "14:30". Otherwise rdngTime is
             // ignored.

@@ -1,0 +1,634 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Configuration;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows;
+using Microsoft.Practices.Prism.Commands;
+using TordeLio.OBTARO.BL.AppLevelData;
+using TordeLio.OBTARO.BL.Impls;
+using TordeLio.OBTARO.Common.Requests;
+using TordeLio.OBTARO.Common.Utils;
+using TordeLio.OBTARO.DataEntities;
+using TordeLio.OBTARO.Infrastructure;
+using TordeLio.OBTARO.Model.ModelExt;
+using TordeLio.OBTARO.RestAPI.CommonUtils;
+using TordeLio.OBTAROModule.Workspace.Properties;
+using Unity;
+using ReadingType = TordeLio.OBTARO.DataEntities.ReadingType;
+using Route = TordeLio.OBTARO.DataEntities.Route;
+using Stop = TordeLio.OBTARO.DataEntities.Stop;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
+
+namespace TordeLio.OBTAROModule.Workspace.ViewModels
+{
+    /// <summary>
+    /// The rest of the workspace view model: the route / stop / stop object / reading type
+    /// selection, the readings of the selected object (loaded through StopObjectUtils and the
+    /// reading BLs, shown through FillObjRdngsFromDBSet), saving them, the carry-forward and
+    /// bulk-add-event selections, stop totals, the busy state and the settings flags.
+    /// </summary>
+    public partial class WorkspaceViewViewModel
+    {
+        #region Fields
+
+        /// <summary>All readings loaded for the selected stop object; ObjReadings shows a window of them.</summary>
+        private ReadingInfo _readingLevelInfo = new ReadingInfo();
+        private readonly string _userCultureInfo;
+        private bool _ShouldRunFromValidationRule;
+        /// <summary>True while the grid shows freshly loaded readings; soft custom-formula failures are not marked then.</summary>
+        public bool _gridLoadedFirstTime;
+        private readonly BackgroundWorker MassCarryForwardBGWorker = new BackgroundWorker();
+        private readonly Dictionary<long, IEnumerable<MetaData>> _picklistOptions = new Dictionary<long, IEnumerable<MetaData>>();
+
+        public IFDGData obtaroData;
+
+        #endregion
+
+        public WorkspaceViewViewModel(IUnityContainer container, IFDGData _obtaroData)
+        {
+            _userCultureInfo = Application.Current.Properties["cultureInfo"].ToString();
+            System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(_userCultureInfo);
+            obtaroData = _obtaroData;
+            MetadataList = new MetaDataBL().GetAllMetadataList().Result;
+            CoreReadingsWithCustomAttributes = (ConfigurationManager.AppSettings["CoreReadingsWithCustomAttributes"] ?? string.Empty)
+                .Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).ToList();
+
+            MassCarryForwardBGWorker.DoWork += MassCarryForwardBGWorker_DoWork;
+            MassCarryForwardBGWorker.RunWorkerCompleted += (s, e) =>
+            {
+                IsMassCFInProgress = false;
+                ShowLoaderScreen = false;
+                IsBusy = false;
+                CarryForwardRoutes.Clear();
+                CarryForwardStops.Clear();
+                CarryForwardStopObjects.Clear();
+            };
+            OpenCarryForwardCommand = new DelegateCommand(() => IsCarryForwardViewOpen = true);
+            RunCarryForwardCommand = new DelegateCommand(RunMassCarryForward);
+            ApplyBulkAddEventCommand = new DelegateCommand(ApplyBulkAddEvents);
+            SaveCommand = new DelegateCommand(() => SaveStopObjectReadings(ObjReadings, false));
+
+            // The shell asks for the open readings to be saved when the user leaves the workspace.
+            Messenger.Default.Register<string>(this, x => SaveStopObjectReadings(ObjReadings, false), "ForceSaveData");
+        }
+
+        #region Settings and session
+
+        static bool Setting(string key)
+        {
+            bool value;
+            bool.TryParse(ConfigurationManager.AppSettings[key], out value);
+            return value;
+        }
+
+        public bool EnableRunTicketsAsButtonAttr => Setting("EnableRunTicketsAsButtonAttr");
+        public bool IsWhitingCustomChangesEnabled => Setting("IsWhitingCustomChangesEnabled");
+        public bool IsValidInvalidAttrsEnabled => Setting("IsValidInvalidAttrsEnabled");
+        public bool IsCustomValidationHardStop => Setting("IsCustomValidationHardStop");
+        public bool TieEventToIntraDay => Setting("TieEventToIntraDay");
+        public bool IsCompactViewEnabled => Setting("IsCompactViewEnabled");
+        public bool IsInfequentReadingEnabled => Setting("IsInfequentReadingEnabled");
+        public bool IsInfequentReadingBulkEditEnabled => Setting("IsInfequentReadingBulkEditEnabled");
+
+        /// <summary>Entity names of core readings that hold their custom attributes as properties.</summary>
+        public List<string> CoreReadingsWithCustomAttributes { get; private set; }
+
+        public CommonUserCheckInfo GlobalConfig => (CommonUserCheckInfo)Application.Current.Properties["globalConfig"];
+
+        public long UserAuthLevelID => ((LoginInfo)Application.Current.Properties["loginInfo"]).AuthorityLevelID ?? 0;
+
+        public long LoggedInUserID => obtaroData.LoggedInUser;
+
+        public DateTime RdngsStartDate => obtaroData.ReadingsStartDate;
+
+        public IEnumerable<MetaDataList> MetadataList { get; private set; }
+
+        #endregion
+
+        #region Busy and progress
+
+        private bool _isBusy, _showLoader = true, _showLoaderScreen, _isMassCFInProgress;
+        private string _loadingContent, _progressContent;
+        private int _progressValue;
+
+        public bool IsBusy { get => _isBusy; set { _isBusy = value; OnPropertyChanged("IsBusy"); } }
+        /// <summary>False while a message box is up over the busy screen.</summary>
+        public bool ShowLoader { get => _showLoader; set { _showLoader = value; OnPropertyChanged("ShowLoader"); } }
+        public bool ShowLoaderScreen { get => _showLoaderScreen; set { _showLoaderScreen = value; OnPropertyChanged("ShowLoaderScreen"); } }
+        public bool IsMassCFInProgress { get => _isMassCFInProgress; set { _isMassCFInProgress = value; OnPropertyChanged("IsMassCFInProgress"); } }
+        public string LoadingContent { get => _loadingContent; set { _loadingContent = value; OnPropertyChanged("LoadingContent"); } }
+        public string ProgressContent { get => _progressContent; set { _progressContent = value; OnPropertyChanged("ProgressContent"); } }
+        public int ProgressValue { get => _progressValue; set { _progressValue = value; OnPropertyChanged("ProgressValue"); } }
+
+        #endregion
+
+        #region Route, stop and stop object selection
+
+        private Route _selectedRoute;
+        private Stop _selectedStop;
+        private StopObject _selectedStopObject;
+        private Criteria _selectedCriteria;
+        private string _selectedStopSequence = "Default";
+        private string _selectedOTFilter;
+        private int _selectLevel;
+
+        /// <summary>The routes picked on the routes screen and restored.</summary>
+        public IEnumerable<Route> Routes => obtaroData.LocalRoutes.Where(x => x.IsSelected.HasValue && x.IsSelected.Value.Equals(1) && x.LastRestoreDate.HasValue).ToList();
+
+        public ObservableCollection<Stop> Stops => obtaroData.LocalStops;
+
+        /// <summary>0: routes, 1: the stops of SelectedRoute, 2: the objects of SelectedStop.</summary>
+        public int SelectLevel { get => _selectLevel; set { _selectLevel = value; OnPropertyChanged("SelectLevel"); } }
+
+        /// <summary>The stops of the selected route, in the order SelectedStopSequence names.</summary>
+        public ObservableCollection<Criteria> Criteria { get; } = new ObservableCollection<Criteria>();
+
+        public Route SelectedRoute
+        {
+            get => _selectedRoute;
+            set
+            {
+                _selectedRoute = value;
+                OnPropertyChanged("SelectedRoute");
+                SelectLevel = value == null ? 0 : 1;
+                FillCriteria();
+                SelectedStop = null;
+            }
+        }
+
+        /// <summary>"Default", "UserSequence" or "DynamicRouting".</summary>
+        public string SelectedStopSequence
+        {
+            get => _selectedStopSequence;
+            set { _selectedStopSequence = value; OnPropertyChanged("SelectedStopSequence"); FillCriteria(); }
+        }
+
+        private void FillCriteria()
+        {
+            Criteria.Clear();
+            if (SelectedRoute == null) return;
+            var stops = Stops.Where(x => x.RouteID.Value.Equals(SelectedRoute.RouteID.Value)).Select(x => new Criteria
+            {
+                ID = x.StopID,
+                Name = x.StopName,
+                DefaultSequence = x.StopSequence ?? 0,
+                UserSequence = x.UserSequence ?? x.StopSequence ?? 0
+            });
+            foreach (var c in SelectedStopSequence == "UserSequence" ? stops.OrderBy(x => x.UserSequence) : stops.OrderBy(x => x.DefaultSequence))
+                Criteria.Add(c);
+        }
+
+        public Criteria SelectedCriteria
+        {
+            get => _selectedCriteria;
+            set
+            {
+                _selectedCriteria = value;
+                OnPropertyChanged("SelectedCriteria");
+                SelectedStop = value == null ? null : Stops.FirstOrDefault(x => x.StopID.Equals(value.ID) && x.RouteID.Equals(SelectedRoute.RouteID));
+            }
+        }
+
+        public Stop SelectedStop
+        {
+            get => _selectedStop;
+            set
+            {
+                _selectedStop = value;
+                OnPropertyChanged("SelectedStop");
+                SelectLevel = value == null ? (SelectedRoute == null ? 0 : 1) : 2;
+                StopObjects = value == null ? new List<StopObject>() : obtaroData.LocalStopObjects.Where(x => x.StopID.Equals(value.StopID)).ToList();
+                var eqpTypeIDs = StopObjects.Where(x => x.ProductTypeID.HasValue).Select(x => x.ProductTypeID.Value).Distinct().ToList();
+                EquipmentTypesList = (PickListData.EquipmentTypes ?? Enumerable.Empty<MetaData>()).Where(x => eqpTypeIDs.Contains(x.MetaDataID ?? -1))
+                    .Select(x => new EquipmentTypeMetadata { MetaDataId = x.MetaDataID, MetaDataName = x.MetaDataName, IsSelected = true }).ToList();
+                SelectedOTFilter = null;
+                DisplayStopObjects();
+                LoadStopTotals();
+            }
+        }
+
+        /// <summary>All objects of the selected stop.</summary>
+        public List<StopObject> StopObjects { get; private set; } = new List<StopObject>();
+
+        /// <summary>The objects of the selected stop that pass the object type filter.</summary>
+        public ObservableCollection<StopObject> DisplayedStopObjects { get; } = new ObservableCollection<StopObject>();
+
+        /// <summary>Equipment types of the stop's objects; for the equipment filter only the ticked ones show.</summary>
+        public List<EquipmentTypeMetadata> EquipmentTypesList { get; set; } = new List<EquipmentTypeMetadata>();
+
+        /// <summary>StopObjectTypeID (as text) of the objects to show; empty shows all.</summary>
+        public string SelectedOTFilter { get => _selectedOTFilter; set { _selectedOTFilter = value; OnPropertyChanged("SelectedOTFilter"); } }
+
+        public void DisplayStopObjects()
+        {
+            DisplayedStopObjects.Clear();
+            var equipmentTypeID = ((int)TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType.Equipment).ToString();
+            var ticked = EquipmentTypesList.Where(x => x.IsSelected).Select(x => x.MetaDataId).ToList();
+            foreach (var so in StopObjects.Where(x => string.IsNullOrEmpty(SelectedOTFilter) || x.StopObjectTypeID.ToString() == SelectedOTFilter)
+                                          .Where(x => SelectedOTFilter != equipmentTypeID || ticked.Contains(x.ProductTypeID))
+                                          .OrderBy(x => x.UserSequence))
+                DisplayedStopObjects.Add(so);
+        }
+
+        public StopObject SelectedStopObject
+        {
+            get => _selectedStopObject;
+            set
+            {
+                if (_selectedStopObject != null && value != _selectedStopObject)
+                    SaveStopObjectReadings(ObjReadings, false);
+                _selectedStopObject = value;
+                OnPropertyChanged("SelectedStopObject");
+                OnSelectedCriteriaChanged();
+            }
+        }
+
+        /// <summary>The route the given stop object belongs to (through its stop).</summary>
+        private Route GetRouteForObject(StopObject stopObj)
+        {
+            var stop = obtaroData.LocalStops.First(x => x.StopID.Equals(stopObj.StopID));
+            return obtaroData.LocalRoutes.First(x => x.RouteID.Equals(stop.RouteID));
+        }
+
+        #endregion
+
+        #region Reading types and readings
+
+        private ObservableCollection<ReadingType> _readingTypes = new ObservableCollection<ReadingType>();
+        private ReadingType _selectedReadingType;
+        private bool _isTicketPopupOpen;
+        private string _selectedTicketImagePath;
+
+        /// <summary>The reading types of the selected stop object.</summary>
+        public ObservableCollection<ReadingType> ReadingTypes { get => _readingTypes; private set { _readingTypes = value; OnPropertyChanged("ReadingTypes"); OnPropertyChanged("ChildReadingTypes"); } }
+
+        /// <summary>Reading types entered through a button attribute of a parent reading (tickets, events).</summary>
+        public IEnumerable<ReadingType> ChildReadingTypes => ReadingTypes.Where(x => x.IsChildViaButton.HasValue && x.IsChildViaButton.Value == 1);
+
+        public ReadingType SelectedTankRunTicketReadingType { get; set; }
+
+        /// <summary>Selected attributes by (reading type EntityID, EntityViewID).</summary>
+        public Dictionary<Tuple<long, long>, List<AttributeInfo>> ReadingTypeToAttrs { get; private set; } = new Dictionary<Tuple<long, long>, List<AttributeInfo>>();
+
+        /// <summary>Picklist options of the picklist attributes, by (reading type EntityID, EntityViewID).</summary>
+        public Dictionary<Tuple<long, long>, List<PickList>> ReadingTypeToPicklists { get; private set; } = new Dictionary<Tuple<long, long>, List<PickList>>();
+
+        /// <summary>The shown readings of the selected object (the session's ReadingInfo).</summary>
+        public ReadingInfo ObjReadings => obtaroData.ObjReadings;
+
+        /// <summary>The selected object's readings older than the shown window.</summary>
+        public ReadingInfo ObjReadingsOutsideRestoreWindow { get; set; } = new ReadingInfo();
+
+        /// <summary>Reading dates shown, newest first.</summary>
+        public List<DateTime> WorkspaceRdngDateList { get; set; } = new List<DateTime>();
+
+        /// <summary>Dates of the as-required readings shown.</summary>
+        public List<DateTime> AsReqdGridDates { get; private set; } = new List<DateTime>();
+
+        /// <summary>Dates of the stop totals shown (filled by StopTotalConverter).</summary>
+        public List<DateTime> StoptotalDateList { get; set; } = new List<DateTime>();
+
+        public bool IsInfrequentRdngAdded { get; set; }
+
+        /// <summary>2 while copied ticket gauges are pushed into the parent readings, else 0.</summary>
+        public int IsTicketsUpdateRunning { get; set; }
+
+        /// <summary>The workspace item (an error reading) to bring into view.</summary>
+        public ErrorReading eItem { get; set; }
+
+        public bool IsTicketPopupOpen { get => _isTicketPopupOpen; set { _isTicketPopupOpen = value; OnPropertyChanged("IsTicketPopupOpen"); } }
+
+        public string SelectedTicketImagePath { get => _selectedTicketImagePath; set { _selectedTicketImagePath = value; OnPropertyChanged("SelectedTicketImagePath"); } }
+
+        /// <summary>The readings of the selected reading type, one grid row each.</summary>
+        public IEnumerable CurrentReadings
+        {
+            get
+            {
+                var rt = SelectedReadingType;
+                if (rt == null) return null;
+                if (rt.IsCustom == 1) return ObjReadings.CustomReadings.CustomReadings.Where(x => x.ReadingEntityID == rt.EntityID).OrderByDescending(x => x.ReadingDate).ToList();
+                switch (rt.EntityRealName.ToLower())
+                {
+                    case "wellreading": return ObjReadings.WellLists.Wells.OrderByDescending(x => x.ReadingDate).ToList();
+                    case "singlephaseoiltankreading": return ObjReadings.TankLists.SinglePhaseOilTankReadings.OrderByDescending(x => x.ReadingDate).ToList();
+                    case "singlephasewatertankreading": return ObjReadings.TankLists.SinglePhaseWaterTankReadings.OrderByDescending(x => x.ReadingDate).ToList();
+                    case "dualphaseoilwatertankreading": return ObjReadings.TankLists.DualPhaseOilWaterTankReadings.OrderByDescending(x => x.ReadingDate).ToList();
+                    case "lactmeterreading": return ObjReadings.MeterLists.LACTMeters.OrderByDescending(x => x.ReadingDate).ToList();
+                    case "digitalmetergasreading": return ObjReadings.MeterLists.DigitalMeterGasReadings.OrderByDescending(x => x.ReadingDate).ToList();
+                    case "digitalmeteroilwaterreading": return ObjReadings.MeterLists.DigitalMeterOilWaterReadings.OrderByDescending(x => x.ReadingDate).ToList();
+                    case "odometerreading": return ObjReadings.MeterLists.OdoMeterReadings.OrderByDescending(x => x.ReadingDate).ToList();
+                    default: return ObjReadings.EquipmentLists.EquipmentReadings.OrderByDescending(x => x.ReadingDate).ToList();
+                }
+            }
+        }
+
+        public ReadingType SelectedReadingType
+        {
+            get => _selectedReadingType;
+            set
+            {
+                _selectedReadingType = value;
+                OnPropertyChanged("SelectedReadingType");
+                LoadReadingsOfSelectedType();
+            }
+        }
+
+        /// <summary>
+        /// Loads the selected stop object: its reading types, attribute and picklist maps, all its
+        /// readings and ticket counts, then shows the first reading type.
+        /// </summary>
+        public void OnSelectedCriteriaChanged()
+        {
+            var so = SelectedStopObject;
+            if (so == null)
+            {
+                ReadingTypes = new ObservableCollection<ReadingType>();
+                SelectedReadingType = null;
+                return;
+            }
+            try
+            {
+                IsBusy = true;
+                ReadingTypes = StopObjectUtils.GetAllReadingTypesForObject(so.StopObjectID.Value, so.StopObjectType, so.StopObjectTypeID.Value, so.ObjectSubTypeID.Value, obtaroData);
+                ReadingTypeToAttrs = obtaroData.AllAttrs.Where(x => x.IsSelected == 1 && x.ReadingTypeID.HasValue && x.EntityViewID.HasValue)
+                    .GroupBy(x => new Tuple<long, long>(x.ReadingTypeID.Value, x.EntityViewID.Value))
+                    .ToDictionary(g => g.Key, g => g.OrderBy(x => x.Sequence).ToList());
+                ReadingTypeToPicklists = ReadingTypes.Where(x => x.EntityID.HasValue && x.EntityViewID.HasValue)
+                    .Select(x => new Tuple<long, long>(x.EntityID.Value, x.EntityViewID.Value)).Distinct()
+                    .ToDictionary(k => k, k => GetPicklists(k));
+                _readingLevelInfo = StopObjectUtils.GetAllReadingsForObjects(new List<StopObject> { so }, ReadingTypes.ToList());
+                SelectedReadingType = ReadingTypes.Where(x => !x.EntityRealName.ToLower().Contains("ticket") && !(x.IsChildViaButton == 1))
+                    .OrderBy(x => x.SequenceNumber).FirstOrDefault();
+            }
+            catch (Exception ex)
+            {
+                Logger.Log("Exception loading the readings of the selected stop object", EventLogEntryType.Error, ex);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
+        }
+
+        private List<PickList> GetPicklists(Tuple<long, long> readingTypeKey)
+        {
+            var picklists = new List<PickList>();
+            List<AttributeInfo> attrs;
+            if (!ReadingTypeToAttrs.TryGetValue(readingTypeKey, out attrs)) return picklists;
+            foreach (var listID in attrs.Where(x => x.PicklistOptionSetID.HasValue).Select(x => x.PicklistOptionSetID.Value).Distinct())
+            {
+                IEnumerable<MetaData> options;
+                if (!_picklistOptions.TryGetValue(listID, out options))
+                    _picklistOptions[listID] = options = PickListData.GetGenericMeta(listID) ?? Enumerable.Empty<MetaData>();
+                var list = MetadataList.FirstOrDefault(x => x.MetaDataID == listID);
+                picklists.AddRange(options.Select(o => new PickList { MetaDataID = listID, MetaDataName = list?.MetaDataName, DisplayName = list?.DisplayName, PickLists = o }));
+            }
+            return picklists;
+        }
+
+        private void LoadReadingsOfSelectedType()
+        {
+            if (SelectedReadingType == null || SelectedStopObject == null)
+            {
+                ObjReadings.ClearReadings();
+                RefreshGrids(true);
+                return;
+            }
+            var noOfReadingDays = int.Parse(ConfigurationManager.AppSettings["NoOfEditableReadingDays"]);
+            var infrequent = PickListData.ReadingRecurrence.FirstOrDefault(x => x.Code.ToLower().Contains("as required - infrequent"));
+            var isInfrequent = IsInfequentReadingEnabled && infrequent != null && SelectedReadingType.MinReadingRecurrence == infrequent.MetaDataID;
+            FillObjRdngsFromDBSet(RdngsStartDate, RdngsStartDate.AddDays(-noOfReadingDays + 1), isInfrequent, SelectedReadingType.IsCustom == 1);
+
+            var asRequired = PickListData.ReadingRecurrence.FirstOrDefault(x => x.Code.ToLower().Replace(" ", "").Equals("asrequired"));
+            AsReqdGridDates = asRequired != null && SelectedReadingType.MinReadingRecurrence == asRequired.MetaDataID ? WorkspaceRdngDateList.Distinct().ToList() : new List<DateTime>();
+
+            var counts = GetEventCounts();
+            ObjReadings.WellLists.WellSubCounts = counts;
+            ObjReadings.TankLists.TankSubCounts = counts;
+            ObjReadings.MeterLists.MeterSubCounts = counts;
+            ObjReadings.EquipmentLists.EquipmentSubCounts = counts;
+            ObjReadings.CustomReadings.AuxRdngsCounts = counts;
+            RefreshGrids(true);
+        }
+
+        /// <summary>Ticket and event counts (per day and button attribute) of the selected stop object.</summary>
+        private List<CallLog> GetEventCounts()
+        {
+            var result = new TicketsCountBL().GetMany(new RequestContext { StopObjectID = SelectedStopObject.StopObjectID, StopObjectTypeID = SelectedStopObject.StopObjectTypeID });
+            return result.Success && result.Result != null ? result.Result.ToList() : new List<CallLog>();
+        }
+
+        /// <summary>Makes the grids bind again to the readings; isFirstLoad marks freshly loaded readings.</summary>
+        public void RefreshGrids(bool isFirstLoad = false)
+        {
+            _gridLoadedFirstTime = isFirstLoad;
+            OnPropertyChanged("ObjReadings");
+            OnPropertyChanged("CurrentReadings");
+        }
+
+        /// <summary>Drops the shown readings so the next load starts from the database.</summary>
+        private void ClearObjReadings()
+        {
+            ObjReadings.ClearReadings();
+            _readingLevelInfo = new ReadingInfo();
+        }
+
+        /// <summary>Colours values entered by hand, when the stored reading has no colour for them.</summary>
+        private void FillColorCodes(Dictionary<string, byte> colorCodeDict, long? dataInputMethodID, List<string> attrNames)
+        {
+            var manual = obtaroData.DataInpMethods.FirstOrDefault(x => x.MetaDataName.Equals("manual", StringComparison.OrdinalIgnoreCase));
+            if (colorCodeDict == null || manual == null || dataInputMethodID != manual.MetaDataID) return;
+            var names = attrNames ?? obtaroData.AllAttrs.Where(x => x.EntityViewID == SelectedReadingType.EntityViewID && x.IsSelected == 1).Select(x => x.AttributeName).ToList();
+            foreach (var name in names.Where(n => !colorCodeDict.ContainsKey(n)))
+                colorCodeDict[name] = (byte)ColorCodes.ManuallyChanged;
+        }
+
+        /// <summary>
+        /// A new, unsaved reading of the given type for the stop object, dated readingDate; for
+        /// event readings (isEvent) at midnight of that day.
+        /// </summary>
+        private object GetNewReadingObject(DateTime readingDate, ReadingType rdngType, StopObject stopObject, long stopID, long routeID, bool isEvent = false)
+        {
+            var time = isEvent ? "00:00:00" : DateTime.Now.ToString("HH:mm:ss");
+            var date = readingDate.Date.Add(TimeSpan.Parse(time));
+            object rdng;
+            if (rdngType.IsCustom == 1)
+                rdng = new CustomReading { ReadingID = new Random(Guid.NewGuid().GetHashCode()).Next(), ObjectTypeID = stopObject.StopObjectTypeID.Value, StopID = stopID, StopObjectID = stopObject.StopObjectID.Value, ReadingEntityID = rdngType.EntityID.Value, RouteID = routeID };
+            else
+            {
+                var type = typeof(WellReading).Assembly.GetType("TordeLio.OBTARO.DataEntities." + rdngType.EntityRealName, true, true);
+                rdng = Activator.CreateInstance(type);
+                var idProperty = new[] { "WellID", "TankID", "MeterID", "DigitalMeterID", "EquipmentID" }.First(x => type.GetProperty(x) != null);
+                ObjReflectionHelper.SetValueFromObject(rdng, idProperty, stopObject.StopObjectID.Value);
+            }
+            ObjReflectionHelper.SetValueFromObject(rdng, "UUID", Guid.NewGuid().ToString());
+            ObjReflectionHelper.SetValueFromObject(rdng, "ReadingDate", date);
+            ObjReflectionHelper.SetValueFromObject(rdng, "ReadingTime", time);
+            ObjReflectionHelper.SetValueFromObject(rdng, "ReadingNumber", 1L);
+            ObjReflectionHelper.SetValueFromObject(rdng, "CreatedOn", DateTime.Now);
+            ObjReflectionHelper.SetValueFromObject(rdng, "ModifiedOn", DateTime.Now);
+            ObjReflectionHelper.SetValueFromObject(rdng, "CreatedBy", obtaroData.LoggedInUser);
+            ObjReflectionHelper.SetValueFromObject(rdng, "ModifiedBy", obtaroData.LoggedInUser);
+            ObjReflectionHelper.SetValueFromObject(rdng, "ShouldSync", -1L);
+            ObjReflectionHelper.SetValueFromObject(rdng, "IsCompleted", 0L);
+            ObjReflectionHelper.SetValueFromObject(rdng, "DataInputMethodID", obtaroData.DataInpMethods.First(a => a.MetaDataName.Equals("manual", StringComparison.CurrentCultureIgnoreCase)).MetaDataID);
+            ObjReflectionHelper.SetValueFromObject(rdng, "CalculationTypeID", obtaroData.CalculationTypes.First(a => a.MetaDataName.Equals("system", StringComparison.CurrentCultureIgnoreCase)).MetaDataID);
+            ObjReflectionHelper.SetValueFromObject(rdng, "AuthorityLevelID", UserAuthLevelID);
+            return rdng;
+        }
+
+        /// <summary>Stores the readings held in rdngs through the reading BLs (local database; the sync uploads them).</summary>
+        private void SaveStopObjectReadings(ReadingInfo rdngs, bool isMassCF)
+        {
+            try
+            {
+                if (rdngs.WellLists.Wells.Count > 0) new WellReadingObjectBL().CreateMany(rdngs.WellLists.Wells.ToList());
+                if (rdngs.TankLists.SinglePhaseOilTankReadings.Count > 0) new SinglePhaseOilTankObjectBL().CreateMany(rdngs.TankLists.SinglePhaseOilTankReadings.ToList());
+                if (rdngs.TankLists.SinglePhaseWaterTankReadings.Count > 0) new SinglePhaseWaterTankObjectBL().CreateMany(rdngs.TankLists.SinglePhaseWaterTankReadings.ToList());
+                if (rdngs.TankLists.DualPhaseOilWaterTankReadings.Count > 0) new DualPhaseOilWaterTankReadingBL().CreateMany(rdngs.TankLists.DualPhaseOilWaterTankReadings.ToList());
+                if (rdngs.MeterLists.LACTMeters.Count > 0) new LACTReadingObjectBL().CreateMany(rdngs.MeterLists.LACTMeters.ToList());
+                if (rdngs.MeterLists.DigitalMeterGasReadings.Count > 0) new DigitalMeterGasReadingReadingObjectBL().CreateMany(rdngs.MeterLists.DigitalMeterGasReadings.ToList());
+                if (rdngs.MeterLists.DigitalMeterOilWaterReadings.Count > 0) new DigitalMeterOilWaterReadingObjectBL().CreateMany(rdngs.MeterLists.DigitalMeterOilWaterReadings.ToList());
+                if (rdngs.MeterLists.OdoMeterReadings.Count > 0) new OdoMeterReadingObjectBL().CreateMany(rdngs.MeterLists.OdoMeterReadings.ToList());
+                if (rdngs.EquipmentLists.EquipmentReadings.Count > 0) new EquipmentReadingObjectBL().CreateMany(rdngs.EquipmentLists.EquipmentReadings.ToList());
+                SaveCustomReadings(rdngs.CustomReadings.CustomReadings.ToList(), rdngs.CustomReadings);
+                if (!isMassCF && SelectedRoute != null)
+                    new RouteBL().SetCountsForSubReadings(SelectedRoute.RouteID.Value);
+            }
+            catch (Exception ex)
+            {
+                Logger.Log("Exception saving the stop object readings", EventLogEntryType.Error, ex);
+            }
+        }
+
+        private static void SaveCustomReadings(List<CustomReading> readings, CustomReadingInfo values)
+        {
+            if (readings.Count == 0) return;
+            var ids = new HashSet<long?>(readings.Select(x => x.ReadingID));
+            new CustomObjectBL().CreateMany(readings);
+            new CustomStringObjectBL().CreateMany(values.StringReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
+            new CustomIntegerObjectBL().CreateMany(values.IntegerReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
+            new CustomTextObjectBL().CreateMany(values.TextReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
+            new CustomDateObjectBL().CreateMany(values.DateReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
+            new CustomDecimalObjectBL().CreateMany(values.DecimalReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
+            new CustomBitObjectBL().CreateMany(values.BitReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
+        }
+
+        public DelegateCommand SaveCommand { get; private set; }
+
+        #endregion
+
+        #region Stop totals
+
+        private void LoadStopTotals()
+        {
+            if (SelectedStop == null) return;
+            var result = new StopTotalValueBL().GetStopTotals(new RequestContext { StopID = SelectedStop.StopID });
+            ObjReadings.StopTotals = result.Success && result.Result != null ? result.Result.ToList() : new List<StopTotalValue>();
+            OnPropertyChanged("ObjReadings");
+        }
+
+        #endregion
+
+        #region Carry forward
+
+        private bool _isCarryForwardViewOpen;
+
+        public ObservableCollection<Route> CarryForwardRoutes { get; set; } = new ObservableCollection<Route>();
+        public HashSet<Stop> CarryForwardStops { get; set; } = new HashSet<Stop>();
+        public HashSet<StopObject> CarryForwardStopObjects { get; set; } = new HashSet<StopObject>();
+        /// <summary>The object and reading type the mass carry forward is working on.</summary>
+        public StopObject CurrentCFStopObject { get; set; }
+        public ReadingType CurrentCFReadingType { get; set; }
+
+        public bool IsCarryForwardViewOpen { get => _isCarryForwardViewOpen; set { _isCarryForwardViewOpen = value; OnPropertyChanged("IsCarryForwardViewOpen"); } }
+        public DelegateCommand OpenCarryForwardCommand { get; private set; }
+        public DelegateCommand RunCarryForwardCommand { get; private set; }
+
+        /// <summary>After the user confirms, carries the readings of the ticked objects forward in the background.</summary>
+        private void RunMassCarryForward()
+        {
+            IsCarryForwardViewOpen = false;
+            if (CarryForwardStopObjects.Count == 0 || MassCarryForwardBGWorker.IsBusy) return;
+            if (!CustomMessageBoxView.Show(Resources.WSVM_CFInPregressTxt, Resources.WSVM_CFInPregressTxt, MessageBoxButton.OKCancel, Resources.Ok_Btn, -1, Resources.Cancel_Btn))
+                return;
+            SaveStopObjectReadings(ObjReadings, false);
+            IsBusy = true;
+            MassCarryForwardBGWorker.RunWorkerAsync();
+        }
+
+        #endregion
+
+        #region Bulk add events
+
+        private bool _isBulkAddEventViewOpen;
+
+        /// <summary>The event readings (of one custom reading type) to add to the ticked objects.</summary>
+        public CustomEventReading CustomEventReading { get; set; } = new CustomEventReading();
+        public ObservableCollection<Route> BulkAddEventRoutes { get; set; } = new ObservableCollection<Route>();
+        public HashSet<Stop> BulkAddEventStops { get; set; } = new HashSet<Stop>();
+        public HashSet<StopObject> BulkAddEventStopObjects { get; set; } = new HashSet<StopObject>();
+        /// <summary>The routes, stops and objects that can take the events.</summary>
+        public BulkAddEventFilteredRecords BulkAddEventFilteredRecords { get; set; } = new BulkAddEventFilteredRecords();
+
+        public bool IsBulkAddEventViewOpen { get => _isBulkAddEventViewOpen; set { _isBulkAddEventViewOpen = value; OnPropertyChanged("IsBulkAddEventViewOpen"); } }
+        public DelegateCommand ApplyBulkAddEventCommand { get; private set; }
+
+        public void OpenBulkAddEventView()
+        {
+            var objects = StopObjectUtils.GetAllObjectsForReadingType(CustomEventReading.ReadingType, obtaroData).ToList();
+            var routes = Routes.ToList();
+            var stopIDs = new HashSet<long?>(objects.Select(x => x.StopID));
+            BulkAddEventFilteredRecords = new BulkAddEventFilteredRecords
+            {
+                RouteList = routes.OrderBy(x => x.RouteName),
+                StopList = obtaroData.LocalStops.Where(x => stopIDs.Contains(x.StopID) && routes.Any(r => r.RouteID.Equals(x.RouteID))).OrderBy(x => x.StopName),
+                StopObjectList = objects.OrderBy(x => x.StopObjectName)
+            };
+            BulkAddEventRoutes.Clear();
+            BulkAddEventStops.Clear();
+            BulkAddEventStopObjects.Clear();
+            OnPropertyChanged("BulkAddEventFilteredRecords");
+            IsBulkAddEventViewOpen = true;
+        }
+
+        /// <summary>Copies the event readings to every ticked object (new reading ids) and stores them.</summary>
+        private void ApplyBulkAddEvents()
+        {
+            IsBulkAddEventViewOpen = false;
+            var copies = new CustomReadingInfo();
+            foreach (var so in BulkAddEventStopObjects.Where(x => !(x.StopObjectID.Equals(SelectedStopObject?.StopObjectID) && x.StopObjectTypeID.Equals(SelectedStopObject?.StopObjectTypeID))))
+            {
+                var route = GetRouteForObject(so);
+                foreach (var rdng in CustomEventReading.CustomReadings)
+                {
+                    var copy = rdng.DeepCopy();
+                    copy.ReadingID = new Random(Guid.NewGuid().GetHashCode()).Next();
+                    copy.UUID = Guid.NewGuid().ToString();
+                    copy.StopObjectID = so.StopObjectID.Value;
+                    copy.ObjectTypeID = so.StopObjectTypeID.Value;
+                    copy.StopID = so.StopID;
+                    copy.RouteID = route.RouteID;
+                    copy.ShouldSync = -1;
+                    copies.CustomReadings.Add(copy);
+                    copies.StringReadings.AddRange(CustomEventReading.StringReadings.Where(x => x.ReadingID == rdng.ReadingID).Select(x => { var c = x.DeepCopy(); c.ReadingID = copy.ReadingID; return c; }));
+                    copies.IntegerReadings.AddRange(CustomEventReading.IntegerReadings.Where(x => x.ReadingID == rdng.ReadingID).Select(x => { var c = x.DeepCopy(); c.ReadingID = copy.ReadingID; return c; }));
+                    copies.DecimalReadings.AddRange(CustomEventReading.DecimalReadings.Where(x => x.ReadingID == rdng.ReadingID).Select(x => { var c = x.DeepCopy(); c.ReadingID = copy.ReadingID; return c; }));
+                    copies.DateReadings.AddRange(CustomEventReading.DateReadings.Where(x => x.ReadingID == rdng.ReadingID).Select(x => { var c = x.DeepCopy(); c.ReadingID = copy.ReadingID; return c; }));
+                    copies.BitReadings.AddRange(CustomEventReading.BitReadings.Where(x => x.ReadingID == rdng.ReadingID).Select(x => { var c = x.DeepCopy(); c.ReadingID = copy.ReadingID; return c; }));
+                    copies.TextReadings.AddRange(CustomEventReading.TextReadings.Where(x => x.ReadingID == rdng.ReadingID).Select(x => { var c = x.DeepCopy(); c.ReadingID = copy.ReadingID; return c; }));
+                }
+            }
+            SaveCustomReadings(copies.CustomReadings.ToList(), copies);
+            foreach (var route in BulkAddEventRoutes)
+                new RouteBL().SetCountsForSubReadings(route.RouteID.Value);
+        }
+
+        #endregion
+    }
+}
