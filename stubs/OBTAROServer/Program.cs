@@ -13,6 +13,7 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using static OBTAROServer.Store;
 
@@ -309,8 +310,7 @@ namespace OBTAROServer
                 lock (store.Sync)
                 {
                     var from = QueryDate(Q(req, "fromDate"), "mdy");
-                    return Ok(Array(store.Messages.Where(m => L(m["uid"]) == L(Q(req, "id")) && (from == null || Date(m["cron"]).Value.Date <= from.Value.AddDays(1) || true)
-                                                              && (from == null || Date(m["mdon"]).Value.Date >= from.Value.AddDays(-30)))));
+                    return Ok(Array(store.Messages.Where(m => L(m["uid"]) == L(Q(req, "id")) && (from == null || Date(m["cron"]).Value.ToLocalTime().Date >= from))));
                 }
             });
             app.MapPost("/api/rpc/PushNotification/updateOBTAROMessage", (HttpRequest req) =>

@@ -71,6 +71,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             RunCarryForwardCommand = new DelegateCommand(RunMassCarryForward);
             ApplyBulkAddEventCommand = new DelegateCommand(ApplyBulkAddEvents);
             SaveCommand = new DelegateCommand(() => SaveStopObjectReadings(ObjReadings, false));
+            AddReadingCommand = new DelegateCommand(AddReading);
 
             // The shell asks for the open readings to be saved when the user leaves the workspace.
             Messenger.Default.Register<string>(this, x => SaveStopObjectReadings(ObjReadings, false), "ForceSaveData");
@@ -175,8 +176,8 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             {
                 ID = x.StopID,
                 Name = x.StopName,
-                DefaultSequence = x.StopSequence ?? 0,
-                UserSequence = x.UserSequence ?? x.StopSequence ?? 0
+                DefaultSequence = (SelectedStopSequence == "DynamicRouting" ? x.DynRouteSequence : x.RouteSequence) ?? 0,
+                UserSequence = x.UserSequence ?? x.RouteSequence ?? 0
             });
             foreach (var c in SelectedStopSequence == "UserSequence" ? stops.OrderBy(x => x.UserSequence) : stops.OrderBy(x => x.DefaultSequence))
                 Criteria.Add(c);
@@ -304,26 +305,25 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
 
         public string SelectedTicketImagePath { get => _selectedTicketImagePath; set { _selectedTicketImagePath = value; OnPropertyChanged("SelectedTicketImagePath"); } }
 
-        /// <summary>The readings of the selected reading type, one grid row each.</summary>
-        public IEnumerable CurrentReadings
+        /// <summary>The readings of the selected reading type, newest first, one grid row each.</summary>
+        public IEnumerable CurrentReadings => SelectedReadingType == null ? null
+            : ReadingList(ObjReadings, SelectedReadingType).Cast<object>().OrderByDescending(x => (DateTime?)ObjReflectionHelper.GetValueForProperty(x, "ReadingDate")).ToList();
+
+        /// <summary>The list of a ReadingInfo that holds readings of the given type.</summary>
+        private static IList ReadingList(ReadingInfo ri, ReadingType rt)
         {
-            get
+            if (rt.IsCustom == 1) return ri.CustomReadings.CustomReadings;
+            switch (rt.EntityRealName.ToLower())
             {
-                var rt = SelectedReadingType;
-                if (rt == null) return null;
-                if (rt.IsCustom == 1) return ObjReadings.CustomReadings.CustomReadings.Where(x => x.ReadingEntityID == rt.EntityID).OrderByDescending(x => x.ReadingDate).ToList();
-                switch (rt.EntityRealName.ToLower())
-                {
-                    case "wellreading": return ObjReadings.WellLists.Wells.OrderByDescending(x => x.ReadingDate).ToList();
-                    case "singlephaseoiltankreading": return ObjReadings.TankLists.SinglePhaseOilTankReadings.OrderByDescending(x => x.ReadingDate).ToList();
-                    case "singlephasewatertankreading": return ObjReadings.TankLists.SinglePhaseWaterTankReadings.OrderByDescending(x => x.ReadingDate).ToList();
-                    case "dualphaseoilwatertankreading": return ObjReadings.TankLists.DualPhaseOilWaterTankReadings.OrderByDescending(x => x.ReadingDate).ToList();
-                    case "lactmeterreading": return ObjReadings.MeterLists.LACTMeters.OrderByDescending(x => x.ReadingDate).ToList();
-                    case "digitalmetergasreading": return ObjReadings.MeterLists.DigitalMeterGasReadings.OrderByDescending(x => x.ReadingDate).ToList();
-                    case "digitalmeteroilwaterreading": return ObjReadings.MeterLists.DigitalMeterOilWaterReadings.OrderByDescending(x => x.ReadingDate).ToList();
-                    case "odometerreading": return ObjReadings.MeterLists.OdoMeterReadings.OrderByDescending(x => x.ReadingDate).ToList();
-                    default: return ObjReadings.EquipmentLists.EquipmentReadings.OrderByDescending(x => x.ReadingDate).ToList();
-                }
+                case "wellreading": return ri.WellLists.Wells;
+                case "singlephaseoiltankreading": return ri.TankLists.SinglePhaseOilTankReadings;
+                case "singlephasewatertankreading": return ri.TankLists.SinglePhaseWaterTankReadings;
+                case "dualphaseoilwatertankreading": return ri.TankLists.DualPhaseOilWaterTankReadings;
+                case "lactmeterreading": return ri.MeterLists.LACTMeters;
+                case "digitalmetergasreading": return ri.MeterLists.DigitalMeterGasReadings;
+                case "digitalmeteroilwaterreading": return ri.MeterLists.DigitalMeterOilWaterReadings;
+                case "odometerreading": return ri.MeterLists.OdoMeterReadings;
+                default: return ri.EquipmentLists.EquipmentReadings;
             }
         }
 
@@ -458,7 +458,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             var date = readingDate.Date.Add(TimeSpan.Parse(time));
             object rdng;
             if (rdngType.IsCustom == 1)
-                rdng = new CustomReading { ReadingID = new Random(Guid.NewGuid().GetHashCode()).Next(), ObjectTypeID = stopObject.StopObjectTypeID.Value, StopID = stopID, StopObjectID = stopObject.StopObjectID.Value, ReadingEntityID = rdngType.EntityID.Value, RouteID = routeID };
+                rdng = new CustomReading { ReadingID = new Random(Guid.NewGuid().GetHashCode()).Next(), ObjectTypeID = stopObject.StopObjectTypeID.Value, StopID = stopID, StopObjectID = stopObject.StopObjectID.Value, ReadingEntityID = rdngType.EntityID.Value };
             else
             {
                 var type = typeof(WellReading).Assembly.GetType("TordeLio.OBTARO.DataEntities." + rdngType.EntityRealName, true, true);
@@ -520,6 +520,17 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
         }
 
         public DelegateCommand SaveCommand { get; private set; }
+        public DelegateCommand AddReadingCommand { get; private set; }
+
+        /// <summary>Adds a new reading of the selected type, dated the readings start date, to the selected object.</summary>
+        private void AddReading()
+        {
+            if (SelectedReadingType == null || SelectedStopObject == null) return;
+            var rdng = GetNewReadingObject(RdngsStartDate, SelectedReadingType, SelectedStopObject, SelectedStopObject.StopID.Value, GetRouteForObject(SelectedStopObject).RouteID.Value);
+            RouteUtils.FillDefaultValues(_readingLevelInfo, SelectedReadingType, obtaroData, rdng);
+            ReadingList(_readingLevelInfo, SelectedReadingType).Add(rdng);
+            LoadReadingsOfSelectedType();
+        }
 
         #endregion
 
@@ -550,13 +561,11 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
         public DelegateCommand OpenCarryForwardCommand { get; private set; }
         public DelegateCommand RunCarryForwardCommand { get; private set; }
 
-        /// <summary>After the user confirms, carries the readings of the ticked objects forward in the background.</summary>
+        /// <summary>Run from the carry-forward view's Apply: carries the readings of the ticked objects forward in the background.</summary>
         private void RunMassCarryForward()
         {
             IsCarryForwardViewOpen = false;
             if (CarryForwardStopObjects.Count == 0 || MassCarryForwardBGWorker.IsBusy) return;
-            if (!CustomMessageBoxView.Show(Resources.WSVM_CFInPregressTxt, Resources.WSVM_CFInPregressTxt, MessageBoxButton.OKCancel, Resources.Ok_Btn, -1, Resources.Cancel_Btn))
-                return;
             SaveStopObjectReadings(ObjReadings, false);
             IsBusy = true;
             MassCarryForwardBGWorker.RunWorkerAsync();
@@ -604,7 +613,6 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             var copies = new CustomReadingInfo();
             foreach (var so in BulkAddEventStopObjects.Where(x => !(x.StopObjectID.Equals(SelectedStopObject?.StopObjectID) && x.StopObjectTypeID.Equals(SelectedStopObject?.StopObjectTypeID))))
             {
-                var route = GetRouteForObject(so);
                 foreach (var rdng in CustomEventReading.CustomReadings)
                 {
                     var copy = rdng.DeepCopy();
@@ -613,7 +621,6 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                     copy.StopObjectID = so.StopObjectID.Value;
                     copy.ObjectTypeID = so.StopObjectTypeID.Value;
                     copy.StopID = so.StopID;
-                    copy.RouteID = route.RouteID;
                     copy.ShouldSync = -1;
                     copies.CustomReadings.Add(copy);
                     copies.StringReadings.AddRange(CustomEventReading.StringReadings.Where(x => x.ReadingID == rdng.ReadingID).Select(x => { var c = x.DeepCopy(); c.ReadingID = copy.ReadingID; return c; }));
