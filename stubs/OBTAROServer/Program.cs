@@ -4,7 +4,6 @@
 // Program.Start(url). Not rebuilt: the SignalR hub, the ADFS and the Cognito sign-in services.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Encodings.Web;
@@ -82,7 +81,8 @@ namespace OBTAROServer
             // #1 sign-in with user name and plain password.
             app.MapPost("/api/rpc/session/login", async (HttpRequest req) =>
             {
-                var body = JsonNode.Parse(await Body(req));
+                var body = ParseBody(await Body(req));
+                if (body == null) return Results.BadRequest();
                 lock (store.Sync)
                 {
                     var user = store.Users.FirstOrDefault(u => string.Equals(S(u["UserName"]), S(body["un"]), StringComparison.OrdinalIgnoreCase));
@@ -206,7 +206,7 @@ namespace OBTAROServer
                             }).ToList();
                             var open = objects.SelectMany(o => o.events).Where(e => !string.Equals(S(e["Status"]), "archived", StringComparison.OrdinalIgnoreCase)).ToList();
                             return new { stop, objects, open, score = open.Sum(e => L(e["Score"])) };
-                        }).OrderByDescending(s => s.score).ThenBy(s => L(s.stop["RouteSequence"])).ToList();
+                        }).OrderByDescending(s => s.score).ThenBy(s => L(s.stop["CustomRouteSequence"]) is long c && c > 0 ? c : L(s.stop["RouteSequence"])).ToList();
                         var stp = new JsonArray();
                         JsonNode previous = null;
                         for (int i = 0; i < stops.Count; i++)
@@ -270,7 +270,7 @@ namespace OBTAROServer
                                     ["eid"] = L(attr["EntityID"]), ["envid"] = L(attr["EntityViewID"]), ["id"] = L(attr["ID"]), ["rutn"] = S(route["RouteName"]),
                                     ["n"] = S(attr["AttributeDisplayName"]), ["stpn"] = S(stop["StopName"]), ["stpobj"] = S(so["StopObjectName"]),
                                     ["excpnm"] = value < min ? "Below minimum" : "Above maximum", ["envdn"] = S(type?["EntityDisplayName"]),
-                                    ["excpcd"] = value < min ? 1 : 2, ["rid"] = L(r.Data["ID"] ?? r.Data["TicketID"]), ["frd"] = Iso(ReadingDay(r.Data).Value)
+                                    ["excpcd"] = value < min ? 1 : 2, ["rid"] = L(r.Data["ID"] ?? r.Data["TicketID"] ?? r.Data[r.Table.Substring(1) + "ID"]), ["frd"] = Iso(ReadingDay(r.Data).Value)
                                 });
                             }
                         }
@@ -343,7 +343,7 @@ namespace OBTAROServer
             // #29 the user's own stop order.
             app.MapPost("/api/rpc/stop/customSequence", async (HttpRequest req) =>
             {
-                var body = JsonNode.Parse(await Body(req)) as JsonArray;
+                var body = ParseArray(await Body(req));
                 lock (store.Sync)
                 {
                     if (SessionUser(store, req) == null) return SessionInvalid;
@@ -352,7 +352,7 @@ namespace OBTAROServer
                     foreach (var item in body.Where(i => !string.IsNullOrEmpty(S(i["id"]))))
                         foreach (var stop in store.Routes.SelectMany(r => r["Stops"].AsArray()).Where(s => L(s["StopID"]) == L(item["id"])))
                         {
-                            stop["CustomRouteSequence"] = string.IsNullOrEmpty(S(item["cseqn"])) ? "" : L(item["cseqn"]).ToString(CultureInfo.InvariantCulture);
+                            stop["CustomRouteSequence"] = string.IsNullOrEmpty(S(item["cseqn"])) ? "" : L(item["cseqn"]);
                             changed++;
                         }
                     return Ok(new JsonObject { ["Count"] = changed });
@@ -362,7 +362,7 @@ namespace OBTAROServer
             // #30 status of dynamic-routing events.
             app.MapPut("/api/rpc/Event/putEvents", async (HttpRequest req) =>
             {
-                var body = JsonNode.Parse(await Body(req)) as JsonArray;
+                var body = ParseArray(await Body(req));
                 lock (store.Sync)
                 {
                     if (SessionUser(store, req) == null) return SessionInvalid;
@@ -468,6 +468,11 @@ namespace OBTAROServer
         static JsonObject ParseBody(string text)
         {
             try { return JsonNode.Parse(text) as JsonObject; } catch (JsonException) { return null; }
+        }
+
+        static JsonArray ParseArray(string text)
+        {
+            try { return JsonNode.Parse(text) as JsonArray; } catch (JsonException) { return null; }
         }
 
         /// <summary>Great-circle distance in miles between two stops.</summary>
