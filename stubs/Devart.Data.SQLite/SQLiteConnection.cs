@@ -72,6 +72,7 @@ namespace Devart.Data.SQLite
         public override void Open()
         {
             Inner.Open();
+            Inner.BindFunction(new System.Data.SQLite.SQLiteFunctionAttribute("TruncateTime", 1, System.Data.SQLite.FunctionType.Scalar), new SQLiteTruncateTimeFunction());
             if (readUncommitted)
             {
                 using (var command = Inner.CreateCommand())

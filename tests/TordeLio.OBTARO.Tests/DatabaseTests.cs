@@ -1,40 +1,29 @@
 using System;
-using System.IO;
 using System.Linq;
-using Devart.Data.SQLite;
+using TordeLio.OBTARO.DAL;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.Model;
 using Xunit;
 
 namespace TordeLio.OBTARO.Tests
 {
+    /// <summary>
+    /// The model context over the Devart stand-in, on a database the DAL made from the shipped schema
+    /// (mainEntities opens it under its Windows-style path folder\Database\OBTARO_Windows.sqlite).
+    /// </summary>
     [Trait("Category", "SQLite")]
     [Collection("SQLite")]
     public class DatabaseTests
     {
-        [Fact]
-        public void ModelContextWritesAndReadsRowsOnDatabaseMadeFromSchema()
+        public DatabaseTests(DatabaseFixture db)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "obtaro-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(dir, "Database"));
-            string root = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(root, "003_TordeLioOBTARODAL")))
-            {
-                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            }
-            // The Windows-style path the program uses; the driver reads its backslashes as folder separators.
-            using (var conn = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = dir + @"\Database\OBTARO_Windows.sqlite" }.ConnectionString))
-            {
-                conn.Open();
-                using (SQLiteCommand command = conn.CreateCommand())
-                {
-                    command.CommandText = File.ReadAllText(Path.Combine(root, "003_TordeLioOBTARODAL", "Database", "OBTARO_Windows.sql"));
-                    command.ExecuteNonQuery();
-                }
-            }
-            mainEntities.directory = dir;
-            DateTime date = new DateTime(2021, 3, 5, 14, 30, 0), day = date.Date, nextDay = day.AddDays(1);
+            db.CreateDatabase();
+        }
 
+        [Fact]
+        public void ModelContextWritesAndReadsRowsAndAnExistingDatabaseIsKept()
+        {
+            DateTime date = new DateTime(2021, 3, 5, 14, 30, 0), day = date.Date, nextDay = day.AddDays(1);
             using (var context = new mainEntities())
             {
                 context.Route.Add(new Route { RouteID = 7, RouteName = "North", CompletionStatus = 0.5 });
@@ -47,15 +36,18 @@ namespace TordeLio.OBTARO.Tests
                 WellReading reading = context.WellReadings.Single(w => w.ReadingDate >= day && w.ReadingDate < nextDay);
                 Assert.True(route.PK > 0);
                 Assert.Equal(("North", 0.5), (route.RouteName, route.CompletionStatus));
-                Assert.Equal((3L, date, 12.34m, (byte)2), (reading.WellID.Value, reading.ReadingDate, reading.CasingPressure.Value, reading.ColorCodeDict["CasingPressure"]));
+                Assert.Equal((3L, date, 12.34m, (byte)2), (reading.WellID.Value, reading.ReadingDate.Value, reading.CasingPressure.Value, reading.ColorCodeDict["CasingPressure"]));
                 route.RouteName = "South";
                 context.SaveChanges();
             }
+
+            DataUtils.CreateDatabaseIfMissing();
+
             using (var context = new mainEntities())
             {
                 Assert.Equal("South", context.Database.SqlQuery<string>("select RouteName from Route where RouteID = @p0", 7L).Single());
+                Assert.Equal(1, context.WellReadings.Count());
             }
-            Directory.Delete(dir, true);
         }
     }
 }
