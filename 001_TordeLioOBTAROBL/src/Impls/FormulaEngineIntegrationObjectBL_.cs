@@ -277,7 +277,7 @@ namespace TordeLio.OBTARO.BL.Impls
         /// <param name="metaList">The meta list.</param>
         /// <param name="sObj">The s object.</param>
         /// <returns></returns>
-        public bool ValidateAgainstCustomFormula(Object ReadingObj, AttributeInfo AttrInfo, IFDGData obtaRoData, out string ValidationMessage, long objID = -1, ReadingInfo fullReadings = null, Object CellValue = null, bool isFromOtherAttr = false, 
+        public bool ValidateAgainstCustomFormula(Object ReadingObj, AttributeInfo AttrInfo, IFDGData obtaRoData, ref string ValidationMessage, long objID = -1, ReadingInfo fullReadings = null, Object CellValue = null, bool isFromOtherAttr = false, 
                 List < AttributeInfo > allAttrs = null, List < TordeLio.OBTARO.Model.ModelExt.PickList > metaList = null, StopObject sObj = null)
         {
             ValidationMessage = String.Empty;

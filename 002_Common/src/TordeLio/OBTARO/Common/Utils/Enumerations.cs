@@ -42,12 +42,12 @@ namespace TordeLio.OBTARO.Common.Utils
             CalculationFormula,
             CarryForwardFormula,
             CustomValidationFormula,
-            CALCULATION,
-            Calculation,
             Calculated,
             Source,
             Anywhere,
-            AllReadingFormulas
+            AllReadingFormulas,
+            CALCULATION = CalculationFormula,
+            Calculation = CalculationFormula
         }
 
         /// <summary>
@@ -57,6 +57,11 @@ namespace TordeLio.OBTARO.Common.Utils
         public enum FormattingFormulaActionType
         {
             Enable_if,
+            Disable_if,
+            Disable_and_clear_if,
+            Show_if,
+            Hide_if,
+            Hide_and_clear_if,
             Neutral,
             NoChange,
             Enable,

@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TordeLio.OBTARO.BL.AppLevelData;
+using TordeLio.OBTARO.BL.Impls;
+using TordeLio.OBTARO.BL.StopTotals;
+using TordeLio.OBTARO.Common.Requests;
+using TordeLio.OBTARO.DAL.Impls;
+using TordeLio.OBTARO.DataEntities;
+using TordeLio.OBTARO.Model.Model;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
+using Xunit;
+
+namespace TordeLio.OBTARO.Tests
+{
+    /// <summary>
+    /// The BL over a fresh SQLite database with data each test writes; the session data is built
+    /// by a Unity container as the login module registers it.
+    /// </summary>
+    [Trait("Category", "SQLite")]
+    [Collection("SQLite")]
+    public class BlTests
+    {
+        private static readonly DateTime Day1 = new DateTime(2021, 3, 5);
+
+        public BlTests(DatabaseFixture db)
+        {
+            db.CreateDatabase();
+        }
+
+        // Route 1 (user 9): stop 11 holds well 101 (a facility) and tank 102, stop 12 holds meter
+        // 103 (other). Route 2 (user 8): stop 21 holds well 201.
+        private static void SaveRoutes()
+        {
+            new RouteDAL().CreateMany(new[]
+            {
+                new Route { RouteID = 1, RouteName = "North", RouteCategory = "Daily", LastReaderID = 9 },
+                new Route { RouteID = 2, RouteName = "South", RouteCategory = "Daily", LastReaderID = 8 }
+            });
+            new StopDAL().CreateMany(new[]
+            {
+                new Stop { StopID = 11, RouteID = 1, StopName = "Pad A" },
+                new Stop { StopID = 12, RouteID = 1, StopName = "Pad B" },
+                new Stop { StopID = 21, RouteID = 2, StopName = "Pad C" }
+            });
+            new StopObjectDAL().CreateMany(new[]
+            {
+                new StopObject { StopObjectID = 101, StopObjectTypeID = 1, StopObjectType = "Facility", StopObjectName = "Well 1", StopID = 11, StopObjectUniqueID = 1 },
+                new StopObject { StopObjectID = 102, StopObjectTypeID = 3, StopObjectType = "Tank", StopObjectName = "Tank 1", StopID = 11, StopObjectUniqueID = 2 },
+                new StopObject { StopObjectID = 103, StopObjectTypeID = 2, StopObjectType = "Other", StopObjectName = "Meter 1", StopID = 12, StopObjectUniqueID = 3 },
+                new StopObject { StopObjectID = 201, StopObjectTypeID = 1, StopObjectType = "Facility", StopObjectName = "Well 2", StopID = 21, StopObjectUniqueID = 4 }
+            });
+        }
+
+        private static void Save<T>(Func<mainEntities, System.Data.Entity.DbSet<T>> set, params T[] rows) where T : class
+        {
+            using (var ctx = new mainEntities())
+            {
+                set(ctx).AddRange(rows);
+                ctx.SaveChanges();
+            }
+        }
+
+        [Fact]
+        public void SessionDataLoadsTheRoutesStopsAndStopObjectsOfTheUser()
+        {
+            SaveRoutes();
+            var container = new UnityContainer();
+            container.RegisterType<IFDGData, OBTAROData>(new ContainerControlledLifetimeManager(),
+                new InjectionConstructor(container, new LoginInfo { SessionID = "s1", Username = "ann" }));
+
+            IFDGData data = container.Resolve<IFDGData>();
+            // Before the users list is known the user is 0, who reads no route.
+            Assert.Empty(data.LocalRoutes);
+
+            data.ObjReadings.UsersList = new List<KeyValuePair<int, string>> { new KeyValuePair<int, string>(8, "bob"), new KeyValuePair<int, string>(9, "ann") };
+            data.ObjReadings.UserName = "ANN";
+            data.FillLocalEntites();
+
+            Assert.Same(data, container.Resolve<IFDGData>());
+            Assert.Equal("North", data.LocalRoutes.Single().RouteName);
+            Assert.Equal(new long?[] { 11, 12 }, data.LocalStops.Select(x => x.StopID).OrderBy(x => x));
+            // Facilities come before tanks within a stop, then the next stop's objects.
+            Assert.Equal(new long?[] { 101, 102, 103 }, data.LocalStopObjects.Select(x => x.StopObjectID));
+            Assert.Equal(2, data.LocalStops.Single(x => x.StopID == 11).NoOfObjects);
+        }
+
+        [Fact]
+        public void StopTotalsOfAStopComeFromItsReadingsByTheOldAndTheNewComputation()
+        {
+            SaveRoutes();
+            Save(x => x.ReadingType, new ReadingType { EntityID = 1, EntityViewID = 1, EntityRealName = "WellReading", ObjectTypeName = "Well", ObjectTypeID = 1, IsCustom = 0, IsActive = 1 });
+            new WellReadingObjectDAL().CreateMany(new[]
+            {
+                new WellReading { WellID = 101, ReadingDate = Day1.AddHours(8), ReadingTime = "08:00", ReadingNumber = 1, CasingPressure = 10, TubingPressure = 2 },
+                new WellReading { WellID = 101, ReadingDate = Day1.AddHours(9), ReadingTime = "09:00", ReadingNumber = 2, CasingPressure = 5 },
+                new WellReading { WellID = 201, ReadingDate = Day1.AddHours(8), ReadingTime = "08:00", ReadingNumber = 1, CasingPressure = 7 },
+                new WellReading { WellID = 101, ReadingDate = Day1.AddDays(1), ReadingTime = "08:00", ReadingNumber = 1, CasingPressure = 100 }
+            });
+            const string formula = "[WellReading].[CasingPressure] + [WellReading].[TubingPressure]";
+            Save(x => x.StopTotalAttributeInfo, new StopTotalAttributeInfo { StopTotalAttributeID = 3, CalculationFormula = formula, StopTotalName = "Pressure" });
+            Save(x => x.StopTotalInfo, new StopTotalInfo { StopTotalID = 5, StopID = 11, Formula = "[101].[WellReading].[CasingPressure] * 2", Name = "Casing" });
+
+            // Old: every stop with readings on the day, from the stop total attributes.
+            var old = new StopTotalValueBL().ComputeStopTotals(Day1, Day1);
+            Assert.True(old.Success, old.Message);
+            Assert.Equal(17m, old.Result.Single(x => x.StopID == 11).Value);
+            Assert.Equal(7m, old.Result.Single(x => x.StopID == 21).Value);
+
+            var oldForStop = new OldStopTotalComputation().ComputeStopTotals(new OldStopTotalParams
+            {
+                StartDate = Day1, EndDate = Day1, StopID = 11,
+                StpTotalFormulae = new List<Tuple<long, string>> { Tuple.Create(3L, formula) }
+            });
+            Assert.Equal(17m, oldForStop.Result.Single().Value);
+
+            // New: the stop's own definitions, over the objects the formula names.
+            var result = new NewStopTotalComputation().ComputeStopTotals(new NewStopTotalParams { StartDate = Day1, EndDate = Day1.AddDays(1) });
+            Assert.True(result.Success, result.Message);
+            Assert.Equal(new decimal?[] { 30m, 200m }, result.Result.Where(x => x.StopID == 11 && x.AttributeID == 5).OrderBy(x => x.StopTotalDate).Select(x => x.Value));
+        }
+
+        [Fact]
+        public void ErrorReadingsAreFilteredByTheRequestContext()
+        {
+            new ErrorReadingDAL().CreateMany(new[]
+            {
+                new ErrorReading { RouteID = 1, StopID = 11, StopObjectID = 101, AttributeID = 4, ReadingDate = Day1, IsFixed = 0 },
+                new ErrorReading { RouteID = 1, StopID = 11, StopObjectID = 102, AttributeID = 4, ReadingDate = Day1.AddDays(1), IsFixed = 0 },
+                new ErrorReading { RouteID = 2, StopID = 21, StopObjectID = 201, AttributeID = 6, ReadingDate = Day1, IsFixed = 1 }
+            });
+            var bl = new ErrorReadingsBL();
+
+            Assert.Equal(3, bl.GetErrorReadings(new RequestContext()).Result.Count());
+            Assert.Equal(new long?[] { 101, 102 }, bl.GetErrorReadings(new RequestContext { RouteID = 1 }).Result.Select(x => x.StopObjectID).OrderBy(x => x));
+            Assert.Equal(101, bl.GetErrorReadings(new RequestContext { AttributeID = 4, FromDate = Day1.AddHours(15) }).Result.Single().StopObjectID);
+            Assert.Equal(201, bl.GetErrorReadings(new RequestContext { IsFixed = 1 }).Result.Single().StopObjectID);
+        }
+
+        [Fact]
+        public void TicketsCountSumsTheCallLogOfTheTicketTypeObjectAndDay()
+        {
+            var bl = new TicketsCountBL();
+            bl.CreateMany(new[]
+            {
+                new CallLog { ObjectID = 102, TicketName = "RunTicket", ReadingDate = Day1.AddHours(8), TicketsCount = 2 },
+                new CallLog { ObjectID = 102, TicketName = "RunTicket", ReadingDate = Day1.AddHours(20), TicketsCount = 1 },
+                new CallLog { ObjectID = 102, TicketName = "RunTicket", ReadingDate = Day1.AddDays(1), TicketsCount = 5 },
+                new CallLog { ObjectID = 103, TicketName = "LactTicket", ReadingDate = Day1, TicketsCount = 4 }
+            });
+
+            Assert.Equal(3, bl.GetTicketsCount("RunTicket", 102, Day1).Result);
+            Assert.Equal(4, bl.GetTicketsCount("LactTicket", 103, Day1.AddHours(12)).Result);
+            var none = bl.GetTicketsCount("LactTicket", 102, Day1);
+            Assert.True(none.Success);
+            Assert.Null(none.Result);
+        }
+
+        private static AttributeInfo Attr(long id, string name, string formula = null, string cf = "None", string validation = null)
+        {
+            return new AttributeInfo
+            {
+                AttributeID = id, AttributeName = name, AttributeEntityName = "WellReading", AttributeDataType = "decimal", AttributeTypeName = "decimal",
+                ReadingTypeID = 1, EntityViewID = 1, IsSelected = 1, IsHidden = 0, IsDisabled = 0, Precision = 2,
+                IsCalculated = formula == null ? 0 : 1, CalculationFormula = formula, CarryForwardTypeName = cf, CustomValidationFormula = validation
+            };
+        }
+
+        // Session data over a database holding the well reading type and the calculation type and
+        // data input method lists, as the program loads them after login.
+        private static IFDGData SessionWithWellReadings()
+        {
+            SaveRoutes();
+            Save(x => x.ReadingType, new ReadingType { EntityID = 1, EntityViewID = 1, EntityRealName = "WellReading", ObjectTypeName = "Well", ObjectTypeID = 1, IsCustom = 0, IsActive = 1 });
+            Save(x => x.MetaDataList, new MetaDataList { MetaDataID = 1, MetaDataName = "CalculationType" }, new MetaDataList { MetaDataID = 2, MetaDataName = "DataInputMethod" });
+            Save(x => x.MetaData,
+                new MetaData { MetaDataID = 31, MetaDataName = "System", MetaDataList = 1, IsActive = true },
+                new MetaData { MetaDataID = 32, MetaDataName = "Manual", MetaDataList = 1, IsActive = true },
+                new MetaData { MetaDataID = 41, MetaDataName = "manual", MetaDataList = 2, VALUE = 4, IsActive = true },
+                new MetaData { MetaDataID = 42, MetaDataName = "scada", MetaDataList = 2, VALUE = 3, IsActive = true },
+                new MetaData { MetaDataID = 43, MetaDataName = "carryforward", MetaDataList = 2, VALUE = 2, IsActive = true },
+                new MetaData { MetaDataID = 44, MetaDataName = "interpolate", MetaDataList = 2, VALUE = 1, IsActive = true });
+            var container = new UnityContainer();
+            container.RegisterType<IFDGData, OBTAROData>(new ContainerControlledLifetimeManager(),
+                new InjectionConstructor(container, new LoginInfo { SessionID = "s1", Username = "ann" }));
+            return container.Resolve<IFDGData>();
+        }
+
+        private static WellReading Well(DateTime date, long calcType, decimal? casing, decimal? tubing, long input = 41)
+        {
+            return new WellReading { WellID = 101, ReadingDate = date, ReadingTime = "08:00", ReadingNumber = 1, CalculationTypeID = calcType, DataInputMethodID = input, CasingPressure = casing, TubingPressure = tubing, ColorCodeDict = new Dictionary<string, byte>() };
+        }
+
+        [Fact]
+        public void FormulaIntegrationCalculatesAnAttributeFromTheOtherReadings()
+        {
+            IFDGData data = SessionWithWellReadings();
+            var attrs = new List<AttributeInfo> { Attr(1, "CasingPressure"), Attr(2, "TubingPressure"), Attr(3, "FlowlinePressure", "[CasingPressure] - [TubingPressure] / 2"),
+                                                  Attr(4, "CasingPressure2", "[FlowlinePressure] * 2") };
+            var reading = Well(Day1, 31, 10.5m, 3m);
+
+            // A change of the casing pressure recalculates the flowline pressure, and that in turn
+            // the attribute calculated from it.
+            var changed = data.FIBL.CalculateCascadingFormulae(attrs[0], reading, attrs, data, data.ObjReadings, data.ReadingTypes.ToList(), isFromCarryforward: false);
+
+            Assert.Equal(new[] { "FlowlinePressure", "CasingPressure2" }, changed.Select(x => x.AttributeName));
+            Assert.Equal(new decimal?[] { 9m, 18m }, new[] { reading.FlowlinePressure, reading.CasingPressure2 });
+            Assert.Equal((byte)Common.Constants.ColorCode.COLOR_INTERPOLATION, reading.ColorCodeDict["FlowlinePressure"]);
+            // On a manually calculated reading only disabled attributes are recalculated.
+            var manual = Well(Day1, 32, 10.5m, 3m);
+            Assert.Null(data.FIBL.CalculateDependentAttributes(manual, true, attrs[0], data, data.ObjReadings, attrInfos: attrs, allRdngTypes: data.ReadingTypes.ToList()));
+            Assert.Null(manual.FlowlinePressure);
+        }
+
+        [Fact]
+        public void ValidationFormulaRejectsABadValueAndAcceptsAGoodOne()
+        {
+            IFDGData data = SessionWithWellReadings();
+            var casing = Attr(1, "CasingPressure", validation: "[CasingPressure] < [TubingPressure] * 10;Casing pressure too high");
+            var attrs = new List<AttributeInfo> { casing, Attr(2, "TubingPressure") };
+            var reading = Well(Day1, 31, null, 20m);
+            string message = null;
+
+            Assert.False(data.FIBL.ValidateAgainstCustomFormula(reading, casing, data, ref message, 101, data.ObjReadings, 250m, false, attrs));
+            Assert.Equal("Casing pressure too high", message);
+            Assert.True(data.FIBL.ValidateAgainstCustomFormula(reading, casing, data, ref message, 101, data.ObjReadings, 150m, false, attrs));
+        }
+
+        [Fact]
+        public void CarryForwardFillsTheEmptyValuesOfTheNextReadingsFromTheLastManualOne()
+        {
+            IFDGData data = SessionWithWellReadings();
+            var attrs = new List<AttributeInfo> { Attr(1, "CasingPressure", cf: "Standard"), Attr(2, "TubingPressure", cf: "Standard"), Attr(3, "FlowlinePressure") };
+            var wellType = data.ReadingTypes.Single();
+            var source = Well(Day1, 31, 12.345m, 4m);
+            source.FlowlinePressure = 7m;
+            var target = Well(Day1.AddDays(1), 32, null, 6m, 41);
+
+            Assert.True(data.FIBL.CarryForward(source, target, wellType, data, data.ObjReadings, allAttrs: attrs, allRdngTypes: data.ReadingTypes.ToList()));
+
+            // The empty casing pressure is carried, rounded to the precision; the entered tubing
+            // pressure stays, and an attribute without carry-forward is not copied.
+            Assert.Equal(12.35m, target.CasingPressure);
+            Assert.Equal(6m, target.TubingPressure);
+            Assert.Null(target.FlowlinePressure);
+            Assert.Equal(5, target.ColorCodeDict["CasingPressure"]);
+            // The target takes the source's calculation type and is marked carried forward.
+            Assert.Equal(new long?[] { 31, 43, 1 }, new[] { target.CalculationTypeID, target.DataInputMethodID, target.ShouldSync });
+
+            // Object level: from the last manual reading before the current one, through it, and
+            // on to the carried readings after it, up to the next manual one. Day 1 manual 10,
+            // day 2 carried, day 3 manual without a value (the current one), day 4 carried, day 5
+            // manual 20.
+            var days = new[] { Well(Day1, 31, 10m, null), Well(Day1.AddDays(1), 31, null, null, 43), Well(Day1.AddDays(2), 31, null, null),
+                               Well(Day1.AddDays(3), 31, null, null, 43), Well(Day1.AddDays(4), 31, 20m, null) };
+            foreach (var day in days)
+            {
+                day.CreatedOn = Day1;
+                data.ObjReadings.WellLists.Wells.Add(day);
+            }
+
+            Assert.True(data.FIBL.ObjectLevelCF(days[2], data.ObjReadings, data, wellType, allAttrs: attrs.Take(1).ToList()));
+
+            Assert.Equal(new decimal?[] { 10m, 10m, 10m, 10m, 20m }, days.Select(x => x.CasingPressure));
+        }
+
+        [Fact]
+        public void AverageBackSpreadsAValueOverTheUnfilledReadingsBeforeTheNextManualOne()
+        {
+            var attr = Attr(1, "CasingPressure");
+            attr.MinValue = 0; attr.MaxValue = 3;
+            var readings = Enumerable.Range(0, 5).Select(i => (object)Well(Day1.AddDays(i), 31, i == 0 ? 10m : (decimal?)null, null, i == 3 ? 41 : 43)).ToList();
+            var methods = new Dictionary<string, long> { { "manual", 41 }, { "scada", 42 }, { "carryforward", 43 }, { "interpolate", 44 } };
+            var wellType = new ReadingType { EntityRealName = "WellReading", IsCustom = 0 };
+
+            Assert.True(new AverageBackBL().AverageBack(attr, readings[0], readings, wellType, new Model.ModelExt.ReadingInfo(), methods, 9));
+
+            // 10 over the current reading and the two carried ones before the manual fourth.
+            var wells = readings.Cast<WellReading>().ToList();
+            Assert.Equal(new decimal?[] { 3.33m, 3.33m, 3.33m, null, null }, wells.Select(x => x.CasingPressure));
+            Assert.Equal(new long?[] { 41, 44, 44, 41, 43 }, wells.Select(x => x.DataInputMethodID));
+            // 3.33 is above the attribute's maximum of 3, so the changed readings are held back.
+            Assert.Equal(new long?[] { 0, 0, 0, null, null }, wells.Select(x => x.ShouldSync));
+            Assert.Equal(4, wells[0].ColorCodeDict["CasingPressure"]);
+            Assert.Equal(7, wells[1].ColorCodeDict["CasingPressure"]);
+            // Without a manual reading closing the range nothing changes.
+            Assert.False(new AverageBackBL().AverageBack(attr, readings[4], readings, wellType, new Model.ModelExt.ReadingInfo(), methods, 9));
+        }
+
+        [Fact]
+        public void AttributesAreCreatedUpdatedAndDeletedAndReadingTypesFoundForAStopObject()
+        {
+            var bl = new ReadingAttributeBL();
+            Assert.Equal("CasingPressure", bl.Create(Attr(1, "CasingPressure")).Result.AttributeName);
+            // Creation seeds an empty table only.
+            Assert.Null(bl.Create(Attr(2, "TubingPressure")).Result);
+
+            var stored = bl.GetAttrsForRdngType(1, 1).Result.Single();
+            stored.AttributeDisplayName = "Casing";
+            Assert.True(bl.Update(new[] { stored }).Success);
+            Assert.Equal("Casing", bl.GetAttrsForRdngType(1, 1).Result.Single().AttributeDisplayName);
+            Assert.Equal(1, bl.DeleteMany(new[] { 1 }).Result);
+            Assert.Empty(bl.GetAttrsForRdngType(1, 1).Result);
+
+            Save(x => x.ReadingType,
+                new ReadingType { EntityID = 1, EntityRealName = "WellReading", ObjectTypeID = 1, ObjectSubTypeID = 7, IsActive = 1 },
+                new ReadingType { EntityID = 2, EntityRealName = "WellTestReading", ObjectTypeID = 1, ObjectSubTypeID = 8, IsActive = 1 },
+                new ReadingType { EntityID = 3, EntityRealName = "SinglePhaseOilTankReading", ObjectTypeID = 3, ObjectSubTypeID = 7, IsActive = 1 });
+            var types = new ReadingTypeBL().GetReadingTypes(new Model.ModelExt.StopObject { StopObjectTypeID = 1, ObjectSubTypeID = 7 });
+            Assert.Equal("WellReading", types.Result.Single().EntityRealName);
+            Assert.False(new ReadingTypeBL().GetReadingTypes(new Model.ModelExt.Stop()).Success);
+        }
+
+        [Fact]
+        public void FormattingFormulaOfADependentAttributeDisablesAndClearsIt()
+        {
+            IFDGData data = SessionWithWellReadings();
+            var flowline = Attr(3, "FlowlinePressure");
+            flowline.FormattingFormula = "enable_if([CasingPressure] > 5)";
+            var attrs = new List<AttributeInfo> { Attr(1, "CasingPressure"), flowline };
+            var reading = Well(Day1, 31, 2m, null);
+            reading.FlowlinePressure = 4m;
+
+            var result = data.FIBL.GetInvalidOrValidAttrs(attrs[0], attrs, reading, data, 101, data.ObjReadings, null, false);
+
+            Assert.True(result.Item1);
+            Assert.Equal("disable_and_clear_if", result.Item2[flowline].ToString().ToLower());
+            Assert.Null(reading.FlowlinePressure);
+            reading.CasingPressure = 8m;
+            Assert.Equal("enable_if", data.FIBL.GetInvalidOrValidAttrs(attrs[0], attrs, reading, data, 101, data.ObjReadings, null, false).Item2[flowline].ToString().ToLower());
+        }
+
+        [Fact]
+        public void OrificeCorrectionFindsTheFactorOfTheGivenMeasurements()
+        {
+            Save(x => x.OrificeCorrectionFactor,
+                new OrificeCorrectionFactor { PipeSize = 2m, PlateSize = 1m, PSIG = 100m, DIFF = 50m, Volume = 1.25m },
+                new OrificeCorrectionFactor { PipeSize = 2m, PlateSize = 1.5m, PSIG = 100m, DIFF = 50m, Volume = 2.5m });
+            var bl = new OrificeCorrectionBL();
+
+            Assert.Equal(2, bl.GetAll().Result.Count());
+            Assert.Equal(2.5m, bl.GetMatchingRow(new OrificeCorrectionFactor { PipeSize = 2m, PlateSize = 1.5m, PSIG = 100m, DIFF = 50m }).Result.Volume);
+            var none = bl.GetMatchingRow(new OrificeCorrectionFactor { PipeSize = 3m, PlateSize = 1m });
+            Assert.True(none.Success);
+            Assert.Null(none.Result);
+        }
+    }
+}
