@@ -3,6 +3,9 @@
 
 CREATE TABLE AttributeInfo (
     PK INTEGER PRIMARY KEY,
+    IsOil INTEGER,
+    IsWater INTEGER,
+    SortOrder INTEGER,
     AttributeID INTEGER,
     AttributeTypeID INTEGER,
     CarryForwardType INTEGER,
@@ -175,6 +178,7 @@ CREATE TABLE DensityCorrectionFactor (
 
 CREATE TABLE DigitalMeterGasReading (
     PK INTEGER PRIMARY KEY,
+    StopID INTEGER,
     UUID TEXT,
     DigitalMeterID INTEGER,
     IsCompleted INTEGER,
@@ -243,6 +247,7 @@ CREATE TABLE DigitalMeterGasReading (
 
 CREATE TABLE DigitalMeterOilWaterReading (
     PK INTEGER PRIMARY KEY,
+    StopID INTEGER,
     UUID TEXT,
     DigitalMeterID INTEGER,
     ColorCodeBlob TEXT,
@@ -309,6 +314,7 @@ CREATE TABLE DigitalMeterOilWaterReading (
 
 CREATE TABLE DualPhaseOilWaterTankReading (
     PK INTEGER PRIMARY KEY,
+    StopID INTEGER,
     UUID TEXT,
     IsCompleted INTEGER,
     TankID INTEGER,
@@ -421,6 +427,7 @@ CREATE TABLE Equipment (
 
 CREATE TABLE EquipmentReading (
     PK INTEGER PRIMARY KEY,
+    StopID INTEGER,
     UUID TEXT,
     CalculationTypeID INTEGER,
     CreatedBy INTEGER,
@@ -531,6 +538,7 @@ CREATE TABLE IntegerReading (
 
 CREATE TABLE LactMeterReading (
     PK INTEGER PRIMARY KEY,
+    StopID INTEGER,
     UUID TEXT,
     IsCompleted INTEGER,
     MeterID INTEGER,
@@ -1083,6 +1091,7 @@ CREATE TABLE Route (
 
 CREATE TABLE SinglePhaseOilTankReading (
     PK INTEGER PRIMARY KEY,
+    StopID INTEGER,
     UUID TEXT,
     TankID INTEGER,
     ColorCodeBlob TEXT,
@@ -1157,6 +1166,7 @@ CREATE TABLE SinglePhaseOilTankReading (
 
 CREATE TABLE SinglePhaseWaterTankReading (
     PK INTEGER PRIMARY KEY,
+    StopID INTEGER,
     UUID TEXT,
     TankID INTEGER,
     IsCompleted INTEGER,
@@ -1659,6 +1669,7 @@ CREATE TABLE WellTest (
 
 CREATE TABLE WellReading (
     PK INTEGER PRIMARY KEY,
+    StopID INTEGER,
     UUID TEXT,
     CalculationTypeID INTEGER,
     ColorCodeBlob TEXT,

@@ -9,6 +9,9 @@ namespace TordeLio.OBTARO.DataEntities
     public class AttributeInfo
     {
         public long PK { get; set; }
+        public long? IsOil { get; set; }
+        public long? IsWater { get; set; }
+        public long? SortOrder { get; set; }
         public Nullable<long> AttributeID { get; set; }
         public Nullable<long> AttributeTypeID { get; set; }
         /// <summary>

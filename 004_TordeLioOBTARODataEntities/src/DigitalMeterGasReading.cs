@@ -11,6 +11,7 @@ namespace TordeLio.OBTARO.DataEntities
     public class DigitalMeterGasReading
     {
         public long PK { get; set; }
+        public long? StopID { get; set; }
         public string UUID { get; set; }
         [JsonProperty(PropertyName = "DigitalMeterID")]
         public long DigitalMeterID { get; set; }        

@@ -11,6 +11,7 @@ namespace TordeLio.OBTARO.DataEntities
     public class DigitalMeterOilWaterReading
     {
         public long PK { get; set; }
+        public long? StopID { get; set; }
         public string UUID { get; set; }
         /// <summary>
         /// There is no JsonProperty here, but the default key is still "DigitalMeterID".

@@ -12,6 +12,7 @@ namespace TordeLio.OBTARO.DataEntities
     public class DualPhaseOilWaterTankReading
     {
         public long PK { get; set; }
+        public long? StopID { get; set; }
         public string UUID { get; set; }
         public System.Nullable<long> IsCompleted { get; set; }
         /// <summary>

@@ -11,6 +11,7 @@ namespace TordeLio.OBTARO.DataEntities
     public class EquipmentReading
     {
         public long PK { get; set; }
+        public long? StopID { get; set; }
         public string UUID { get; set; }
         public System.Nullable<long> CalculationTypeID { get; set; }
         public System.Nullable<long> CreatedBy { get; set; }

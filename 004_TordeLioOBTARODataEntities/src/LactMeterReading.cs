@@ -11,6 +11,7 @@ namespace TordeLio.OBTARO.DataEntities
     public class LactMeterReading
     {
         public long PK { get; set; }
+        public long? StopID { get; set; }
         public string UUID { get; set; }
         public System.Nullable<long> IsCompleted { get; set; }
         /// <summary>

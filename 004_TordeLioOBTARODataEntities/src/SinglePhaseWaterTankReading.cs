@@ -17,6 +17,7 @@ namespace TordeLio.OBTARO.DataEntities
         Dictionary<string, Byte> _colorCodeDict;
 
         public long PK { get; set; }
+        public long? StopID { get; set; }
         public string UUID { get; set; }
 
         /// <summary>

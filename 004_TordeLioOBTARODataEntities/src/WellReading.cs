@@ -10,6 +10,7 @@ namespace TordeLio.OBTARO.DataEntities
     public class WellReading
     {
         public long PK { get; set; }
+        public long? StopID { get; set; }
         public string UUID { get; set; }
         public long? CalculationTypeID { get; set; }
 

@@ -1,17 +1,16 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Linq;
 using System.Collections.ObjectModel;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common.Utils;
 using Telerik.Windows.Controls.Charting;
 using Telerik.Windows.Controls;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTAROModule.Workspace.Properties;
 using System.Windows;

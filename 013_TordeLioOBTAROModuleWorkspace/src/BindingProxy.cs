@@ -30,8 +30,8 @@ namespace TordeLio.OBTAROModule.Workspace
         public FrameworkElement InputEle { get => (FrameworkElement)GetValue(InputEleProperty); set => SetValue(InputEleProperty, value); }
 
         /// <summary>The element that holds the reading's attribute items.</summary>
-        public static readonly DependencyProperty ReadingEleProperty = Reg<object>("ReadingEle");
-        public object ReadingEle { get => GetValue(ReadingEleProperty); set => SetValue(ReadingEleProperty, value); }
+        public static readonly DependencyProperty ReadingEleProperty = Reg<FrameworkElement>("ReadingEle");
+        public FrameworkElement ReadingEle { get => (FrameworkElement)GetValue(ReadingEleProperty); set => SetValue(ReadingEleProperty, value); }
 
         public static readonly DependencyProperty AttributeProperty = Reg<AttributeInfo>("Attribute");
         public AttributeInfo Attribute { get => (AttributeInfo)GetValue(AttributeProperty); set => SetValue(AttributeProperty, value); }

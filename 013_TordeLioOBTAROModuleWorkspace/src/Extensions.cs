@@ -1,7 +1,6 @@
 namespace TordeLio.OBTAROModule.Workspace
 {
     using TordeLio.OBTARO.DataEntities;
-    using TordeLio.OBTARO.DataEntities.ReadingInterface;
     using TordeLio.OBTARO.Common.Utils;
     using System;
     using System.Collections.Generic;
@@ -10,10 +9,8 @@ namespace TordeLio.OBTAROModule.Workspace
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Controls.Primitives;
     using System.Windows.Input;
     using TordeLio.OBTAROModule.Workspace.ViewModels;
-    using TordeLio.OBTAROModule.Model;
 
     /// <summary>
     /// Picks which attributes a reading or ticket view shows. Tank run tickets are further filtered

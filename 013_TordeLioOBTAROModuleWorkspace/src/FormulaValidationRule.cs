@@ -5,13 +5,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model.ModelExt;
 using TordeLio.OBTAROModule.Workspace.Properties;
-using TordeLio.OBTAROModule.Workspace.ViewModels;
 
 namespace TordeLio.OBTAROModule.Workspace
 {

@@ -7,7 +7,6 @@ using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTAROModule.Workspace.Views;
 
 
 namespace TordeLio.OBTAROModule.Workspace

@@ -3,7 +3,6 @@ using TordeLio.OBTARO.Common.Utils;
 using System;
 using System.Globalization;
 using System.Windows.Controls;
-using System.Windows;
 
 namespace TordeLio.OBTAROModule.Workspace
 {

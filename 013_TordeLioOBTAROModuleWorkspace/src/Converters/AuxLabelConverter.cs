@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Data;
-using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTAROModule.Workspace.Properties;
 
 namespace TordeLio.OBTAROModule.Workspace.Converters

@@ -7,7 +7,6 @@ using TordeLio.OBTARO.Common.Utils;
 using System.Collections.Generic;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTARO.Common;
 
 namespace  TordeLio.OBTAROModule.Workspace.Converters
 {

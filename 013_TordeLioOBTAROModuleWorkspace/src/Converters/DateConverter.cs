@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Windows.Data;
 
 namespace TordeLio.OBTAROModule.Workspace.Converters

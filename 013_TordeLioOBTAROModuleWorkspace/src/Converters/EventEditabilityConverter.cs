@@ -2,9 +2,7 @@ using System;
 using System.Windows;
 using System.Globalization;
 using System.Windows.Data;
-using TordeLio.OBTARO.Model.DA;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTAROModule.Workspace.ViewModels;
 using TordeLio.OBTARO.Common.Utils;
 
 namespace TordeLio.OBTAROModule.Workspace.Converters

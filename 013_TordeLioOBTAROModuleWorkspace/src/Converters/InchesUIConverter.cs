@@ -1,7 +1,4 @@
 using System;
-using System.Globalization;
-using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Data;
 
 namespace TordeLio.OBTAROModule.Workspace.Converters

@@ -6,6 +6,7 @@ using System.Windows.Data;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using TordeLio.OBTAROModule.Workspace.Views;
 

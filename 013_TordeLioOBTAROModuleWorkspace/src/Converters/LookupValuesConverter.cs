@@ -5,8 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Data;
 using TordeLio.OBTARO.Common.Utils;
 using ILookupBL = TordeLio.OBTARO.BL.Interfaces.ILookupBL;

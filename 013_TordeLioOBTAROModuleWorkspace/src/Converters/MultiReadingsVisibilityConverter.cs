@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
-using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 
 namespace TordeLio.OBTAROModule.Workspace.Converters

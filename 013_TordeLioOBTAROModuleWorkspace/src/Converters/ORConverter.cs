@@ -2,9 +2,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
 {
     using System;
     using System.Collections;
-    using System.Windows;
     using System.Windows.Data;
-    using TordeLio.OBTARO.DataEntities;
 
     /// <summary>
     /// Returns true when the bound value equals any item of the list passed as ConverterParameter,

@@ -4,13 +4,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
     using TordeLio.OBTAROModule.Workspace.ViewModels;
     using System;
     using System.Globalization;
-    using System.Linq;
     using System.Windows.Data;
-    using System.Windows.Markup;
-    using System.Windows.Media;
-    using System.Windows.Media.Animation;
-    using System.Windows.Media.Effects;
-    using System.Windows.Controls;
     using System.Windows;
 
     /// <summary>

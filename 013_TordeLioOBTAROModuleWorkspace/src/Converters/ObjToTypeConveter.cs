@@ -2,12 +2,6 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
 {
     using System;
     using System.Windows.Data;
-    using System.Windows.Markup;
-    using System.Windows.Media.Animation;
-    using System.Windows.Media.Effects;
-    using System.Windows.Controls;
-    using System.Windows;
-    using TordeLio.OBTAROModule.Workspace.Models;
     using TordeLio.OBTAROModule.Workspace.ViewModels;
     using TordeLio.OBTARO.Model.ModelExt;
     using TordeLio.OBTARO.DataEntities;

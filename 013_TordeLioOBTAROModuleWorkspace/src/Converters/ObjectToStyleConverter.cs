@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Data;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTAROModule.Workspace.UserControls.ObjectsVisualPopUp;

@@ -1,9 +1,7 @@
 namespace TordeLio.OBTAROModule.Workspace.Converters
 {
-    using TordeLio.OBTARO.DataEntities;
     using System;
     using System.Globalization;
-    using System.Windows;
     using System.Windows.Data;
 
     /// <summary>

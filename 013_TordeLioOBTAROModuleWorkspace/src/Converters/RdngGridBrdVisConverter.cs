@@ -1,11 +1,11 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
-using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.Common.Utils;
 using Enumerations = TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using System.Linq;
 

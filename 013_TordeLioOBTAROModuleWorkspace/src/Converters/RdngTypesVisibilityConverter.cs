@@ -1,6 +1,5 @@
 namespace TordeLio.OBTAROModule.Workspace.Converters
 {
-    using TordeLio.OBTARO.Model.ModelExt;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -1,7 +1,6 @@
 namespace TordeLio.OBTAROModule.Workspace.Converters
 {
     using TordeLio.OBTARO.Common.Utils;
-    using TordeLio.OBTARO.DataEntities;
     using TordeLio.OBTAROModule.Workspace.ViewModels;
     using System;
     using System.Configuration;

@@ -1,7 +1,6 @@
 namespace TordeLio.OBTAROModule.Workspace.Converters
 {
     using System;
-    using System.Globalization;
     using System.Linq;
     using System.Windows.Data;
 

@@ -1,7 +1,6 @@
 namespace TordeLio.OBTAROModule.Workspace.Converters
 {
     using System;
-    using System.Windows.Controls;
     using System.Windows.Data;
 
     /// <summary>

@@ -6,6 +6,7 @@ using System.Windows.Data;
 using TordeLio.OBTARO.Common.DataObjects;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
+using Stop = TordeLio.OBTARO.DataEntities.Stop;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 
 namespace TordeLio.OBTAROModule.Workspace.Converters

@@ -3,10 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Data;
-using TordeLio.OBTARO.Common.DataObjects;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTAROModule.Workspace.ViewModels;
 
 
 namespace TordeLio.OBTAROModule.Workspace.Converters

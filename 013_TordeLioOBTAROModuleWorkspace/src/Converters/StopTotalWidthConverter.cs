@@ -5,6 +5,7 @@ using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 namespace TordeLio.OBTAROModule.Workspace.Converters
 {
     /// <summary>

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Windows.Data;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTAROModule.Workspace.Views;
 
 namespace TordeLio.OBTAROModule.Workspace.Converters
 {

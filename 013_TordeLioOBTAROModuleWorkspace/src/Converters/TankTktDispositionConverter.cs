@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using System.Windows;
 using System.Windows.Data;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTAROModule.Workspace.ViewModels;
-using TordeLio.OBTARO.Common.DataObjects;
 
 namespace TordeLio.OBTAROModule.Workspace.Converters
 {

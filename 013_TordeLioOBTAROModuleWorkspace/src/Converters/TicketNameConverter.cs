@@ -1,7 +1,6 @@
 using System.Windows.Data;
 using TordeLio.OBTAROModule.Workspace.Properties;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTAROModule.Workspace.ViewModels;
 using System;
 
 namespace TordeLio.OBTAROModule.Workspace.Converters

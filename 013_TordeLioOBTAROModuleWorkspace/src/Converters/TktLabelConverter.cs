@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Data;
-using TordeLio.OBTAROModule.Workspace.ViewModels;
 using TordeLio.OBTAROModule.Workspace.Properties;
 using TordeLio.OBTARO.Model.ModelExt;
 using TordeLio.OBTARO.DataEntities;

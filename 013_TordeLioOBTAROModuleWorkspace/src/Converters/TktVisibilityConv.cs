@@ -1,5 +1,6 @@
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using System;
 using System.Linq;

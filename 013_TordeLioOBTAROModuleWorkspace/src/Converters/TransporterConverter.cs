@@ -1,5 +1,4 @@
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTAROModule.Workspace.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

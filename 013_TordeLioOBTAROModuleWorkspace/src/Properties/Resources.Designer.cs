@@ -1,5 +1,4 @@
 namespace TordeLio.OBTAROModule.Workspace.Properties {
-    using System;
     
     
     /// <summary>

@@ -1,10 +1,6 @@
-using Microsoft.Practices.Prism.PubSubEvents;
-using TordeLio.OBTARO.BL;
 using TordeLio.OBTARO.BL.Impls;
-using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.Common.Utils;
 using static TordeLio.OBTARO.Common.Utils.Enumerations;
-using TordeLio.OBTARO.Common.Utils.Events;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model.ModelExt;
@@ -12,15 +8,12 @@ using TordeLio.OBTAROModule.Workspace.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
 using Xceed.Wpf.Toolkit;
-using TordeLio.OBTARO.Model.JSON;
-using AutoMapper;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls {
 	public partial class AuxReadings : UserControl {

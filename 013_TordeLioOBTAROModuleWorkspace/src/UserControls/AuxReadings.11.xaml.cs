@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Microsoft.Practices.Unity;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -10,12 +9,9 @@ using System.Windows.Controls.Primitives;
 using Xceed.Wpf.Toolkit;
 using Telerik.Windows.Controls;
 
-using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTAROModule.Workspace.ViewModels;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTARO.BL.BusEntities;
 using TordeLio.OBTARO.BL.Impls;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls

@@ -3,29 +3,20 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Documents;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.DataEntities.Responses;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Model.ModelExt;
-using Microsoft.Practices.Unity;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using TordeLio.OBTARO.Model;
 using TordeLio.OBTARO.Infrastructure;
 using System.Windows.Controls.Primitives;
-using WebEye.Controls.Wpf;
-using System.Windows.Threading;
 using System.Reflection;
 using System.Collections.ObjectModel;
-using TordeLio.OBTAROModule.Workspace.CustomBehaviours;
-using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls;
-using System.Windows.Interactivity;
 using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.BL;
-using System.Collections;
 using System.Diagnostics;
-using TordeLio.OBTARO.Common.Classes;
 using TordeLio.OBTARO.RestAPI;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
@@ -210,7 +201,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     AttachedProperties.GetReadingObj(this).CustomReadings.CustomReadings.Add(selectedSubVarData);
                     // Selects the clicked reading within the detail list so it opens already
                     // focused.
-                    TankTkts.SelectedIndex = TankTkts.ItemsSource.Cast<CustomReading>().IndexOf(x => x.ReadingID.Value.Equals(selectedEvent["ReadingId"]));
+                    TankTkts.SelectedIndex = HelperFunctions.IndexOf(TankTkts.ItemsSource.Cast<CustomReading>(), x => x.ReadingID.Value.Equals(selectedEvent["ReadingId"]));
                 }
                 else if (gridView.CurrentColumn.UniqueName != null && gridView.CurrentColumn.UniqueName.ToLower().Equals("delete"))
                 {
@@ -233,7 +224,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 StopObject _sObject = AttachedProperties.GetStopObject(this);
                 ReadingInfo rIObj = AttachedProperties.GetReadingObj(this);
                 ReadingType rType = AttachedProperties.GetReadingType(this);
-                ObservableCollection<AttributesForRedingType> AT_4_RT = AttachedProperties.GetAttrsForRedingTypes(this);
+                var AT_4_RT = AttachedProperties.GetAttrsForRedingTypes(this);
                 DateTime readDate = AttachedProperties.GetReadingDate(this).Date;
                 long RouteID = AttachedProperties.GetRouteID(this).RouteID.Value;
                 Popup parentPopup = VisualTreeHelpers.FindAncestor_Popup<Popup>(this);

@@ -1,29 +1,13 @@
 #region All using statements
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Threading;
-using AutoMapper;
-using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
 using TordeLio.OBTARO.BL;
 using TordeLio.OBTARO.Common;
-using TordeLio.OBTARO.Common.UI;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model;
-using TordeLio.OBTARO.RestAPI.EntityModel;
-using TordeLio.OBTAROModule.Workspace.Helpers;
 using TordeLio.OBTAROModule.Workspace.UserControls;
-using TordeLio.OBTAROModule.Workspace.UserControls.Configurations;
-using TordeLio.OBTARO.Common.Helpers;
 using TordeLio.OBTARO.Common.Responses;
-using System.Windows.Controls.Primitives;
-using Telerik.Charting;
-using Telerik.Windows.Controls.DataPager;
-using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Input;
-using Telerik.Windows.Controls;
 #endregion
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Model;
 using TordeLio.OBTARO.Model.ModelExt;
+using ObjectType = TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType;
 using static TordeLio.OBTARO.Common.Utils.Enumerations;
-using TordeLio.OBTARO.RestAPI;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {

@@ -2,15 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
 using TordeLio.OBTARO.BL.Impls;
-using TordeLio.OBTARO.Common.Responses;
 using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Model;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTAROModule.Workspace.Common;
+using ObjectType = TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {
@@ -46,17 +43,17 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 // for this entity belongs to another stop; otherwise the stop's current list is
                 // returned unchanged.
                 if (readingsInfo.CustomReadings.CustomReadings.Any(
-                    x => x.EntityTypeID == currRdngType.EntityTypeID.Value &&
-                         x.EntityID == currRdngType.EntityID.Value &&
+                    x => x.ObjectTypeID == currRdngType.ObjectTypeID.Value &&
+                         x.ReadingEntityID == currRdngType.EntityID.Value &&
                          x.StopID != stpObj.StopID))
                 {
                     var cntExist =
-                        objReadingInfo.CustomReadings.CustomReadings.Where(x => x.EntityTypeID == currRdngType.EntityTypeID.Value)
-                            .Count(x => x.EntityID == currRdngType.EntityID.Value);
+                        objReadingInfo.CustomReadings.CustomReadings.Where(x => x.ObjectTypeID == currRdngType.ObjectTypeID.Value)
+                            .Count(x => x.ReadingEntityID == currRdngType.EntityID.Value);
 
                     var cntDB =
-                        readingsInfo.CustomReadings.CustomReadings.Where(x => x.EntityTypeID == currRdngType.EntityTypeID.Value)
-                            .Count(x => x.EntityID == currRdngType.EntityID.Value);
+                        readingsInfo.CustomReadings.CustomReadings.Where(x => x.ObjectTypeID == currRdngType.ObjectTypeID.Value)
+                            .Count(x => x.ReadingEntityID == currRdngType.EntityID.Value);
 
                     // The merge runs only when the stop's count of readings for this entity
                     // differs from the loaded count; equal counts are taken to mean the merge
@@ -67,8 +64,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                             var existingReading in
                                 readingsInfo.CustomReadings.CustomReadings.Where(
                                     x =>
-                                        x.EntityTypeID == currRdngType.EntityTypeID.Value &&
-                                        x.EntityID == currRdngType.EntityID.Value))
+                                        x.ObjectTypeID == currRdngType.ObjectTypeID.Value &&
+                                        x.ReadingEntityID == currRdngType.EntityID.Value))
                         {
                             // Each loaded reading is re-pointed at the current stop before the
                             // duplicate check, so it mutates the object in readingsInfo as well as
@@ -81,9 +78,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                             if (
                                 !objReadingInfo.CustomReadings.CustomReadings.Any(
                                     x =>
-                                        x.EntityTypeID == existingReading.EntityTypeID &&
-                                        x.EntityID == existingReading.EntityID &&
-                                        x.CustomReadingOccurrence == existingReading.CustomReadingOccurrence))
+                                        x.ObjectTypeID == existingReading.ObjectTypeID &&
+                                        x.ReadingEntityID == existingReading.ReadingEntityID &&
+                                        x.ReadingNumber == existingReading.ReadingNumber))
                             {
                                 objReadingInfo.CustomReadings.CustomReadings.Add(existingReading);
 
@@ -92,32 +89,32 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                 // are copied only for readings added in this pass so values are
                                 // not duplicated.
                                 foreach (var x in readingsInfo.CustomReadings.DecimalReadings
-                                    .Where(x => x.CustomAttributeReadingID == existingReading.ReadingNo))
+                                    .Where(x => x.ReadingID == existingReading.ReadingID))
                                 {
                                     objReadingInfo.CustomReadings.DecimalReadings.Add(x);
                                 }
                                 foreach (var x in readingsInfo.CustomReadings.StringReadings
-                                    .Where(x => x.CustomAttributeReadingID == existingReading.ReadingNo))
+                                    .Where(x => x.ReadingID == existingReading.ReadingID))
                                 {
                                     objReadingInfo.CustomReadings.StringReadings.Add(x);
                                 }
                                 foreach (var x in readingsInfo.CustomReadings.IntegerReadings
-                                    .Where(x => x.CustomAttributeReadingID == existingReading.ReadingNo))
+                                    .Where(x => x.ReadingID == existingReading.ReadingID))
                                 {
                                     objReadingInfo.CustomReadings.IntegerReadings.Add(x);
                                 }
                                 foreach (var x in readingsInfo.CustomReadings.BitReadings
-                                    .Where(x => x.CustomAttributeReadingID == existingReading.ReadingNo))
+                                    .Where(x => x.ReadingID == existingReading.ReadingID))
                                 {
                                     objReadingInfo.CustomReadings.BitReadings.Add(x);
                                 }
                                 foreach (var x in readingsInfo.CustomReadings.TextReadings
-                                    .Where(x => x.CustomAttributeReadingID == existingReading.ReadingNo))
+                                    .Where(x => x.ReadingID == existingReading.ReadingID))
                                 {
                                     objReadingInfo.CustomReadings.TextReadings.Add(x);
                                 }
                                 foreach (var x in readingsInfo.CustomReadings.DateReadings
-                                    .Where(x => x.CustomAttributeReadingID == existingReading.ReadingNo))
+                                    .Where(x => x.ReadingID == existingReading.ReadingID))
                                 {
                                     objReadingInfo.CustomReadings.DateReadings.Add(x);
                                 }
@@ -192,7 +189,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 // Custom readings are filtered by entity type only, so the result can include the
                 // previous reading and readings for other entities of the same type.
                 return objReadingInfo.CustomReadings.CustomReadings.Where(
-                    x => x.EntityTypeID == currRdngType.EntityTypeID.Value);
+                    x => x.ObjectTypeID == currRdngType.ObjectTypeID.Value);
             }
 
             #endregion Custom Reading

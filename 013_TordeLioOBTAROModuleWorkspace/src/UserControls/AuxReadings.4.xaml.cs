@@ -1,15 +1,12 @@
-using Microsoft.Practices.Unity;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.BL.Interfaces;
-using TordeLio.OBTARO.Common.Enumerations;
-using TordeLio.OBTARO.Common.Extensions;
-using TordeLio.OBTARO.Common.ClientEnums;
 using TordeLio.OBTARO.Common.Utils;
 using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using System;
 using System.Collections;
@@ -19,13 +16,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Media;
-using Point = System.Windows.Point;
-using Color = System.Drawing.Color;
-using TordeLio.OBTARO.Common.Model;
 using TordeLio.OBTAROModule.Workspace.Properties;
 using System.Data;
-using System.Windows.Input;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {
@@ -178,7 +170,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 StopObject sobj = AttachedProperties.GetStopObject(this);
                 ReadingInfo rdngInfo = AttachedProperties.GetReadingObj(this);
                 ReadingType currRdngType = AttachedProperties.GetReadingType(this);
-                List<AttributeInfo> attrList = AttachedProperties.GetAttrsForRedingTypes(this);
+                var attrList = AttachedProperties.GetAttrsForRedingTypes(this);
                 DateTime forDate = AttachedProperties.GetReadingDate(this).Date;
                 long currRouteID = AttachedProperties.GetRouteID(this).RouteID.Value;
                 Popup ctrl = VisualTreeHelpers.FindAncestor_Popup<Popup>(this);

@@ -8,22 +8,16 @@ using System.Windows.Controls.Primitives;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.Common.EventHandlers;
-using TordeLio.OBTARO.DataEntities.Sync;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.BL;
-using TordeLio.OBTAROModule.Workspace.Analytics;
 using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
-using System.Security;
-using System.Security.Cryptography;
-using TordeLio.OBTARO.Common.HelperObjs;
 using TordeLio.OBTAROModule.Workspace.Properties;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 using TordeLio.OBTARO.BL.Interfaces;
-using Microsoft.Practices.Prism.Events;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {
@@ -111,7 +105,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         // this one.
                         if (currRdngType.AllowMultipleReadingDisplay.Value.Equals(0L) && currRdngs.Count() > 0)
                         {
-                            invalidReading(vm, Properties.Resources.WSDP_AlreadyHaveTicketWarMsg);
+                            readingRecurrenceValidator.invalidReading(vm, Properties.Resources.WSDP_AlreadyHaveTicketWarMsg);
                             return;
                         }
                     }

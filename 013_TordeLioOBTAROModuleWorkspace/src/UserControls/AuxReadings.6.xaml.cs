@@ -1,15 +1,8 @@
-using TordeLio.OBTARO.BL;
-using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.Model;
-using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
-using Telerik.Windows.Controls;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {

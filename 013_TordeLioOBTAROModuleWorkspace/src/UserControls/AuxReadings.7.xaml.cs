@@ -1,24 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTARO.RestAPI.SyncMediators;
-using TordeLio.OBTARO.RestAPI.CrossCuttingObjects;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.Common;
-using TordeLio.OBTARO.DataEntities.ImageAnnotation;
 using System.Collections;
-using TordeLio.OBTARO.Common.Exceptions.UIExceptions;
 using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using Telerik.Windows.Controls;
-using TordeLio.OBTARO.DataEntities.Init;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
-using TordeLio.OBTARO.Infrastructure.Constants;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -7,19 +6,17 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Documents;
 using System.Diagnostics;
 
 
-using AutoMapper;
-using TordeLio.OBTARO.BL;
 using TordeLio.OBTARO.BL.Impls;
+using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.Model;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 using TordeLio.OBTARO.RestAPI.CommonUtils;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls

@@ -5,21 +5,15 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using TordeLio.OBTARO.Common.Constants;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using System.Collections.ObjectModel;
-using TordeLio.OBTARO.BL.Services.ReadingMap;
-using Telerik.Windows.Data;
-using Telerik.Windows.Controls.ChartView;
-using Telerik.Windows.Controls.GridView;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
-using Telerik.Windows.Controls.ElementFlow;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTAROModule.Workspace.Properties;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {

@@ -5,19 +5,13 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Effects;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using System.Windows;
-using System.Threading;
 using TordeLio.OBTARO.BL;
 using TordeLio.OBTARO.DataEntities;
-using System.Globalization;
 using TordeLio.OBTAROModule.Workspace.Properties;
-using TordeLio.OBTAROModule.Workspace.ViewModels.Filtering;
-using TordeLio.OBTARO.RestAPI.Helpers;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {

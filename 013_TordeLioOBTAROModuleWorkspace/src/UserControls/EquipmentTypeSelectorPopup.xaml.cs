@@ -5,14 +5,12 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Media.Effects;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using System.Windows;
 using TordeLio.OBTARO.BL;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTAROModule.Workspace.Properties;
-using TordeLio.OBTAROModule.Workspace.ViewModels.Filtering;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {
@@ -79,7 +77,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     _vm.EquipmentTypesList = eTypelist.DeepCopy<List<EquipmentTypeMetadata>>();
                     parentPopup.IsOpen = false;
                     // Shows the Equipment object type so the new equipment filter can take effect.
-                    _vm.SelectedOTFilter = ((int)OBTARO.Common.Constants.ObjectType.Equipment).ToString();
+                    _vm.SelectedOTFilter = ((int)OBTARO.Common.Utils.Enumerations.ObjectType.Equipment).ToString();
                     _vm.DisplayStopObjects();
                 }
                 else

@@ -9,15 +9,15 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
-using TordeLio.OBTAROModule.Workspace.Properties;
 using TordeLio.OBTARO.Model.ModelExt;
+using Route = TordeLio.OBTARO.DataEntities.Route;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {
@@ -417,7 +417,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 if (!string.IsNullOrWhiteSpace(AttrInfo.CustomValidationFormula) &&
                                         !obtaroBL.ValidateAgainstCustomFormula(ReadingObj, AttrInfo, wsVM.obtaroData, ref errorString, stopObjectId, ObjReadings, valToValidate, false,
                                                                             wsVM.obtaroData.AllAttrs.Where(x => x.EntityViewID == AttrInfo.EntityViewID && x.IsSelected == 1).ToList(),
-                                                                            selStpObj))
+                                                                            sObj: selStpObj))
                 {
                     foreach (TextBox innerTextBox in VisualTreeHelpers.FindVisualChildren<TextBox>(this))
                     {

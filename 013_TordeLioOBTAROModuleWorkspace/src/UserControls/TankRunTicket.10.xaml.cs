@@ -1,10 +1,5 @@
-using System;
-using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
 using TordeLio.OBTARO.DataEntities;
-using Telerik.Windows.Controls;
-using System.Windows.Interop;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {

@@ -202,12 +202,12 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                 }
                                 else if (swBL != null)
                                 {
-                                    swBL.CreateMany(new List<SinglePhaseWaterTankReading> { tankReading as SinglePhaseWaterTankReading }, hitFEWS: false);
+                                    swBL.CreateMany(new List<SinglePhaseWaterTankReading> { tankReading as SinglePhaseWaterTankReading });
                                 }
 
                                 if (soBL != null)
                                 {
-                                    soBL.CreateMany(new List<SinglePhaseOilTankReading> { tankReading as SinglePhaseOilTankReading }, hitFEWS: false);
+                                    soBL.CreateMany(new List<SinglePhaseOilTankReading> { tankReading as SinglePhaseOilTankReading });
                                 }
                             }
                         }

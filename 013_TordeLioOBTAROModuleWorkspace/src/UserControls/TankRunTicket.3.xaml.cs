@@ -1,26 +1,14 @@
-using AutoMapper;
-using Microsoft.Practices.Unity;
-using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Impls;
-using TordeLio.OBTARO.BL.Interfaces;
-using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Diagnostics;
 using System.Linq;
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
-using System.Windows.Documents;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
-using WebEye.Controls.Wpf.WebCameraControl;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {

@@ -6,11 +6,7 @@ using System.Windows.Controls;
 using System.Configuration;
 using System.Windows.Controls.Primitives;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.DataEntities.Units;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.BL;
-using TordeLio.OBTARO.BL.Interfaces;
-using TordeLio.OBTAROModule.Workspace.Properties;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {

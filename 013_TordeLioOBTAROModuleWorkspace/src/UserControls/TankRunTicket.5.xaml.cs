@@ -9,7 +9,6 @@ using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.Models.ConstantData;
 using TordeLio.OBTARO.Model;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 
@@ -135,7 +134,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
                             bool isShouldSync = true;
 
-                            var anyTrtktTypRdngIsCurTktTyp = PickListData.TankRunTicketTypes.FirstOrDefault(x => x.MetaDataCode.ToUpper().Equals(TankRunTicketTypeEnum.ZeroTTCustomFields.ToString(), StringComparison.CurrentCultureIgnoreCase));
+                            var anyTrtktTypRdngIsCurTktTyp = PickListData.TankRunTicketTypes.FirstOrDefault(x => x.Code.ToUpper().Equals(TankRunTicketTypeEnum.ZeroTTCustomFields.ToString(), StringComparison.CurrentCultureIgnoreCase));
 
                             // When transfer is allowed, tickets of the ZeroTT custom-fields type
                             // are skipped entirely. Their ShouldSync and IsCompleted stay

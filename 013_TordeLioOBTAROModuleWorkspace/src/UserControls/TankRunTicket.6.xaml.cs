@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using TordeLio.OBTARO.BL;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common.Utils;
 using static TordeLio.OBTARO.Common.Utils.Enumerations;
@@ -158,7 +157,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                                                            wsViewModel.obtaroData,
                                                                            wsViewModel.SelectedStopObject.StopObjectID.Value,
                                                                            wsViewModel.ObjReadings, null,
-                                                                           additionalgridcontrols: wsViewModel.SelectedStopObject
+                                                                           false, wsViewModel.SelectedStopObject
                         );
                     if (enableDisableAttrs.Item1)
                         MarkAttrsEnabledOrDisabled(enableDisableAttrs.Item2, trt, readingObj, AttrsItemsControl);

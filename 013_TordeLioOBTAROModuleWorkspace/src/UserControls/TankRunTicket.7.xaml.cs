@@ -5,19 +5,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.IO;
-using Telerik.Windows.Controls;
-using Microsoft.Practices.Unity;
-using TordeLio.OBTARO.Model.ProductionDataLayerService;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.Model;
-using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.RestAPI;
-using TordeLio.OBTAROModule.Workspace.Properties;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
-using TordeLio.OBTAROModule.Workspace.Windows;
-using System.Windows.Media.Effects;
-using TordeLio.OBTARO.BL.Interfaces;
 
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls

@@ -4,22 +4,16 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Data;
-using System.Windows.Input;
 using System.Windows.Media;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Infrastructure;
 using DE = TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTAROModule.Workspace.Properties;
-using System.Windows.Media.Animation;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Model.ModelExt;
 using TordeLio.OBTARO.DataEntities;
 using static TordeLio.OBTARO.Common.Utils.Enumerations;
-using System.Windows.Threading;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {

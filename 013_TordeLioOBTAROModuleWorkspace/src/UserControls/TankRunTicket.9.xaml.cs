@@ -2,30 +2,16 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 {
     #region Using Directives
 
-    using Microsoft.Practices.ServiceLocation;
-    using Microsoft.Practices.Unity;
-    using TordeLio.OBTARO.BL;
-    using TordeLio.OBTARO.Common.Constants;
     using TordeLio.OBTARO.Common.Utils;
     using TordeLio.OBTARO.DataEntities;
-    using TordeLio.OBTARO.Infrastructure;
-    using TordeLio.OBTARO.Model.ModelExt;
-    using TordeLio.OBTARO.RestAPI;
-    using TordeLio.OBTAROModule.Workspace.CustomControls;
-    using TordeLio.OBTAROModule.Workspace.Util;
     using TordeLio.OBTAROModule.Workspace.ViewModels;
     using System;
-    using System.Collections;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Controls.Primitives;
     using Telerik.Windows.Controls;
-    using Telerik.Windows.Controls.Charting;
-    using Telerik.Windows.Controls.GridView;
-    using Util;
     using ReadingInfo = TordeLio.OBTARO.Model.ModelExt.ReadingInfo;
 
     #endregion Using Directives

@@ -4,28 +4,15 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
-using TordeLio.OBTARO.BL;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTAROModule.Workspace.Models;
-using TordeLio.OBTAROModule.Workspace.Properties;
-using TordeLio.OBTAROModule.Workspace.Validators;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using System.Configuration;
-using Telerik.Windows;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.ChartView;
-using Telerik.Windows.Controls.GridView;
-using TordeLio.OBTARO.Common;
-using AutoMapper;
-using WebEye.Controls.Wpf;
 using RunTicketEntity = TordeLio.OBTARO.DataEntities.TankRunTicket;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls

@@ -4,21 +4,14 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Diagnostics;
-using System.Windows;
 using System.Windows.Controls.Primitives;
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.BL;
-using Xceed.Wpf.Toolkit;
-using System.Windows.Media.Animation;
-using System.Collections;
 using TordeLio.OBTARO.BL.Impls;
-using Telerik.Windows.Controls.Charting;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {
@@ -117,7 +110,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                     // A ShouldSync of -1 first pulls the auto fields from the
                                     // previous day's reading. This runs before the ticket gauges
                                     // are written, so it cannot overwrite them.
-                                    fobl.PullAutoFieldsFromPrevRdng(rdng, wsvm.ObjReadings, wsvm.obtaroData, attachedPropRdngType, isSaveMode: true, authLevelID: wsvm.UserAuthLevelID, pullFromPrevDay: true, attrs: tankRdngAttrs.ToList(), objReadings: wsvm.ObjReadingsOutsideRestoreWindow, sobj: wsvm.SelectedStopObject);
+                                    fobl.PullAutoFieldsFromPrevRdng(rdng, wsvm.ObjReadings, wsvm.obtaroData, attachedPropRdngType, isAuthLevelOn: true, authLevelID: wsvm.UserAuthLevelID, attrsList: tankRdngAttrs.ToList(), rdngsOutsideWindow: wsvm.ObjReadingsOutsideRestoreWindow, sobj: wsvm.SelectedStopObject);
                                 }
 
                                 var gaugeBtns = VisualTreeHelpers.FindVisualChildren<ToggleButton>(readingGrid, "DTGaugeButton");
@@ -146,12 +139,12 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                     // Formulas that depend on the closing gauges are recalculated
                                     // here, after the new gauge values are set, so they read the
                                     // ticket values.
-                                    fobl.CalculateCascadingFormulae(tcAttr, rdng, tankRdngAttrs.ToList(), wsvm.obtaroData, wsvm.ObjReadings, wsvm.obtaroData.ReadingTypes.ToList(), isSaveMode: true, isRecursive: false, isNewReadingCreated: false, sobj: wsvm.SelectedStopObject);
+                                    fobl.CalculateCascadingFormulae(tcAttr, rdng, tankRdngAttrs.ToList(), wsvm.obtaroData, wsvm.ObjReadings, wsvm.obtaroData.ReadingTypes.ToList(), sobj: wsvm.SelectedStopObject);
                                 }
 
                                 if (tbAttr != null)
                                 {
-                                    fobl.CalculateCascadingFormulae(tbAttr, rdng, tankRdngAttrs.ToList(), wsvm.obtaroData, wsvm.ObjReadings, wsvm.obtaroData.ReadingTypes.ToList(), isSaveMode: true, isRecursive: false, isNewReadingCreated: false, sobj: wsvm.SelectedStopObject);
+                                    fobl.CalculateCascadingFormulae(tbAttr, rdng, tankRdngAttrs.ToList(), wsvm.obtaroData, wsvm.ObjReadings, wsvm.obtaroData.ReadingTypes.ToList(), sobj: wsvm.SelectedStopObject);
                                 }
 
                                 // True tells the caller the closing gauges came from a ticket.
@@ -248,10 +241,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                 // carry-forwards push it to later readings. Both act on the
                                 // reading without any UI.
                                 if (fobl.CheckIfDependentAttribute(attr, Enumerations.FormulaLocations.Calculated, tankRdngAttrs))
-                                    fobl.CalculateCascadingFormulae(attr, rdng, tankRdngAttrs.ToList(), wsvm.obtaroData, wsvm.ObjReadings, wsvm.obtaroData.ReadingTypes.ToList(), isSaveMode: false, isRecursive: true, isNewReadingCreated: false, sobj: wsvm.SelectedStopObject);
+                                    fobl.CalculateCascadingFormulae(attr, rdng, tankRdngAttrs.ToList(), wsvm.obtaroData, wsvm.ObjReadings, wsvm.obtaroData.ReadingTypes.ToList(), sobj: wsvm.SelectedStopObject);
 
-                                if (fobl.CheckIfAnyCarryForward(attr, tankRdngAttrs, showOnlySelected: false))
-                                    fobl.PushMassCF(rdng, objReadings, wsvm.obtaroData, attachedPropRdngType, pushForward: true, showCFColors: true, authLevelID: wsvm.UserAuthLevelID, pullFromPrevDay: false, attrs: tankRdngAttrs.ToList(), sobj: wsvm.SelectedStopObject);
+                                if (fobl.CheckIfAnyCarryForward(attr, tankRdngAttrs, onlyAuto: false))
+                                    fobl.PushMassCF(rdng, objReadings, wsvm.obtaroData, attachedPropRdngType, isAuthLevelOn: true, authLevelID: wsvm.UserAuthLevelID, allAttrs: tankRdngAttrs.ToList(), sobj: wsvm.SelectedStopObject);
                             }
                         }
                     }

@@ -1,9 +1,6 @@
-using TordeLio.OBTARO.BL;
-using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.Model;
 using TordeLio.OBTARO.Model.ModelExt;
 using System;
 using System.Collections.Generic;
@@ -14,11 +11,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using TordeLio.OBTAROModule.Workspace.ViewModels;
 using System.Windows.Controls.Primitives;
-using System.Diagnostics;
 using System.Windows.Data;
-using TordeLio.OBTAROModule.Workspace.Properties;
 
 namespace TordeLio.OBTAROModule.Workspace.UserControls
 {

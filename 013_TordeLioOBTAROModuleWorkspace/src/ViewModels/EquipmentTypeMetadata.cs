@@ -8,8 +8,6 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
     {
         public long? MetaDataId { get; set; }
 
-        public string MetaDataName { get; set; }
-
         public bool IsSelected { get; set; }
     }
 }

@@ -1,26 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Microsoft.Practices.Prism.Regions;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model;
 using TordeLio.OBTARO.Model.ModelExt;
-using System.Windows;
-using Xceed.Wpf.Toolkit;
+using ReadingObjectType = TordeLio.OBTARO.Common.Utils.Enumerations.ReadingObjectType;
+using ObjectType = TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType;
 using TordeLio.OBTARO.Common.Utils;
-using System.Collections;
-using Telerik.Windows.Controls.GridView;
-using WebEye.Controls.Wpf.WebCameraControl;
-using Microsoft.Practices.Unity;
-using TordeLio.OBTARO.DataEntities.ValidationRules;
 using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTAROModule.Workspace.MSPartial;
-using AutoMapper;
-using Telerik.Windows.Data;
 using TordeLio.OBTARO.RestAPI.CommonUtils;
-using CwAssetMngr = TordeLio.OBTARO.Common.CwAssetMngr;
-using System.Windows.Interactivity;
 
 namespace TordeLio.OBTAROModule.Workspace.ViewModels
 {

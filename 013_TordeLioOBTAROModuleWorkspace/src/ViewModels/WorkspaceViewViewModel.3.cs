@@ -16,8 +16,6 @@ using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model.ModelExt;
 using TordeLio.OBTARO.RestAPI.CommonUtils;
-using TordeLio.OBTAROModule.Workspace.Properties;
-using Unity;
 using ReadingType = TordeLio.OBTARO.DataEntities.ReadingType;
 using Route = TordeLio.OBTARO.DataEntities.Route;
 using Stop = TordeLio.OBTARO.DataEntities.Stop;
@@ -48,7 +46,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
 
         #endregion
 
-        public WorkspaceViewViewModel(IUnityContainer container, IFDGData _obtaroData)
+        public WorkspaceViewViewModel(IFDGData _obtaroData)
         {
             _userCultureInfo = Application.Current.Properties["cultureInfo"].ToString();
             System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(_userCultureInfo);
@@ -75,6 +73,36 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
 
             // The shell asks for the open readings to be saved when the user leaves the workspace.
             Messenger.Default.Register<string>(this, x => SaveStopObjectReadings(ObjReadings, false), "ForceSaveData");
+            // The shell's previous / next buttons and the error and alert lists move the selection.
+            Messenger.Default.Register<string>(this, x => Step(DisplayedStopObjects, SelectedStopObject, -1, so => SelectedStopObject = so), "PrevObjNavigate");
+            Messenger.Default.Register<string>(this, x => Step(DisplayedStopObjects, SelectedStopObject, 1, so => SelectedStopObject = so), "NextObjNavigate");
+            Messenger.Default.Register<string>(this, x => Step(Criteria, SelectedCriteria, -1, c => SelectedCriteria = c), "PrevStopNavigate");
+            Messenger.Default.Register<string>(this, x => Step(Criteria, SelectedCriteria, 1, c => SelectedCriteria = c), "NextStopNavigate");
+            Messenger.Default.Register<ErrorReading>(this, NavigateTo, "NavigateToError");
+            Messenger.Default.Register<Stop>(this, stop =>
+            {
+                SelectedRoute = Routes.FirstOrDefault(x => x.RouteID.Equals(stop.RouteID));
+                SelectedCriteria = Criteria.FirstOrDefault(x => x.ID.Equals(stop.StopID));
+            }, "NavigateToDynRtStop");
+        }
+
+        private static void Step<T>(IList<T> items, T current, int step, Action<T> select) where T : class
+        {
+            var index = items.IndexOf(current) + step;
+            if (index >= 0 && index < items.Count)
+                select(items[index]);
+        }
+
+        /// <summary>Shows the object and reading type of an error reading; eItem lets the sub-reading popup pick the reading.</summary>
+        private void NavigateTo(ErrorReading error)
+        {
+            eItem = error;
+            SelectedRoute = Routes.FirstOrDefault(x => x.RouteID.Equals(error.RouteID));
+            SelectedCriteria = Criteria.FirstOrDefault(x => x.ID.Equals(error.StopID));
+            SelectedStopObject = DisplayedStopObjects.FirstOrDefault(x => x.StopObjectID.Equals(error.StopObjectID) && x.StopObjectTypeID.Equals(error.ObjectTypeID));
+            var readingType = ReadingTypes.FirstOrDefault(x => x.EntityViewID.Equals(error.ReadingViewID));
+            if (readingType != null)
+                SelectedReadingType = readingType;
         }
 
         #region Settings and session
@@ -205,7 +233,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 StopObjects = value == null ? new List<StopObject>() : obtaroData.LocalStopObjects.Where(x => x.StopID.Equals(value.StopID)).ToList();
                 var eqpTypeIDs = StopObjects.Where(x => x.ProductTypeID.HasValue).Select(x => x.ProductTypeID.Value).Distinct().ToList();
                 EquipmentTypesList = (PickListData.EquipmentTypes ?? Enumerable.Empty<MetaData>()).Where(x => eqpTypeIDs.Contains(x.MetaDataID ?? -1))
-                    .Select(x => new EquipmentTypeMetadata { MetaDataId = x.MetaDataID, MetaDataName = x.MetaDataName, IsSelected = true }).ToList();
+                    .Select(x => new EquipmentTypeMetadata { MetaDataId = x.MetaDataID, IsSelected = true }).ToList();
                 SelectedOTFilter = null;
                 DisplayStopObjects();
                 LoadStopTotals();
@@ -265,10 +293,36 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
         private string _selectedTicketImagePath;
 
         /// <summary>The reading types of the selected stop object.</summary>
-        public ObservableCollection<ReadingType> ReadingTypes { get => _readingTypes; private set { _readingTypes = value; OnPropertyChanged("ReadingTypes"); OnPropertyChanged("ChildReadingTypes"); } }
+        public ObservableCollection<ReadingType> ReadingTypes { get => _readingTypes; private set { _readingTypes = value; OnPropertyChanged("ReadingTypes"); } }
 
-        /// <summary>Reading types entered through a button attribute of a parent reading (tickets, events).</summary>
-        public IEnumerable<ReadingType> ChildReadingTypes => ReadingTypes.Where(x => x.IsChildViaButton.HasValue && x.IsChildViaButton.Value == 1);
+        /// <summary>The reading types the button attributes of the selected reading type open (tickets, events).</summary>
+        public IEnumerable<ReadingType> ChildReadingTypes
+        {
+            get
+            {
+                List<AttributeInfo> attrs;
+                if (SelectedReadingType == null || !ReadingTypeToAttrs.TryGetValue(new Tuple<long, long>(SelectedReadingType.EntityID.Value, SelectedReadingType.EntityViewID.Value), out attrs))
+                    return new List<ReadingType>();
+                return attrs.Where(x => (x.AttributeTypeName ?? string.Empty).ToLower().Equals("button")).SelectMany(GetChildReadingTypes).Distinct().ToList();
+            }
+        }
+
+        /// <summary>
+        /// The reading types a button attribute opens: those flagged IsChildViaButton whose
+        /// EntityDisplayName is the Code of an option of the attribute's picklist.
+        /// </summary>
+        public List<ReadingType> GetChildReadingTypes(AttributeInfo buttonAttr)
+        {
+            if (!buttonAttr.PicklistOptionSetID.HasValue) return new List<ReadingType>();
+            IEnumerable<MetaData> options;
+            if (!_picklistOptions.TryGetValue(buttonAttr.PicklistOptionSetID.Value, out options))
+                _picklistOptions[buttonAttr.PicklistOptionSetID.Value] = options = PickListData.GetGenericMeta(buttonAttr.PicklistOptionSetID.Value) ?? Enumerable.Empty<MetaData>();
+            var codes = options.Select(x => x.Code).ToList();
+            return obtaroData.ReadingTypes.Where(x => x.IsChildViaButton == 1 && codes.Contains(x.EntityDisplayName)).OrderBy(x => x.SequenceNumber).ToList();
+        }
+
+        /// <summary>The run ticket reading type of tanks, which the ticket popup of a tank reading shows.</summary>
+        public ReadingType TankRunTicketReadingType => obtaroData.ReadingTypes.FirstOrDefault(a => a.EntityRealName.Equals("TankRunTicket", StringComparison.CurrentCultureIgnoreCase) && a.ObjectTypeName.Equals("Tank", StringComparison.CurrentCultureIgnoreCase));
 
         public ReadingType SelectedTankRunTicketReadingType { get; set; }
 
@@ -334,6 +388,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             {
                 _selectedReadingType = value;
                 OnPropertyChanged("SelectedReadingType");
+                OnPropertyChanged("ChildReadingTypes");
                 LoadReadingsOfSelectedType();
             }
         }
@@ -358,9 +413,9 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 ReadingTypeToAttrs = obtaroData.AllAttrs.Where(x => x.IsSelected == 1 && x.ReadingTypeID.HasValue && x.EntityViewID.HasValue)
                     .GroupBy(x => new Tuple<long, long>(x.ReadingTypeID.Value, x.EntityViewID.Value))
                     .ToDictionary(g => g.Key, g => g.OrderBy(x => x.Sequence).ToList());
-                ReadingTypeToPicklists = ReadingTypes.Where(x => x.EntityID.HasValue && x.EntityViewID.HasValue)
-                    .Select(x => new Tuple<long, long>(x.EntityID.Value, x.EntityViewID.Value)).Distinct()
-                    .ToDictionary(k => k, k => GetPicklists(k));
+                // Child reading types (events, downtime, tickets) need their picklists too, so every
+                // reading type gets an entry; the options of each list are fetched once.
+                ReadingTypeToPicklists = ReadingTypeToAttrs.Keys.ToDictionary(k => k, k => GetPicklists(k));
                 _readingLevelInfo = StopObjectUtils.GetAllReadingsForObjects(new List<StopObject> { so }, ReadingTypes.ToList());
                 SelectedReadingType = ReadingTypes.Where(x => !x.EntityRealName.ToLower().Contains("ticket") && !(x.IsChildViaButton == 1))
                     .OrderBy(x => x.SequenceNumber).FirstOrDefault();
@@ -496,7 +551,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 if (rdngs.MeterLists.DigitalMeterOilWaterReadings.Count > 0) new DigitalMeterOilWaterReadingObjectBL().CreateMany(rdngs.MeterLists.DigitalMeterOilWaterReadings.ToList());
                 if (rdngs.MeterLists.OdoMeterReadings.Count > 0) new OdoMeterReadingObjectBL().CreateMany(rdngs.MeterLists.OdoMeterReadings.ToList());
                 if (rdngs.EquipmentLists.EquipmentReadings.Count > 0) new EquipmentReadingObjectBL().CreateMany(rdngs.EquipmentLists.EquipmentReadings.ToList());
-                SaveCustomReadings(rdngs.CustomReadings.CustomReadings.ToList(), rdngs.CustomReadings);
+                SaveCustomReadings(rdngs.CustomReadings);
                 if (!isMassCF && SelectedRoute != null)
                     new RouteBL().SetCountsForSubReadings(SelectedRoute.RouteID.Value);
             }
@@ -506,17 +561,16 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             }
         }
 
-        private static void SaveCustomReadings(List<CustomReading> readings, CustomReadingInfo values)
+        /// <summary>Stores custom readings and the typed values held with them (also custom attribute values of core readings).</summary>
+        private static void SaveCustomReadings(CustomReadingInfo values)
         {
-            if (readings.Count == 0) return;
-            var ids = new HashSet<long?>(readings.Select(x => x.ReadingID));
-            new CustomObjectBL().CreateMany(readings);
-            new CustomStringObjectBL().CreateMany(values.StringReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
-            new CustomIntegerObjectBL().CreateMany(values.IntegerReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
-            new CustomTextObjectBL().CreateMany(values.TextReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
-            new CustomDateObjectBL().CreateMany(values.DateReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
-            new CustomDecimalObjectBL().CreateMany(values.DecimalReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
-            new CustomBitObjectBL().CreateMany(values.BitReadings.Where(x => ids.Contains(x.ReadingID)).ToList());
+            if (values.CustomReadings.Count > 0) new CustomObjectBL().CreateMany(values.CustomReadings.ToList());
+            if (values.StringReadings.Count > 0) new CustomStringObjectBL().CreateMany(values.StringReadings.ToList());
+            if (values.IntegerReadings.Count > 0) new CustomIntegerObjectBL().CreateMany(values.IntegerReadings.ToList());
+            if (values.TextReadings.Count > 0) new CustomTextObjectBL().CreateMany(values.TextReadings.ToList());
+            if (values.DateReadings.Count > 0) new CustomDateObjectBL().CreateMany(values.DateReadings.ToList());
+            if (values.DecimalReadings.Count > 0) new CustomDecimalObjectBL().CreateMany(values.DecimalReadings.ToList());
+            if (values.BitReadings.Count > 0) new CustomBitObjectBL().CreateMany(values.BitReadings.ToList());
         }
 
         public DelegateCommand SaveCommand { get; private set; }
@@ -606,11 +660,21 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             IsBulkAddEventViewOpen = true;
         }
 
-        /// <summary>Copies the event readings to every ticked object (new reading ids) and stores them.</summary>
+        /// <summary>
+        /// Stores the event readings entered on the selected object and a copy of them (new
+        /// reading ids) for every other ticked object.
+        /// </summary>
         private void ApplyBulkAddEvents()
         {
             IsBulkAddEventViewOpen = false;
             var copies = new CustomReadingInfo();
+            copies.CustomReadings.AddRange(CustomEventReading.CustomReadings);
+            copies.StringReadings.AddRange(CustomEventReading.StringReadings);
+            copies.IntegerReadings.AddRange(CustomEventReading.IntegerReadings);
+            copies.DecimalReadings.AddRange(CustomEventReading.DecimalReadings);
+            copies.DateReadings.AddRange(CustomEventReading.DateReadings);
+            copies.BitReadings.AddRange(CustomEventReading.BitReadings);
+            copies.TextReadings.AddRange(CustomEventReading.TextReadings);
             foreach (var so in BulkAddEventStopObjects.Where(x => !(x.StopObjectID.Equals(SelectedStopObject?.StopObjectID) && x.StopObjectTypeID.Equals(SelectedStopObject?.StopObjectTypeID))))
             {
                 foreach (var rdng in CustomEventReading.CustomReadings)
@@ -631,8 +695,8 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                     copies.TextReadings.AddRange(CustomEventReading.TextReadings.Where(x => x.ReadingID == rdng.ReadingID).Select(x => { var c = x.DeepCopy(); c.ReadingID = copy.ReadingID; return c; }));
                 }
             }
-            SaveCustomReadings(copies.CustomReadings.ToList(), copies);
-            foreach (var route in BulkAddEventRoutes)
+            SaveCustomReadings(copies);
+            foreach (var route in BulkAddEventRoutes.Concat(new[] { SelectedRoute }).Where(x => x != null).Distinct())
                 new RouteBL().SetCountsForSubReadings(route.RouteID.Value);
         }
 

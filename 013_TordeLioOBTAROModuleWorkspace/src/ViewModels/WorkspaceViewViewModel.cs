@@ -1,35 +1,22 @@
 using System;
 using System.Linq;
-using System.Windows;
-using Microsoft.Practices.Prism;
-using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Regions;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.BL;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model;
 using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using System.ComponentModel;
 using System.Threading;
 using System.Globalization;
-using Telerik.Windows.Data;
 using System.Diagnostics;
 using System.Collections.Generic;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model.ModelExt;
-using Microsoft.Practices.Unity;
-using Telerik.Windows.Controls.GridView;
 using TordeLio.OBTARO.BL.Impls;
-using TordeLio.OBTAROModule.Workspace.Views;
-using TordeLio.OBTARO.Infrastructure.Events;
-using System.Windows.Threading;
 using TordeLio.OBTARO.BL.Interfaces;
 using System.Configuration;
 using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.RestAPI.CommonUtils;
-using TordeLio.OBTARO.FE.Common.Interfaces;
 using TordeLio.OBTAROModule.Workspace.Properties;
-using TordeLio.OBTARO.FE.Common;
 
 namespace TordeLio.OBTAROModule.Workspace.ViewModels
 {

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 
 using TordeLio.OBTARO.Common.Requests;
-using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
@@ -16,7 +15,6 @@ using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.BL.Utils;
 
-using TordeLio.OBTAROModule.Workspace.Properties;
 
 namespace TordeLio.OBTAROModule.Workspace.Views
 {

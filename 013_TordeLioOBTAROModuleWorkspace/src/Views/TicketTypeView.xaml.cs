@@ -5,10 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using AutoMapper.Internal;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.Model;
-using TordeLio.OBTAROModule.Workspace.Properties;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 
 namespace TordeLio.OBTAROModule.Workspace.Views
@@ -113,7 +110,7 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                 // editable-from key and has a positive EditableDays value; otherwise the route's
                 // reading display count sets the window.
                 if (readingType != null
-                    && !string.IsNullOrWhiteSpace(readingType.EditableFromDateAttributeKey.ToNullSafeString())
+                    && !string.IsNullOrWhiteSpace(Convert.ToString(readingType.EditableFromDateAttributeKey))
                     && readingType.EditableDays != null && readingType.EditableDays > 0)
                 {
                     // This needs SelectedRoute.LatestReadingDisplayDate to have a value; .Value

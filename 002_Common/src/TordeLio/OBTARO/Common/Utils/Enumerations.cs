@@ -22,7 +22,10 @@ namespace TordeLio.OBTARO.Common.Utils
             Equipment = 4,
             Facility,
             Chamber,
-            Other
+            Other,
+            REST_WELL,
+            REST_TANK,
+            REST_METER
         }
 
         /// <summary>

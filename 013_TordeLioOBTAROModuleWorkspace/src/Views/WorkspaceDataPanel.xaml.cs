@@ -1,0 +1,134 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using TordeLio.OBTARO.Common.Utils;
+using TordeLio.OBTARO.DataEntities;
+using TordeLio.OBTARO.Infrastructure;
+using TordeLio.OBTARO.Model.ModelExt;
+using TordeLio.OBTAROModule.Workspace.ViewModels;
+
+namespace TordeLio.OBTAROModule.Workspace.Views
+{
+    /// <summary>
+    /// The readings of the selected stop object and reading type (WSDataGrid), one row per reading,
+    /// one cell per attribute. Plain values are shown and written back here; sub readings,
+    /// downtime, time and gauge values open their popups.
+    /// </summary>
+    public partial class WorkspaceDataPanel : UserControl
+    {
+        public WorkspaceDataPanel()
+        {
+            InitializeComponent();
+        }
+
+        private WorkspaceViewViewModel WSVM => (WorkspaceViewViewModel)DataContext;
+
+        private static object RowReading(FrameworkElement ctrl) => VisualTreeHelpers.FindAncestor<Grid>(ctrl, "ItemGrid").DataContext;
+
+        private void ValueControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            var ctrl = (Control)sender;
+            var attr = (AttributeInfo)ctrl.DataContext;
+            var value = ReadValue(RowReading(ctrl), attr);
+            var cmb = ctrl as ComboBox;
+            if (cmb != null)
+            {
+                List<PickList> picks;
+                WSVM.ReadingTypeToPicklists.TryGetValue(new Tuple<long, long>(attr.ReadingTypeID.Value, attr.EntityViewID.Value), out picks);
+                cmb.ItemsSource = picks?.Where(x => x.MetaDataID == attr.PicklistOptionSetID).ToList();
+                cmb.SelectedValue = value == null ? null : (object)Convert.ToInt64(value);
+            }
+            else
+            {
+                ((TextBox)ctrl).Text = value?.ToString();
+            }
+        }
+
+        private void ValueControl_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            var txt = (TextBox)sender;
+            WriteValue(txt, string.IsNullOrWhiteSpace(txt.Text) ? null : txt.Text.Trim());
+        }
+
+        private void Picklist_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var cmb = (ComboBox)sender;
+            if (cmb.IsKeyboardFocusWithin)
+                WriteValue(cmb, cmb.SelectedValue);
+        }
+
+        /// <summary>
+        /// Custom attributes live in the typed value lists keyed by the reading's ReadingID, except
+        /// on the core readings that hold them as properties (as in the value popups).
+        /// </summary>
+        private bool IsTypedValue(object reading, AttributeInfo attr) =>
+            attr.IsCustom == 1 && !WSVM.CoreReadingsWithCustomAttributes.Contains(attr.AttributeEntityName);
+
+        private static long? ReadingID(object reading) => (long?)reading.GetValueForProperty("ReadingID");
+
+        private IList TypedList(AttributeInfo attr)
+        {
+            var values = WSVM.ObjReadings.CustomReadings;
+            switch ((attr.AttributeDataType ?? string.Empty).ToLower())
+            {
+                case "decimal": return values.DecimalReadings;
+                case "int": case "integer": return values.IntegerReadings;
+                case "bit": return values.BitReadings;
+                case "datetime": return values.DateReadings;
+                case "text": return values.TextReadings;
+                default: return values.StringReadings;
+            }
+        }
+
+        private object TypedEntry(AttributeInfo attr, long? readingID) =>
+            TypedList(attr).Cast<object>().FirstOrDefault(x => Equals(x.GetValueForProperty("ReadingID"), readingID) && Equals(x.GetValueForProperty("AttributeID"), attr.AttributeID));
+
+        private object ReadValue(object reading, AttributeInfo attr)
+        {
+            if (!IsTypedValue(reading, attr))
+                return reading.GetValueForProperty(attr.AttributeName);
+            return TypedEntry(attr, ReadingID(reading))?.GetValueForProperty("Value");
+        }
+
+        /// <summary>Writes a value the user entered into the row's reading and marks the reading as entered by hand.</summary>
+        private void WriteValue(FrameworkElement ctrl, object value)
+        {
+            var attr = (AttributeInfo)ctrl.DataContext;
+            var reading = RowReading(ctrl);
+            if (Equals(ReadValue(reading, attr)?.ToString(), value?.ToString()))
+                return;
+            if (IsTypedValue(reading, attr))
+            {
+                var readingID = ReadingID(reading);
+                var entry = TypedEntry(attr, readingID);
+                if (entry == null)
+                {
+                    var list = TypedList(attr);
+                    entry = Activator.CreateInstance(list.GetType().GetGenericArguments()[0]);
+                    entry.SetValueFromObject("ReadingID", readingID);
+                    entry.SetValueFromObject("AttributeID", attr.AttributeID);
+                    list.Add(entry);
+                }
+                entry.SetValueFromObject("Value", value);
+                entry.SetValueFromObject("ColorCode", (long)ColorCodes.ManuallyChanged);
+            }
+            else
+            {
+                reading.SetValueFromObject(attr.AttributeName, value);
+                var colorCodes = reading.GetValueForProperty("ColorCodeDict") as Dictionary<string, byte>;
+                if (colorCodes != null)
+                    colorCodes[attr.AttributeName] = (byte)ColorCodes.ManuallyChanged;
+            }
+            reading.SetValueFromObject("DataInputMethodID", WSVM.obtaroData.DataInpMethods.First(a => a.MetaDataName.Equals("manual", StringComparison.CurrentCultureIgnoreCase)).MetaDataID);
+            reading.SetValueFromObject("ModifiedBy", WSVM.LoggedInUserID);
+            reading.SetValueFromObject("ModifiedOn", DateTime.Now);
+            reading.SetValueFromObject("AuthorityLevelID", WSVM.UserAuthLevelID);
+            reading.SetValueFromObject("IsCompleted", 1L);
+            reading.SetValueFromObject("ShouldSync", 1L);
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using TordeLio.OBTARO.Common.Requests;
+using TordeLio.OBTAROModule.Workspace.Converters;
+using TordeLio.OBTAROModule.Workspace.ViewModels;
+using Route = TordeLio.OBTARO.DataEntities.Route;
+using Stop = TordeLio.OBTARO.DataEntities.Stop;
+
+namespace TordeLio.OBTAROModule.Workspace.Views
+{
+    /// <summary>
+    /// The workspace: route, stop and stop object lists, stop totals, the readings panel and the
+    /// carry-forward and bulk-add-event selections.
+    /// </summary>
+    public partial class WorkspaceView : UserControl
+    {
+        public WorkspaceView(IWorkspaceViewViewModel vm)
+        {
+            InitializeComponent();
+            var wsvm = (WorkspaceViewViewModel)vm;
+            // StopTotalConverter reads the readings, the stop and the view model from its own
+            // properties, so they are kept in step with the view model here.
+            var stopTotalConverter = (StopTotalConverter)Resources["StopTotalConverter"];
+            stopTotalConverter.WSVM = wsvm;
+            stopTotalConverter.ObjReadings = wsvm.ObjReadings;
+            wsvm.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "SelectedStop")
+                    stopTotalConverter.SelectedStop = wsvm.SelectedStop;
+            };
+            // The routes picked on the routes screen can change while the workspace is hidden.
+            IsVisibleChanged += (s, e) =>
+            {
+                if ((bool)e.NewValue)
+                    wsvm.OnPropertyChanged("Routes");
+            };
+            DataContext = vm;
+        }
+
+        private WorkspaceViewViewModel WSVM => (WorkspaceViewViewModel)DataContext;
+
+        private static ListBox Sibling(ListBox list, string name) =>
+            (ListBox)((FrameworkElement)((FrameworkElement)list.Parent).Parent).FindName(name);
+
+        private void CFRoutes_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var route = ((ListBox)sender).SelectedItem as Route;
+            Sibling((ListBox)sender, "StopsListBox").ItemsSource = route == null ? null : WSVM.Stops.Where(x => x.RouteID.Equals(route.RouteID)).ToList();
+        }
+
+        private void CFStops_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var stop = ((ListBox)sender).SelectedItem as Stop;
+            Sibling((ListBox)sender, "ObjectsListBox").ItemsSource = stop == null ? null : WSVM.obtaroData.LocalStopObjects.Where(x => x.StopID.Equals(stop.StopID)).ToList();
+        }
+
+        private void BARoutes_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var route = ((ListBox)sender).SelectedItem as Route;
+            Sibling((ListBox)sender, "StopsListBox").ItemsSource = route == null ? null : WSVM.BulkAddEventFilteredRecords.StopList.Where(x => x.RouteID.Equals(route.RouteID)).ToList();
+        }
+
+        private void BAStops_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var stop = ((ListBox)sender).SelectedItem as Stop;
+            Sibling((ListBox)sender, "ObjectsListBox").ItemsSource = stop == null ? null : WSVM.BulkAddEventFilteredRecords.StopObjectList.Where(x => x.StopID.Equals(stop.StopID)).ToList();
+        }
+
+        /// <summary>Takes a picture of the selected stop object with the web camera (ticket id -1 marks an object image).</summary>
+        private void ImageCapture_Click(object sender, RoutedEventArgs e)
+        {
+            var so = WSVM.SelectedStopObject;
+            if (so == null) return;
+            ImageCaptureView.Show(new RequestContext
+            {
+                RouteID = WSVM.SelectedRoute?.RouteID,
+                StopID = so.StopID,
+                StopObjectID = so.StopObjectID,
+                StopObjectTypeID = so.StopObjectTypeID,
+                ObjectType = so.StopObjectType,
+                TicketID = -1,
+                UserID = WSVM.LoggedInUserID,
+                FromDate = DateTime.Now
+            });
+        }
+
+        private void CloseCarryForward_Click(object sender, RoutedEventArgs e) => WSVM.IsCarryForwardViewOpen = false;
+
+        private void CloseBulkAdd_Click(object sender, RoutedEventArgs e) => WSVM.IsBulkAddEventViewOpen = false;
+    }
+}
