@@ -179,7 +179,7 @@ namespace TordeLio.OBTARO.RestAPI
 
                     IRetryPolicy httpRequestRetryPolicy = new HttpRequestRetryPolicy(this);
                     Instance.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(AuthToken.id_token);
-                    var userDetailsURL = VirtualRestPath + "/api/rpc/User/details?userName=" + PCLWebUtility.WebUtility.UrlEncode(loginInfo.un);
+                    var userDetailsURL = VirtualRestPath + "/api/rpc/User/details?userName=" + WebUtility.UrlEncode(loginInfo.un);
 
                     HttpResponseMessage response1 = apiHelper.AsyncGetCall(userDetailsURL);
                     if (response1.IsSuccessStatusCode)

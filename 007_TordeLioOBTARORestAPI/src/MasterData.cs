@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.BL.Interfaces;
-using TordeLio.OBTARO.Common.Consts;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;
@@ -15,10 +14,8 @@ using System.Configuration;
 using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
-using TordeLio.OBTARO.Common.Extensions;
 using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.Infrastructure;
-using TordeLio.OBTARO.Common.DataContracts;
 
 namespace TordeLio.OBTARO.RestAPI
 {

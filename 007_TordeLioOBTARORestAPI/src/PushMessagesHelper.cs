@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.DataEntities.PostEntities;
 using TordeLio.OBTARO.RestAPI.Interfaces;
 
 namespace TordeLio.OBTARO.RestAPI

@@ -22,6 +22,8 @@ namespace TordeLio.OBTARO.RestAPI
     using Json;
     using AutoMapper;
     using Infrastructure;
+    using ReadingType = RestModels.ReadingType;
+    using Stop = Model.ModelExt.Stop;
 
     /// <summary>
     /// This class downloads a route's stop readings from the service and saves them to local

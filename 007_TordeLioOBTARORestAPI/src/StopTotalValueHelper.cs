@@ -11,7 +11,6 @@ using e = TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Common.Utils;
 using RestAPIProperties = TordeLio.OBTARO.RestAPI.Properties;
 using RestAPIUtils = TordeLio.OBTARO.RestAPI.CommonUtils;
-using PF = TordeLio.OBTARO.Common.PortableFacades;
 using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.RestAPI

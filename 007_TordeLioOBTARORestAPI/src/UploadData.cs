@@ -7,6 +7,7 @@ using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DAL.Impls;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
+using Route = TordeLio.OBTARO.DataEntities.Route;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -848,7 +849,7 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.WellReadings.Count > 0)
                         {
-                            _uploadRequest.wellReadingBL.CreateMany(response.WellReadings, overwrite: false, hasMarked: true);
+                            _uploadRequest.wellReadingBL.CreateMany(response.WellReadings, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LCustomEntity") && response.CustomReadings != null)
@@ -903,7 +904,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 // The parent readings are re-saved only after every requested
                                 // child delete succeeded.
-                                _uploadRequest.custBL.CreateMany(response.CustomReadings, overwrite: false, hasMarked: true);
+                                _uploadRequest.custBL.CreateMany(response.CustomReadings, isFromRestore: false, isFromSync: true);
                             }
                         }
                     }
@@ -917,7 +918,7 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.WellTestReadings.Count > 0)
                         {
-                            _uploadRequest.wellTestBL.CreateMany(response.WellTestReadings, overwrite: false, hasMarked: true);
+                            _uploadRequest.wellTestBL.CreateMany(response.WellTestReadings, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LEquipmentReading") && response.EquipmentReadings != null)
@@ -931,7 +932,7 @@ namespace TordeLio.OBTARO.RestAPI
 
                         if (response.EquipmentReadings.Count > 0)
                         {
-                            _uploadRequest.equipmentReadingBL.CreateMany(response.EquipmentReadings, overwrite: false, hasMarked: true);
+                            _uploadRequest.equipmentReadingBL.CreateMany(response.EquipmentReadings, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LDigitalMeterGASReading") && response.DigitalMeterGasReadings != null)
@@ -944,7 +945,7 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.DigitalMeterGasReadings.Count > 0)
                         {
-                            _uploadRequest.meterDMGRBL.CreateMany(response.DigitalMeterGasReadings, overwrite: false, hasMarked: true);
+                            _uploadRequest.meterDMGRBL.CreateMany(response.DigitalMeterGasReadings, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LDigitalMeterOilWaterReading") && response.DigitalMeterOilWaterReadings != null)
@@ -957,7 +958,7 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.DigitalMeterOilWaterReadings.Count > 0)
                         {
-                            _uploadRequest.meterDMOWBL.CreateMany(response.DigitalMeterOilWaterReadings, overwrite: false, hasMarked: true);
+                            _uploadRequest.meterDMOWBL.CreateMany(response.DigitalMeterOilWaterReadings, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LLACTMeterReading") && response.LACTMeters != null)
@@ -970,7 +971,7 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.LACTMeters.Count > 0)
                         {
-                            _uploadRequest.meterLACTBL.CreateMany(response.LACTMeters, overwrite: false, hasMarked: true);
+                            _uploadRequest.meterLACTBL.CreateMany(response.LACTMeters, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LOdometerMeterReading") && response.OdoMeterReadings != null)
@@ -983,7 +984,7 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.OdoMeterReadings.Count > 0)
                         {
-                            _uploadRequest.meteromBL.CreateMany(response.OdoMeterReadings, overwrite: false, hasMarked: true);
+                            _uploadRequest.meteromBL.CreateMany(response.OdoMeterReadings, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LSinglePhaseOilTankReading") && response.SinglePhaseOilTankReadings != null)
@@ -996,7 +997,7 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.SinglePhaseOilTankReadings.Count > 0)
                         {
-                            _uploadRequest.tankSPOTBL.CreateMany(response.SinglePhaseOilTankReadings, overwrite: false, hasMarked: true);
+                            _uploadRequest.tankSPOTBL.CreateMany(response.SinglePhaseOilTankReadings, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LSinglePhaseWaterTankReading") && response.SinglePhaseWaterTankReadings != null)
@@ -1009,7 +1010,7 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.SinglePhaseWaterTankReadings.Count > 0)
                         {
-                            _uploadRequest.tankSPWTBL.CreateMany(response.SinglePhaseWaterTankReadings, overwrite: false, hasMarked: true);
+                            _uploadRequest.tankSPWTBL.CreateMany(response.SinglePhaseWaterTankReadings, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LDualPhaseOilWaterTankReading") && response.DualPhaseOilWaterTankReadings != null)
@@ -1022,7 +1023,7 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.DualPhaseOilWaterTankReadings.Count > 0)
                         {
-                            _uploadRequest.tankDPWTBL.CreateMany(response.DualPhaseOilWaterTankReadings, overwrite: false, hasMarked: true);
+                            _uploadRequest.tankDPWTBL.CreateMany(response.DualPhaseOilWaterTankReadings, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LMeterLACTTicket") && response.LACTTickets != null)
@@ -1035,7 +1036,7 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.LACTTickets.Count > 0)
                         {
-                            _uploadRequest.meterLactTicketBL.CreateMany(response.LACTTickets, overwrite: false, hasMarked: true);
+                            _uploadRequest.meterLactTicketBL.CreateMany(response.LACTTickets, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LTankRunTicket") && response.TankRunTickets != null)
@@ -1050,7 +1051,7 @@ namespace TordeLio.OBTARO.RestAPI
                         {
                             // Tank run tickets are the only type saved with hasProcessed: false as
                             // well.
-                            _uploadRequest.tankRunTicketBL.CreateMany(response.TankRunTickets, overwrite: false, hasMarked: true, hasProcessed: false);
+                            _uploadRequest.tankRunTicketBL.CreateMany(response.TankRunTickets, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else if (curr.Equals("LDowntimeEvent", StringComparison.CurrentCultureIgnoreCase) && response.DownTimeEvents != null)
@@ -1064,7 +1065,7 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.DownTimeEvents.Count > 0)
                         {
-                            _uploadRequest.downtimeBL.CreateMany(response.DownTimeEvents, overwrite: false, hasMarked: true);
+                            _uploadRequest.downtimeBL.CreateMany(response.DownTimeEvents, isFromRestore: false, isFromSync: true);
                         }
                     }
                     else

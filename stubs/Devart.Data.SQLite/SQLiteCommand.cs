@@ -81,7 +81,18 @@ namespace Devart.Data.SQLite
 
         public override void Prepare() => Inner.Prepare();
 
-        public override int ExecuteNonQuery() => Inner.ExecuteNonQuery();
+        /// <summary>
+        /// Each parameter is bound by the type of its current value, as the driver does; System.Data.SQLite
+        /// would keep the type of the first value set (BulkInsert starts every parameter as a string).
+        /// </summary>
+        public override int ExecuteNonQuery()
+        {
+            foreach (System.Data.SQLite.SQLiteParameter parameter in Inner.Parameters)
+            {
+                parameter.ResetDbType();
+            }
+            return Inner.ExecuteNonQuery();
+        }
 
         public override object ExecuteScalar() => Inner.ExecuteScalar();
 

@@ -463,6 +463,49 @@ namespace OBTAROServer
                     return image == null ? Results.NotFound() : Results.Bytes(image.Bytes, "application/octet-stream");
                 }
             });
+
+            // Pictures of stop objects: uploaded at sync, listed at restore (by upload day) and downloaded by file name.
+            app.MapPost("/api/rpc/ObjectImage/UploadImage", async (HttpRequest req) =>
+            {
+                using var buffer = new MemoryStream();
+                await req.Body.CopyToAsync(buffer);
+                lock (store.Sync)
+                {
+                    if (SessionUser(store, req) == null) return SessionInvalid;
+                    var objectId = L(Q(req, "id"));
+                    var fileName = Path.GetFileName(Q(req, "filename").Replace('\\', '/'));
+                    if (fileName.Length == 0 || buffer.Length == 0) return Results.BadRequest();
+                    var (route, stop, so) = store.StopObjects().FirstOrDefault(x => L(x.StopObject["StopObjectID"]) == objectId);
+                    store.ObjectImages.RemoveAll(i => i.FileName == fileName);
+                    store.ObjectImages.Add(new TicketImage
+                    {
+                        RouteID = L(route?["RouteID"]), StopID = L(stop?["StopID"]), ObjectID = objectId, ObjectType = S(so?["StopObjectType"]), TicketTypeID = L(Q(req, "type")),
+                        FileName = fileName, CreatedOn = DateTime.UtcNow, ModifiedOn = DateTime.UtcNow, Bytes = buffer.ToArray()
+                    });
+                    return Ok(new JsonObject { ["ImageURL"] = fileName });
+                }
+            });
+            app.MapGet("/api/rpc/objectImage/objectImages", (HttpRequest req) =>
+            {
+                lock (store.Sync)
+                {
+                    var from = QueryDate(Q(req, "lastsyncdate")) ?? DateTime.MinValue;
+                    var to = QueryDate(Q(req, "todate")) ?? DateTime.MaxValue;
+                    return Ok(new JsonArray(store.ObjectImages.Where(i => i.RouteID == L(Q(req, "routeID")) && i.CreatedOn.ToLocalTime().Date >= from && i.CreatedOn.ToLocalTime().Date <= to).Select(i => (JsonNode)new JsonObject
+                    {
+                        ["RouteID"] = i.RouteID, ["StopID"] = i.StopID, ["ObjectID"] = i.ObjectID, ["ObjectTypeID"] = store.ObjectTypeId(i.ObjectType), ["ObjectType"] = i.ObjectType,
+                        ["ImageURL"] = i.FileName, ["CreatedOn"] = Iso(i.CreatedOn), ["ModifiedOn"] = Iso(i.ModifiedOn)
+                    }).ToArray()));
+                }
+            });
+            app.MapGet("/api/rpc/ObjectImage/objectDownload", (HttpRequest req) =>
+            {
+                lock (store.Sync)
+                {
+                    var image = store.ObjectImages.LastOrDefault(i => i.ObjectID == L(Q(req, "id")) && i.FileName == Q(req, "filename"));
+                    return image == null ? Results.NotFound() : Results.Bytes(image.Bytes, "application/octet-stream");
+                }
+            });
         }
 
         static JsonObject ParseBody(string text)

@@ -55,6 +55,7 @@ namespace OBTAROServer
         public readonly List<StoredReading> Readings = new List<StoredReading>();
         public readonly List<(string Kind, JsonObject Data)> CustomValues = new List<(string, JsonObject)>();
         public readonly List<TicketImage> Images = new List<TicketImage>();
+        public readonly List<TicketImage> ObjectImages = new List<TicketImage>();
         long nextId = 100000;
 
         public Store(string dataFolder)

@@ -2,6 +2,7 @@ using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.Model.ModelExt.StopObject;
 using System;
 using System.Collections.Generic;
 using System.Configuration;

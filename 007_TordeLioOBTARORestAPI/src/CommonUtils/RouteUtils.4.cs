@@ -1,14 +1,9 @@
 using AutoMapper;
 using Newtonsoft.Json;
-using TordeLio.OBTARO.BL.Operations.Interface;
 using TordeLio.OBTARO.Common.Utils;
-using TordeLio.OBTARO.Common.Utils.DBUtils;
 using static TordeLio.OBTARO.Common.Utils.Enumerations;
-using TordeLio.OBTARO.Common.Utils.Exceptions;
 using TordeLio.OBTARO.DataEntities;
-using TordeLio.OBTARO.DataEntities.ModelExtensions;
 using TordeLio.OBTARO.Model.ModelExt;
-using TordeLio.OBTARO.RestAPI.RestModels;
 using System;
 using System.Linq;
 
@@ -154,6 +149,7 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
                 // LACT and odometer meters both key on MeterID. The entity class alone tells them
                 // apart.
                 case ReadingObjectType.LactMeter:
+                case ReadingObjectType.LACTMeter:
                     var ctxLM = new LactMeterReading
                                 {
                                     UUID = Guid.NewGuid().ToString(),
@@ -195,6 +191,7 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
                 // Gas and oil/water digital meters both key on DigitalMeterID, so the reading
                 // class is the only thing that tells the two kinds apart.
                 case ReadingObjectType.DigitalMeterGas:
+                case ReadingObjectType.GasDigitalMeter:
                     var ctxDMG = new DigitalMeterGasReading
                                  {
                                      UUID = Guid.NewGuid().ToString(),
@@ -215,6 +212,7 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
                     return ctxDMG;
 
                 case ReadingObjectType.DigitalMeterOilWater:
+                case ReadingObjectType.OilWaterDigitalMeter:
                     var ctxDMOW = new DigitalMeterOilWaterReading
                                   {
                                       UUID = Guid.NewGuid().ToString(),
@@ -237,6 +235,7 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
                 // A run ticket meter produces an EquipmentReading keyed on EquipmentID, not a
                 // meter reading. Code that looks for meter readings will not find these.
                 case ReadingObjectType.RunTicketMeter:
+                case ReadingObjectType.EquipmentReading:
                     var ctxEM = new EquipmentReading
                                 {
                                     UUID = Guid.NewGuid().ToString(),

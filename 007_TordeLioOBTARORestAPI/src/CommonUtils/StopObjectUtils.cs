@@ -12,6 +12,7 @@ using TordeLio.OBTARO.Common.Utils;
 using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
+using StopObject = TordeLio.OBTARO.DataEntities.StopObject;
 
 namespace TordeLio.OBTARO.RestAPI.CommonUtils
 {

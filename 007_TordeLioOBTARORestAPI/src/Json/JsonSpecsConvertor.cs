@@ -30,12 +30,16 @@ namespace TordeLio.OBTARO.RestAPI.Json
             switch (ReadingType)
             {
                 case ReadingObjectType.WellReading:
+                case ReadingObjectType.LWellReading:
                     return new WellReading();
                 case ReadingObjectType.WellTestReading:
+                case ReadingObjectType.LWellTestReading:
                     return new WellTestReading();
                 case ReadingObjectType.DownTimeEvent:
+                case ReadingObjectType.LDowntimeEvent:
                     return new DownTimeEvent();
                 case ReadingObjectType.SinglePhaseOilTankReading:
+                case ReadingObjectType.LSinglePhaseOilTankReading:
                     return new SinglePhaseOilTankReading();
                 case ReadingObjectType.SinglePhaseWaterTankReading:
                     return new SinglePhaseWaterTankReading();
@@ -44,34 +48,54 @@ namespace TordeLio.OBTARO.RestAPI.Json
                 case ReadingObjectType.EquipmentReading:
                     return new EquipmentReading();
                 case ReadingObjectType.TankRunTicket:
+                case ReadingObjectType.LTankRunTicket:
                     return new TankRunTicket();
                 case ReadingObjectType.DigitalMeterGasReading:
+                case ReadingObjectType.DigitalMeterGASReading:
                     return new DigitalMeterGASReading();
                 case ReadingObjectType.DigitalMeterOilWaterReading:
+                case ReadingObjectType.LDigitalMeterOilWaterReading:
                     return new DigitalMeterOilWaterReading();
                 // The enum name LACTMeterTicket maps to the class MeterLactTicket; the names
                 // differ, so check both when adding types.
                 case ReadingObjectType.LACTMeterTicket:
+                case ReadingObjectType.LMeterLACTTicket:
+                case ReadingObjectType.MeterLactTicket:
                     return new MeterLactTicket();
                 case ReadingObjectType.OdometerMeterReading:
+                case ReadingObjectType.LOdometerMeterReading:
                     return new OdometerMeterReading();
                 // LACTMeterReading is a different class from MeterLactTicket, even though the
                 // names look alike.
                 case ReadingObjectType.LACTMeterReading:
+                case ReadingObjectType.LLACTMeterReading:
                     return new LACTMeterReading();
                 case ReadingObjectType.DecimalReading:
+                case ReadingObjectType.ReadingDecimal:
+                case ReadingObjectType.LDecimalReading:
                     return new ReadingDecimal();
                 case ReadingObjectType.StringReading:
+                case ReadingObjectType.ReadingString:
+                case ReadingObjectType.LStringReading:
                     return new ReadingString();
                 case ReadingObjectType.TextReading:
+                case ReadingObjectType.ReadingText:
+                case ReadingObjectType.LTextReading:
                     return new ReadingText();
                 case ReadingObjectType.IntegerReading:
+                case ReadingObjectType.ReadingInteger:
+                case ReadingObjectType.LIntegerReading:
                     return new ReadingInteger();
                 case ReadingObjectType.DateTimeReading:
+                case ReadingObjectType.ReadingDatetime:
+                case ReadingObjectType.LDateReading:
                     return new ReadingDatetime();
                 case ReadingObjectType.BitReading:
+                case ReadingObjectType.ReadingBit:
+                case ReadingObjectType.LBitReading:
                     return new ReadingBit();
                 case ReadingObjectType.CustomReading:
+                case ReadingObjectType.LOCustomEntity:
                     return new CustomReading();
                 // Any enum value not listed gives null. What the JsonCreationConverter base class
                 // then does with null is up to that class, so add a case for every new reading

@@ -7,8 +7,7 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
 {
     /// <summary>
     /// Turns a failed server answer into the message shown to the user, and reports it on the
-    /// caller's feedback channel (as the RestAPI reports its other errors). Kept in Common,
-    /// beside Messenger, under the namespace the RestAPI imports.
+    /// caller's feedback channel (as the RestAPI reports its other errors).
     /// </summary>
     public static class HTTPUtils
     {
@@ -17,11 +16,11 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
             string message;
             if (response.StatusCode == HttpStatusCode.Unauthorized || response.StatusCode == HttpStatusCode.PreconditionFailed)
             {
-                message = "Session expired. Please login again.";
+                message = Properties.Resources.RA_SessionExpiredTxt;
             }
             else if (response.StatusCode == HttpStatusCode.RequestTimeout || (int)response.StatusCode >= 500)
             {
-                message = "Server not responding. Please check your internet connectivity and try again.";
+                message = Properties.Resources.RA_ServerNotRespondingTxt;
             }
             else
             {
