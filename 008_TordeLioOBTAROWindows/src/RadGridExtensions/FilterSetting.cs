@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 
 namespace TordeLio.OBTARO.Windows.RadGridExtensions

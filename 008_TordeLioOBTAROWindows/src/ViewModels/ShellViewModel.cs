@@ -176,7 +176,11 @@ namespace TordeLio.OBTARO.Windows.ViewModels
             Messenger.Default.Register<string>(this, (a) => ReloadNotifications = true, "ReloadNotifications");
             Messenger.Default.Register<bool>(this, (a) => IsBuildDownloaded = a, "BuildDownloaded");
             Messenger.Default.Register<string>(this, (a) => Navigate(new Tuple<string, object>(RegionNames.ContentRegion, new Uri("LoginView", UriKind.Relative))), "Logout");
-            Messenger.Default.Register<string>(this, (a) => Navigate(new Tuple<string, object>(RegionNames.ContentRegion, new Uri("WorkspaceView", UriKind.Relative))), "NavigateToWorkspace");
+            Messenger.Default.Register<string>(this, (a) =>
+            {
+                Navigate(new Tuple<string, object>(RegionNames.ContentRegion, new Uri("WorkspaceView", UriKind.Relative)));
+                _eventAggregator.GetEvent<HeaderNameEvent>().Publish("Workspace");
+            }, "NavigateToWorkspace");
         }
 
         private void UpdateToNewVersion()

@@ -6,7 +6,6 @@ using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.BL.Interfaces;
 using TordeLio.OBTARO.BL.StopTotals;
 using TordeLio.OBTARO.BL.Utils;
-using TordeLio.OBTARO.Common.Constants;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Responses;
 using TordeLio.OBTARO.Common.Utils;
@@ -17,6 +16,7 @@ using TordeLio.OBTARO.RestAPI;
 using TordeLio.OBTARO.RestAPI.CommonUtils;
 using TordeLio.OBTARO.RestAPI.Interfaces;
 using TordeLio.OBTAROModule.MyRoutes.Properties;
+using TordeLio.OBTAROModule.MyRoutes.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -1636,8 +1636,8 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
                 var requestContext = new RequestContext()
                 {
                     Mode = "StopTotalBulk",
-                    startDate = stpTotalParams.StartDate,
-                    endDate = stpTotalParams.EndDate,
+                    FromDate = stpTotalParams.StartDate,
+                    ToDate = stpTotalParams.EndDate,
                 };
 
                 Logger.Log("New stoptotal computation ..", EventLogEntryType.Information);
