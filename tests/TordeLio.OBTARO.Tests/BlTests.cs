@@ -30,30 +30,6 @@ namespace TordeLio.OBTARO.Tests
             db.CreateDatabase();
         }
 
-        // Route 1 (user 9): stop 11 holds well 101 (a facility) and tank 102, stop 12 holds meter
-        // 103 (other). Route 2 (user 8): stop 21 holds well 201.
-        private static void SaveRoutes()
-        {
-            new RouteDAL().CreateMany(new[]
-            {
-                new Route { RouteID = 1, RouteName = "North", RouteCategory = "Daily", LastReaderID = 9 },
-                new Route { RouteID = 2, RouteName = "South", RouteCategory = "Daily", LastReaderID = 8 }
-            });
-            new StopDAL().CreateMany(new[]
-            {
-                new Stop { StopID = 11, RouteID = 1, StopName = "Pad A" },
-                new Stop { StopID = 12, RouteID = 1, StopName = "Pad B" },
-                new Stop { StopID = 21, RouteID = 2, StopName = "Pad C" }
-            });
-            new StopObjectDAL().CreateMany(new[]
-            {
-                new StopObject { StopObjectID = 101, StopObjectTypeID = 1, StopObjectType = "Facility", StopObjectName = "Well 1", StopID = 11, StopObjectUniqueID = 1 },
-                new StopObject { StopObjectID = 102, StopObjectTypeID = 3, StopObjectType = "Tank", StopObjectName = "Tank 1", StopID = 11, StopObjectUniqueID = 2 },
-                new StopObject { StopObjectID = 103, StopObjectTypeID = 2, StopObjectType = "Other", StopObjectName = "Meter 1", StopID = 12, StopObjectUniqueID = 3 },
-                new StopObject { StopObjectID = 201, StopObjectTypeID = 1, StopObjectType = "Facility", StopObjectName = "Well 2", StopID = 21, StopObjectUniqueID = 4 }
-            });
-        }
-
         private static void Save<T>(Func<mainEntities, System.Data.Entity.DbSet<T>> set, params T[] rows) where T : class
         {
             using (var ctx = new mainEntities())
@@ -66,7 +42,7 @@ namespace TordeLio.OBTARO.Tests
         [Fact]
         public void SessionDataLoadsTheRoutesStopsAndStopObjectsOfTheUser()
         {
-            SaveRoutes();
+            DatabaseFixture.SaveRoutes();
             var container = new UnityContainer();
             container.RegisterType<IFDGData, OBTAROData>(new ContainerControlledLifetimeManager(),
                 new InjectionConstructor(container, new LoginInfo { SessionID = "s1", Username = "ann" }));
@@ -90,7 +66,7 @@ namespace TordeLio.OBTARO.Tests
         [Fact]
         public void StopTotalsOfAStopComeFromItsReadingsByTheOldAndTheNewComputation()
         {
-            SaveRoutes();
+            DatabaseFixture.SaveRoutes();
             Save(x => x.ReadingType, new ReadingType { EntityID = 1, EntityViewID = 1, EntityRealName = "WellReading", ObjectTypeName = "Well", ObjectTypeID = 1, IsCustom = 0, IsActive = 1 });
             new WellReadingObjectDAL().CreateMany(new[]
             {
@@ -172,7 +148,7 @@ namespace TordeLio.OBTARO.Tests
         // data input method lists, as the program loads them after login.
         private static IFDGData SessionWithWellReadings()
         {
-            SaveRoutes();
+            DatabaseFixture.SaveRoutes();
             Save(x => x.ReadingType, new ReadingType { EntityID = 1, EntityViewID = 1, EntityRealName = "WellReading", ObjectTypeName = "Well", ObjectTypeID = 1, IsCustom = 0, IsActive = 1 });
             Save(x => x.MetaDataList, new MetaDataList { MetaDataID = 1, MetaDataName = "CalculationType" }, new MetaDataList { MetaDataID = 2, MetaDataName = "DataInputMethod" });
             Save(x => x.MetaData,

@@ -23,30 +23,6 @@ namespace TordeLio.OBTARO.Tests
             db.CreateDatabase();
         }
 
-        // Route 1 (user 9): stop 11 holds well 101 and tank 102, stop 12 holds meter 103. Route 2
-        // (user 8): stop 21 holds well 201.
-        private static void SaveRoutes()
-        {
-            new RouteDAL().CreateMany(new[]
-            {
-                new Route { RouteID = 1, RouteName = "North", RouteCategory = "Daily", LastReaderID = 9 },
-                new Route { RouteID = 2, RouteName = "South", RouteCategory = "Daily", LastReaderID = 8 }
-            });
-            new StopDAL().CreateMany(new[]
-            {
-                new Stop { StopID = 11, RouteID = 1, StopName = "Pad A" },
-                new Stop { StopID = 12, RouteID = 1, StopName = "Pad B" },
-                new Stop { StopID = 21, RouteID = 2, StopName = "Pad C" }
-            });
-            new StopObjectDAL().CreateMany(new[]
-            {
-                new StopObject { StopObjectID = 101, StopObjectTypeID = 1, StopObjectType = "Well", StopObjectName = "Well 1", StopID = 11, StopObjectUniqueID = 1 },
-                new StopObject { StopObjectID = 102, StopObjectTypeID = 3, StopObjectType = "Tank", StopObjectName = "Tank 1", StopID = 11, StopObjectUniqueID = 2 },
-                new StopObject { StopObjectID = 103, StopObjectTypeID = 2, StopObjectType = "Meter", StopObjectName = "Meter 1", StopID = 12, StopObjectUniqueID = 3 },
-                new StopObject { StopObjectID = 201, StopObjectTypeID = 1, StopObjectType = "Well", StopObjectName = "Well 2", StopID = 21, StopObjectUniqueID = 4 }
-            });
-        }
-
         private static WellReading Reading(long wellID, DateTime date, long? shouldSync, decimal pressure)
         {
             return new WellReading { WellID = wellID, ReadingDate = date.AddHours(8), ReadingNumber = 1, ReadingTime = "08:00", ShouldSync = shouldSync, CasingPressure = pressure };
@@ -55,13 +31,13 @@ namespace TordeLio.OBTARO.Tests
         [Fact]
         public void RouteWithStopsAndStopObjectsIsSavedAndReadBack()
         {
-            SaveRoutes();
+            DatabaseFixture.SaveRoutes();
 
             Route route = new RouteDAL().GetRoutes(new RequestContext { UserID = 9 }).Single();
             Assert.Equal(("North", 2.0), (route.RouteName, route.CompletionStatus.Value));
             Assert.Equal(2, new RouteDAL().GetRoutes(new RequestContext()).Count());
             Assert.Equal(new[] { "Pad A", "Pad B" }, new StopDAL().GetStops(new RequestContext { RouteID = 1 }).Select(x => x.StopName).OrderBy(x => x));
-            Assert.Contains("Tank 1", new StopObjectDAL().GetStopObjects(new RequestContext { StopID = 11 }).Select(x => x.StopObjectName));
+            Assert.Equal(new[] { "Well 1", "Tank 1" }, new StopObjectDAL().GetStopObjects(new RequestContext { StopID = 11 }).Select(x => x.StopObjectName));
             Assert.Equal(Tuple.Create("North", "Pad A", "Well 1"), new StopObjectDAL().GetRouteStopObjInfo(101, "Well"));
             // Objects already stored under the same stop, type and unique id are not added again.
             Assert.Null(new StopObjectDAL().CreateMany(new[] { new StopObject { StopObjectID = 101, StopObjectTypeID = 1, StopID = 11, StopObjectUniqueID = 1 } }));
@@ -75,7 +51,7 @@ namespace TordeLio.OBTARO.Tests
         [Fact]
         public void ReadingsOfWellTankAndMeterAreFoundThroughRequestContextFilters()
         {
-            SaveRoutes();
+            DatabaseFixture.SaveRoutes();
             var wellDAL = new WellReadingObjectDAL();
             var tankDAL = new SinglePhaseOilTankObjectDAL();
             var meterDAL = new DigitalMeterGasReadingDAL();
@@ -144,7 +120,7 @@ namespace TordeLio.OBTARO.Tests
         [Fact]
         public void DeletingARouteRemovesItsReadingsAndMetaOnly()
         {
-            SaveRoutes();
+            DatabaseFixture.SaveRoutes();
             new WellObjectDAL().CreateMany(new[] { new Well { WellID = 101, StopID = 11, WellTypeID = 1 }, new Well { WellID = 201, StopID = 21, WellTypeID = 1 } });
             var wellDAL = new WellReadingObjectDAL();
             wellDAL.CreateMany(new[] { Reading(101, Day1, null, 1m) });
@@ -168,7 +144,7 @@ namespace TordeLio.OBTARO.Tests
         [Fact]
         public void TicketCountsAreRebuiltPerObjectAndDay()
         {
-            SaveRoutes();
+            DatabaseFixture.SaveRoutes();
             new WellTestObjectDAL().CreateMany(new[]
             {
                 new WellTest { WellID = 101, WellTestID = 1, RecordDate = Day1.AddHours(7), ReadingNumber = 1 },

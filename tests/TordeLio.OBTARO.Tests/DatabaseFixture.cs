@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using TordeLio.OBTARO.DAL;
+using TordeLio.OBTARO.DAL.Impls;
+using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.Model;
 using Xunit;
 
@@ -29,6 +31,30 @@ namespace TordeLio.OBTARO.Tests
             mainEntities.directory = folder;
             DataUtils.CreateDatabaseIfMissing();
             return folder;
+        }
+
+        // Route 1 (user 9): stop 11 holds well 101 and tank 102, stop 12 holds meter 103. Route 2
+        // (user 8): stop 21 holds well 201.
+        public static void SaveRoutes()
+        {
+            new RouteDAL().CreateMany(new[]
+            {
+                new Route { RouteID = 1, RouteName = "North", RouteCategory = "Daily", LastReaderID = 9 },
+                new Route { RouteID = 2, RouteName = "South", RouteCategory = "Daily", LastReaderID = 8 }
+            });
+            new StopDAL().CreateMany(new[]
+            {
+                new Stop { StopID = 11, RouteID = 1, StopName = "Pad A" },
+                new Stop { StopID = 12, RouteID = 1, StopName = "Pad B" },
+                new Stop { StopID = 21, RouteID = 2, StopName = "Pad C" }
+            });
+            new StopObjectDAL().CreateMany(new[]
+            {
+                new StopObject { StopObjectID = 101, StopObjectTypeID = 1, StopObjectType = "Well", StopObjectName = "Well 1", StopID = 11, StopObjectUniqueID = 1 },
+                new StopObject { StopObjectID = 102, StopObjectTypeID = 3, StopObjectType = "Tank", StopObjectName = "Tank 1", StopID = 11, StopObjectUniqueID = 2 },
+                new StopObject { StopObjectID = 103, StopObjectTypeID = 2, StopObjectType = "Meter", StopObjectName = "Meter 1", StopID = 12, StopObjectUniqueID = 3 },
+                new StopObject { StopObjectID = 201, StopObjectTypeID = 1, StopObjectType = "Well", StopObjectName = "Well 2", StopID = 21, StopObjectUniqueID = 4 }
+            });
         }
 
         public void Dispose()

@@ -20,9 +20,6 @@ namespace TordeLio.OBTARO.Common.Utils
             Meter = 2,
             Tank = 3,
             Equipment = 4,
-            Facility,
-            Chamber,
-            Other,
             REST_WELL,
             REST_TANK,
             REST_METER
