@@ -64,10 +64,43 @@ namespace TordeLio.OBTARO.Windows.Views
                 }));
             }, "SearchCompleted");
 
+            // Routes on My Routes that can be opened enable the Workspace button; the message can
+            // come from a worker thread.
+            Messenger.Default.Register<bool>(this, (a) =>
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    WorkspaceBtn.IsEnabled = a;
+                }));
+            }, "IsWorkspaceClickable");
+
+            bool showRouteReviewReport;
+            bool.TryParse(System.Configuration.ConfigurationManager.AppSettings["ShowRouteReviewReport"], out showRouteReviewReport);
+            EORReportBtn.Visibility = showRouteReviewReport ? Visibility.Visible : Visibility.Collapsed;
+
             // The view model is assigned after the Messenger handlers are registered. A message
             // delivered before this line would find DataContext null and the cast in the handlers
             // would throw.
             ViewModel = viewModel;
+        }
+
+        private void MyRoutesBtn_Click(object sender, RoutedEventArgs e)
+        {
+            ShellViewModel svm = (ShellViewModel)this.DataContext;
+            svm.Navigate(new Tuple<string, object>(RegionNames.ContentRegion, new Uri(ViewNames.MyRoutesView, UriKind.Relative)));
+            svm.ViewName = Properties.Resources.SH_MyRoutesViewName;
+        }
+
+        private void WorkspaceBtn_Click(object sender, RoutedEventArgs e)
+        {
+            Messenger.Default.Send<string>("NavigateToWorkspace", "NavigateToWorkspace");
+        }
+
+        private void EORReportBtn_Click(object sender, RoutedEventArgs e)
+        {
+            ShellViewModel svm = (ShellViewModel)this.DataContext;
+            svm.Navigate(new Tuple<string, object>(RegionNames.ContentRegion, new Uri("EndOfRouteReport", UriKind.Relative)));
+            svm.ViewName = Properties.Resources.SH_AnalyticsViewName;
         }
 
         /// <summary>

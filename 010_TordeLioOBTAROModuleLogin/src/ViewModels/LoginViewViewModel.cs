@@ -157,7 +157,7 @@ namespace TordeLio.OBTAROModule.Login.ViewModels
             set
             {
                 this._loggedInUsers = value;
-                OnPropertyChanged("LoggedInUsernames");
+                OnPropertyChanged("LoggedInUsers");
             }
         }
 

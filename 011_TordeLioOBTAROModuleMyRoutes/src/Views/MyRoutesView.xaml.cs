@@ -106,6 +106,12 @@ namespace TordeLio.OBTAROModule.MyRoutes.Views
             }            
         }
 
+        private void RoutesGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // The view model's command takes the grid's selected items (an ObservableCollection<object>).
+            (DataContext as MyRoutesViewViewModel).SelectionChangedCommand.Execute(RoutesGrid.SelectedItems);
+        }
+
         private void startDatePicker_CalendarOpened(object sender, RoutedEventArgs e)
         {
             DatePicker dtpic = sender as DatePicker;

@@ -34,7 +34,11 @@ namespace TordeLio.OBTAROModule.Workspace.Views
             IsVisibleChanged += (s, e) =>
             {
                 if ((bool)e.NewValue)
+                {
+                    // The Shell's save-on-close and notification popup check for this view name.
+                    wsvm.obtaroData.CurrentView = "Workspace";
                     wsvm.OnPropertyChanged("Routes");
+                }
             };
             DataContext = vm;
         }
