@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -101,6 +102,16 @@ namespace TordeLio.OBTAROModule.Workspace.Views
             var reading = RowReading(ctrl);
             if (Equals(ReadValue(reading, attr)?.ToString(), value?.ToString()))
                 return;
+            // The rules a bound cell runs (required, range, custom formula), given the cell's context; a failing one keeps the value out.
+            var proxy = new BindingProxy { WSVM = WSVM, Attribute = attr, Reading = reading, ReadingType = WSVM.SelectedReadingType, InputEle = ctrl, ObjReading = WSVM.ObjReadings, SelectedRoute = WSVM.SelectedRoute, SelectedStopObject = WSVM.SelectedStopObject };
+            var failed = new ValidationRule[] { new RequiredValidationRule { Proxy = proxy }, new DataValidationRule { Proxy = proxy }, new FormulaValidationRule { Proxy = proxy } }
+                .Select(rule => rule.Validate(value, CultureInfo.CurrentCulture)).FirstOrDefault(result => !result.IsValid);
+            if (failed != null)
+            {
+                ctrl.ValidationMarkInvalid(failed.ErrorContent?.ToString());
+                return;
+            }
+            ctrl.ValidationClear();
             if (IsTypedValue(reading, attr))
             {
                 var readingID = ReadingID(reading);
@@ -129,6 +140,9 @@ namespace TordeLio.OBTAROModule.Workspace.Views
             reading.SetValueFromObject("AuthorityLevelID", WSVM.UserAuthLevelID);
             reading.SetValueFromObject("IsCompleted", 1L);
             reading.SetValueFromObject("ShouldSync", 1L);
+            // The attributes calculated from this one are recomputed by the formula engine and shown in the row, as the value popups of the row do.
+            FormulaCalculationHelper.UpdateCalculatedFormulas(reading, attr, VisualTreeHelpers.FindAncestor<ItemsControl>(ctrl), WSVM.obtaroData, WSVM.ObjReadings,
+                WSVM.SelectedReadingType.IsCustom == 1, WSVM.obtaroData.AllAttrs.Where(x => x.EntityViewID == attr.EntityViewID && x.IsSelected == 1).ToList(), WSVM.SelectedStopObject);
         }
     }
 }
