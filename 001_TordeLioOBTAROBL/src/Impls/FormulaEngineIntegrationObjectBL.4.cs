@@ -324,8 +324,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 for (int i = 1; i < subReadings.Count; i++)
                 {
                     // The values are saved into the reading objects but not written through the
-                    // DAL here. Past readings are not overridden, and existing values are not
-                    // retained.
+                    // DAL here. Past readings are not overridden.
                     if (CarryForward(subReadings[i - 1], subReadings.ElementAt(i), rdngType, obtaRoData, fullReadings, overrideExisting: false, authLevelID: authLevelID,
                         isAuthLevelOn: false, allAttrs: allAttrs, allRdngTypes: obtaRoData.ReadingTypes.ToList<ReadingType>(), sobj: sobj))
                     {
@@ -338,8 +337,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 if (subReadings.Count > 1)
                 {
                     // Only the last reading, which is the current one, is pushed on to the
-                    // readings after it. Unlike the pairwise step, this push writes through the
-                    // DAL.
+                    // readings after it, in the reading objects as well.
                     PushMassCF(subReadings.Last<object>(), fullReadings, obtaRoData, rdngType, authLevelID: authLevelID,
                         isAuthLevelOn: false, allAttrs: allAttrs, sobj: sobj);
                 }
