@@ -823,7 +823,7 @@ namespace TordeLio.OBTARO.RestAPI
 
         /// <summary>
         /// Clears the pending flag on each list in the response and saves the records again with
-        /// overwrite: false and hasMarked: true. It returns true on completion; every failure
+        /// isFromRestore: false and isFromSync: true. It returns true on completion; every failure
         /// surfaces as a thrown Exception, never as false.
         /// </summary>
         public bool SyncObjects(UploadResponse response)
@@ -1049,8 +1049,6 @@ namespace TordeLio.OBTARO.RestAPI
                         });
                         if (response.TankRunTickets.Count > 0)
                         {
-                            // Tank run tickets are the only type saved with hasProcessed: false as
-                            // well.
                             _uploadRequest.tankRunTicketBL.CreateMany(response.TankRunTickets, isFromRestore: false, isFromSync: true);
                         }
                     }

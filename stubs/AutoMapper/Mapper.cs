@@ -1,6 +1,7 @@
 // Stand-in for AutoMapper's old static API (Mapper.CreateMap / Mapper.Map), which no served AutoMapper package
-// still has. Maps properties by name (ignoring case) with simple value conversion, plus ForMember/MapFrom/Ignore
-// and AfterMap, as the RestAPI (007) calls them.
+// still has. Maps properties by name (ignoring case) with simple value conversion, plus ForMember/MapFrom
+// and AfterMap, as the RestAPI (007) calls them; and the ToNullSafeString extension the Workspace (013) imports
+// from AutoMapper.Internal.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -14,7 +15,6 @@ namespace AutoMapper
     public interface IMemberConfigurationExpression<TSource>
     {
         void MapFrom<TMember>(Func<TSource, TMember> sourceMember);
-        void Ignore();
     }
 
     public interface IMappingExpression<TSource, TDestination>
@@ -83,15 +83,12 @@ namespace AutoMapper
     class TypeMap<TSource, TDestination> : TypeMap, IMappingExpression<TSource, TDestination>
     {
         readonly Dictionary<string, Func<TSource, object>> custom = new Dictionary<string, Func<TSource, object>>();
-        readonly HashSet<string> ignored = new HashSet<string>();
         readonly List<Action<TSource, TDestination>> afterMaps = new List<Action<TSource, TDestination>>();
 
         class MemberOptions : IMemberConfigurationExpression<TSource>
         {
             public Func<TSource, object> From;
-            public bool Ignored;
             public void MapFrom<TMember>(Func<TSource, TMember> sourceMember) { From = s => sourceMember(s); }
-            public void Ignore() { Ignored = true; }
         }
 
         public IMappingExpression<TSource, TDestination> ForMember(Expression<Func<TDestination, object>> destinationMember,
@@ -101,7 +98,6 @@ namespace AutoMapper
             var name = ((MemberExpression)body).Member.Name;
             var options = new MemberOptions();
             memberOptions(options);
-            if (options.Ignored) ignored.Add(name);
             if (options.From != null) custom[name] = options.From;
             return this;
         }
@@ -120,7 +116,7 @@ namespace AutoMapper
                 .Where(p => p.CanRead && p.GetIndexParameters().Length == 0).ToList();
             foreach (var prop in typeof(TDestination).GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (!prop.CanWrite || prop.GetSetMethod() == null || prop.GetIndexParameters().Length > 0 || ignored.Contains(prop.Name))
+                if (!prop.CanWrite || prop.GetSetMethod() == null || prop.GetIndexParameters().Length > 0)
                     continue;
                 object value;
                 if (custom.TryGetValue(prop.Name, out var from))
@@ -136,6 +132,18 @@ namespace AutoMapper
             }
             foreach (var after in afterMaps) after(src, dest);
             return dest;
+        }
+    }
+}
+
+namespace AutoMapper.Internal
+{
+    public static class PrimitiveExtensions
+    {
+        /// <summary>The value's text, or null for a null value (instead of a NullReferenceException).</summary>
+        public static string ToNullSafeString(this object value)
+        {
+            return value == null ? null : value.ToString();
         }
     }
 }

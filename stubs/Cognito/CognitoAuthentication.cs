@@ -12,16 +12,7 @@ namespace Amazon.Extensions.CognitoAuthentication
     {
         public CognitoUserPool(string poolID, string clientID, AmazonCognitoIdentityProviderClient provider)
         {
-            PoolID = poolID;
-            ClientID = clientID;
-            Provider = provider;
         }
-
-        public string PoolID { get; private set; }
-
-        public string ClientID { get; private set; }
-
-        public AmazonCognitoIdentityProviderClient Provider { get; private set; }
     }
 
     public class InitiateSrpAuthRequest
@@ -47,19 +38,7 @@ namespace Amazon.Extensions.CognitoAuthentication
     {
         public CognitoUser(string userID, string clientID, CognitoUserPool pool, AmazonCognitoIdentityProviderClient provider)
         {
-            UserID = userID;
-            ClientID = clientID;
-            UserPool = pool;
-            Provider = provider;
         }
-
-        public string UserID { get; private set; }
-
-        public string ClientID { get; private set; }
-
-        public CognitoUserPool UserPool { get; private set; }
-
-        public AmazonCognitoIdentityProviderClient Provider { get; private set; }
 
         /// <summary>
         /// Set by a successful sign-in, which never happens here.
@@ -79,13 +58,7 @@ namespace Amazon.CognitoIdentity
     {
         public CognitoAWSCredentials(string identityPoolId, RegionEndpoint region)
         {
-            IdentityPoolId = identityPoolId;
-            Region = region;
         }
-
-        public string IdentityPoolId { get; private set; }
-
-        public RegionEndpoint Region { get; private set; }
 
         public override ImmutableCredentials GetCredentials()
         {

@@ -12,7 +12,6 @@ namespace Amazon.CognitoIdentityProvider
     public sealed class AuthFlowType
     {
         public static readonly AuthFlowType REFRESH_TOKEN = new AuthFlowType("REFRESH_TOKEN");
-        public static readonly AuthFlowType USER_SRP_AUTH = new AuthFlowType("USER_SRP_AUTH");
 
         private AuthFlowType(string value)
         {
@@ -31,13 +30,7 @@ namespace Amazon.CognitoIdentityProvider
     {
         public AmazonCognitoIdentityProviderClient(AWSCredentials credentials, RegionEndpoint region)
         {
-            Credentials = credentials;
-            Region = region;
         }
-
-        public AWSCredentials Credentials { get; private set; }
-
-        public RegionEndpoint Region { get; private set; }
 
         public ForgotPasswordResponse ForgotPassword(ForgotPasswordRequest request)
         {

@@ -1,5 +1,5 @@
 // Stand-in for the HockeyApp SDK (Microsoft.HockeyApp): crash reporting, feedback and update checks
-// against the HockeyApp service, which this build does not reach. Configure records the app id;
+// against the HockeyApp service, which this build does not reach. Configure does nothing;
 // feedback messages and crash reports are accepted and dropped, and no update is ever found.
 using System;
 using System.Collections.Generic;
@@ -21,11 +21,8 @@ namespace Microsoft.HockeyApp
             get { return _current; }
         }
 
-        public string AppIdentifier { get; private set; }
-
         public void Configure(string appIdentifier)
         {
-            AppIdentifier = appIdentifier;
         }
 
         public void UpdateContactInfo(string userName, string email)

@@ -4,7 +4,7 @@ namespace MSHTML
 {
     public interface IHTMLElement
     {
-        string innerText { get; set; }
+        string innerText { get; }
     }
 
     public interface HTMLDocument

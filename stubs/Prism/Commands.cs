@@ -19,10 +19,8 @@ namespace Microsoft.Practices.Prism.Commands
 
         protected DelegateCommandBase(Action<object> execute, Func<object, bool> canExecute)
         {
-            if (execute == null)
-                throw new ArgumentNullException("execute");
             _execute = execute;
-            _canExecute = canExecute ?? (o => true);
+            _canExecute = canExecute;
         }
 
         public event EventHandler CanExecuteChanged;
@@ -62,16 +60,6 @@ namespace Microsoft.Practices.Prism.Commands
             : base(o => executeMethod(), o => canExecuteMethod())
         {
         }
-
-        public void Execute()
-        {
-            ((ICommand)this).Execute(null);
-        }
-
-        public bool CanExecute()
-        {
-            return ((ICommand)this).CanExecute(null);
-        }
     }
 
     public class DelegateCommand<T> : DelegateCommandBase
@@ -90,11 +78,6 @@ namespace Microsoft.Practices.Prism.Commands
         {
             ((ICommand)this).Execute(parameter);
         }
-
-        public bool CanExecute(T parameter)
-        {
-            return ((ICommand)this).CanExecute(parameter);
-        }
     }
 
     /// <summary>
@@ -109,8 +92,6 @@ namespace Microsoft.Practices.Prism.Commands
 
         public void RegisterCommand(ICommand command)
         {
-            if (command == null)
-                throw new ArgumentNullException("command");
             lock (_commands)
             {
                 if (_commands.Contains(command))

@@ -19,8 +19,6 @@ namespace Microsoft.Practices.Prism.Events
 
         public void Subscribe(Action<TPayload> action)
         {
-            if (action == null)
-                throw new ArgumentNullException("action");
             lock (_subscribers)
                 _subscribers.Add(action);
         }

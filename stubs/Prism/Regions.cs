@@ -1,12 +1,10 @@
 // Stand-in for Microsoft.Practices.Prism.Regions (Prism for WPF): region manager, view registration
 // and navigation, INavigationAware and IRegionMemberLifetime, with the members the OBTARO code calls.
 //
-// How a region gets its host (single-content regions on a ContentControl):
-//   * in code:  ((RegionManager)regionManager).AttachHost(RegionNames.ContentRegion, someContentControl);
-//   * or as in Prism: RegionManager.SetRegionManager(shell, regionManager) on the window (the value is
-//     inherited down the tree) and RegionManager.SetRegionName(someContentControl, "ContentRegion")
-//     (in XAML: RegionManager.RegionName="ContentRegion"); the host is attached as soon as the
-//     ContentControl can see a region manager, at the latest when it is loaded.
+// How a region gets its host (single-content regions on a ContentControl), as in Prism:
+// RegionManager.SetRegionManager(shell, regionManager) on the window (the value is inherited down the
+// tree) and RegionManager.SetRegionName(someContentControl, "ContentRegion"); the host is attached as
+// soon as the ContentControl can see a region manager, at the latest when it is loaded.
 // Views may be registered and navigated to before the host is attached: the region keeps them and
 // shows its active view once the host arrives.
 using System;
@@ -194,19 +192,11 @@ namespace Microsoft.Practices.Prism.Regions
             var manager = GetRegionManager(host) as RegionManager;
             if (manager == null)
                 return false;
-            manager.AttachHost(GetRegionName(host), host);
+            manager.GetRegion(GetRegionName(host)).SetHost(host);
             return true;
         }
 
         #endregion
-
-        /// <summary>
-        /// Makes <paramref name="host"/> show the active view of the named region.
-        /// </summary>
-        public void AttachHost(string regionName, ContentControl host)
-        {
-            GetRegion(regionName).SetHost(host);
-        }
 
         public Region GetRegion(string regionName)
         {

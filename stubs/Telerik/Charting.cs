@@ -118,8 +118,6 @@ namespace Telerik.Windows.Controls.Charting
 
         public double YValue { get; set; }
 
-        public object DataItem { get; set; }
-
         public DataSeries DataSeries { get; set; }
     }
 
@@ -325,7 +323,7 @@ namespace Telerik.Windows.Controls
                 var series = new DataSeries { LegendLabel = mapping.LegendLabel, Definition = mapping.SeriesDefinition ?? new LineSeriesDefinition() };
                 for (int i = 0; i < items.Count; i++)
                 {
-                    var point = new DataPoint { DataItem = items[i], DataSeries = series, XValue = i };
+                    var point = new DataPoint { DataSeries = series, XValue = i };
                     bool hasY = false;
                     foreach (var itemMapping in mapping.ItemMappings)
                     {

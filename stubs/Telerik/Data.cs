@@ -2,7 +2,6 @@
 // collection, QueryableCollectionView and the Where(FilterDescriptors) extension the OBTARO code uses.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Data;

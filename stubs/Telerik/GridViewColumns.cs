@@ -229,12 +229,6 @@ namespace Telerik.Windows.Controls.GridView
             _changed();
         }
 
-        public void RemoveDistinctValue(object value)
-        {
-            _values.RemoveAll(v => SameValue(v, value));
-            _changed();
-        }
-
         internal void Clear()
         {
             _values.Clear();

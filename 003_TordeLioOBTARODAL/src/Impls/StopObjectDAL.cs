@@ -128,7 +128,8 @@ namespace TordeLio.OBTARO.DAL.Impls
             }
 
             // The result is regrouped as Well, Tank, Meter, then Equipment (the object types the
-            // server sends), keeping the name order within each group. A null StopObjectType throws here.
+            // server sends), keeping the name order within each group. Objects whose type matches
+            // none of these four are left out, and a null StopObjectType throws here.
             List<StopObject> tmpList = new List<StopObject>();
             tmpList.AddRange(retObj.Where(x => x.StopObjectType.Equals(Common.Utils.Enumerations.ObjectType.Well.ToString(), StringComparison.CurrentCultureIgnoreCase)));
             tmpList.AddRange(retObj.Where(x => x.StopObjectType.Equals(Common.Utils.Enumerations.ObjectType.Tank.ToString(), StringComparison.CurrentCultureIgnoreCase)));

@@ -15,7 +15,7 @@ namespace Tordelio.OBTARO.FormulaEngine.Interfaces
     }
 
     /// <summary>
-    /// Selects how a missing value is replaced before evaluation; the numeric values 0 to 2
+    /// Selects how a missing value is replaced before evaluation; the numeric values 0 to 3
     /// identify the options. The other names are the callers' names for the same options.
     /// </summary>
     public enum NullHandlingOptions

@@ -1,5 +1,4 @@
 using TordeLio.OBTARO.BL.AppLevelData;
-using static TordeLio.OBTARO.Common.Utils.Enumerations;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
 using Route = TordeLio.OBTARO.Model.ModelExt.Route;

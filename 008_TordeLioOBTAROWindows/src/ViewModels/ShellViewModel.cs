@@ -51,7 +51,7 @@ namespace TordeLio.OBTARO.Windows.ViewModels
         private string copyrightText;
         private string viewName;
         private object searchedItem;
-        public IFDGData obtaroDataGlobal { get; set; }
+        public IFDGData obtaroDataGlobal;
         private readonly IDynamicRouteHelper dynamicRouteHelper; 
         private readonly IPushMessagesHelper pushMessagesHelper; 
         private readonly IUnityContainer containerUnity;

@@ -128,8 +128,7 @@ namespace TordeLio.OBTAROModule.Login.Views
         private void txtPassword_PasswordChanged(object sender, RoutedEventArgs e)
         {
             // PasswordBox.Password cannot be bound, so each change is handed to the view model here.
-            if (this.ViewModel != null)
-                (this.ViewModel as LoginViewViewModel).Password = txtPassword.Password;
+            (this.ViewModel as LoginViewViewModel).Password = txtPassword.Password;
         }
 
 

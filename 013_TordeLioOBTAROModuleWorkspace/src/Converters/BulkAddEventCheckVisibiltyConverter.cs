@@ -104,7 +104,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                         // Clearing one stop object cascades upward: its stop is removed only when
                         // no picked objects of that stop remain, and the route only when no picked
                         // stops of it remain.
-                        HelperFunctions.RemoveAll(WSVM.BulkAddEventStopObjects, x => (CurrStopObject.StopObjectID.Value.Equals(x.StopObjectID.Value) && CurrStopObject.StopObjectTypeID.Value.Equals(x.StopObjectTypeID.Value)));
+                        WSVM.BulkAddEventStopObjects.RemoveAll(x => (CurrStopObject.StopObjectID.Value.Equals(x.StopObjectID.Value) && CurrStopObject.StopObjectTypeID.Value.Equals(x.StopObjectTypeID.Value)));
                         if (!(WSVM.BulkAddEventStopObjects.Any(x => x.StopID.Value.Equals(CurrStop.StopID.Value))))
                         {
                             if (WSVM.BulkAddEventStops.Contains(CurrStop))

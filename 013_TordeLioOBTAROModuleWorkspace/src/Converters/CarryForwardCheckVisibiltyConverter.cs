@@ -31,7 +31,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters {
                         // Items are matched on ID values rather than by reference, because the
                         // collection may hold other instances of the same item. A stop object
                         // matches on both StopObjectID and StopObjectTypeID.
-                        if ( HelperFunctions.IndexOf( leftOverStopObjects, x => x.StopObjectID.Value.Equals( currentItem.StopObjectID.Value ) && x.StopObjectTypeID.Value.Equals( currentItem.StopObjectTypeID.Value ) ) >= 0 ) {
+                        if ( leftOverStopObjects.IndexOf( x => x.StopObjectID.Value.Equals( currentItem.StopObjectID.Value ) && x.StopObjectTypeID.Value.Equals( currentItem.StopObjectTypeID.Value ) ) >= 0 ) {
                             return true;
                         }
                     }
@@ -40,7 +40,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters {
                         Stop currentItem = (Stop) values[0];
                         var leftOverStopObjects = (HashSet<Stop>) values[1];
                         // A stop matches only when both StopID and RouteID agree.
-                        if ( HelperFunctions.IndexOf( leftOverStopObjects, x => x.StopID.Value.Equals( currentItem.StopID.Value ) && x.RouteID.Value.Equals( currentItem.RouteID.Value ) ) >= 0 ) {
+                        if ( leftOverStopObjects.IndexOf( x => x.StopID.Value.Equals( currentItem.StopID.Value ) && x.RouteID.Value.Equals( currentItem.RouteID.Value ) ) >= 0 ) {
                             return true;
                         }
                     }
@@ -48,7 +48,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters {
                     if ( param.InputEle.Name.ToString().Equals( "RoutesListBox", StringComparison.InvariantCultureIgnoreCase ) ) {
                         Route currentItem = (Route) values[0];
                         ObservableCollection<Route> routes = (ObservableCollection<Route>) values[1];
-                        if ( HelperFunctions.IndexOf( routes, x => x.RouteID.Value.Equals( currentItem.RouteID.Value ) ) >= 0 ) {
+                        if ( routes.IndexOf( x => x.RouteID.Value.Equals( currentItem.RouteID.Value ) ) >= 0 ) {
                             return true;
                         }
                     }
@@ -86,7 +86,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters {
                         return new object[] { true };
                     }
                     else {
-                        HelperFunctions.RemoveAll( vm.CarryForwardStopObjects, x => curStopObject.StopObjectID.Value.Equals( x.StopObjectID.Value ) && curStopObject.StopObjectTypeID.Value.Equals( x.StopObjectTypeID.Value ) );
+                        vm.CarryForwardStopObjects.RemoveAll( x => curStopObject.StopObjectID.Value.Equals( x.StopObjectID.Value ) && curStopObject.StopObjectTypeID.Value.Equals( x.StopObjectTypeID.Value ) );
                         // The stop is dropped only once none of its objects remain, and the route
                         // only once none of its stops remain. This keeps every carried object's
                         // stop and route carried as well.

@@ -1,3 +1,4 @@
+using AutoMapper.Internal;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
@@ -172,7 +173,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
             var noOfDays = (int)editableDays;
 
             // A blank key or zero/negative day count disables this rule.
-            if (!string.IsNullOrWhiteSpace(System.Convert.ToString(editableFromDateKey)) && noOfDays > 0)
+            if (!string.IsNullOrWhiteSpace(editableFromDateKey.ToNullSafeString()) && noOfDays > 0)
             {
                 // Inclusive cutoff, unlike CompareDates: start 10th with 5 days accepts a date of
                 // the 5th.

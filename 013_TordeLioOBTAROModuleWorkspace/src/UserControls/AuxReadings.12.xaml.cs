@@ -201,7 +201,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     AttachedProperties.GetReadingObj(this).CustomReadings.CustomReadings.Add(selectedSubVarData);
                     // Selects the clicked reading within the detail list so it opens already
                     // focused.
-                    TankTkts.SelectedIndex = HelperFunctions.IndexOf(TankTkts.ItemsSource.Cast<CustomReading>(), x => x.ReadingID.Value.Equals(selectedEvent["ReadingId"]));
+                    TankTkts.SelectedIndex = TankTkts.ItemsSource.Cast<CustomReading>().IndexOf(x => x.ReadingID.Value.Equals(selectedEvent["ReadingId"]));
                 }
                 else if (gridView.CurrentColumn.UniqueName != null && gridView.CurrentColumn.UniqueName.ToLower().Equals("delete"))
                 {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using AutoMapper.Internal;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 
@@ -110,7 +111,7 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                 // editable-from key and has a positive EditableDays value; otherwise the route's
                 // reading display count sets the window.
                 if (readingType != null
-                    && !string.IsNullOrWhiteSpace(Convert.ToString(readingType.EditableFromDateAttributeKey))
+                    && !string.IsNullOrWhiteSpace(readingType.EditableFromDateAttributeKey.ToNullSafeString())
                     && readingType.EditableDays != null && readingType.EditableDays > 0)
                 {
                     // This needs SelectedRoute.LatestReadingDisplayDate to have a value; .Value

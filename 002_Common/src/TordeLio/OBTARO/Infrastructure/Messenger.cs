@@ -24,7 +24,7 @@ namespace TordeLio.OBTARO.Infrastructure
         {
             lock (_registrations)
             {
-                _registrations.Add(new Registration { Recipient = recipient, MessageType = typeof(T), Token = token, Action = action });
+                _registrations.Add(new Registration { MessageType = typeof(T), Token = token, Action = action });
             }
         }
 
@@ -43,7 +43,6 @@ namespace TordeLio.OBTARO.Infrastructure
 
         private class Registration
         {
-            public object Recipient;
             public Type MessageType;
             public object Token;
             public Delegate Action;

@@ -23,7 +23,7 @@ namespace TordeLio.OBTARO.Common.Utils
         /// <summary>
         /// Position of the first item matching the predicate, or -1.
         /// </summary>
-        public static int IndexOf<T>(IEnumerable<T> source, Func<T, bool> predicate)
+        public static int IndexOf<T>(this IEnumerable<T> source, Func<T, bool> predicate)
         {
             int index = 0;
             foreach (var item in source)
@@ -40,7 +40,7 @@ namespace TordeLio.OBTARO.Common.Utils
         /// <summary>
         /// Removes every item matching the predicate from the collection.
         /// </summary>
-        public static void RemoveAll<T>(ICollection<T> source, Func<T, bool> predicate)
+        public static void RemoveAll<T>(this ICollection<T> source, Func<T, bool> predicate)
         {
             foreach (var item in source.Where(predicate).ToList())
             {
