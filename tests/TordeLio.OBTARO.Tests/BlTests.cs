@@ -58,7 +58,7 @@ namespace TordeLio.OBTARO.Tests
             Assert.Same(data, container.Resolve<IFDGData>());
             Assert.Equal("North", data.LocalRoutes.Single().RouteName);
             Assert.Equal(new long?[] { 11, 12 }, data.LocalStops.Select(x => x.StopID).OrderBy(x => x));
-            // Facilities come before tanks within a stop, then the next stop's objects.
+            // Wells come before tanks within a stop, then the next stop's objects.
             Assert.Equal(new long?[] { 101, 102, 103 }, data.LocalStopObjects.Select(x => x.StopObjectID));
             Assert.Equal(2, data.LocalStops.Single(x => x.StopID == 11).NoOfObjects);
         }
@@ -96,6 +96,13 @@ namespace TordeLio.OBTARO.Tests
             var result = new NewStopTotalComputation().ComputeStopTotals(new NewStopTotalParams { StartDate = Day1, EndDate = Day1.AddDays(1) });
             Assert.True(result.Success, result.Message);
             Assert.Equal(new decimal?[] { 30m, 200m }, result.Result.Where(x => x.StopID == 11 && x.AttributeID == 5).OrderBy(x => x.StopTotalDate).Select(x => x.Value));
+
+            // Bulk, as the restore asks for it: the totals of the given routes' stops, by day.
+            var stops = new Dictionary<long, List<long>> { { 1, new List<long> { 11, 12 } } };
+            var bulk = new NewStopTotalComputation().ComputeStopTotalsBulk(new RequestContext { FromDate = Day1, ToDate = Day1.AddDays(1), stpsByRoutes = stops });
+            Assert.Equal(new decimal?[] { 30m, 200m }, new[] { Day1, Day1.AddDays(1) }.Select(d => bulk[d].Single(x => x.AttributeID == 5).Value));
+            stops[1] = new List<long> { 12 };
+            Assert.Empty(new NewStopTotalComputation().ComputeStopTotalsBulk(new RequestContext { FromDate = Day1, ToDate = Day1.AddDays(1), stpsByRoutes = stops }));
         }
 
         [Fact]

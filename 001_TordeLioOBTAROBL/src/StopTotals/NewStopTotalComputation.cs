@@ -9,6 +9,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Data;
 using TordeLio.OBTARO.Common.Responses;
+using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.BL.StopTotals
 {
@@ -30,6 +31,17 @@ namespace TordeLio.OBTARO.BL.StopTotals
             // set before calling it.
             stpTotalParams.StpTotalFormulae = nstpTot.NewStpTotInfo.Select(x => new Tuple<long, string>(x.StopTotalID.Value, x.Formula)).ToList();
             return base.ComputeStopTotals(nstpTot);
+        }
+
+        /// <summary>
+        /// Stop totals of the stops in stpsByRoutes over FromDate to ToDate, by day.
+        /// </summary>
+        public Dictionary<DateTime, List<StopTotalValue>> ComputeStopTotalsBulk(RequestContext requestContext)
+        {
+            var stopIDs = new HashSet<long>(requestContext.stpsByRoutes.Values.SelectMany(x => x));
+            return ComputeStopTotals(new NewStopTotalParams { StartDate = requestContext.FromDate.Value, EndDate = requestContext.ToDate.Value }).Result
+                .Where(x => stopIDs.Contains(x.StopID))
+                .GroupBy(x => x.StopTotalDate.Value.Date).ToDictionary(x => x.Key, x => x.ToList());
         }
 
         public override void FillAttributeValuesNeededForStopTotals(BaseStopTotalParams stpTotalParams)

@@ -1650,10 +1650,7 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
 
                 requestContext.stpsByRoutes = stpsByRoutes;
 
-                // The totals of the window for the stops of the selected routes, by day.
-                var stopTotalValuesResult = _stopTotalComp.ComputeStopTotals(stpTotalParams).Result
-                    .Where(x => requestContext.stpsByRoutes.Values.Any(y => y.Contains(x.StopID)))
-                    .GroupBy(x => x.StopTotalDate.Value.Date).ToDictionary(x => x.Key, x => x.ToList());
+                var stopTotalValuesResult = ((NewStopTotalComputation)_stopTotalComp).ComputeStopTotalsBulk(requestContext);
 
                 DateTime sdate = stpTotalParams.StartDate;
 

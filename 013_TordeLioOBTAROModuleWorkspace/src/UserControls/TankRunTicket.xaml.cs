@@ -110,7 +110,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                     // A ShouldSync of -1 first pulls the auto fields from the
                                     // previous day's reading. This runs before the ticket gauges
                                     // are written, so it cannot overwrite them.
-                                    fobl.PullAutoFieldsFromPrevRdng(rdng, wsvm.ObjReadings, wsvm.obtaroData, attachedPropRdngType, isAuthLevelOn: true, authLevelID: wsvm.UserAuthLevelID, attrsList: tankRdngAttrs.ToList(), rdngsOutsideWindow: wsvm.ObjReadingsOutsideRestoreWindow, sobj: wsvm.SelectedStopObject);
+                                    fobl.PullAutoFieldsFromPrevRdng(rdng, wsvm.ObjReadings, wsvm.obtaroData, attachedPropRdngType, authLevelID: wsvm.UserAuthLevelID, attrsList: tankRdngAttrs.ToList(), rdngsOutsideWindow: wsvm.ObjReadingsOutsideRestoreWindow, sobj: wsvm.SelectedStopObject);
                                 }
 
                                 var gaugeBtns = VisualTreeHelpers.FindVisualChildren<ToggleButton>(readingGrid, "DTGaugeButton");
@@ -244,7 +244,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                     fobl.CalculateCascadingFormulae(attr, rdng, tankRdngAttrs.ToList(), wsvm.obtaroData, wsvm.ObjReadings, wsvm.obtaroData.ReadingTypes.ToList(), sobj: wsvm.SelectedStopObject);
 
                                 if (fobl.CheckIfAnyCarryForward(attr, tankRdngAttrs, onlyAuto: false))
-                                    fobl.PushMassCF(rdng, objReadings, wsvm.obtaroData, attachedPropRdngType, isAuthLevelOn: true, authLevelID: wsvm.UserAuthLevelID, allAttrs: tankRdngAttrs.ToList(), sobj: wsvm.SelectedStopObject);
+                                    fobl.PushMassCF(rdng, objReadings, wsvm.obtaroData, attachedPropRdngType, authLevelID: wsvm.UserAuthLevelID, allAttrs: tankRdngAttrs.ToList(), sobj: wsvm.SelectedStopObject);
                             }
                         }
                     }
