@@ -181,10 +181,10 @@ namespace TordeLio.OBTARO.DAL.Impls
 		/// </summary>
 		public IEnumerable<TextReading> GetMany(RequestContext rctx)
 		{
-			if (rctx.ReadingIDs != null || rctx.StopReadingIDs != null)
+			var values = ReadingFilters.ChildValues<TextReading>(rctx, "TextReading");
+			if (values != null)
 			{
-				string ids = rctx.ReadingIDs != null ? ReadingFilters.IdList(rctx.ReadingIDs) : ReadingFilters.IdList(rctx.StopReadingIDs);
-				return ids.Length == 0 ? new List<TextReading>() : DataUtils.GetData<TextReading>(string.Format(StringConsts.CustomReadingChildMultipleReadingsQuery, "TextReading", ids));
+				return values;
 			}
 
 			DateTime? fromDate, toDate;

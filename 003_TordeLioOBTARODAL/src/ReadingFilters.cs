@@ -46,6 +46,41 @@ namespace TordeLio.OBTARO.DAL
         }
 
         /// <summary>
+        /// Without a mode, the readings of a list of objects (StopObjectIDs) or of one object
+        /// (StopObjectID, no dates) come through the shared StringConsts core reading queries,
+        /// which leave out deleted rows and rows without a reading number. Null when the
+        /// RequestContext asks for neither.
+        /// </summary>
+        public static List<T> CoreReadings<T>(RequestContext rctx, string table, string objectType, string idColumn) where T : class, new()
+        {
+            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            {
+                string ids = IdList(rctx.StopObjectIDs);
+                return ids.Length == 0 ? new List<T>() : DataUtils.GetData<T>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, table, objectType, idColumn, ids));
+            }
+            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
+            {
+                return DataUtils.GetData<object, T>(string.Format(StringConsts.CoreReadingQuery, table, objectType, idColumn), new { rctx.StopObjectID });
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The custom values of given readings (ReadingIDs, or StopReadingIDs as the CustType and
+        /// StopTotal modes pass them) come through the shared StringConsts child query. Null when
+        /// the RequestContext names no readings.
+        /// </summary>
+        public static List<T> ChildValues<T>(RequestContext rctx, string table) where T : class, new()
+        {
+            if (rctx.ReadingIDs == null && rctx.StopReadingIDs == null)
+            {
+                return null;
+            }
+            string ids = rctx.ReadingIDs != null ? IdList(rctx.ReadingIDs) : IdList(rctx.StopReadingIDs);
+            return ids.Length == 0 ? new List<T>() : DataUtils.GetData<T>(string.Format(StringConsts.CustomReadingChildMultipleReadingsQuery, table, ids));
+        }
+
+        /// <summary>
         /// Comma-separated ids for the "IN ({n})" slots of the StringConsts queries; null ids
         /// are left out. An empty string means there is nothing to look up.
         /// </summary>

@@ -166,10 +166,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<BitReading> GetMany(RequestContext rctx)
         {
-            if (rctx.ReadingIDs != null || rctx.StopReadingIDs != null)
+            var values = ReadingFilters.ChildValues<BitReading>(rctx, "BitReading");
+            if (values != null)
             {
-                string ids = rctx.ReadingIDs != null ? ReadingFilters.IdList(rctx.ReadingIDs) : ReadingFilters.IdList(rctx.StopReadingIDs);
-                return ids.Length == 0 ? new List<BitReading>() : DataUtils.GetData<BitReading>(string.Format(StringConsts.CustomReadingChildMultipleReadingsQuery, "BitReading", ids));
+                return values;
             }
 
             DateTime? fromDate, toDate;

@@ -166,10 +166,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<DateReading> GetMany(RequestContext rctx)
         {
-            if (rctx.ReadingIDs != null || rctx.StopReadingIDs != null)
+            var values = ReadingFilters.ChildValues<DateReading>(rctx, "DateReading");
+            if (values != null)
             {
-                string ids = rctx.ReadingIDs != null ? ReadingFilters.IdList(rctx.ReadingIDs) : ReadingFilters.IdList(rctx.StopReadingIDs);
-                return ids.Length == 0 ? new List<DateReading>() : DataUtils.GetData<DateReading>(string.Format(StringConsts.CustomReadingChildMultipleReadingsQuery, "DateReading", ids));
+                return values;
             }
 
             DateTime? fromDate, toDate;

@@ -168,10 +168,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<DecimalReading> GetMany(RequestContext rctx)
         {
-            if (rctx.ReadingIDs != null || rctx.StopReadingIDs != null)
+            var values = ReadingFilters.ChildValues<DecimalReading>(rctx, "DecimalReading");
+            if (values != null)
             {
-                string ids = rctx.ReadingIDs != null ? ReadingFilters.IdList(rctx.ReadingIDs) : ReadingFilters.IdList(rctx.StopReadingIDs);
-                return ids.Length == 0 ? new List<DecimalReading>() : DataUtils.GetData<DecimalReading>(string.Format(StringConsts.CustomReadingChildMultipleReadingsQuery, "DecimalReading", ids));
+                return values;
             }
 
             DateTime? fromDate, toDate;

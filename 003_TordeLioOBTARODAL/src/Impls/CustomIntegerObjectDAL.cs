@@ -152,10 +152,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<IntegerReading> GetMany(RequestContext rctx)
         {
-            if (rctx.ReadingIDs != null || rctx.StopReadingIDs != null)
+            var values = ReadingFilters.ChildValues<IntegerReading>(rctx, "IntegerReading");
+            if (values != null)
             {
-                string ids = rctx.ReadingIDs != null ? ReadingFilters.IdList(rctx.ReadingIDs) : ReadingFilters.IdList(rctx.StopReadingIDs);
-                return ids.Length == 0 ? new List<IntegerReading>() : DataUtils.GetData<IntegerReading>(string.Format(StringConsts.CustomReadingChildMultipleReadingsQuery, "IntegerReading", ids));
+                return values;
             }
 
             DateTime? fromDate, toDate;

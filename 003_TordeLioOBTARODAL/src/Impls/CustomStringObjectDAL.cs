@@ -193,10 +193,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<StringReading> GetMany(RequestContext rctx)
         {
-            if (rctx.ReadingIDs != null || rctx.StopReadingIDs != null)
+            var values = ReadingFilters.ChildValues<StringReading>(rctx, "StringReading");
+            if (values != null)
             {
-                string ids = rctx.ReadingIDs != null ? ReadingFilters.IdList(rctx.ReadingIDs) : ReadingFilters.IdList(rctx.StopReadingIDs);
-                return ids.Length == 0 ? new List<StringReading>() : DataUtils.GetData<StringReading>(string.Format(StringConsts.CustomReadingChildMultipleReadingsQuery, "StringReading", ids));
+                return values;
             }
 
             DateTime? fromDate, toDate;

@@ -141,14 +141,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<OdoMeterReading> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<OdoMeterReading>(rctx, "OdoMeterReading", "Meter", "MeterID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<OdoMeterReading>() : DataUtils.GetData<OdoMeterReading>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "OdoMeterReading", "Meter", "MeterID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, OdoMeterReading>(string.Format(StringConsts.CoreReadingQuery, "OdoMeterReading", "Meter", "MeterID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;

@@ -177,14 +177,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<DigitalMeterGasReading> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<DigitalMeterGasReading>(rctx, "DigitalMeterGasReading", "Meter", "DigitalMeterID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<DigitalMeterGasReading>() : DataUtils.GetData<DigitalMeterGasReading>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "DigitalMeterGasReading", "Meter", "DigitalMeterID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, DigitalMeterGasReading>(string.Format(StringConsts.CoreReadingQuery, "DigitalMeterGasReading", "Meter", "DigitalMeterID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;

@@ -177,14 +177,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<DigitalMeterOilWaterReading> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<DigitalMeterOilWaterReading>(rctx, "DigitalMeterOilWaterReading", "Meter", "DigitalMeterID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<DigitalMeterOilWaterReading>() : DataUtils.GetData<DigitalMeterOilWaterReading>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "DigitalMeterOilWaterReading", "Meter", "DigitalMeterID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, DigitalMeterOilWaterReading>(string.Format(StringConsts.CoreReadingQuery, "DigitalMeterOilWaterReading", "Meter", "DigitalMeterID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;

@@ -170,14 +170,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<DualPhaseOilWaterTankReading> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<DualPhaseOilWaterTankReading>(rctx, "DualPhaseOilWaterTankReading", "Tank", "TankID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<DualPhaseOilWaterTankReading>() : DataUtils.GetData<DualPhaseOilWaterTankReading>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "DualPhaseOilWaterTankReading", "Tank", "TankID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, DualPhaseOilWaterTankReading>(string.Format(StringConsts.CoreReadingQuery, "DualPhaseOilWaterTankReading", "Tank", "TankID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;

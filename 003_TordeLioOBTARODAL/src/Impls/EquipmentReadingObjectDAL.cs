@@ -161,14 +161,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<EquipmentReading> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<EquipmentReading>(rctx, "EquipmentReading", "Equipment", "EquipmentID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<EquipmentReading>() : DataUtils.GetData<EquipmentReading>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "EquipmentReading", "Equipment", "EquipmentID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, EquipmentReading>(string.Format(StringConsts.CoreReadingQuery, "EquipmentReading", "Equipment", "EquipmentID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;

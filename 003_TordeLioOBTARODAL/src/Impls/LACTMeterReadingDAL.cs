@@ -146,14 +146,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<LactMeterReading> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<LactMeterReading>(rctx, "LactMeterReading", "Meter", "MeterID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<LactMeterReading>() : DataUtils.GetData<LactMeterReading>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "LactMeterReading", "Meter", "MeterID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, LactMeterReading>(string.Format(StringConsts.CoreReadingQuery, "LactMeterReading", "Meter", "MeterID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;

@@ -168,14 +168,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<MeterLactTicket> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<MeterLactTicket>(rctx, "MeterLactTicket", "Meter", "MeterID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<MeterLactTicket>() : DataUtils.GetData<MeterLactTicket>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "MeterLactTicket", "Meter", "MeterID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, MeterLactTicket>(string.Format(StringConsts.CoreReadingQuery, "MeterLactTicket", "Meter", "MeterID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;

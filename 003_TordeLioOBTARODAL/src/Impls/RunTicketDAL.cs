@@ -263,14 +263,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<TankRunTicket> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<TankRunTicket>(rctx, "TankRunTicket", "Tank", "TankID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<TankRunTicket>() : DataUtils.GetData<TankRunTicket>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "TankRunTicket", "Tank", "TankID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, TankRunTicket>(string.Format(StringConsts.CoreReadingQuery, "TankRunTicket", "Tank", "TankID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;

@@ -159,14 +159,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<DataEntities.SinglePhaseOilTankReading> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<DataEntities.SinglePhaseOilTankReading>(rctx, "SinglePhaseOilTankReading", "Tank", "TankID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<DataEntities.SinglePhaseOilTankReading>() : DataUtils.GetData<DataEntities.SinglePhaseOilTankReading>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "SinglePhaseOilTankReading", "Tank", "TankID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, DataEntities.SinglePhaseOilTankReading>(string.Format(StringConsts.CoreReadingQuery, "SinglePhaseOilTankReading", "Tank", "TankID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;

@@ -159,14 +159,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<DataEntities.SinglePhaseWaterTankReading> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<DataEntities.SinglePhaseWaterTankReading>(rctx, "SinglePhaseWaterTankReading", "Tank", "TankID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<DataEntities.SinglePhaseWaterTankReading>() : DataUtils.GetData<DataEntities.SinglePhaseWaterTankReading>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "SinglePhaseWaterTankReading", "Tank", "TankID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, DataEntities.SinglePhaseWaterTankReading>(string.Format(StringConsts.CoreReadingQuery, "SinglePhaseWaterTankReading", "Tank", "TankID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;

@@ -156,14 +156,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<WellReading> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<WellReading>(rctx, "WellReading", "Well", "WellID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<WellReading>() : DataUtils.GetData<WellReading>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "WellReading", "Well", "WellID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, WellReading>(string.Format(StringConsts.CoreReadingQuery, "WellReading", "Well", "WellID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;

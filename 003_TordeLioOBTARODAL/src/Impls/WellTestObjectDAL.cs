@@ -187,14 +187,10 @@ namespace TordeLio.OBTARO.DAL.Impls
         /// </summary>
         public IEnumerable<WellTest> GetMany(RequestContext rctx)
         {
-            if (rctx.Mode == null && rctx.StopObjectIDs != null)
+            var coreReadings = ReadingFilters.CoreReadings<WellTest>(rctx, "WellTest", "Well", "WellID");
+            if (coreReadings != null)
             {
-                string ids = ReadingFilters.IdList(rctx.StopObjectIDs);
-                return ids.Length == 0 ? new List<WellTest>() : DataUtils.GetData<WellTest>(string.Format(StringConsts.CoreReadingMultipleObjectsQuery, "WellTest", "Well", "WellID", ids));
-            }
-            if (rctx.Mode == null && rctx.StopObjectID != null && rctx.FromDate == null && rctx.ToDate == null)
-            {
-                return DataUtils.GetData<object, WellTest>(string.Format(StringConsts.CoreReadingQuery, "WellTest", "Well", "WellID"), new { rctx.StopObjectID });
+                return coreReadings;
             }
 
             DateTime? fromDate, toDate;
