@@ -122,16 +122,15 @@ namespace TordeLio.OBTARO.DAL.Impls
         }
 
         /// <summary>
-        /// Routes downloaded for a user carry that user as LastReaderID. A null UserID or RouteID
-        /// does not filter, so an empty request returns every route.
+        /// Routes downloaded for a user carry that user as LastReaderID. A null UserID does not
+        /// filter, so an empty request returns every route.
         /// </summary>
         public IEnumerable<Route> GetRoutes(RequestContext reqCxt)
         {
             IEnumerable<Route> routes = null;
             using (mainEntities context = new mainEntities())
             {
-                routes = context.Route.Where(x => (reqCxt.UserID == null || x.LastReaderID == reqCxt.UserID)
-                                               && (reqCxt.RouteID == null || x.RouteID == reqCxt.RouteID)).Distinct().ToList();
+                routes = context.Route.Where(x => reqCxt.UserID == null || x.LastReaderID == reqCxt.UserID).Distinct().ToList();
             }
             return routes;
         }
