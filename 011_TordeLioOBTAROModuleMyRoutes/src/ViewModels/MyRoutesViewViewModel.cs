@@ -1259,9 +1259,9 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
             }
             else
             {
-                // On success, progress shows this text and a success status follows. The status
-                // dialog is shown afterwards in either case.
-                ProgressContent = Resources.MRM_RestoreFailedErrTxt;
+                // On success, progress shows the completion text. The status dialog is shown
+                // afterwards in either case.
+                ProgressContent = Resources.MRM_RestoreCompletedTxt;
                 Messenger.Default.Send(true, "Restore_Succeeded");
                 Messenger.Default.Send("ReloadNotifications", "ReloadNotifications");
 
