@@ -90,6 +90,16 @@ namespace TordeLio.OBTARO.Tests
             return (info, details.Result);
         }
 
+        /// <summary>The session's data as the routes view fills it after a restore: users, the signed-in user, local entities.</summary>
+        private static IFDGData Session(LoginInfo info)
+        {
+            IFDGData data = new OBTAROData(new UnityContainer(), info);
+            data.ObjReadings.UsersList = new UserInfoManagementDAL().GetMany().Select(u => new KeyValuePair<int, string>((int)u.UserID, u.UserName)).ToList();
+            data.ObjReadings.UserName = info.Username;
+            data.FillLocalEntites();
+            return data;
+        }
+
         [Fact]
         public void SignInOnlineAndOfflineWithRightAndWrongPasswordStoresUsersAndTeams()
         {
@@ -129,7 +139,35 @@ namespace TordeLio.OBTARO.Tests
         }
 
         [Fact]
-        public void SyncedDayComesBackInTheRestoreWithBlankReadingsAndAnUnknownSessionIsRefused()
+        public void EveryRestoredRouteStaysLoadedWhenTheSessionReloadsItsEntities()
+        {
+            var (info, _) = SignInAndRestore();
+            IFDGData data = Session(info);
+            data.FillLocalEntites();
+            Assert.Equal(new long?[] { 101, 102 }, data.LocalRoutes.Select(r => r.RouteID).OrderBy(i => i));
+            Assert.Equal((5, 9), (data.LocalStops.Count, data.LocalStopObjects.Count));
+        }
+
+        [Fact]
+        public void AWorkspaceObjectLoadsItsSavedTankAndMeterReadings()
+        {
+            var (info, _) = SignInAndRestore();
+            DateTime day = DateTime.Now.Date;
+            new SinglePhaseOilTankObjectBL().CreateMany(new[] { new SinglePhaseOilTankReading { UUID = "oil-2", TankID = 6003, StopID = 2002, ReadingNumber = 1, ReadingDate = day, ReadingTime = "08:00:00", OilProduction = 55m, CreatedBy = 1, CreatedOn = day } });
+            new DigitalMeterGasReadingReadingObjectBL().CreateMany(new[] { new DigitalMeterGasReading { UUID = "gas-1", DigitalMeterID = 8002, StopID = 2002, ReadingNumber = 1, ReadingDate = day, ReadingTime = "08:00:00", Volume = 310.5m, CreatedBy = 1, CreatedOn = day } });
+            IFDGData data = Session(info);
+            ReadingInfo Load(long objectID)
+            {
+                DataEntities.StopObject so = data.LocalStopObjects.Single(o => o.StopObjectID == objectID);
+                var types = StopObjectUtils.GetAllReadingTypesForObject(objectID, so.StopObjectType, so.StopObjectTypeID.Value, so.ObjectSubTypeID.Value, data);
+                return StopObjectUtils.GetAllReadingsForObjects(new List<DataEntities.StopObject> { so }, types.ToList());
+            }
+            Assert.Equal(55m, Load(6003).TankLists.SinglePhaseOilTankReadings.Single().OilProduction);
+            Assert.Equal(310.5m, Load(8002).MeterLists.DigitalMeterGasReadings.Single().Volume);
+        }
+
+        [Fact]
+        public void SyncedDayComesBackInTheRestoreWithStopTotalsAndBlankReadingsAndAnUnknownSessionIsRefused()
         {
             var (info, details) = SignInAndRestore();
             DateTime day = DateTime.Now.Date;
@@ -142,7 +180,7 @@ namespace TordeLio.OBTARO.Tests
                 });
                 ctx.SinglePhaseOilTankReading.Add(new SinglePhaseOilTankReading
                 {
-                    UUID = "oil-1", TankID = 6001, StopID = 1001, ReadingNumber = 1, ReadingDate = day.AddHours(9), OilProduction = 120.4m, ShouldSync = 1,
+                    UUID = "oil-1", TankID = 6001, StopID = 1001, ReadingNumber = 1, ReadingDate = day.AddHours(9), ReadingTime = "09:00:00", OilProduction = 120.4m, ShouldSync = 1,
                     CreatedBy = 1, CreatedOn = DateTime.UtcNow, ModifiedOn = DateTime.UtcNow
                 });
                 ctx.CustomReading.Add(new CustomReading
@@ -201,13 +239,16 @@ namespace TordeLio.OBTARO.Tests
                 Assert.Equal(("c-1", 3.25), (ctx.CustomReading.Single().UUID, ctx.DecimalReading.Single().Value.Value));
             }
 
+            // The restore's stop-total step: the day's oil of stop 1001, from the restored reading.
+            var computed = new StopTotalValueBL().ComputeStopTotals(day.AddDays(-7), day, null, null, null, false, null, -1);
+            Assert.True(computed.Success, computed.Message);
+            new StopTotalValueBL().CreateMany(computed.Result, false);
+            Assert.Equal(120.4m, new StopTotalValueBL().GetStopTotals(new RequestContext { StopID = 1001 }).Result.Single(v => v.StopTotalDate == day && v.AttributeID == 1).Value);
+
             // Then blank readings for the editable days (3, from the sign-in) without one, as the restore makes them.
-            IFDGData data = new OBTAROData(new UnityContainer(), info);
-            data.ObjReadings.UsersList = new UserInfoManagementDAL().GetMany().Select(u => new KeyValuePair<int, string>((int)u.UserID, u.UserName)).ToList();
-            data.ObjReadings.UserName = info.Username;
+            IFDGData data = Session(info);
             data.ReadingsStartDate = day;
             data.LastKnownReading = new Dictionary<Tuple<long, long, long>, IEnumerable<Tuple<DateTime, long>>>();
-            data.FillLocalEntites();
             data.LoggedInUser = 1;
             ReadingInfo blanks = RouteUtils.FillLastKnownReadingsData(readings.Result, north, data);
             new ReadingsData(101).ParallelRWMissingReadingsToDB(blanks);

@@ -376,7 +376,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 case "lactmeterreading": return ri.MeterLists.LACTMeters;
                 case "digitalmetergasreading": return ri.MeterLists.DigitalMeterGasReadings;
                 case "digitalmeteroilwaterreading": return ri.MeterLists.DigitalMeterOilWaterReadings;
-                case "odometerreading": return ri.MeterLists.OdoMeterReadings;
+                case "odometermeterreading": return ri.MeterLists.OdoMeterReadings;
                 default: return ri.EquipmentLists.EquipmentReadings;
             }
         }
@@ -516,7 +516,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 rdng = new CustomReading { ReadingID = new Random(Guid.NewGuid().GetHashCode()).Next(), ObjectTypeID = stopObject.StopObjectTypeID.Value, StopID = stopID, StopObjectID = stopObject.StopObjectID.Value, ReadingEntityID = rdngType.EntityID.Value };
             else
             {
-                var type = typeof(WellReading).Assembly.GetType("TordeLio.OBTARO.DataEntities." + rdngType.EntityRealName, true, true);
+                var type = ReadingList(_readingLevelInfo, rdngType).GetType().GetGenericArguments()[0];
                 rdng = Activator.CreateInstance(type);
                 var idProperty = new[] { "WellID", "TankID", "MeterID", "DigitalMeterID", "EquipmentID" }.First(x => type.GetProperty(x) != null);
                 ObjReflectionHelper.SetValueFromObject(rdng, idProperty, stopObject.StopObjectID.Value);
