@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using TordeLio.OBTARO.BL.Impls;
+using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Infrastructure;
 using Xceed.Wpf.Toolkit;
@@ -43,6 +44,58 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 DoColorCodesAndFormulae((Control)sender, ((TextBox)sender).Text);
             else if (sender is ToggleButton)
                 DoColorCodesAndFormulae((Control)sender, null, true);
+        }
+
+        /// <summary>
+        /// Switches the analytics tab between grid and chart. The toggle shows "CHART VIEW" while
+        /// the grid is up; the ticket type selection then fills the view the toggle names.
+        /// </summary>
+        private void ViewToggleButton_Click(object sender, RoutedEventArgs e)
+        {
+            bool toChart = ViewToggleButton.Content.Equals("CHART VIEW");
+            ViewToggleButton.Content = toChart ? "GRID VIEW" : "CHART VIEW";
+            GridView.Visibility = toChart ? Visibility.Collapsed : Visibility.Visible;
+            ChartView.Visibility = toChart ? Visibility.Visible : Visibility.Collapsed;
+            // Selecting the analytics tab loads the tank's tickets for it.
+            TicketTabControl.SelectedIndex = 1;
+            TktTypeSelCombo_SelectionChanged(TktTypeSelCombo, null);
+        }
+
+        /// <summary>Takes a picture of the selected ticket with the web camera and shows it.</summary>
+        private void TicketCamera_Click(object sender, RoutedEventArgs e)
+        {
+            var tkt = TankTkts.SelectedItem as TankRunTicketEntity;
+            if (tkt == null) return;
+            var so = AttachedProperties.GetStopObject(this);
+            var captured = Views.ImageCaptureView.Show(new RequestContext
+            {
+                RouteID = wsvvm.SelectedRoute?.RouteID,
+                StopID = so.StopID,
+                StopObjectID = so.StopObjectID,
+                StopObjectTypeID = so.StopObjectTypeID,
+                ObjectType = so.StopObjectType,
+                TicketID = tkt.TicketID,
+                TicketNumber = tkt.TicketNumber,
+                TicketTypeID = _rdngType.EntityID,
+                TicketType = _rdngType.EntityRealName,
+                UserID = wsvvm.LoggedInUserID,
+                FromDate = tkt.TicketDate
+            });
+            if (captured.Item1)
+                wsvvm.SelectedTicketImagePath = captured.Item2;
+        }
+
+        /// <summary>Opens the selected ticket's picture in its own window.</summary>
+        private void TicketImage_Click(object sender, RoutedEventArgs e)
+        {
+            if (string.IsNullOrEmpty(wsvvm.SelectedTicketImagePath)) return;
+            new Window
+            {
+                Content = new CapturedImageView(true) { DataContext = new { ImageSource = wsvvm.SelectedTicketImagePath } },
+                Width = 800,
+                Height = 600,
+                WindowStartupLocation = WindowStartupLocation.CenterScreen
+            }.ShowDialog();
         }
 
         /// <summary>

@@ -458,6 +458,14 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             var infrequent = PickListData.ReadingRecurrence.FirstOrDefault(x => x.Code.ToLower().Contains("as required - infrequent"));
             var isInfrequent = IsInfequentReadingEnabled && infrequent != null && SelectedReadingType.MinReadingRecurrence == infrequent.MetaDataID;
             FillObjRdngsFromDBSet(RdngsStartDate, RdngsStartDate.AddDays(-noOfReadingDays + 1), isInfrequent, SelectedReadingType.IsCustom == 1);
+            if (SelectedStopObject.StopObjectTypeID == (long)TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType.Tank)
+            {
+                // The ticket popup of a tank reading shows the tank's run tickets (kept with the
+                // object's loaded readings, so added tickets stay) and checks gauges against its strappings.
+                ObjReadings.TankLists.TankRunTickets = _readingLevelInfo.TankLists.TankRunTickets;
+                var strappings = new TankStrappingObjectBL().GetManyByStrappingID(new RequestContext { TankStrappingID = SelectedStopObject.TankStrappingID ?? -1, RouteID = GetRouteForObject(SelectedStopObject).RouteID });
+                ObjReadings.TankLists.TankStrappings = strappings.Success && strappings.Result != null ? strappings.Result.ToObservableCollection() : new ObservableCollection<TankStrapping>();
+            }
 
             var asRequired = PickListData.ReadingRecurrence.FirstOrDefault(x => x.Code.ToLower().Replace(" ", "").Equals("asrequired"));
             AsReqdGridDates = asRequired != null && SelectedReadingType.MinReadingRecurrence == asRequired.MetaDataID ? WorkspaceRdngDateList.Distinct().ToList() : new List<DateTime>();

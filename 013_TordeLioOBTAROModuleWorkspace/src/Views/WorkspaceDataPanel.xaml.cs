@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
@@ -34,7 +35,8 @@ namespace TordeLio.OBTAROModule.Workspace.Views
         {
             var ctrl = (Control)sender;
             var attr = (AttributeInfo)ctrl.DataContext;
-            var value = ReadValue(RowReading(ctrl), attr);
+            var reading = RowReading(ctrl);
+            var value = ReadValue(reading, attr);
             var cmb = ctrl as ComboBox;
             if (cmb != null)
             {
@@ -42,6 +44,12 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                 WSVM.ReadingTypeToPicklists.TryGetValue(new Tuple<long, long>(attr.ReadingTypeID.Value, attr.EntityViewID.Value), out picks);
                 cmb.ItemsSource = picks?.Where(x => x.MetaDataID == attr.PicklistOptionSetID).ToList();
                 cmb.SelectedValue = value == null ? null : (object)Convert.ToInt64(value);
+            }
+            else if (!IsTypedValue(reading, attr))
+            {
+                // Bound to the reading's own property: code that sets a box and pushes it (run ticket
+                // totals, recalculated values) writes the reading; typed edits go through WriteValue.
+                ctrl.SetBinding(TextBox.TextProperty, new Binding(attr.AttributeName) { Source = reading, Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.Explicit, ConverterCulture = CultureInfo.CurrentCulture });
             }
             else
             {
