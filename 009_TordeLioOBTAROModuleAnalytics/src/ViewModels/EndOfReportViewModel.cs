@@ -227,6 +227,18 @@ namespace TordeLio.OBTAROModule.Analytics.ViewModels
                 }
             }
 
+            // The grids make their columns from the first row, so every row (and the total) carries
+            // every value column, empty where it has none; the id key tells stop rows (StopID) from
+            // well rows (WellID), as the view reads them.
+            var columns = rows.SelectMany(x => x.Keys).Where(x => x != "StopID" && x != "WellID").Distinct().ToList();
+            foreach (var row in rows.Concat(new[] { total }))
+            {
+                foreach (string column in columns.Where(x => !row.ContainsKey(x)))
+                {
+                    row[column] = null;
+                }
+            }
+
             return Tuple.Create(rows, new List<IDictionary<string, object>>() { total });
         }
     }

@@ -73,6 +73,8 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
 
             // The shell asks for the open readings to be saved when the user leaves the workspace.
             Messenger.Default.Register<string>(this, x => SaveStopObjectReadings(ObjReadings, false), "ForceSaveData");
+            // A double-clicked row of the end-of-route report: (id, name, "Stop" or "StopObject").
+            Messenger.Default.Register<Tuple<int, string, string>>(this, SearchFromRouteReview, "SearchFromRouteReview");
             // The shell's previous / next buttons and the error and alert lists move the selection.
             Messenger.Default.Register<string>(this, x => Step(DisplayedStopObjects, SelectedStopObject, -1, so => SelectedStopObject = so), "PrevObjNavigate");
             Messenger.Default.Register<string>(this, x => Step(DisplayedStopObjects, SelectedStopObject, 1, so => SelectedStopObject = so), "NextObjNavigate");
@@ -103,6 +105,18 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             var readingType = ReadingTypes.FirstOrDefault(x => x.EntityViewID.Equals(error.ReadingViewID));
             if (readingType != null)
                 SelectedReadingType = readingType;
+        }
+
+        /// <summary>Shows the stop (id is its StopID) or the well (id is its StopObjectID) of an end-of-route report row.</summary>
+        private void SearchFromRouteReview(Tuple<int, string, string> row)
+        {
+            var so = row.Item3 == "StopObject" ? obtaroData.LocalStopObjects.FirstOrDefault(x => x.StopObjectID == row.Item1 && x.StopObjectTypeID == (long)TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType.Well) : null;
+            var stop = obtaroData.LocalStops.FirstOrDefault(x => x.StopID == (so != null ? so.StopID : row.Item1));
+            if (stop == null) return;
+            SelectedRoute = Routes.FirstOrDefault(x => x.RouteID.Equals(stop.RouteID));
+            SelectedCriteria = Criteria.FirstOrDefault(x => x.ID.Equals(stop.StopID));
+            if (so != null)
+                SelectedStopObject = DisplayedStopObjects.FirstOrDefault(x => x.StopObjectID.Equals(so.StopObjectID) && x.StopObjectTypeID.Equals(so.StopObjectTypeID));
         }
 
         #region Settings and session
