@@ -41,6 +41,7 @@ namespace TordeLio.OBTARO.Windows
             container.RegisterType<IAnalyticsViewViewModel, AnalyticsViewViewModel>();
             container.RegisterType<IEndOfReportViewModel, EndOfReportViewModel>();
             container.RegisterTypeForNavigation<EndOfRouteReport>();
+            container.RegisterTypeForNavigation<AnalyticsView>();
 
             DataUtils.CreateDatabaseIfMissing();
 

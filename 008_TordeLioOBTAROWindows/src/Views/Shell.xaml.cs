@@ -103,6 +103,13 @@ namespace TordeLio.OBTARO.Windows.Views
             svm.ViewName = Properties.Resources.SH_AnalyticsViewName;
         }
 
+        private void AnalyticsBtn_Click(object sender, RoutedEventArgs e)
+        {
+            ShellViewModel svm = (ShellViewModel)this.DataContext;
+            svm.Navigate(new Tuple<string, object>(RegionNames.ContentRegion, new Uri("AnalyticsView", UriKind.Relative)));
+            svm.ViewName = TordeLio.OBTAROModule.Workspace.Properties.Resources.WSDP_AnalyticsViewName;
+        }
+
         /// <summary>
         /// This method display Action Items Modal.
         /// </summary>
