@@ -431,6 +431,10 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 // reading type gets an entry; the options of each list are fetched once.
                 ReadingTypeToPicklists = ReadingTypeToAttrs.Keys.ToDictionary(k => k, k => GetPicklists(k));
                 _readingLevelInfo = StopObjectUtils.GetAllReadingsForObjects(new List<StopObject> { so }, ReadingTypes.ToList());
+                // Those leave tickets out: a tank's run tickets are loaded by their own BL, for its ticket popup.
+                var tickets = so.StopObjectTypeID == (long)TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType.Tank ? new RunTicketObjectBL().GetMany(new RequestContext { StopObjectIDs = new List<long?> { so.StopObjectID } }) : null;
+                if (tickets != null && tickets.Success && tickets.Result != null)
+                    _readingLevelInfo.TankLists.TankRunTickets = new ObservableCollection<TankRunTicket>(tickets.Result);
                 SelectedReadingType = ReadingTypes.Where(x => !x.EntityRealName.ToLower().Contains("ticket") && !(x.IsChildViaButton == 1))
                     .OrderBy(x => x.SequenceNumber).FirstOrDefault();
             }
