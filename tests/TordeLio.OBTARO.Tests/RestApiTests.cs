@@ -309,7 +309,7 @@ namespace TordeLio.OBTARO.Tests
         [Fact]
         public void DynamicRoutingRanksTheStopsByOpenEventsStoresThemAndArchivesOne()
         {
-            SignInAndRestore();
+            var (info, _) = SignInAndRestore();
             var helper = new DynamicRouteHelper();
             var result = helper.GetDynamicRouteDetails(new DynamicRouteRequest { UserID = 1, DynamicRouteForDate = DateTime.Now, RouteIDsCSV = "101", teamId = -1 });
             Assert.True(result.Success, result.Message);
@@ -328,8 +328,14 @@ namespace TordeLio.OBTARO.Tests
                 Assert.Equal(1L, ctx.Stop.Single(s => s.StopID == 1001).DynRouteSequence);
             }
 
-            // The event done in the field is archived at the next sync: the stop has no open event left.
-            Assert.True(new SyncServerAPI().SyncDynamicRoutingEventsStatus(new List<DynamicRoutingStatus> { new DynamicRoutingStatus { ID = 3001, Status = "Archived" } }).Item1);
+            // The event marked done in the popup is stored through the BL when it closes; the next sync sends the
+            // route's inactive events as their status, and the stop has no open event left.
+            var done = Session(info).LocalStopObjectEvents.Values.Single(e => e.EventID == 3001);
+            (done.IsCompleted, done.IsActive, done.Status) = (1, 0, "Archived");
+            new StopObjectEventBL().Update(new[] { done });
+            var syncable = new StopObjectEventBL().GetMany(new RequestContext { Mode = "Sync", RouteID = 101, RequestLevel = "All" }).Result;
+            Assert.Equal((3001L, "Archived"), syncable.Select(e => (e.EventID.Value, e.Status)).Single());
+            Assert.True(new SyncServerAPI().SyncDynamicRoutingEventsStatus(syncable.Select(e => new DynamicRoutingStatus { ID = e.EventID, Status = e.Status }).ToList()).Item1);
             route = helper.GetDynamicRouteDetails(new DynamicRouteRequest { UserID = 1, DynamicRouteForDate = DateTime.Now, RouteIDsCSV = "101", teamId = -1 }).Result.Routes.Single();
             Assert.Equal((0L, 0L), (route.EventsCount.Value, route.StopsList.Single(s => s.StopID == 1001).TotalScore.Value));
         }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTAROModule.Workspace.Converters;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
@@ -88,6 +89,14 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                 UserID = WSVM.LoggedInUserID,
                 FromDate = DateTime.Now
             });
+        }
+
+        /// <summary>Stores the events marked done in the dynamic-routing popup, so the next sync archives them.</summary>
+        private void DynamicRoutingPopup_Closed(object sender, EventArgs e)
+        {
+            var done = WSVM.obtaroData.LocalStopObjectEvents.Values.Where(x => x.IsActive == 0).ToList();
+            if (done.Count > 0)
+                new StopObjectEventBL().Update(done);
         }
 
         private void CloseCarryForward_Click(object sender, RoutedEventArgs e) => WSVM.IsCarryForwardViewOpen = false;
