@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.ModelExt;
 
@@ -24,10 +25,15 @@ namespace TordeLio.OBTAROModule.Workspace
 
     /// <summary>
     /// One entry of the location hierarchy the workspace lists (a stop or a stop object), with
-    /// its default and user-chosen sequence. Clone gives the copy the sequence popup edits.
+    /// its default and user-chosen sequence. Clone gives the copy the sequence popup edits; a row
+    /// shows the entry's name and follows its UserSequence.
     /// </summary>
-    public class Criteria : ICloneable
+    public class Criteria : ICloneable, INotifyPropertyChanged
     {
+        private long _userSequence;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public long? ID { get; set; }
 
         public string Name { get; set; }
@@ -39,9 +45,20 @@ namespace TordeLio.OBTAROModule.Workspace
 
         public long DefaultSequence { get; set; }
 
-        public long UserSequence { get; set; }
+        public long UserSequence
+        {
+            get => _userSequence;
+            set { _userSequence = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("UserSequence")); }
+        }
 
-        public object Clone() => MemberwiseClone();
+        public object Clone()
+        {
+            var copy = (Criteria)MemberwiseClone();
+            copy.PropertyChanged = null;
+            return copy;
+        }
+
+        public override string ToString() => Name;
     }
 
     /// <summary>
