@@ -483,6 +483,8 @@ namespace TordeLio.OBTARO.RestAPI
         public OBTAROApiResult<bool> Logout(LoginInfo info)
         {
             OBTAROApiResult<bool> apiResult = null;
+            // The session BookKeep put on every call is taken off, so no later call sends it.
+            Instance.DefaultRequestHeaders.Remove("sssid");
 
             ILoginManagementDAL loginDAL = new LoginDAL();
             try

@@ -48,10 +48,10 @@ namespace TordeLio.OBTARO.Tests
         }
 
         /// <summary>Signs in as the login view does: login, install-wide settings, then book-keeping.</summary>
-        private static LoginInfo SignIn()
+        private static LoginInfo SignIn(string user = "pumper1", string password = "pass1")
         {
             var auth = new LoginAuth();
-            var login = auth.Login(new LoginSession { un = "pumper1", pwd = "pass1", IsRemembered = 1, devicet = "Windows", CultureInfo = "en-US" });
+            var login = auth.Login(new LoginSession { un = user, pwd = password, IsRemembered = 1, devicet = "Windows", CultureInfo = "en-US" });
             Assert.True(login.Success, login.Message);
             Assert.True(auth.GetCommonUserCheckValues().Result.IsTicketGaugeCopyAllowed);
             auth.BookKeep(login.Result);
@@ -216,6 +216,23 @@ namespace TordeLio.OBTARO.Tests
             Assert.Equal((3, 3, 2), (blanks.MeterLists.DigitalMeterGasReadings.Count, blanks.EquipmentLists.EquipmentReadings.Count, blanks.TankLists.SinglePhaseOilTankReadings.Count));
             using (var ctx = new mainEntities())
                 Assert.Equal(6, ctx.WellReadings.Count());
+        }
+
+        [Fact]
+        public void AfterLogoutTheOldSessionIsRefusedAndAnotherUserGetsOwnRoutes()
+        {
+            LoginInfo first = SignIn();
+            var noSequence = new List<CustomStopSequence>();
+            Assert.True(new SyncServerAPI().SyncCustomStopSequence(noSequence).Item1);
+
+            Assert.True(new LoginAuth().Logout(first).Success);
+            Assert.Equal((false, "Session invalid"), new SyncServerAPI().SyncCustomStopSequence(noSequence).ToValueTuple());
+            Assert.False(new LoginAuth().OfflineLogin(new LoginSession { un = "pumper1", pwd = "pass1" }).Success);
+
+            LoginInfo second = SignIn("pumper2", "pass2");
+            var routes = new ServerInteractionAPI().GetAllRoutes(new RequestContext { ForDate = DateTime.Now.ToString("yyyy/MM/dd"), sssid = second.SessionID, UserID = 2 }, 2);
+            Assert.True(routes.Success, routes.Message);
+            Assert.Equal(new[] { "North Loop:alternate", "South Loop:primary" }, routes.Result.Select(r => r.RouteName + ":" + r.RouteCategory).OrderBy(n => n));
         }
 
         [Fact]

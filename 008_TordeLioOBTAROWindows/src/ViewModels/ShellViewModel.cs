@@ -162,7 +162,8 @@ namespace TordeLio.OBTARO.Windows.ViewModels
             Messenger.Default.Register<Tuple<String, Int64>>(this, (a) => ExecuteDynamicRouteLogic(a), "DynamicRouteTrigger");
             Messenger.Default.Register<String>(this, (a) => ExecuteAutoUpdateLogicUserDriven(), "AutoUpdateTrigger");
             Messenger.Default.Register<string>(this, (a) => UpdateToNewVersion(), "UpdateBuild");
-            Messenger.Default.Register<string>(this, (a) => SetupSignalRPush(), "LoggedIn");
+            // Each sign-in registers the data of its user; the shell takes that one.
+            Messenger.Default.Register<string>(this, (a) => { obtaroDataGlobal = containerUnity.Resolve<IFDGData>(); SetupSignalRPush(); }, "LoggedIn");
             Messenger.Default.Register<string>(this, (a) =>
             {
                 IsBusy = true;
@@ -175,7 +176,12 @@ namespace TordeLio.OBTARO.Windows.ViewModels
             }, "MakeShellIdle");
             Messenger.Default.Register<string>(this, (a) => ReloadNotifications = true, "ReloadNotifications");
             Messenger.Default.Register<bool>(this, (a) => IsBuildDownloaded = a, "BuildDownloaded");
-            Messenger.Default.Register<string>(this, (a) => Navigate(new Tuple<string, object>(RegionNames.ContentRegion, new Uri("LoginView", UriKind.Relative))), "Logout");
+            // Logging out forgets the signed-in user's stored sign-in and session, then shows the login view.
+            Messenger.Default.Register<string>(this, (a) =>
+            {
+                new LoginAuth().Logout((LoginInfo)Application.Current.Properties["loginInfo"]);
+                Navigate(new Tuple<string, object>(RegionNames.ContentRegion, new Uri("LoginView", UriKind.Relative)));
+            }, "Logout");
             Messenger.Default.Register<string>(this, (a) =>
             {
                 Navigate(new Tuple<string, object>(RegionNames.ContentRegion, new Uri("WorkspaceView", UriKind.Relative)));

@@ -161,6 +161,7 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
             _teamsBL = new TeamsManagementBL();
             _stopObjectEventBL = new StopObjectEventBL();
             obtaroData = _obtaroData;
+            _container = container;
             // The data's start date is seeded with today until a restore sets the real one.
             obtaroData.ReadingsStartDate = RdngsStartDate;
 
@@ -367,6 +368,8 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
         private bool firstTime = true;
 
         private RequestContext routeReqContext;
+
+        private readonly IUnityContainer _container;
 
         public IFDGData obtaroData;
 
@@ -2164,6 +2167,18 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
 
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
+            // Each sign-in registers the data of its user. After a logout and a sign-in as another
+            // user, the routes are loaded again with that user's data and session.
+            IFDGData signedIn = _container.Resolve<IFDGData>();
+            if (!ReferenceEquals(signedIn, obtaroData))
+            {
+                obtaroData = signedIn;
+                obtaroData.ReadingsStartDate = RdngsStartDate;
+                routeReqContext.sssid = LoginSession.SessionID;
+                SelectedRoutes = new ObservableCollection<Route>();
+                LoadRoutes();
+            }
+
             RestoreCommand.RaiseCanExecuteChanged();
             SyncCommand.RaiseCanExecuteChanged();
 
