@@ -60,6 +60,11 @@ namespace Microsoft.Practices.Prism.Commands
             : base(o => executeMethod(), o => canExecuteMethod())
         {
         }
+
+        public void Execute()
+        {
+            ((ICommand)this).Execute(null);
+        }
     }
 
     public class DelegateCommand<T> : DelegateCommandBase

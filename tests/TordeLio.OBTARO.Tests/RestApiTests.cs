@@ -183,6 +183,10 @@ namespace TordeLio.OBTARO.Tests
             Assert.Equal((1001L, 1L, 120m, day), totals.Result.Select(v => (v.StopID, v.AttributeID, v.Value.Value, v.StopTotalDate.Value)).Single());
             var errors = new ErrorReadingsHelper().GetErrorRecords(new RequestContext { RouteIDsString = "101", FromDate = DateTime.Now, NumDays = 7, Mode = info.Username });
             Assert.Equal((5001L, "Casing Pressure", "Above maximum"), errors.Result.Select(e => (e.StopObjectID.Value, e.AttributeName, e.ExceptionName)).Single());
+            // Stored as the restore stores them, they are what the error items list.
+            var errorsBL = new ErrorReadingsBL();
+            Assert.True(errorsBL.DeleteAll("101").Success && errorsBL.CreateMany(errors.Result, false).Success);
+            Assert.Equal((101L, 5001L, "Casing Pressure"), errorsBL.GetErrorReadings(new RequestContext()).Result.Select(e => (e.RouteID.Value, e.StopObjectID.Value, e.AttributeName)).Single());
 
             request.sssid = "unknown";
             Assert.Equal((false, "Session invalid"), sync.SyncData(request).ToValueTuple());

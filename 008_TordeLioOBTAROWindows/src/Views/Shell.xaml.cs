@@ -292,8 +292,14 @@ namespace TordeLio.OBTARO.Windows.Views
                             svm.IsBusy = false;
                         }));
                         // Unchecking here raises no Checked event, so the handler does not run
-                        // again. The button only stays checked when some selected route has error
-                        // records.
+                        // again.
+                        exButton.IsChecked = false;
+                    }
+                    else
+                    {
+                        // The error items open as the ribbon opens them; the button stays checked
+                        // while they are shown.
+                        svm.ErrorItemsCommand.Execute();
                         exButton.IsChecked = false;
                     }
                 }
