@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -113,6 +114,20 @@ namespace OBTAROServer
                     if (S(c["url"]).StartsWith("/")) c["url"] = $"{req.Scheme}://{req.Host}{S(c["url"])}";
                     return c;
                 }))));
+
+            // The build of each version, at the URL the version check gives (.../<version>/OBTARO.zip, the file name the
+            // client saves and unpacks). There is no real build to give, so the zip holds that version's record under the
+            // OBTARO folder the client's update script copies from.
+            app.MapGet("/downloads/{version}/OBTARO.zip", (string version) =>
+            {
+                var record = store.AppVersions.FirstOrDefault(v => S(v["version"]) == version);
+                if (record == null) return Results.NotFound();
+                using var buffer = new MemoryStream();
+                using (var zip = new ZipArchive(buffer, ZipArchiveMode.Create, true))
+                using (var writer = new StreamWriter(zip.CreateEntry("OBTARO/version.json").Open()))
+                    writer.Write(record.ToJsonString(JsonOut));
+                return Results.Bytes(buffer.ToArray(), "application/zip", "OBTARO.zip");
+            });
 
             // #8 - #16 metadata.
             app.MapGet("/api/rpc/metadatareadingentity/mapping", () => Ok(Array(rt)));

@@ -329,8 +329,11 @@ namespace TordeLio.OBTARO.Tests
         {
             IDictionary<string, object> latest = new AppVersionCheck().GetLatestVersionDetails();
             Assert.Equal("1.2.0.0", latest["version"]);
-            Assert.Equal(ServerUrl + "downloads/OBTARO_1.2.0.0.zip", latest["url"]);
+            Assert.Equal(ServerUrl + "downloads/1.2.0.0/OBTARO.zip", latest["url"]);
             Assert.Equal(true, latest["isMajorRelease"]);
+            // The build is served at that URL, as the zip the update unpacks.
+            using (var zip = new System.IO.Compression.ZipArchive(new System.Net.Http.HttpClient().GetStreamAsync((string)latest["url"]).Result))
+                Assert.Equal("OBTARO/version.json", zip.Entries.Single().FullName);
         }
     }
 }

@@ -10,7 +10,8 @@ namespace TordeLio.OBTAROModule.MyRoutes.Views
     /// <summary>
     /// The sync prompt: shows what a sync would send (records, images, dynamic route events,
     /// routes whose stop sequence changed) and the records not ready to sync, then asks whether
-    /// to proceed. With nothing to sync it only shows the counts and returns false.
+    /// to proceed. With nothing to sync it only shows the counts; OK goes on, so the sync completes
+    /// (and a sync started for the app update goes on to the update).
     /// </summary>
     public static class SyncDetails
     {
@@ -33,8 +34,7 @@ namespace TordeLio.OBTAROModule.MyRoutes.Views
 
             if (nothingToSync)
             {
-                CustomMessageBoxView.Show(details.ToString(), Resources.SynDet_SyncDetailsHdr, MessageBoxButton.OK, Resources.OKBtn, -1, Resources.Cancel_Btn);
-                return false;
+                return CustomMessageBoxView.Show(details.ToString(), Resources.SynDet_SyncDetailsHdr, MessageBoxButton.OK, Resources.OKBtn, -1, Resources.Cancel_Btn);
             }
 
             details.AppendLine();
