@@ -48,10 +48,10 @@ namespace TordeLio.OBTARO.Tests
         }
 
         /// <summary>Signs in as the login view does: login, install-wide settings, then book-keeping.</summary>
-        private static LoginInfo SignIn()
+        private static LoginInfo SignIn(string user = "pumper1", string password = "pass1")
         {
             var auth = new LoginAuth();
-            var login = auth.Login(new LoginSession { un = "pumper1", pwd = "pass1", IsRemembered = 1, devicet = "Windows", CultureInfo = "en-US" });
+            var login = auth.Login(new LoginSession { un = user, pwd = password, IsRemembered = 1, devicet = "Windows", CultureInfo = "en-US" });
             Assert.True(login.Success, login.Message);
             Assert.True(auth.GetCommonUserCheckValues().Result.IsTicketGaugeCopyAllowed);
             auth.BookKeep(login.Result);
@@ -221,6 +221,10 @@ namespace TordeLio.OBTARO.Tests
             Assert.Equal((1001L, 1L, 120m, day), totals.Result.Select(v => (v.StopID, v.AttributeID, v.Value.Value, v.StopTotalDate.Value)).Single());
             var errors = new ErrorReadingsHelper().GetErrorRecords(new RequestContext { RouteIDsString = "101", FromDate = DateTime.Now, NumDays = 7, Mode = info.Username });
             Assert.Equal((5001L, "Casing Pressure", "Above maximum"), errors.Result.Select(e => (e.StopObjectID.Value, e.AttributeName, e.ExceptionName)).Single());
+            // Stored as the restore stores them, they are what the error items list.
+            var errorsBL = new ErrorReadingsBL();
+            Assert.True(errorsBL.DeleteAll("101").Success && errorsBL.CreateMany(errors.Result, false).Success);
+            Assert.Equal((101L, 5001L, "Casing Pressure"), errorsBL.GetErrorReadings(new RequestContext()).Result.Select(e => (e.RouteID.Value, e.StopObjectID.Value, e.AttributeName)).Single());
 
             request.sssid = "unknown";
             Assert.Equal((false, "Session invalid"), sync.SyncData(request).ToValueTuple());
@@ -257,6 +261,23 @@ namespace TordeLio.OBTARO.Tests
             Assert.Equal((3, 3, 2), (blanks.MeterLists.DigitalMeterGasReadings.Count, blanks.EquipmentLists.EquipmentReadings.Count, blanks.TankLists.SinglePhaseOilTankReadings.Count));
             using (var ctx = new mainEntities())
                 Assert.Equal(6, ctx.WellReadings.Count());
+        }
+
+        [Fact]
+        public void AfterLogoutTheOldSessionIsRefusedAndAnotherUserGetsOwnRoutes()
+        {
+            LoginInfo first = SignIn();
+            var noSequence = new List<CustomStopSequence>();
+            Assert.True(new SyncServerAPI().SyncCustomStopSequence(noSequence).Item1);
+
+            Assert.True(new LoginAuth().Logout(first).Success);
+            Assert.Equal((false, "Session invalid"), new SyncServerAPI().SyncCustomStopSequence(noSequence).ToValueTuple());
+            Assert.False(new LoginAuth().OfflineLogin(new LoginSession { un = "pumper1", pwd = "pass1" }).Success);
+
+            LoginInfo second = SignIn("pumper2", "pass2");
+            var routes = new ServerInteractionAPI().GetAllRoutes(new RequestContext { ForDate = DateTime.Now.ToString("yyyy/MM/dd"), sssid = second.SessionID, UserID = 2 }, 2);
+            Assert.True(routes.Success, routes.Message);
+            Assert.Equal(new[] { "North Loop:alternate", "South Loop:primary" }, routes.Result.Select(r => r.RouteName + ":" + r.RouteCategory).OrderBy(n => n));
         }
 
         [Fact]
@@ -355,8 +376,11 @@ namespace TordeLio.OBTARO.Tests
         {
             IDictionary<string, object> latest = new AppVersionCheck().GetLatestVersionDetails();
             Assert.Equal("1.2.0.0", latest["version"]);
-            Assert.Equal(ServerUrl + "downloads/OBTARO_1.2.0.0.zip", latest["url"]);
+            Assert.Equal(ServerUrl + "downloads/1.2.0.0/OBTARO.zip", latest["url"]);
             Assert.Equal(true, latest["isMajorRelease"]);
+            // The build is served at that URL, as the zip the update unpacks.
+            using (var zip = new System.IO.Compression.ZipArchive(new System.Net.Http.HttpClient().GetStreamAsync((string)latest["url"]).Result))
+                Assert.Equal("OBTARO/version.json", zip.Entries.Single().FullName);
         }
     }
 }
