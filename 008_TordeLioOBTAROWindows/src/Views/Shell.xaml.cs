@@ -74,6 +74,15 @@ namespace TordeLio.OBTARO.Windows.Views
                 }));
             }, "IsWorkspaceClickable");
 
+            // My Routes tells why the Workspace cannot be opened.
+            Messenger.Default.Register<string>(this, (a) =>
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    CustomMessageBoxView.Show(a, Properties.Resources.Alert_Btn, MessageBoxButton.OK, Properties.Resources.SH_OKBtn, -1, Properties.Resources.Cancel_Btn);
+                }));
+            }, "WorkspaceNavigationErrorMessage");
+
             bool showRouteReviewReport;
             bool.TryParse(System.Configuration.ConfigurationManager.AppSettings["ShowRouteReviewReport"], out showRouteReviewReport);
             EORReportBtn.Visibility = showRouteReviewReport ? Visibility.Visible : Visibility.Collapsed;
