@@ -340,11 +340,14 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
 
         public ReadingType SelectedTankRunTicketReadingType { get; set; }
 
+        private Dictionary<Tuple<long, long>, List<AttributeInfo>> _readingTypeToAttrs = new Dictionary<Tuple<long, long>, List<AttributeInfo>>();
+        private Dictionary<Tuple<long, long>, List<PickList>> _readingTypeToPicklists = new Dictionary<Tuple<long, long>, List<PickList>>();
+
         /// <summary>Selected attributes by (reading type EntityID, EntityViewID).</summary>
-        public Dictionary<Tuple<long, long>, List<AttributeInfo>> ReadingTypeToAttrs { get; private set; } = new Dictionary<Tuple<long, long>, List<AttributeInfo>>();
+        public Dictionary<Tuple<long, long>, List<AttributeInfo>> ReadingTypeToAttrs { get => _readingTypeToAttrs; private set { _readingTypeToAttrs = value; OnPropertyChanged("ReadingTypeToAttrs"); } }
 
         /// <summary>Picklist options of the picklist attributes, by (reading type EntityID, EntityViewID).</summary>
-        public Dictionary<Tuple<long, long>, List<PickList>> ReadingTypeToPicklists { get; private set; } = new Dictionary<Tuple<long, long>, List<PickList>>();
+        public Dictionary<Tuple<long, long>, List<PickList>> ReadingTypeToPicklists { get => _readingTypeToPicklists; private set { _readingTypeToPicklists = value; OnPropertyChanged("ReadingTypeToPicklists"); } }
 
         /// <summary>The shown readings of the selected object (the session's ReadingInfo).</summary>
         public ReadingInfo ObjReadings => obtaroData.ObjReadings;
