@@ -177,6 +177,41 @@ namespace TordeLio.OBTARO.Tests
         }
 
         [Fact]
+        public void ASavedReadingChangesItsStopsTotalForThatDay()
+        {
+            Save(x => x.StopTotalAttributeInfo, new StopTotalAttributeInfo { StopTotalAttributeID = 3, CalculationFormula = "[WellReading].[CasingPressure] * 2", StopTotalName = "Pressure" });
+            Save(x => x.AttributeInfo, Attr(1, "CasingPressure"));
+            IFDGData data = SessionWithWellReadings();
+            decimal? SaveAndTotal(decimal casing)
+            {
+                // As the Workspace saves a reading: store it, compute the stop's totals of the shown days, keep them.
+                WellReading reading = Well(Day1.AddHours(8), 31, casing, null);
+                (reading.CreatedBy, reading.CreatedOn) = (1, Day1);
+                new WellReadingObjectBL().CreateMany(new[] { reading });
+                data.ObjReadings.StopTotals = new StopTotalValueBL().GetStopTotals(new RequestContext { StopID = 11 }).Result.ToList();
+                data.FIBL.CalculateStopTotals_Optimized(11, Day1, 3, data.ObjReadings, data.ReadingTypes.ToList(), 1);
+                new StopTotalValueBL().CreateMany(data.ObjReadings.StopTotals, false);
+                return new StopTotalValueBL().GetStopTotals(new RequestContext { StopID = 11 }).Result.Single(x => x.StopTotalDate == Day1).Value;
+            }
+            Assert.Equal(20m, SaveAndTotal(10));
+            Assert.Equal(50m, SaveAndTotal(25));
+        }
+
+        [Fact]
+        public void CarriedForwardReadingsOfTwoObjectsSavedPerObjectLeaveOneRowPerObjectAndDay()
+        {
+            DatabaseFixture.SaveRoutes();
+            WellReading Reading(long well, decimal casing) => new WellReading { WellID = well, ReadingDate = Day1.AddHours(8), ReadingTime = "08:00", ReadingNumber = 1, CasingPressure = casing, CreatedBy = 1, CreatedOn = Day1 };
+            new WellReadingObjectBL().CreateMany(new[] { Reading(101, 1) });
+            new WellReadingObjectBL().CreateMany(new[] { Reading(201, 2) });
+            // The mass carry-forward's readings of both wells, saved as its save path does: one CreateMany per object.
+            foreach (var ofObject in new[] { Reading(101, 5), Reading(201, 6) }.GroupBy(x => x.WellID))
+                new WellReadingObjectBL().CreateMany(ofObject.ToList());
+            using (var ctx = new mainEntities())
+                Assert.Equal(new[] { (101L, 5m), (201L, 6m) }, ctx.WellReadings.AsEnumerable().Select(x => (x.WellID.Value, x.CasingPressure.Value)).OrderBy(x => x));
+        }
+
+        [Fact]
         public void FormulaIntegrationCalculatesAnAttributeFromTheOtherReadings()
         {
             IFDGData data = SessionWithWellReadings();

@@ -140,11 +140,11 @@ namespace TordeLio.OBTARO.BL.Impls
                     if (readingType.EntityRealName.Equals("WellReading", StringComparison.CurrentCultureIgnoreCase))
                     {
                         // Built-in readings are matched to the stop by their own key column
-                        // (WellID, TankID, MeterID, EquipmentID), except run tickets and LACT
-                        // tickets, which match on StopID. The value is read by property name
+                        // (WellID, TankID, MeterID, EquipmentID) among the stop's objects, except
+                        // run tickets and LACT tickets, which match on StopID. The value is read by property name
                         // through reflection and unboxed as Decimal. A property of any other
                         // runtime type throws, and the caller turns that throw into 0.
-                        var readings = (stopReadingsDict[readingType] as List<WellReading>).Where(x => x.WellID.Equals(stopID) && 
+                        var readings = (stopReadingsDict[readingType] as List<WellReading>).Where(x => StopNStopObjects[stopID].Contains(x.WellID) && 
                                        x.ReadingDate.Value.Date == dateTime);
                         foreach (var reading in readings)
                         {
@@ -157,7 +157,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     }
                     else if (readingType.EntityRealName.Equals("WellTestReading", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        var readings = (stopReadingsDict[readingType] as List<WellTest>).Where(x => x.WellID.Equals(stopID) &&
+                        var readings = (stopReadingsDict[readingType] as List<WellTest>).Where(x => StopNStopObjects[stopID].Contains(x.WellID) &&
                                         x.RecordDate.Value.Date == dateTime);
                         foreach (var reading in readings)
                         {
@@ -173,7 +173,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     if (readingType.EntityRealName.Equals("SinglePhaseOilTankReading", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        var readings = (stopReadingsDict[readingType] as List<SinglePhaseOilTankReading>).Where(x => x.TankID.Equals(stopID) &&
+                        var readings = (stopReadingsDict[readingType] as List<SinglePhaseOilTankReading>).Where(x => StopNStopObjects[stopID].Contains(x.TankID) &&
                                         x.ReadingDate.Date == dateTime);
                         foreach (var reading in readings)
                         {
@@ -186,7 +186,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     }
                     else if (readingType.EntityRealName.Equals("SinglePhaseWaterTankReading", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        var readings = (stopReadingsDict[readingType] as List<SinglePhaseWaterTankReading>).Where(x => x.TankID.Equals(stopID) &&
+                        var readings = (stopReadingsDict[readingType] as List<SinglePhaseWaterTankReading>).Where(x => StopNStopObjects[stopID].Contains(x.TankID) &&
                                         x.ReadingDate.Date == dateTime);
 
                         foreach (var reading in readings)
@@ -201,7 +201,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     else if (readingType.EntityRealName.Equals("DualPhaseOilWaterTankReading", StringComparison.CurrentCultureIgnoreCase))
                     {
                         var readings = (stopReadingsDict[readingType] as List<DualPhaseOilWaterTankReading>).Where(x =>
-                                        x.TankID.Equals(stopID) && x.ReadingDate.Date == dateTime);
+                                        StopNStopObjects[stopID].Contains(x.TankID) && x.ReadingDate.Date == dateTime);
 
                         foreach (var reading in readings)
                         {
@@ -231,7 +231,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     if (readingType.EntityRealName.Equals("DigitalMeterGASReading", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        var readings = (stopReadingsDict[readingType] as List<DigitalMeterGasReading>).Where(x => x.DigitalMeterID.Equals(stopID) &&
+                        var readings = (stopReadingsDict[readingType] as List<DigitalMeterGasReading>).Where(x => StopNStopObjects[stopID].Contains(x.DigitalMeterID) &&
                                         x.ReadingDate.Date == dateTime);
 
                         foreach (var reading in readings)
@@ -245,7 +245,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     }
                     else if (readingType.EntityRealName.Equals("DigitalMeterOilWaterReading", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        var readings = (stopReadingsDict[readingType] as List<DigitalMeterOilWaterReading>).Where(x => x.DigitalMeterID.Equals(stopID) &&
+                        var readings = (stopReadingsDict[readingType] as List<DigitalMeterOilWaterReading>).Where(x => StopNStopObjects[stopID].Contains(x.DigitalMeterID) &&
                                         x.ReadingDate.Date == dateTime);
 
                         foreach (var reading in readings)
@@ -259,7 +259,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     }
                     else if (readingType.EntityRealName.Equals("LACTMeterReading", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        var readings = (stopReadingsDict[readingType] as List<LactMeterReading>).Where(x => x.MeterID.Equals(stopID) &&
+                        var readings = (stopReadingsDict[readingType] as List<LactMeterReading>).Where(x => StopNStopObjects[stopID].Contains(x.MeterID) &&
                                         x.ReadingDate.Date == dateTime);
 
                         foreach (var reading in readings)
@@ -288,7 +288,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 }
                 else if (readingType.EntityRealName.Equals("EquipmentReading", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    var readings = (stopReadingsDict[readingType] as List<EquipmentReading>).Where(x => x.EquipmentID.Equals(stopID) &&
+                    var readings = (stopReadingsDict[readingType] as List<EquipmentReading>).Where(x => StopNStopObjects[stopID].Contains(x.EquipmentID) &&
                                     x.ReadingDate.Date == dateTime);
 
                     foreach (var reading in readings)

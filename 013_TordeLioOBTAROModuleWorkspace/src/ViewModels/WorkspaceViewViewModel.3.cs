@@ -571,18 +571,26 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
         {
             try
             {
-                if (rdngs.WellLists.Wells.Count > 0) new WellReadingObjectBL().CreateMany(rdngs.WellLists.Wells.ToList());
-                if (rdngs.TankLists.SinglePhaseOilTankReadings.Count > 0) new SinglePhaseOilTankObjectBL().CreateMany(rdngs.TankLists.SinglePhaseOilTankReadings.ToList());
-                if (rdngs.TankLists.SinglePhaseWaterTankReadings.Count > 0) new SinglePhaseWaterTankObjectBL().CreateMany(rdngs.TankLists.SinglePhaseWaterTankReadings.ToList());
-                if (rdngs.TankLists.DualPhaseOilWaterTankReadings.Count > 0) new DualPhaseOilWaterTankReadingBL().CreateMany(rdngs.TankLists.DualPhaseOilWaterTankReadings.ToList());
-                if (rdngs.MeterLists.LACTMeters.Count > 0) new LACTReadingObjectBL().CreateMany(rdngs.MeterLists.LACTMeters.ToList());
-                if (rdngs.MeterLists.DigitalMeterGasReadings.Count > 0) new DigitalMeterGasReadingReadingObjectBL().CreateMany(rdngs.MeterLists.DigitalMeterGasReadings.ToList());
-                if (rdngs.MeterLists.DigitalMeterOilWaterReadings.Count > 0) new DigitalMeterOilWaterReadingObjectBL().CreateMany(rdngs.MeterLists.DigitalMeterOilWaterReadings.ToList());
-                if (rdngs.MeterLists.OdoMeterReadings.Count > 0) new OdoMeterReadingObjectBL().CreateMany(rdngs.MeterLists.OdoMeterReadings.ToList());
-                if (rdngs.EquipmentLists.EquipmentReadings.Count > 0) new EquipmentReadingObjectBL().CreateMany(rdngs.EquipmentLists.EquipmentReadings.ToList());
+                SavePerObject(rdngs.WellLists.Wells, x => x.WellID, l => new WellReadingObjectBL().CreateMany(l));
+                SavePerObject(rdngs.TankLists.SinglePhaseOilTankReadings, x => x.TankID, l => new SinglePhaseOilTankObjectBL().CreateMany(l));
+                SavePerObject(rdngs.TankLists.SinglePhaseWaterTankReadings, x => x.TankID, l => new SinglePhaseWaterTankObjectBL().CreateMany(l));
+                SavePerObject(rdngs.TankLists.DualPhaseOilWaterTankReadings, x => x.TankID, l => new DualPhaseOilWaterTankReadingBL().CreateMany(l));
+                SavePerObject(rdngs.MeterLists.LACTMeters, x => x.MeterID, l => new LACTReadingObjectBL().CreateMany(l));
+                SavePerObject(rdngs.MeterLists.DigitalMeterGasReadings, x => x.DigitalMeterID, l => new DigitalMeterGasReadingReadingObjectBL().CreateMany(l));
+                SavePerObject(rdngs.MeterLists.DigitalMeterOilWaterReadings, x => x.DigitalMeterID, l => new DigitalMeterOilWaterReadingObjectBL().CreateMany(l));
+                SavePerObject(rdngs.MeterLists.OdoMeterReadings, x => x.MeterID, l => new OdoMeterReadingObjectBL().CreateMany(l));
+                SavePerObject(rdngs.EquipmentLists.EquipmentReadings, x => x.EquipmentID, l => new EquipmentReadingObjectBL().CreateMany(l));
                 SaveCustomReadings(rdngs.CustomReadings);
                 if (!isMassCF && SelectedRoute != null)
                     new RouteBL().SetCountsForSubReadings(SelectedRoute.RouteID.Value);
+                if (!isMassCF && SelectedStop != null && ObjReadings.StopTotals != null)
+                {
+                    // The saved readings change the stop's totals of the shown days.
+                    obtaroData.FIBL.CalculateStopTotals_Optimized(SelectedStop.StopID.Value, RdngsStartDate, int.Parse(ConfigurationManager.AppSettings["NoOfEditableReadingDays"]),
+                        ObjReadings, obtaroData.ReadingTypes.ToList(), SelectedStop.RouteID ?? -1);
+                    new StopTotalValueBL().CreateMany(ObjReadings.StopTotals, false);
+                    LoadStopTotals();
+                }
             }
             catch (Exception ex)
             {
@@ -590,10 +598,20 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             }
         }
 
+        /// <summary>
+        /// Hands the readings to CreateMany one object at a time (a mass carry-forward holds many):
+        /// the DALs look for the stored rows of the first reading's object only.
+        /// </summary>
+        private static void SavePerObject<T>(IEnumerable<T> rdngs, Func<T, object> objectKey, Action<List<T>> createMany)
+        {
+            foreach (var rdngsOfObject in rdngs.GroupBy(objectKey))
+                createMany(rdngsOfObject.ToList());
+        }
+
         /// <summary>Stores custom readings and the typed values held with them (also custom attribute values of core readings).</summary>
         private static void SaveCustomReadings(CustomReadingInfo values)
         {
-            if (values.CustomReadings.Count > 0) new CustomObjectBL().CreateMany(values.CustomReadings.ToList());
+            SavePerObject(values.CustomReadings, x => new { x.StopObjectID, x.ReadingEntityID }, l => new CustomObjectBL().CreateMany(l));
             if (values.StringReadings.Count > 0) new CustomStringObjectBL().CreateMany(values.StringReadings.ToList());
             if (values.IntegerReadings.Count > 0) new CustomIntegerObjectBL().CreateMany(values.IntegerReadings.ToList());
             if (values.TextReadings.Count > 0) new CustomTextObjectBL().CreateMany(values.TextReadings.ToList());
