@@ -49,6 +49,8 @@ namespace TordeLio.OBTAROModule.Workspace.Views
         private static ListBox Sibling(ListBox list, string name) =>
             (ListBox)((FrameworkElement)((FrameworkElement)list.Parent).Parent).FindName(name);
 
+        private void SelectOnFocus(object sender, RoutedEventArgs e) => ((ListBoxItem)sender).IsSelected = true;
+
         private void CFRoutes_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var route = ((ListBox)sender).SelectedItem as Route;
