@@ -81,6 +81,8 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             Messenger.Default.Register<string>(this, x => Step(Criteria, SelectedCriteria, -1, c => SelectedCriteria = c), "PrevStopNavigate");
             Messenger.Default.Register<string>(this, x => Step(Criteria, SelectedCriteria, 1, c => SelectedCriteria = c), "NextStopNavigate");
             Messenger.Default.Register<ErrorReading>(this, NavigateTo, "NavigateToError");
+            Messenger.Default.Register<UserNotification>(this, alert => Select(alert.RouteID, alert.StopID, alert.StopObjectID, alert.StopObjectTypeID), "NavigateToAlert");
+            Messenger.Default.Register<bool>(this, x => IsCompactViewEnabled = x, "UpdateView");
             Messenger.Default.Register<Stop>(this, stop =>
             {
                 SelectedRoute = Routes.FirstOrDefault(x => x.RouteID.Equals(stop.RouteID));
@@ -95,13 +97,19 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 select(items[index]);
         }
 
+        /// <summary>Selects the route, the stop and the stop object (none when it is not on the stop) with the given ids.</summary>
+        private void Select(long? routeID, long? stopID, long? stopObjectID, long? stopObjectTypeID)
+        {
+            SelectedRoute = Routes.FirstOrDefault(x => x.RouteID.Equals(routeID));
+            SelectedCriteria = Criteria.FirstOrDefault(x => x.ID.Equals(stopID));
+            SelectedStopObject = DisplayedStopObjects.FirstOrDefault(x => x.StopObjectID.Equals(stopObjectID) && x.StopObjectTypeID.Equals(stopObjectTypeID));
+        }
+
         /// <summary>Shows the object and reading type of an error reading; eItem lets the sub-reading popup pick the reading.</summary>
         private void NavigateTo(ErrorReading error)
         {
             eItem = error;
-            SelectedRoute = Routes.FirstOrDefault(x => x.RouteID.Equals(error.RouteID));
-            SelectedCriteria = Criteria.FirstOrDefault(x => x.ID.Equals(error.StopID));
-            SelectedStopObject = DisplayedStopObjects.FirstOrDefault(x => x.StopObjectID.Equals(error.StopObjectID) && x.StopObjectTypeID.Equals(error.ObjectTypeID));
+            Select(error.RouteID, error.StopID, error.StopObjectID, error.ObjectTypeID);
             var readingType = ReadingTypes.FirstOrDefault(x => x.EntityViewID.Equals(error.ReadingViewID));
             if (readingType != null)
                 SelectedReadingType = readingType;
@@ -112,11 +120,8 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
         {
             var so = row.Item3 == "StopObject" ? obtaroData.LocalStopObjects.FirstOrDefault(x => x.StopObjectID == row.Item1 && x.StopObjectTypeID == (long)TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType.Well) : null;
             var stop = obtaroData.LocalStops.FirstOrDefault(x => x.StopID == (so != null ? so.StopID : row.Item1));
-            if (stop == null) return;
-            SelectedRoute = Routes.FirstOrDefault(x => x.RouteID.Equals(stop.RouteID));
-            SelectedCriteria = Criteria.FirstOrDefault(x => x.ID.Equals(stop.StopID));
-            if (so != null)
-                SelectedStopObject = DisplayedStopObjects.FirstOrDefault(x => x.StopObjectID.Equals(so.StopObjectID) && x.StopObjectTypeID.Equals(so.StopObjectTypeID));
+            if (stop != null)
+                Select(stop.RouteID, stop.StopID, so?.StopObjectID, so?.StopObjectTypeID);
         }
 
         #region Settings and session
@@ -133,7 +138,10 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
         public bool IsValidInvalidAttrsEnabled => Setting("IsValidInvalidAttrsEnabled");
         public bool IsCustomValidationHardStop => Setting("IsCustomValidationHardStop");
         public bool TieEventToIntraDay => Setting("TieEventToIntraDay");
-        public bool IsCompactViewEnabled => Setting("IsCompactViewEnabled");
+        private bool _isCompactViewEnabled;
+
+        /// <summary>The toolbar's compact-view toggle (shown when the IsCompactViewEnabled setting is on).</summary>
+        public bool IsCompactViewEnabled { get => _isCompactViewEnabled; set { _isCompactViewEnabled = value; OnPropertyChanged("IsCompactViewEnabled"); RefreshGrids(); } }
         public bool IsInfequentReadingEnabled => Setting("IsInfequentReadingEnabled");
         public bool IsInfequentReadingBulkEditEnabled => Setting("IsInfequentReadingBulkEditEnabled");
 
