@@ -1,5 +1,5 @@
 // Stand-in for the company server that the RestAPI (007) talks to: an ASP.NET Core minimal API answering the
-// endpoints listed in gaps/restapi.md with the shapes the client reads ({"success":true,"message":"","Result":...}).
+// endpoints the RestAPI calls with the shapes the client reads ({"success":true,"message":"","Result":...}).
 // Start it with `dotnet run --project stubs/OBTAROServer -- --urls http://127.0.0.1:5080`, or from a test with
 // Program.Start(url). Not rebuilt: the SignalR hub, the ADFS and the Cognito sign-in services.
 using System;
@@ -79,7 +79,7 @@ namespace OBTAROServer
         {
             var rt = store.Meta["ReadingTypes"].AsArray();
 
-            // #1 sign-in with user name and plain password.
+            // Sign-in with user name and plain password: the user's details and a new session.
             app.MapPost("/api/rpc/session/login", async (HttpRequest req) =>
             {
                 var body = ParseBody(await Body(req));
@@ -103,10 +103,10 @@ namespace OBTAROServer
                 }
             });
 
-            // #2 install-wide settings (no envelope, no session).
+            // Install-wide settings (no envelope, no session).
             app.MapGet("/common/user/check", () => Results.Text(store.Meta["CommonUserCheck"].ToJsonString(JsonOut), "application/json"));
 
-            // #7 app versions: the client takes the last one as the latest.
+            // App versions: the client takes the last one as the latest.
             app.MapGet("/api/rpc/OBTAROAppVersion/getLatestOBTAROAppVersion", (HttpRequest req) =>
                 Ok(Array(store.AppVersions.OrderBy(v => Version.Parse(S(v["version"]))).Select(v =>
                 {
@@ -129,7 +129,8 @@ namespace OBTAROServer
                 return Results.Bytes(buffer.ToArray(), "application/zip", "OBTARO.zip");
             });
 
-            // #8 - #16 metadata.
+            // Metadata: reading types, attributes, picklists and their sets, purchasers, transporters, object types,
+            // lookups, stop-total definitions and the stop-total formulas of the routes' stops.
             app.MapGet("/api/rpc/metadatareadingentity/mapping", () => Ok(Array(rt)));
             app.MapGet("/api/rpc/metadatareadingentity/attributeinfo", () => Ok(Array(store.Meta["Attributes"].AsArray())));
             app.MapGet("/api/rpc/MetadataPicklist/picklists", () => Ok(Array(store.Meta["Picklists"].AsArray())));
@@ -156,13 +157,13 @@ namespace OBTAROServer
                 })).ToArray()));
             });
 
-            // #17 contacts (every active user) and #18 teams.
+            // Contacts (every active user) and teams.
             app.MapGet("/api/rpc/PushNotification/contacts", () =>
                 Ok(new JsonArray(store.Users.Where(u => u["IsActive"]?.GetValue<bool>() != false)
                     .Select(u => (JsonNode)new JsonObject { ["UserId"] = L(u["UserId"]), ["UserName"] = S(u["UserName"]) }).ToArray())));
             app.MapGet("/api/rpc/team/getAllTeams", () => Ok(Array(store.Teams)));
 
-            // #19 the routes assigned to the session's user.
+            // The routes assigned to the session's user.
             app.MapGet("/api/AssignedRoute", (HttpRequest req) =>
             {
                 lock (store.Sync)
@@ -187,7 +188,7 @@ namespace OBTAROServer
                 }
             });
 
-            // #20 one route with its stops and stop objects.
+            // One route with its stops and stop objects.
             app.MapGet("/api/RouteDetail/{routeId:long}", (long routeId) =>
             {
                 lock (store.Sync)
@@ -200,7 +201,7 @@ namespace OBTAROServer
                 }
             });
 
-            // #21 dynamic routing: stops ranked by the score of their open events.
+            // Dynamic routing: stops ranked by the score of their open events.
             app.MapGet("/api/rpc/DynamicRouting", (HttpRequest req) =>
             {
                 lock (store.Sync)
@@ -248,7 +249,7 @@ namespace OBTAROServer
                 }
             });
 
-            // #22 readings of a route between two dates, as uploaded.
+            // Readings of a route between two dates, as uploaded.
             app.MapGet("/api/rpc/readingdata/routestop", (HttpRequest req) =>
             {
                 lock (store.Sync)
@@ -259,7 +260,7 @@ namespace OBTAROServer
                 }
             });
 
-            // #23 readings whose values lie outside their attribute's range, for the days up to forDate (MM/dd/yyyy).
+            // Readings whose values lie outside their attribute's range, for the days up to forDate (MM/dd/yyyy).
             app.MapGet("/api/rpc/readingdata/routeExceptions", (HttpRequest req) =>
             {
                 lock (store.Sync)
@@ -293,7 +294,7 @@ namespace OBTAROServer
                 }
             });
 
-            // #24 stop totals: per stop and day, the sum of the field each stop-total definition adds up.
+            // Stop totals: per stop and day, the sum of the field each stop-total definition adds up.
             app.MapGet("/api/rpc/stoptotals/get", (HttpRequest req) =>
             {
                 lock (store.Sync)
@@ -312,14 +313,14 @@ namespace OBTAROServer
                 }
             });
 
-            // #25 strapping tables of the route's tanks.
+            // Strapping tables of the route's tanks.
             app.MapGet("/api/TankStrappingDetail/{routeId:long}", (long routeId) =>
             {
                 var ids = store.StopObjects(routeId).Select(x => L(x.StopObject["TankStrappingID"])).Where(id => id != 0).ToHashSet();
                 return Ok(Array(store.Strappings.Where(s => ids.Contains(L(s["TankStrappingID"])))));
             });
 
-            // #26 a user's messages (dismissed ones included, flagged) and #27 setting a message's status.
+            // A user's messages (dismissed ones included, flagged) and setting a message's status.
             app.MapGet("/api/rpc/PushNotification/OBTAROMessages", (HttpRequest req) =>
             {
                 lock (store.Sync)
@@ -343,7 +344,7 @@ namespace OBTAROServer
                 }
             });
 
-            // #28 a day's readings of a route.
+            // A day's readings of a route, uploaded at sync.
             app.MapPost("/api/rpc/ReadingDataUpload/routestop", async (HttpRequest req) =>
             {
                 var body = ParseBody(await Body(req));
@@ -355,7 +356,7 @@ namespace OBTAROServer
                 }
             });
 
-            // #29 the user's own stop order.
+            // The user's own stop order.
             app.MapPost("/api/rpc/stop/customSequence", async (HttpRequest req) =>
             {
                 var body = ParseArray(await Body(req));
@@ -374,7 +375,7 @@ namespace OBTAROServer
                 }
             });
 
-            // #30 status of dynamic-routing events.
+            // Status of dynamic-routing events.
             app.MapPut("/api/rpc/Event/putEvents", async (HttpRequest req) =>
             {
                 var body = ParseArray(await Body(req));
@@ -395,7 +396,7 @@ namespace OBTAROServer
                 }
             });
 
-            // #31 one reading copied onto several objects; answers the readings it made.
+            // One reading copied onto several objects; answers the readings it made.
             app.MapPost("/api/rpc/readingdataupload/bulkadd", async (HttpRequest req) =>
             {
                 var body = ParseBody(await Body(req));
@@ -426,7 +427,7 @@ namespace OBTAROServer
                 }
             });
 
-            // #32 - #34 ticket images.
+            // Ticket images: uploaded at sync, listed at restore and downloaded by file name.
             app.MapPost("/api/rpc/TicketImage/UploadImage", async (HttpRequest req) =>
             {
                 using var buffer = new MemoryStream();
