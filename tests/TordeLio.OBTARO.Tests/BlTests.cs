@@ -64,6 +64,32 @@ namespace TordeLio.OBTARO.Tests
         }
 
         [Fact]
+        public void PruningAtRestoreDropsTheReadingsOfTheOlderRouteAndKeepsTheCurrentOnes()
+        {
+            DatabaseFixture.SaveRoutes();
+            Save(x => x.Well, new Well { WellID = 101, StopID = 11, WellTypeID = 1 }, new Well { WellID = 201, StopID = 21, WellTypeID = 1 });
+            Save(x => x.WellReadings,
+                new WellReading { WellID = 101, ReadingDate = Day1, ReadingNumber = 1, CasingPressure = 1 },
+                new WellReading { WellID = 201, ReadingDate = Day1, ReadingNumber = 1, CasingPressure = 2 },
+                new WellReading { WellID = 201, ReadingDate = Day1.AddDays(1), ReadingNumber = 1, CasingPressure = 3, ShouldSync = 1 });
+            Save(x => x.CustomReading,
+                new CustomReading { ReadingID = 601, ReadingEntityID = 77, ObjectTypeID = 1, StopObjectID = 201, StopID = 21, ReadingDate = Day1, ReadingNumber = 1 },
+                new CustomReading { ReadingID = 602, ReadingEntityID = 77, ObjectTypeID = 1, StopObjectID = 101, StopID = 11, ReadingDate = Day1, ReadingNumber = 1 });
+            Save(x => x.DecimalReading, new DecimalReading { ReadingID = 601, AttributeID = 5, Value = 4 }, new DecimalReading { ReadingID = 602, AttributeID = 5, Value = 5 });
+
+            // Route 2 was restored before and is not among the routes restored now.
+            Assert.True(new RouteBL().PruneSQLiteForOlderRoutes(new List<long> { 2 }).Success);
+
+            // Its reading still waiting to sync stays.
+            using (var ctx = new mainEntities())
+            {
+                Assert.Equal(new decimal?[] { 1, 3 }, ctx.WellReadings.Select(x => x.CasingPressure).OrderBy(x => x).ToArray());
+                Assert.Equal(602, ctx.CustomReading.Single().ReadingID);
+                Assert.Equal(602, ctx.DecimalReading.Single().ReadingID);
+            }
+        }
+
+        [Fact]
         public void StopTotalsOfAStopComeFromItsReadingsByTheOldAndTheNewComputation()
         {
             DatabaseFixture.SaveRoutes();
@@ -195,6 +221,44 @@ namespace TordeLio.OBTARO.Tests
             var manual = Well(Day1, 32, 10.5m, 3m);
             Assert.Null(data.FIBL.CalculateDependentAttributes(manual, true, attrs[0], data, data.ObjReadings, attrInfos: attrs, allRdngTypes: data.ReadingTypes.ToList()));
             Assert.Null(manual.FlowlinePressure);
+        }
+
+        [Fact]
+        public void RunTicketGaugeHeightsBecomeVolumesThroughTheTankStrappingTable()
+        {
+            Save(x => x.ReadingType, new ReadingType { EntityID = 22, EntityViewID = 122, EntityRealName = "TankRunTicket", ObjectTypeName = "Tank", ObjectTypeID = 3, IsCustom = 0, IsActive = 1 });
+            IFDGData data = SessionWithWellReadings();
+            StopObject tank;
+            using (var ctx = new mainEntities())
+            {
+                tank = ctx.StopObject.Single(x => x.StopObjectID == 102);
+                tank.TankStrappingID = 7;
+                ctx.SaveChanges();
+            }
+            // The tank's table in effect on the ticket date: 1.5 a inch up to 12 inches, 2 a inch above; an
+            // older table ended the day before.
+            new TankStrappingObjectBL().CreateMany(new[]
+            {
+                new TankStrapping { RouteID = 1, TankStrappingID = 7, StrappingID = 3, FromHeight = 0, ToHeight = 240, VolumePerInch = 9, EffectiveFrom = Day1.AddYears(-2), EffectiveTo = Day1.AddDays(-1) },
+                new TankStrapping { RouteID = 1, TankStrappingID = 7, StrappingID = 1, FromHeight = 0, ToHeight = 12, VolumePerInch = 1.5, EffectiveFrom = Day1.AddYears(-1) },
+                new TankStrapping { RouteID = 1, TankStrappingID = 7, StrappingID = 2, FromHeight = 12, ToHeight = 240, VolumePerInch = 2, EffectiveFrom = Day1.AddYears(-1) }
+            }, true);
+            AttributeInfo Ticket(long id, string name, string formula = null)
+            {
+                AttributeInfo attr = Attr(id, name, formula);
+                (attr.AttributeEntityName, attr.ReadingTypeID, attr.EntityViewID) = ("TankRunTicket", 22, 122);
+                return attr;
+            }
+            var attrs = new List<AttributeInfo> { Ticket(1, "TopOpen"), Ticket(2, "TopOpenVol", "[TankRunTicket].[TopOpen].[TankStrapping]"), Ticket(3, "TopClose"), Ticket(4, "TopCloseVol", "[TankRunTicket].[TopClose].[TankStrapping]") };
+            var ticket = new TankRunTicket { TankID = 102, StopID = 11, TicketDate = Day1.AddHours(9), CalculationTypeID = 31, TopOpen = 18m, TopClose = 6m };
+
+            // As the ticket popup recalculates after a gauge is entered.
+            var fbl = new FormulaEngineIntegrationObjectBL();
+            Assert.Equal(new[] { "TopOpenVol" }, fbl.CalculateDependentAttributes(ticket, true, attrs[0], data, null, false, false, attrs, null, false, false, tank));
+            Assert.Equal(new[] { "TopCloseVol" }, fbl.CalculateDependentAttributes(ticket, true, attrs[2], data, null, false, false, attrs, null, false, false, tank));
+
+            // 18 inches: the whole first row (12 x 1.5) and 6 inches of the second (6 x 2); 6 inches: part of the first.
+            Assert.Equal((30m, 9m), (ticket.TopOpenVol, ticket.TopCloseVol));
         }
 
         [Fact]
