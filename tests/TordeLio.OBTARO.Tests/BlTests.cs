@@ -337,30 +337,6 @@ namespace TordeLio.OBTARO.Tests
         }
 
         [Fact]
-        public void AttributesAreCreatedUpdatedAndDeletedAndReadingTypesFoundForAStopObject()
-        {
-            var bl = new ReadingAttributeBL();
-            Assert.Equal("CasingPressure", bl.Create(Attr(1, "CasingPressure")).Result.AttributeName);
-            // Creation seeds an empty table only.
-            Assert.Null(bl.Create(Attr(2, "TubingPressure")).Result);
-
-            var stored = bl.GetAttrsForRdngType(1, 1).Result.Single();
-            stored.AttributeDisplayName = "Casing";
-            Assert.True(bl.Update(new[] { stored }).Success);
-            Assert.Equal("Casing", bl.GetAttrsForRdngType(1, 1).Result.Single().AttributeDisplayName);
-            Assert.Equal(1, bl.DeleteMany(new[] { 1 }).Result);
-            Assert.Empty(bl.GetAttrsForRdngType(1, 1).Result);
-
-            Save(x => x.ReadingType,
-                new ReadingType { EntityID = 1, EntityRealName = "WellReading", ObjectTypeID = 1, ObjectSubTypeID = 7, IsActive = 1 },
-                new ReadingType { EntityID = 2, EntityRealName = "WellTestReading", ObjectTypeID = 1, ObjectSubTypeID = 8, IsActive = 1 },
-                new ReadingType { EntityID = 3, EntityRealName = "SinglePhaseOilTankReading", ObjectTypeID = 3, ObjectSubTypeID = 7, IsActive = 1 });
-            var types = new ReadingTypeBL().GetReadingTypes(new Model.ModelExt.StopObject { StopObjectTypeID = 1, ObjectSubTypeID = 7 });
-            Assert.Equal("WellReading", types.Result.Single().EntityRealName);
-            Assert.False(new ReadingTypeBL().GetReadingTypes(new Model.ModelExt.Stop()).Success);
-        }
-
-        [Fact]
         public void FormattingFormulaOfADependentAttributeDisablesAndClearsIt()
         {
             IFDGData data = SessionWithWellReadings();

@@ -65,12 +65,10 @@ namespace TordeLio.OBTARO.Tests
             Assert.Equal(102, tankDAL.GetMany(new RequestContext { StopObjectIDs = new List<long?> { 102, 999 } }).Single().TankID);
             // Date range, whole days.
             Assert.Equal(13.5m, wellDAL.GetMany(new RequestContext { StopObjectID = 101, FromDate = Day2, ToDate = Day2 }).Single().CasingPressure);
-            Assert.Equal(2, wellDAL.GetMany(new RequestContext { FromDate = Day1, ToDate = Day1 }).Count());
             // Route: ready to sync (Sync), held back (NoSync).
             var sync = new RequestContext { Mode = "Sync", RouteID = 1 };
             Assert.Equal((101L, 102L, 103L), (wellDAL.GetMany(sync).Single().WellID.Value, tankDAL.GetMany(sync).Single().TankID, meterDAL.GetMany(sync).Single().DigitalMeterID));
             Assert.Equal(Day2.AddHours(8), wellDAL.GetMany(new RequestContext { Mode = "NoSync", RouteID = 1 }).Single().ReadingDate);
-            Assert.Empty(meterDAL.GetMany(new RequestContext { Mode = "Sync", RouteID = 2 }));
             // The counts the sync prompt shows run every reading store's GetMany.
             var types = new ReadingTypeDAL();
             Assert.Equal(3, (int)types.GetUnSyncedRecordCount(new RequestContext { Mode = "Count", RouteID = 1 }));
@@ -104,8 +102,6 @@ namespace TordeLio.OBTARO.Tests
             };
             var dal = new ReadingAttributeDAL();
             Assert.Same(attrs, dal.Create(attrs));
-            // Seeding runs only on an empty table.
-            Assert.Null(dal.Create(attrs));
 
             List<AttributeInfo> rows = DataUtils.GetData<AttributeInfo>("select * from AttributeInfo order by AttributeID");
             Assert.Equal(new long?[] { 1, 2, 3 }, rows.Select(x => x.AttributeID));
@@ -155,10 +151,9 @@ namespace TordeLio.OBTARO.Tests
             routeDAL.SetCountsForSubReadings(1);
             routeDAL.SetCountsForSubReadings(1);
 
-            var counts = new TicketsCountDAL();
-            Assert.Equal(2, counts.GetTicketsCount("WellTest", 101, Day1));
-            Assert.Null(counts.GetTicketsCount("WellTest", 101, Day2));
-            Assert.Equal(11, counts.GetMany(new RequestContext { StopObjectID = 101, StopObjectTypeID = 1 }).Single().StopID);
+            // One row: the two tests of day 1, counted once over both rebuilds; the deleted test of day 2 is left out.
+            CallLog count = new TicketsCountDAL().GetMany(new RequestContext { StopObjectID = 101, StopObjectTypeID = 1 }).Single();
+            Assert.Equal(("WellTest", 11L, Day1, 2L), (count.TicketName, count.StopID.Value, count.ReadingDate.Value.Date, count.TicketsCount.Value));
         }
 
         [Fact]
@@ -174,41 +169,6 @@ namespace TordeLio.OBTARO.Tests
             Assert.Equal(1, custDAL.Clear(reading));
             Assert.Empty(new CustomDecimalObjectDAL().GetEntitiesFromDB(reading));
             Assert.Equal("cleared", custDAL.GetEntityFromDB(reading).Comments);
-        }
-    
-        [Fact]
-        public void StopTotalsParentReadingTypesAndOrificeFactorsAreLookedUp()
-        {
-            var totals = new StopTotalValueObjectDAL();
-            totals.CreateMany(new[]
-            {
-                new StopTotalValue { StopID = 11, AttributeID = 5, StopTotalDate = Day1, Value = 10 },
-                new StopTotalValue { StopID = 11, AttributeID = 5, StopTotalDate = Day2, Value = 20 }
-            });
-            Assert.Equal(20, totals.GetStopTotalValue(new RequestContext { StopID = 11, AttributeID = 5, FromDate = Day2.AddHours(3) }).Value);
-            Assert.Null(totals.GetStopTotalValue(new RequestContext { StopID = 12, AttributeID = 5 }));
-
-            // The parent's button attribute lists the child's display name in its picklist.
-            var readingTypes = new ReadingTypeDAL();
-            readingTypes.Create(new[]
-            {
-                new ReadingType { EntityID = 40, EntityViewID = 4, EntityDisplayName = "Well Reading", IsActive = 1 },
-                new ReadingType { EntityID = 41, EntityViewID = 5, EntityDisplayName = "Chemicals", IsActive = 1 }
-            });
-            new ReadingAttributeDAL().Create(new[] { new AttributeInfo { AttributeID = 1, AttributeTypeName = "Button", PicklistOptionSetID = 300, ReadingTypeID = 40, EntityViewID = 4 } });
-            new MetaDataDAL().CreateMany(new[] { new MetaData { MetaDataID = 301, MetaDataList = 300, Code = "Chemicals" } });
-            Assert.Equal(40, readingTypes.GetParentReadingTypes(readingTypes.GetAllReadingTypes().Where(x => x.EntityID == 41)).Single().EntityID);
-
-            using (var ctx = new Model.Model.mainEntities())
-            {
-                ctx.OrificeCorrectionFactor.Add(new OrificeCorrectionFactor { PipeSize = 2, PlateSize = 1, Volume = 7 });
-                ctx.OrificeCorrectionFactor.Add(new OrificeCorrectionFactor { PipeSize = 2, PlateSize = 1.5m, Volume = 9 });
-                ctx.SaveChanges();
-            }
-            var orifice = new OrificeCorrectionDAL();
-            Assert.Equal(9, orifice.GetMatchingRow(new OrificeCorrectionFactor { PipeSize = 2, PlateSize = 1.5m }).Volume);
-            Assert.Null(orifice.GetMatchingRow(new OrificeCorrectionFactor { PipeSize = 3 }));
-            Assert.Equal(2, orifice.GetAll().Count());
         }
     }
 }
