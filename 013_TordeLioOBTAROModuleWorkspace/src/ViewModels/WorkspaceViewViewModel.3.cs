@@ -442,10 +442,16 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 // reading type gets an entry; the options of each list are fetched once.
                 ReadingTypeToPicklists = ReadingTypeToAttrs.Keys.ToDictionary(k => k, k => GetPicklists(k));
                 _readingLevelInfo = StopObjectUtils.GetAllReadingsForObjects(new List<StopObject> { so }, ReadingTypes.ToList());
-                // Those leave tickets out: a tank's run tickets are loaded by their own BL, for its ticket popup.
-                var tickets = so.StopObjectTypeID == (long)TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType.Tank ? new RunTicketObjectBL().GetMany(new RequestContext { StopObjectIDs = new List<long?> { so.StopObjectID } }) : null;
-                if (tickets != null && tickets.Success && tickets.Result != null)
-                    _readingLevelInfo.TankLists.TankRunTickets = new ObservableCollection<TankRunTicket>(tickets.Result);
+                if (so.StopObjectTypeID == (long)TordeLio.OBTARO.Common.Utils.Enumerations.ObjectType.Tank)
+                {
+                    // Those leave tickets out: a tank's run tickets are loaded by their own BL, with the
+                    // strapping table its ticket popup checks gauges against.
+                    var tickets = new RunTicketObjectBL().GetMany(new RequestContext { StopObjectIDs = new List<long?> { so.StopObjectID } });
+                    if (tickets.Success && tickets.Result != null)
+                        _readingLevelInfo.TankLists.TankRunTickets = new ObservableCollection<TankRunTicket>(tickets.Result);
+                    var strappings = new TankStrappingObjectBL().GetManyByStrappingID(new RequestContext { TankStrappingID = so.TankStrappingID ?? -1, RouteID = GetRouteForObject(so).RouteID });
+                    _readingLevelInfo.TankLists.TankStrappings = strappings.Success && strappings.Result != null ? strappings.Result.ToObservableCollection() : new ObservableCollection<TankStrapping>();
+                }
                 SelectedReadingType = ReadingTypes.Where(x => !x.EntityRealName.ToLower().Contains("ticket") && !(x.IsChildViaButton == 1))
                     .OrderBy(x => x.SequenceNumber).FirstOrDefault();
             }
@@ -492,8 +498,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 // The ticket popup of a tank reading shows the tank's run tickets (kept with the
                 // object's loaded readings, so added tickets stay) and checks gauges against its strappings.
                 ObjReadings.TankLists.TankRunTickets = _readingLevelInfo.TankLists.TankRunTickets;
-                var strappings = new TankStrappingObjectBL().GetManyByStrappingID(new RequestContext { TankStrappingID = SelectedStopObject.TankStrappingID ?? -1, RouteID = GetRouteForObject(SelectedStopObject).RouteID });
-                ObjReadings.TankLists.TankStrappings = strappings.Success && strappings.Result != null ? strappings.Result.ToObservableCollection() : new ObservableCollection<TankStrapping>();
+                ObjReadings.TankLists.TankStrappings = _readingLevelInfo.TankLists.TankStrappings;
             }
 
             var asRequired = PickListData.ReadingRecurrence.FirstOrDefault(x => x.Code.ToLower().Replace(" ", "").Equals("asrequired"));
