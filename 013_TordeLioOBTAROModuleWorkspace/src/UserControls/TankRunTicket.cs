@@ -186,7 +186,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 // Each time the control is shown, a new edit session starts, and the tickets are
                 // reloaded only once a tank is attached.
                 _anyTicketsUpdatedInThisSession = false;
-                if (AttachedProperties.GetStopObject(this) != null)
+                // IsVisibleChanged comes before Loaded: the first opening sets the control up as Loaded does.
+                if (AttachedProperties.GetStopObject(this) != null && _rdngType == null)
+                    UserControl_Loaded(this, null);
+                else if (AttachedProperties.GetStopObject(this) != null)
                     SetItemsSource();
             }
         }
