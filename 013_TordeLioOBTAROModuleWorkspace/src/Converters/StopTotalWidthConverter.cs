@@ -79,12 +79,12 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                         itemsCount = objReadings.TankLists.DualPhaseOilWaterTankReadings.Where(x => x.TankID == stpObj.StopObjectID.Value
                                                                                 && x.ReadingDate.ToShortDateString().Equals(currDate)).Count();
                     }
-                    else if (entityName.Equals(ReadingObjectType.EquipmentChangeOut.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                    else if (entityName.Equals(ReadingObjectType.Equipment.ToString(), StringComparison.CurrentCultureIgnoreCase))
                     {
                         itemsCount = objReadings.EquipmentLists.EquipmentReadings.Where(x => x.EquipmentID == stpObj.StopObjectID.Value
                                                                                 && x.ReadingDate.ToShortDateString().Equals(currDate)).Count();
                     }
-                    else if (entityName.Equals(ReadingObjectType.DigitalMeterGas.ToString(), StringComparison.CurrentCultureIgnoreCase))
+                    else if (entityName.Equals(ReadingObjectType.GasDigitalMeter.ToString(), StringComparison.CurrentCultureIgnoreCase))
                     {
                         itemsCount = objReadings.MeterLists.DigitalMeterGasReadings.Where(x => x.DigitalMeterID == stpObj.StopObjectID.Value
                                                                                 && x.ReadingDate.ToShortDateString().Equals(currDate)).Count();

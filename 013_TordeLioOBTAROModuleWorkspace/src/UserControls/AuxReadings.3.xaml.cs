@@ -309,7 +309,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
                 #region Digital Meter Gas Type
 
-                if (currRdngType.EntityRealName.Equals(ReadingObjectType.DigitalMeterGas.ToString(),
+                if (currRdngType.EntityRealName.Equals(ReadingObjectType.GasDigitalMeter.ToString(),
                     StringComparison.CurrentCultureIgnoreCase))
                 {
                     if (readingsInfo.MeterLists.DigitalMeterGasReadings.Any(x => x.StopID != stpObj.StopID) &&
@@ -329,7 +329,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
                 #region Digital Meter Oil/Water Type
 
-                if (currRdngType.EntityRealName.Equals(ReadingObjectType.DigitalMeterOilWater.ToString(),
+                if (currRdngType.EntityRealName.Equals(ReadingObjectType.OilWaterDigitalMeter.ToString(),
                     StringComparison.CurrentCultureIgnoreCase))
                 {
                     if (

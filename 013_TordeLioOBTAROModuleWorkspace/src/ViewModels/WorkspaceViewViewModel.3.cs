@@ -203,6 +203,8 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             get => _selectedRoute;
             set
             {
+                // The shown object's readings are saved (and their stop's totals recomputed) while its stop and route are still selected.
+                SelectedStopObject = null;
                 _selectedRoute = value;
                 OnPropertyChanged("SelectedRoute");
                 SelectLevel = value == null ? 0 : 1;
@@ -249,6 +251,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             get => _selectedStop;
             set
             {
+                SelectedStopObject = null;
                 _selectedStop = value;
                 OnPropertyChanged("SelectedStop");
                 SelectLevel = value == null ? (SelectedRoute == null ? 0 : 1) : 2;
@@ -745,7 +748,6 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                     copy.StopObjectID = so.StopObjectID.Value;
                     copy.ObjectTypeID = so.StopObjectTypeID.Value;
                     copy.StopID = so.StopID;
-                    copy.ShouldSync = -1;
                     copies.CustomReadings.Add(copy);
                     copies.StringReadings.AddRange(CustomEventReading.StringReadings.Where(x => x.ReadingID == rdng.ReadingID).Select(x => { var c = x.DeepCopy(); c.ReadingID = copy.ReadingID; return c; }));
                     copies.IntegerReadings.AddRange(CustomEventReading.IntegerReadings.Where(x => x.ReadingID == rdng.ReadingID).Select(x => { var c = x.DeepCopy(); c.ReadingID = copy.ReadingID; return c; }));

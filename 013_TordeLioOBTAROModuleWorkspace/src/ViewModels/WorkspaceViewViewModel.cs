@@ -163,7 +163,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                             {
                                 switch (rdngObjectType)
                                 {
-                                    case ReadingObjectType.WellTestReading:
+                                    case ReadingObjectType.WellTestReading: case ReadingObjectType.Well:
                                         if (proceed)
                                         {
                                             // Assigns the whole shared list from r, not only this
@@ -301,7 +301,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                                             forDate = DateUtils.GetRdngDateWithTimePortion(((SinglePhaseWaterTankReading)prevReading).ReadingDate, ((SinglePhaseWaterTankReading)prevReading).ReadingTime);
                                         }
                                         break;
-                                    case ReadingObjectType.LactMeter:
+                                    case ReadingObjectType.LactMeter: case ReadingObjectType.LACTMeter:
                                         if (proceed)
                                         {
                                             machineName.MeterLists.LACTMeters = r.MeterLists.LACTMeters;
@@ -362,7 +362,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                                             forDate = DateUtils.GetRdngDateWithTimePortion(((OdoMeterReading)prevReading).ReadingDate, ((OdoMeterReading)prevReading).ReadingTime);
                                         }
                                         break;
-                                    case ReadingObjectType.DigitalMeterOilWater:
+                                    case ReadingObjectType.DigitalMeterOilWater: case ReadingObjectType.OilWaterDigitalMeter:
                                         if (proceed)
                                         {
                                             machineName.MeterLists.DigitalMeterOilWaterReadings = r.MeterLists.DigitalMeterOilWaterReadings;
@@ -392,7 +392,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                                             forDate = DateUtils.GetRdngDateWithTimePortion(((DigitalMeterOilWaterReading)prevReading).ReadingDate, ((DigitalMeterOilWaterReading)prevReading).ReadingTime);
                                         }
                                         break;
-                                    case ReadingObjectType.DigitalMeterGas:
+                                    case ReadingObjectType.DigitalMeterGas: case ReadingObjectType.GasDigitalMeter:
                                         if (proceed)
                                         {
                                             machineName.MeterLists.DigitalMeterGasReadings = r.MeterLists.DigitalMeterGasReadings;

@@ -38,6 +38,10 @@ namespace TordeLio.OBTAROModule.Workspace.Views
             var reading = RowReading(ctrl);
             var value = ReadValue(reading, attr);
             var cmb = ctrl as ComboBox;
+            // Loaded runs on the collapsed editors too: only the one the cell's kind (its Tag) shows is filled.
+            var kind = (string)((FrameworkElement)ctrl.Parent).Tag;
+            if (cmb != null ? kind != "picklist" : kind != "text" && kind != "boolean" && kind != "date")
+                return;
             if (cmb != null)
             {
                 List<PickList> picks;

@@ -30,6 +30,9 @@ namespace TordeLio.OBTAROModule.Workspace.Views
             {
                 if (e.PropertyName == "SelectedStop")
                     stopTotalConverter.SelectedStop = wsvm.SelectedStop;
+                // A sync or restore puts a new ReadingInfo in place of the one handed over here.
+                if (e.PropertyName == "ObjReadings")
+                    stopTotalConverter.ObjReadings = wsvm.ObjReadings;
             };
             // The routes picked on the routes screen can change while the workspace is hidden.
             IsVisibleChanged += (s, e) =>
