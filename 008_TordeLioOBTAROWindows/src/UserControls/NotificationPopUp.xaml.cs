@@ -36,6 +36,9 @@ namespace TordeLio.OBTARO.Windows.UserControls
                 // Flipping the flag, rather than setting it, signals a reload on every load of the
                 // pop-up.
                 ViewModel.ReloadNotifications = !ViewModel.ReloadNotifications;
+                // The signed-in user's current items: WPF binds no field, such as the view model's obtaroDataGlobal.
+                ActiveActionItemsControl.ItemsSource = ViewModel.ActiveActionItems;
+                DismissedActionItemsControl.ItemsSource = ViewModel.DismissedActionItems;
 
                 // Routes sort primary, secondary, alternate, then any other category, and by name
                 // within each category. The comparison is case-sensitive, so "Primary" falls into

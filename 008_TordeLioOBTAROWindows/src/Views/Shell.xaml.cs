@@ -71,15 +71,17 @@ namespace TordeLio.OBTARO.Windows.Views
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     WorkspaceBtn.IsEnabled = a;
+                    System.Windows.Controls.ToolTipService.SetIsEnabled(WorkspaceBtn, !a);
                 }));
             }, "IsWorkspaceClickable");
 
-            // My Routes tells why the Workspace cannot be opened.
+            // My Routes tells why the Workspace cannot be opened (ahead of IsWorkspaceClickable, at every
+            // selection): the latest reason is the disabled Workspace button's tooltip.
             Messenger.Default.Register<string>(this, (a) =>
             {
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    CustomMessageBoxView.Show(a, Properties.Resources.Alert_Btn, MessageBoxButton.OK, Properties.Resources.SH_OKBtn, -1, Properties.Resources.Cancel_Btn);
+                    WorkspaceBtn.ToolTip = a;
                 }));
             }, "WorkspaceNavigationErrorMessage");
 
@@ -129,6 +131,7 @@ namespace TordeLio.OBTARO.Windows.Views
             ShellViewModel svm = (ShellViewModel)this.DataContext;
             NotificationPopUp.ActiveActionItemsControl.ItemsSource = svm.ActiveActionItems;
             NotificationPopUp.DismissedActionItemsControl.ItemsSource = svm.DismissedActionItems;
+            Notificationtoggle.IsChecked = true;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using Microsoft.Practices.Prism.Regions;
 using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.BL.StopTotals;
@@ -11,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Dynamic;
 using System.Linq;
+using Unity;
 
 namespace TordeLio.OBTAROModule.Analytics.ViewModels
 {
@@ -20,9 +22,10 @@ namespace TordeLio.OBTAROModule.Analytics.ViewModels
     /// Rows are dictionaries: stop rows carry "StopID", well rows "WellID"; "Stop" is the name
     /// (wells indented with "----"). RouteTotals holds the sum of each column over the stops.
     /// </summary>
-    public class EndOfReportViewModel : ViewModelBase, IEndOfReportViewModel
+    public class EndOfReportViewModel : ViewModelBase, IEndOfReportViewModel, INavigationAware
     {
-        private readonly IFDGData obtaroData;
+        private readonly IUnityContainer container;
+        private IFDGData obtaroData;
         private readonly StopTotalValueBL stopTotalBL = new StopTotalValueBL();
         private List<Stop> routeStops = new List<Stop>();
         private Route selectedRoute;
@@ -42,9 +45,10 @@ namespace TordeLio.OBTAROModule.Analytics.ViewModels
         /// </summary>
         public BackgroundWorker reportRunnerBGWorker;
 
-        public EndOfReportViewModel(IFDGData _obtaroData)
+        public EndOfReportViewModel(IFDGData _obtaroData, IUnityContainer _container)
         {
             obtaroData = _obtaroData;
+            container = _container;
             columnIndexList = EORSequenceHelper.GetEORReportColumnIndexDetails();
             reportRunnerBGWorker = new BackgroundWorker();
             reportRunnerBGWorker.DoWork += (s, e) =>
@@ -71,6 +75,29 @@ namespace TordeLio.OBTAROModule.Analytics.ViewModels
                 IsBusy = false;
             };
             SelectedRoute = Routes == null ? null : Routes.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Each sign-in registers the data of its user: the report kept in the region shows the
+        /// routes of the user signed in, as My Routes does.
+        /// </summary>
+        public void OnNavigatedTo(NavigationContext navigationContext)
+        {
+            var signedIn = container.Resolve<IFDGData>();
+            if (ReferenceEquals(signedIn, obtaroData))
+                return;
+            obtaroData = signedIn;
+            OnPropertyChanged("Routes");
+            SelectedRoute = Routes == null ? null : Routes.FirstOrDefault();
+        }
+
+        public bool IsNavigationTarget(NavigationContext navigationContext)
+        {
+            return true;
+        }
+
+        public void OnNavigatedFrom(NavigationContext navigationContext)
+        {
         }
 
         public ObservableCollection<Route> Routes

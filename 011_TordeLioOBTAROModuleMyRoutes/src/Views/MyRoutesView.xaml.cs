@@ -8,6 +8,8 @@ using System.Configuration;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Infrastructure;
 using System.Diagnostics;
+using System.Linq;
+using System.Windows.Threading;
 
 namespace TordeLio.OBTAROModule.MyRoutes.Views
 {
@@ -17,6 +19,19 @@ namespace TordeLio.OBTAROModule.MyRoutes.Views
         {
             InitializeComponent();
             ViewModel = vm;
+            // A grid drops its selection when its items are replaced: it shows the view model's
+            // selection again once the binding and the rows have caught up.
+            ((MyRoutesViewViewModel)vm).PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName != "Routes" && e.PropertyName != "SelectedRoutes")
+                    return;
+                _routesReplaced |= e.PropertyName == "Routes";
+                if (!_selectionPending)
+                {
+                    _selectionPending = true;
+                    Dispatcher.BeginInvoke(new Action(ShowSelection), DispatcherPriority.Background);
+                }
+            };
 
             // A missing or invalid setting leaves this false, so the picker stays enabled.
             bool IsHideDateSelectorInRoutes = false;
@@ -106,8 +121,37 @@ namespace TordeLio.OBTAROModule.MyRoutes.Views
             }            
         }
 
+        private bool _selectionPending, _routesReplaced, _showingSelection;
+
+        /// <summary>
+        /// Selects the rows of the view model's selection: after Routes is replaced the routes
+        /// marked IsSelected, handed on as a user's selection is (so SelectedRoutes holds the
+        /// reloaded routes), else the routes of SelectedRoutes.
+        /// </summary>
+        private void ShowSelection()
+        {
+            var vm = (MyRoutesViewViewModel)DataContext;
+            var handOn = _routesReplaced;
+            _selectionPending = _routesReplaced = false;
+            if (vm.Routes == null)
+                return;
+            var ids = (handOn ? vm.Routes.Where(x => x.IsSelected == 1) : vm.SelectedRoutes ?? Enumerable.Empty<TordeLio.OBTARO.DataEntities.Route>()).Select(x => x.RouteID).ToList();
+            if (!handOn && RoutesGrid.SelectedItems.Cast<TordeLio.OBTARO.DataEntities.Route>().Select(x => x.RouteID).OrderBy(x => x).SequenceEqual(ids.OrderBy(x => x)))
+                return;
+            _showingSelection = true;
+            RoutesGrid.SelectedItems.Clear();
+            foreach (var route in vm.Routes.Where(x => ids.Contains(x.RouteID)))
+                RoutesGrid.SelectedItems.Add(route);
+            _showingSelection = false;
+            if (handOn)
+                vm.SelectionChangedCommand.Execute(RoutesGrid.SelectedItems);
+        }
+
         private void RoutesGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // Rows dropped because their routes were replaced are no choice of the user's: ShowSelection puts the selection back.
+            if (_showingSelection || (e.AddedItems.Count == 0 && e.RemovedItems.Cast<object>().All(x => !RoutesGrid.Items.Contains(x))))
+                return;
             // The view model's command takes the grid's selected items (an ObservableCollection<object>).
             (DataContext as MyRoutesViewViewModel).SelectionChangedCommand.Execute(RoutesGrid.SelectedItems);
         }

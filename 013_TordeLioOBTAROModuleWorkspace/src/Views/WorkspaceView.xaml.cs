@@ -2,12 +2,14 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.Common.Requests;
 using TordeLio.OBTAROModule.Workspace.Converters;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 using Route = TordeLio.OBTARO.DataEntities.Route;
 using Stop = TordeLio.OBTARO.DataEntities.Stop;
+using Unity;
 
 namespace TordeLio.OBTAROModule.Workspace.Views
 {
@@ -17,7 +19,7 @@ namespace TordeLio.OBTAROModule.Workspace.Views
     /// </summary>
     public partial class WorkspaceView : UserControl
     {
-        public WorkspaceView(IWorkspaceViewViewModel vm)
+        public WorkspaceView(IWorkspaceViewViewModel vm, IUnityContainer container)
         {
             InitializeComponent();
             var wsvm = (WorkspaceViewViewModel)vm;
@@ -39,6 +41,16 @@ namespace TordeLio.OBTAROModule.Workspace.Views
             {
                 if ((bool)e.NewValue)
                 {
+                    // Each sign-in registers the data of its user: after a logout and another sign-in
+                    // the workspace shows and saves that user's routes, as My Routes does.
+                    var signedIn = container.Resolve<IFDGData>();
+                    if (!ReferenceEquals(signedIn, wsvm.obtaroData))
+                    {
+                        wsvm.SelectedRoute = null;
+                        wsvm.obtaroData = signedIn;
+                        wsvm.OnPropertyChanged("Stops");
+                        wsvm.OnPropertyChanged("ObjReadings");
+                    }
                     // The Shell's save-on-close and notification popup check for this view name.
                     wsvm.obtaroData.CurrentView = "Workspace";
                     wsvm.OnPropertyChanged("Routes");
