@@ -8,8 +8,10 @@ using System.Configuration;
 using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.Infrastructure;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Threading;
+using Route = TordeLio.OBTARO.DataEntities.Route;
 
 namespace TordeLio.OBTAROModule.MyRoutes.Views
 {
@@ -20,17 +22,12 @@ namespace TordeLio.OBTAROModule.MyRoutes.Views
             InitializeComponent();
             ViewModel = vm;
             // A grid drops its selection when its items are replaced: it shows the view model's
-            // selection again once the binding and the rows have caught up.
+            // selection again once the binding and the rows have caught up. The view model may
+            // raise these off the UI thread (a pushed dynamic route), so they are counted there.
             ((MyRoutesViewViewModel)vm).PropertyChanged += (s, e) =>
             {
-                if (e.PropertyName != "Routes" && e.PropertyName != "SelectedRoutes")
-                    return;
-                _routesReplaced |= e.PropertyName == "Routes";
-                if (!_selectionPending)
-                {
-                    _selectionPending = true;
-                    Dispatcher.BeginInvoke(new Action(ShowSelection), DispatcherPriority.Background);
-                }
+                if (e.PropertyName == "Routes" || e.PropertyName == "SelectedRoutes")
+                    Dispatcher.BeginInvoke(new Action<bool>(QueueShowSelection), e.PropertyName == "Routes");
             };
 
             // A missing or invalid setting leaves this false, so the picker stays enabled.
@@ -123,6 +120,16 @@ namespace TordeLio.OBTAROModule.MyRoutes.Views
 
         private bool _selectionPending, _routesReplaced, _showingSelection;
 
+        /// <summary>One ShowSelection for the changes of one pass (a reload replaces Routes twice and raises SelectedRoutes).</summary>
+        private void QueueShowSelection(bool routesReplaced)
+        {
+            _routesReplaced |= routesReplaced;
+            if (_selectionPending)
+                return;
+            _selectionPending = true;
+            Dispatcher.BeginInvoke(new Action(ShowSelection), DispatcherPriority.Background);
+        }
+
         /// <summary>
         /// Selects the rows of the view model's selection: after Routes is replaced the routes
         /// marked IsSelected, handed on as a user's selection is (so SelectedRoutes holds the
@@ -135,8 +142,8 @@ namespace TordeLio.OBTAROModule.MyRoutes.Views
             _selectionPending = _routesReplaced = false;
             if (vm.Routes == null)
                 return;
-            var ids = (handOn ? vm.Routes.Where(x => x.IsSelected == 1) : vm.SelectedRoutes ?? Enumerable.Empty<TordeLio.OBTARO.DataEntities.Route>()).Select(x => x.RouteID).ToList();
-            if (!handOn && RoutesGrid.SelectedItems.Cast<TordeLio.OBTARO.DataEntities.Route>().Select(x => x.RouteID).OrderBy(x => x).SequenceEqual(ids.OrderBy(x => x)))
+            var ids = new HashSet<long?>((handOn ? vm.Routes.Where(x => x.IsSelected == 1) : vm.SelectedRoutes ?? Enumerable.Empty<Route>()).Select(x => x.RouteID));
+            if (!handOn && ids.SetEquals(RoutesGrid.SelectedItems.Cast<Route>().Select(x => x.RouteID)))
                 return;
             _showingSelection = true;
             RoutesGrid.SelectedItems.Clear();

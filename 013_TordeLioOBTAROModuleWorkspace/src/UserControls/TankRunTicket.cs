@@ -187,10 +187,13 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 // reloaded only once a tank is attached.
                 _anyTicketsUpdatedInThisSession = false;
                 // IsVisibleChanged comes before Loaded: the first opening sets the control up as Loaded does.
-                if (AttachedProperties.GetStopObject(this) != null && _rdngType == null)
-                    UserControl_Loaded(this, null);
-                else if (AttachedProperties.GetStopObject(this) != null)
-                    SetItemsSource();
+                if (AttachedProperties.GetStopObject(this) != null)
+                {
+                    if (_rdngType == null)
+                        UserControl_Loaded(this, null);
+                    else
+                        SetItemsSource();
+                }
             }
         }
 

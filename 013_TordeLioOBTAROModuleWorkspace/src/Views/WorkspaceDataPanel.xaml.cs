@@ -34,14 +34,13 @@ namespace TordeLio.OBTAROModule.Workspace.Views
         private void ValueControl_Loaded(object sender, RoutedEventArgs e)
         {
             var ctrl = (Control)sender;
+            // Loaded runs on the collapsed editors too: only the one the cell's kind shows (by the template's triggers) is filled.
+            if (ctrl.Visibility != Visibility.Visible)
+                return;
             var attr = (AttributeInfo)ctrl.DataContext;
             var reading = RowReading(ctrl);
             var value = ReadValue(reading, attr);
             var cmb = ctrl as ComboBox;
-            // Loaded runs on the collapsed editors too: only the one the cell's kind (its Tag) shows is filled.
-            var kind = (string)((FrameworkElement)ctrl.Parent).Tag;
-            if (cmb != null ? kind != "picklist" : kind != "text" && kind != "boolean" && kind != "date")
-                return;
             if (cmb != null)
             {
                 List<PickList> picks;
