@@ -84,6 +84,8 @@ namespace TordeLio.OBTAROModule.Analytics.ViewModels
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
             var signedIn = container.Resolve<IFDGData>();
+            // The Shell's notification popup and save-on-close check for the view name, as the other views set it.
+            signedIn.CurrentView = "EndOfRouteReport";
             if (ReferenceEquals(signedIn, obtaroData))
                 return;
             obtaroData = signedIn;

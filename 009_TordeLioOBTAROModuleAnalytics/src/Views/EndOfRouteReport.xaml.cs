@@ -108,7 +108,8 @@ namespace TordeLio.OBTAROModule.Analytics.Views
                     }
 
                     Messenger.Default.Send<string>("NavigateToWorkspace", "NavigateToWorkspace");
-                    Messenger.Default.Send<Tuple<int, string, string>>(data, "SearchFromRouteReview");
+                    // Sent once the Workspace is shown: on its first showing after a sign-in it takes that user's data and clears the route.
+                    Dispatcher.BeginInvoke(new Action(() => Messenger.Default.Send<Tuple<int, string, string>>(data, "SearchFromRouteReview")), System.Windows.Threading.DispatcherPriority.ContextIdle);
                 }
             }
             catch (Exception)

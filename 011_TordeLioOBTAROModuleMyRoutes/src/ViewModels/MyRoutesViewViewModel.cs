@@ -2072,10 +2072,12 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
             SelectedRoutes = new ObservableCollection<Route>(selRoutes);
             var minDate = DateTime.MinValue;
             var maxDate = DateTime.MaxValue;
+            // The flag follows the selection: the Workspace, mass carry-forward and bulk add list the routes marked 1.
+            foreach (var route in Routes)
+                route.IsSelected = SelectedRoutes.Any(a => a.RouteID.Value.Equals(route.RouteID.Value)) ? 1 : 0;
             foreach (var selRoute in SelectedRoutes)
             {
                 var x = Routes.First(a => a.RouteID.Value.Equals(selRoute.RouteID.Value));
-                x.IsSelected = 1;
                 if (x.LatestReadingDisplayDate.HasValue)
                 {
                     if (Convert.ToBoolean(ConfigurationManager.AppSettings["LoadOnlyRestoredDays"]))

@@ -12,8 +12,8 @@ using TordeLio.OBTAROModule.Workspace.ViewModels;
 namespace TordeLio.OBTAROModule.Workspace.Converters
 {
     /// <summary>
-    /// ObjReadings, SelectedStop and WSVM must be set before binding, since Convert reads all three
-    /// without null checks.
+    /// ObjReadings and WSVM must be set before binding, since Convert reads both without null
+    /// checks; while no stop is selected it shows no rows.
     /// </summary>
     public class StopTotalConverter : IValueConverter
     {
@@ -38,7 +38,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
         {
             // UnsetValue arrives while the binding is still resolving; returning null then leaves
             // the view empty instead of failing.
-            if (value != DependencyProperty.UnsetValue && value != null && ObjReadings.StopTotals != null)
+            if (value != DependencyProperty.UnsetValue && value != null && ObjReadings.StopTotals != null && SelectedStop != null)
             {
                 // The date list is rebuilt on every conversion so it always matches the groups
                 // returned below, newest first.

@@ -95,6 +95,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
             // The popup edits copies. The view model's Criteria is replaced only here, so Cancel
             // discards all changes.
             WorkspaceViewViewModel wsvvm = DataContext as WorkspaceViewViewModel;
+            // Without a route there is no sequence to store.
+            if (wsvvm.SelectedRoute == null)
+                return;
             wsvvm.Criteria.Clear();
             // This query is deferred and is re-filtered against Stops each time it is enumerated.
             IEnumerable<Stop> stopsObj = wsvvm.Stops.Where(x => x.RouteID.Value.Equals(wsvvm.SelectedRoute.RouteID.Value));

@@ -8,6 +8,9 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
     {
         public long? MetaDataId { get; set; }
 
+        /// <summary>The type's name, shown in the filter.</summary>
+        public string MetaDataName { get; set; }
+
         public bool IsSelected { get; set; }
     }
 }

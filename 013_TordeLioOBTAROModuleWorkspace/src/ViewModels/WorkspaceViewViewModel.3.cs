@@ -258,7 +258,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 StopObjects = value == null ? new List<StopObject>() : obtaroData.LocalStopObjects.Where(x => x.StopID.Equals(value.StopID)).ToList();
                 var eqpTypeIDs = StopObjects.Where(x => x.ProductTypeID.HasValue).Select(x => x.ProductTypeID.Value).Distinct().ToList();
                 EquipmentTypesList = (PickListData.EquipmentTypes ?? Enumerable.Empty<MetaData>()).Where(x => eqpTypeIDs.Contains(x.MetaDataID ?? -1))
-                    .Select(x => new EquipmentTypeMetadata { MetaDataId = x.MetaDataID, IsSelected = true }).ToList();
+                    .Select(x => new EquipmentTypeMetadata { MetaDataId = x.MetaDataID, MetaDataName = x.MetaDataName, IsSelected = true }).ToList();
                 SelectedOTFilter = null;
                 DisplayStopObjects();
                 LoadStopTotals();
@@ -414,6 +414,9 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             get => _selectedReadingType;
             set
             {
+                // ObjReadings holds only the shown type's readings: they are saved before another type is shown, as at a change of object.
+                if (_selectedReadingType != null && value != _selectedReadingType)
+                    SaveStopObjectReadings(ObjReadings, false);
                 _selectedReadingType = value;
                 OnPropertyChanged("SelectedReadingType");
                 OnPropertyChanged("ChildReadingTypes");
@@ -427,6 +430,8 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
         /// </summary>
         public void OnSelectedCriteriaChanged()
         {
+            // The shown readings were saved (or dropped) before the object's readings load again.
+            _selectedReadingType = null;
             var so = SelectedStopObject;
             if (so == null)
             {

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using TordeLio.OBTARO.Common.Utils;
@@ -35,13 +36,20 @@ namespace TordeLio.OBTAROModule.Workspace.Views
         {
             var ctrl = (Control)sender;
             // Loaded runs on the collapsed editors too: only the one the cell's kind shows (by the template's triggers) is filled.
-            if (ctrl.Visibility != Visibility.Visible)
+            if (ctrl.Visibility != Visibility.Visible || ((UIElement)ctrl.Parent).Visibility != Visibility.Visible)
                 return;
             var attr = (AttributeInfo)ctrl.DataContext;
             var reading = RowReading(ctrl);
             var value = ReadValue(reading, attr);
             var cmb = ctrl as ComboBox;
-            if (cmb != null)
+            if (ctrl is ToggleButton)
+            {
+                // A downtime, time or gauge cell shows the stored value as its popup does after a save.
+                var kind = (string)VisualTreeHelpers.FindAncestor<StackPanel>(ctrl, "Cell").Tag;
+                if (value != null)
+                    ((ToggleButton)ctrl).Content = DisplayValueHelper.GetDisplayValue(value, kind == "gauge" ? "inch" : kind == "time" ? "seconds" : "downtime", WSVM.SelectedStopObject);
+            }
+            else if (cmb != null)
             {
                 List<PickList> picks;
                 WSVM.ReadingTypeToPicklists.TryGetValue(new Tuple<long, long>(attr.ReadingTypeID.Value, attr.EntityViewID.Value), out picks);

@@ -51,10 +51,16 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                         wsvm.OnPropertyChanged("Stops");
                         wsvm.OnPropertyChanged("ObjReadings");
                     }
+                    // A sync or restore while the view was hidden replaced the shown readings.
+                    else if (wsvm.SelectedStopObject != null)
+                        wsvm.OnSelectedCriteriaChanged();
                     // The Shell's save-on-close and notification popup check for this view name.
                     wsvm.obtaroData.CurrentView = "Workspace";
                     wsvm.OnPropertyChanged("Routes");
                 }
+                else
+                    // Leaving the workspace (another view, logout) saves the pending edits, as "ForceSaveData" does.
+                    wsvm.SaveCommand.Execute();
             };
             DataContext = vm;
         }
