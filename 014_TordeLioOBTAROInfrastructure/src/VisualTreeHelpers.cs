@@ -8,7 +8,8 @@ namespace TordeLio.OBTARO.Infrastructure
 {
     /// <summary>
     /// Finds elements up and down the visual tree (the logical tree where an element has no visual
-    /// parent or children yet), by type and optionally by x:Name or Tag.
+    /// parent or children yet), by type and optionally by x:Name or Tag. A search down does not
+    /// enter a Popup: its content is not in the visual tree of the element around it.
     /// </summary>
     public static class VisualTreeHelpers
     {
@@ -126,6 +127,8 @@ namespace TordeLio.OBTARO.Infrastructure
 
         private static IEnumerable<DependencyObject> GetChildren(DependencyObject parent)
         {
+            if (parent is Popup)
+                yield break;
             int count = parent is Visual || parent is Visual3D ? VisualTreeHelper.GetChildrenCount(parent) : 0;
             if (count > 0)
             {

@@ -297,6 +297,22 @@ namespace TordeLio.OBTARO.Tests
         }
 
         [Fact]
+        public void DeletingARunTicketRemovesItAndItsTransferDestinationAndKeepsTheOthers()
+        {
+            DatabaseFixture.SaveRoutes();
+            Save(x => x.MetaData, new MetaData { MetaDataID = 9, MetaDataName = "Transfer Destination", IsActive = true });
+            TankRunTicket Ticket(long id, string number, long? type = null) =>
+                new TankRunTicket { TankID = 102, StopID = 11, TicketID = id, TicketNumber = number, RunTicketTypeID = type, ReadingNumber = 1, TicketDate = Day1.AddHours(9) };
+            var bl = new RunTicketObjectBL();
+            var moved = Ticket(1, "T1");
+            Assert.True(bl.CreateMany(new[] { moved, Ticket(2, "T1__", 9), Ticket(5, "T5") }).Success);
+
+            // As a ticket row's delete button: the ticket goes, and with it the destination ticket of its transfer.
+            Assert.Equal(1, bl.Delete(moved).Result);
+            Assert.Equal(new[] { "T5" }, bl.GetMany(new RequestContext { StopObjectIDs = new List<long?> { 102 } }).Result.Select(x => x.TicketNumber).ToArray());
+        }
+
+        [Fact]
         public void ValidationFormulaRejectsABadValueAndAcceptsAGoodOne()
         {
             IFDGData data = SessionWithWellReadings();

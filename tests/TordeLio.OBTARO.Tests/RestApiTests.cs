@@ -135,6 +135,17 @@ namespace TordeLio.OBTARO.Tests
                 Assert.Equal(("Well", 1001L), ctx.StopObject.Where(o => o.StopObjectID == 5001).Select(o => new { o.StopObjectType, o.StopID }).AsEnumerable().Select(o => (o.StopObjectType, o.StopID.Value)).Single());
                 Assert.Equal(new[] { "Brown 2", "Creek 1", "Smith 1H" }, ctx.Well.Select(w => w.WellName).OrderBy(n => n).ToArray());
                 Assert.Equal((3, 2, "Jones Compressor", 5), (ctx.Tank.Count(), ctx.Meter.Count(), ctx.Equipment.Single().EquipmentName, ctx.TankStrapping.Count()));
+                // The workspace's pick lists read these types; "Add ticket" finds each tank's sub-type and product sub-type and
+                // tells oil from water by their names.
+                var metaBL = new MetaDataBL();
+                foreach (var type in new[] { "TankType", "ProductSubType", "ProductType", "EquipmentType", "TicketType", "RunTicketType", "DownTimeSubReason", "Disposition", "WellType", "ProducingMethod" })
+                    Assert.True(metaBL.GetMetadaForAType(type).Result?.Any() == true, type);
+                foreach (var tank in ctx.StopObject.Where(o => o.StopObjectType == "Tank").ToList())
+                {
+                    string kind = tank.StopObjectName.Contains("Oil") ? "oil" : "water";
+                    Assert.Contains(kind, metaBL.GetMetadaForAType("TankType").Result.First(m => m.MetaDataID == tank.ObjectSubTypeID).MetaDataName.ToLower());
+                    Assert.Contains(kind, metaBL.GetMetadaForAType("ProductSubType").Result.First(m => m.MetaDataID == tank.ProductSubTypeID).MetaDataName.ToLower());
+                }
             }
         }
 

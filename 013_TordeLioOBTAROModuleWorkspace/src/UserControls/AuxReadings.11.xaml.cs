@@ -87,7 +87,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
             if ((sender as Grid).DataContext != null)
             {
                 var item = (sender as Grid).DataContext;
-                FillUIItems(item);
+                // A reading just added is selected before the list has made its row: the fill waits for the layout.
+                Dispatcher.BeginInvoke(new Action(() => FillUIItems(item)), System.Windows.Threading.DispatcherPriority.ContextIdle);
             }
         }
 

@@ -98,6 +98,36 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
             }.ShowDialog();
         }
 
+        /// <summary>A Boolean input of the selected ticket.</summary>
+        private void ToggleSwitchChange(object sender, RoutedEventArgs e)
+        {
+            var val = ((ToggleButton)sender).IsChecked;
+            if (val != null)
+                DoColorCodesAndFormulae((Control)sender, val);
+        }
+
+        /// <summary>
+        /// A row's delete button: deletes the ticket through the run ticket BL and drops it from the
+        /// tank's tickets; the save then updates the tank reading of its day.
+        /// </summary>
+        private void DeleteTicket_Click(object sender, RoutedEventArgs e)
+        {
+            var ticket = (TankRunTicketEntity)((FrameworkElement)sender).DataContext;
+            if (!CustomMessageBoxView.Show(Properties.Resources.WSDP_DeleteWarMsg, Properties.Resources.Alert_Btn, MessageBoxButton.OKCancel, Properties.Resources.Yes_Btn, -1, Properties.Resources.No_Btn))
+                return;
+            try
+            {
+                _trtBL.Delete(ticket);
+                AttachedProperties.GetReadingObj(this).TankLists.TankRunTickets.Remove(ticket);
+                _anyTicketsUpdatedInThisSession = true;
+                SetItemsSource();
+            }
+            catch (Exception ex)
+            {
+                Logger.Log("Exception deleting a run ticket", EventLogEntryType.Error, ex);
+            }
+        }
+
         /// <summary>
         /// Stores the tickets on screen through the run ticket BL, then updates the tank readings
         /// of the days they belong to and the ticket counts. False when the BL refuses them.
@@ -110,15 +140,16 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 var tickets = TankTkts.Items.Cast<TankRunTicketEntity>().ToList();
                 if (tickets.Count == 0 && !_anyTicketsUpdatedInThisSession)
                     return true;
-                var result = _trtBL.CreateMany(tickets);
-                if (!result.Success)
+                // With the day's last ticket deleted there is nothing to store, but the reading is still updated.
+                var result = tickets.Count == 0 ? null : _trtBL.CreateMany(tickets);
+                if (result != null && !result.Success)
                 {
                     CustomMessageBoxView.Show(Properties.Resources.WSVM_PleaseCorrectRdngTxt, Properties.Resources.Alert_Btn, MessageBoxButton.OK, Properties.Resources.WSDP_Ok_Btn, -1, Properties.Resources.Cancel_Btn);
                     return false;
                 }
                 var toggle = VisualTreeHelpers.FindChild<ToggleButton>(VisualTreeHelpers.FindAncestor_Popup<Popup>(this).Parent, "TankRunTicket");
                 var rows = VisualTreeHelpers.FindAncestor<ItemsControl>(toggle, "WSDataGrid").FindVisualChildren<Grid>("ItemGrid").ToList();
-                foreach (var date in tickets.Where(x => x.TicketDate.HasValue).Select(x => x.TicketDate.Value.Date).Distinct())
+                foreach (var date in tickets.Where(x => x.TicketDate.HasValue).Select(x => x.TicketDate.Value.Date).Append(AttachedProperties.GetReadingDate(this).Date).Distinct())
                 {
                     var row = rows.FirstOrDefault(x => ((DateTime)ObjReflectionHelper.GetValueForProperty(x.DataContext, "ReadingDate")).Date == date);
                     if (row != null)
