@@ -44,10 +44,11 @@ namespace TordeLio.OBTAROModule.Workspace.Views
             var cmb = ctrl as ComboBox;
             if (ctrl is ToggleButton)
             {
-                // A downtime, time or gauge cell shows the stored value as its popup does after a save.
+                // A downtime, time or gauge cell shows the stored value as its popup does after a save ("..." while it has none it can show).
                 var kind = (string)VisualTreeHelpers.FindAncestor<StackPanel>(ctrl, "Cell").Tag;
-                if (value != null)
-                    ((ToggleButton)ctrl).Content = DisplayValueHelper.GetDisplayValue(value, kind == "gauge" ? "inch" : kind == "time" ? "seconds" : "downtime", WSVM.SelectedStopObject);
+                var shown = value == null ? null : DisplayValueHelper.GetDisplayValue(value, kind == "gauge" ? "inch" : kind == "time" ? "seconds" : "downtime", WSVM.SelectedStopObject);
+                if (!string.IsNullOrEmpty(shown))
+                    ((ToggleButton)ctrl).Content = shown;
             }
             else if (cmb != null)
             {
