@@ -123,7 +123,8 @@ namespace TordeLio.OBTARO.Windows.UserControls
                             Messenger.Default.Send("NavigateToWorkspace", "NavigateToWorkspace");
                         }
 
-                        Messenger.Default.Send<UserNotification>(notification, "NavigateToAlert");
+                        // The Workspace takes the signed-in user's data when it is shown, at the next layout.
+                        Dispatcher.BeginInvoke(new Action(() => Messenger.Default.Send<UserNotification>(notification, "NavigateToAlert")), System.Windows.Threading.DispatcherPriority.ContextIdle);
                     }
                 }
             }
@@ -187,7 +188,7 @@ namespace TordeLio.OBTARO.Windows.UserControls
                         Messenger.Default.Send("NavigateToWorkspace", "NavigateToWorkspace");
                     }
 
-                    Messenger.Default.Send<Stop>(stop, "NavigateToDynRtStop");
+                    Dispatcher.BeginInvoke(new Action(() => Messenger.Default.Send<Stop>(stop, "NavigateToDynRtStop")), System.Windows.Threading.DispatcherPriority.ContextIdle);
                     
                 }
             }

@@ -179,7 +179,8 @@ namespace TordeLio.OBTAROModule.Analytics.Views
             if (this.ViewModel != null)
             {
                 var vm = this.ViewModel as ViewModels.EndOfReportViewModel;
-                if (!vm.reportRunnerBGWorker.IsBusy)
+                // A new user's routes drop the old selection first; the report runs for the route selected next.
+                if (!vm.reportRunnerBGWorker.IsBusy && (((ComboBox)sender).SelectedItem != null || vm.Routes == null || vm.Routes.Count == 0))
                 {
                     vm.reportRunnerBGWorker.RunWorkerAsync(true);
                 }

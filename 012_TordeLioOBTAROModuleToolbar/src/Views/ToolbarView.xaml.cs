@@ -89,6 +89,8 @@ namespace TordeLio.OBTAROModule.Toolbar.Views
             ToggleButton btn = sender as ToggleButton;
             // Click is raised after the toggle flips, so this sends the new state. Receivers must
             // register for the "UpdateView" token.
+            // A Workspace created later starts with the stored state.
+            System.Windows.Application.Current.Properties["compactView"] = btn.IsChecked.Value;
             Messenger.Default.Send<bool>(btn.IsChecked.Value, "UpdateView");
         }
 

@@ -12,7 +12,7 @@ using System.Collections.ObjectModel;
 namespace TordeLio.OBTAROModule.Workspace.Converters {
     /// <summary>
     /// Works out the carry-forward check state for list box items, and on ConvertBack updates the
-    /// view model's carry-forward routes, stops and stop objects. The owning list box's name
+    /// view model's carry-forward routes, stops and stop objects (and raises their change). The owning list box's name
     /// chooses which branch runs.
     /// </summary>
     public class CarryForwardCheckVisibiltyConverter : IMultiValueConverter {
@@ -160,6 +160,9 @@ namespace TordeLio.OBTAROModule.Workspace.Converters {
                 return new object[] { false };
             } catch ( Exception ) {
                 return new object[] { false };
+            } finally {
+                // The other boxes show what the tick queued or dropped.
+                ( (BindingProxy) parameter ).WSVM.OnCarryForwardChanged();
             }
         }
     }

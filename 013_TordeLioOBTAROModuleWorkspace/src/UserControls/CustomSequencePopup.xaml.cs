@@ -239,7 +239,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     // Out-of-range input leaves the order unchanged and marks the box red.
                     if (index > droppedListBox.Items.Count || index < 1)
                     {
-                        _critList.ElementAt(senderTxtBxDataIndex).DefaultSequence = senderTxtBxDataIndex + 1;
+                        _critList.ElementAt(senderTxtBxDataIndex).UserSequence = senderTxtBxDataIndex + 1;
                         sendertxtbx.BorderBrush = Brushes.Red;
                         sendertxtbx.ToolTip = "Invalid index entered";
                         return;
@@ -249,9 +249,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     {
                         for (int i = senderTxtBxDataIndex; i < index; i++)
                         {
-                            _critList.ElementAt(i).DefaultSequence = _critList.ElementAt(i).DefaultSequence - 1;
+                            _critList.ElementAt(i).UserSequence = _critList.ElementAt(i).UserSequence - 1;
                         }
-                        _critList.ElementAt(senderTxtBxDataIndex).DefaultSequence = index;
+                        _critList.ElementAt(senderTxtBxDataIndex).UserSequence = index;
                         _critList.Insert(index, senderTxtBxData);
                         _critList.RemoveAt(senderTxtBxDataIndex);
                     }
@@ -262,9 +262,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         _critList.RemoveAt(senderTxtBxDataIndex);
                         for (int i = index - 1; i < senderTxtBxDataIndex; i++)
                         {
-                            _critList.ElementAt(i).DefaultSequence = _critList.ElementAt(i).DefaultSequence + 1;
+                            _critList.ElementAt(i).UserSequence = _critList.ElementAt(i).UserSequence + 1;
                         }
-                        senderTxtBxData.DefaultSequence = index;
+                        senderTxtBxData.UserSequence = index;
                         _critList.Insert(index - 1, senderTxtBxData);
                     }
                 }

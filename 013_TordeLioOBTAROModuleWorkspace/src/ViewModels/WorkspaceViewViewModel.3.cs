@@ -35,6 +35,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
 
         /// <summary>All readings loaded for the selected stop object; ObjReadings shows a window of them.</summary>
         private ReadingInfo _readingLevelInfo = new ReadingInfo();
+        internal ReadingInfo LoadedReadings => _readingLevelInfo;
         private readonly string _userCultureInfo;
         private bool _ShouldRunFromValidationRule;
         /// <summary>True while the grid shows freshly loaded readings; soft custom-formula failures are not marked then.</summary>
@@ -64,6 +65,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 CarryForwardRoutes.Clear();
                 CarryForwardStops.Clear();
                 CarryForwardStopObjects.Clear();
+                OnCarryForwardChanged();
             };
             OpenCarryForwardCommand = new DelegateCommand(() => IsCarryForwardViewOpen = true);
             RunCarryForwardCommand = new DelegateCommand(RunMassCarryForward);
@@ -82,6 +84,8 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
             Messenger.Default.Register<string>(this, x => Step(Criteria, SelectedCriteria, 1, c => SelectedCriteria = c), "NextStopNavigate");
             Messenger.Default.Register<ErrorReading>(this, NavigateTo, "NavigateToError");
             Messenger.Default.Register<UserNotification>(this, alert => Select(alert.RouteID, alert.StopID, alert.StopObjectID, alert.StopObjectTypeID), "NavigateToAlert");
+            // The toolbar's toggle may have been pressed before this view model was created.
+            _isCompactViewEnabled = Application.Current.Properties["compactView"] as bool? ?? false;
             Messenger.Default.Register<bool>(this, x => IsCompactViewEnabled = x, "UpdateView");
             Messenger.Default.Register<Stop>(this, stop =>
             {
@@ -462,6 +466,8 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 }
                 SelectedReadingType = ReadingTypes.Where(x => !x.EntityRealName.ToLower().Contains("ticket") && !(x.IsChildViaButton == 1))
                     .OrderBy(x => x.SequenceNumber).FirstOrDefault();
+                // A sync or restore while the workspace was hidden changed the stop's totals too.
+                LoadStopTotals();
             }
             catch (Exception ex)
             {
@@ -660,9 +666,12 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
 
         private void LoadStopTotals()
         {
-            if (SelectedStop == null) return;
-            var result = new StopTotalValueBL().GetStopTotals(new RequestContext { StopID = SelectedStop.StopID });
-            ObjReadings.StopTotals = result.Success && result.Result != null ? result.Result.ToList() : new List<StopTotalValue>();
+            if (SelectedStop != null)
+            {
+                var result = new StopTotalValueBL().GetStopTotals(new RequestContext { StopID = SelectedStop.StopID });
+                ObjReadings.StopTotals = result.Success && result.Result != null ? result.Result.ToList() : new List<StopTotalValue>();
+            }
+            // With no stop the totals show no rows (StopTotalConverter).
             OnPropertyChanged("ObjReadings");
         }
 
@@ -675,6 +684,14 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
         public ObservableCollection<Route> CarryForwardRoutes { get; set; } = new ObservableCollection<Route>();
         public HashSet<Stop> CarryForwardStops { get; set; } = new HashSet<Stop>();
         public HashSet<StopObject> CarryForwardStopObjects { get; set; } = new HashSet<StopObject>();
+
+        /// <summary>The panel's ticks follow the three sets: raised after a tick queues or drops items and after a run clears them.</summary>
+        public void OnCarryForwardChanged()
+        {
+            OnPropertyChanged("CarryForwardRoutes");
+            OnPropertyChanged("CarryForwardStops");
+            OnPropertyChanged("CarryForwardStopObjects");
+        }
         /// <summary>The object and reading type the mass carry forward is working on.</summary>
         public StopObject CurrentCFStopObject { get; set; }
         public ReadingType CurrentCFReadingType { get; set; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
@@ -12,6 +13,7 @@ using TordeLio.OBTARO.Common.Utils;
 using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Infrastructure;
 using TordeLio.OBTARO.Model.ModelExt;
+using TordeLio.OBTAROModule.Workspace.UserControls;
 using TordeLio.OBTAROModule.Workspace.ViewModels;
 
 namespace TordeLio.OBTAROModule.Workspace.Views
@@ -91,9 +93,9 @@ namespace TordeLio.OBTAROModule.Workspace.Views
 
         private static long? ReadingID(object reading) => (long?)reading.GetValueForProperty("ReadingID");
 
-        private IList TypedList(AttributeInfo attr)
+        private static IList TypedList(ReadingInfo readings, AttributeInfo attr)
         {
-            var values = WSVM.ObjReadings.CustomReadings;
+            var values = readings.CustomReadings;
             switch ((attr.AttributeDataType ?? string.Empty).ToLower())
             {
                 case "decimal": return values.DecimalReadings;
@@ -106,7 +108,7 @@ namespace TordeLio.OBTAROModule.Workspace.Views
         }
 
         private object TypedEntry(AttributeInfo attr, long? readingID) =>
-            TypedList(attr).Cast<object>().FirstOrDefault(x => Equals(x.GetValueForProperty("ReadingID"), readingID) && Equals(x.GetValueForProperty("AttributeID"), attr.AttributeID));
+            TypedList(WSVM.ObjReadings, attr).Cast<object>().FirstOrDefault(x => Equals(x.GetValueForProperty("ReadingID"), readingID) && Equals(x.GetValueForProperty("AttributeID"), attr.AttributeID));
 
         private object ReadValue(object reading, AttributeInfo attr)
         {
@@ -138,11 +140,13 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                 var entry = TypedEntry(attr, readingID);
                 if (entry == null)
                 {
-                    var list = TypedList(attr);
+                    var list = TypedList(WSVM.ObjReadings, attr);
                     entry = Activator.CreateInstance(list.GetType().GetGenericArguments()[0]);
                     entry.SetValueFromObject("ReadingID", readingID);
                     entry.SetValueFromObject("AttributeID", attr.AttributeID);
                     list.Add(entry);
+                    // A change of reading type rebuilds the grid from the object's loaded readings.
+                    TypedList(WSVM.LoadedReadings, attr).Add(entry);
                 }
                 entry.SetValueFromObject("Value", value);
                 entry.SetValueFromObject("ColorCode", (long)ColorCodes.ManuallyChanged);
@@ -154,6 +158,29 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                 if (colorCodes != null)
                     colorCodes[attr.AttributeName] = (byte)ColorCodes.ManuallyChanged;
             }
+            MarkEntered(ctrl, reading, attr);
+        }
+
+        /// <summary>
+        /// The grid's gauge popup hands a saved value back through InchValue (it marks and recomputes
+        /// only in the ticket popup); the value it wrote is then taken up as a typed one.
+        /// </summary>
+        private void GaugePopup_Loaded(object sender, RoutedEventArgs e)
+        {
+            var inchValue = DependencyPropertyDescriptor.FromProperty(AttachedProperties.InchValueProperty, typeof(GaugeValuePopup));
+            inchValue.RemoveValueChanged(sender, GaugeValue_Saved);
+            inchValue.AddValueChanged(sender, GaugeValue_Saved);
+        }
+
+        private void GaugeValue_Saved(object sender, EventArgs e)
+        {
+            var popup = (FrameworkElement)((FrameworkElement)sender).Parent;
+            MarkEntered(popup, popup.DataContext, AttachedProperties.GetAttributeInfo(popup));
+        }
+
+        /// <summary>Marks the row's reading as entered by hand and recomputes the attributes calculated from the entered one.</summary>
+        private void MarkEntered(FrameworkElement ctrl, object reading, AttributeInfo attr)
+        {
             reading.SetValueFromObject("DataInputMethodID", WSVM.obtaroData.DataInpMethods.First(a => a.MetaDataName.Equals("manual", StringComparison.CurrentCultureIgnoreCase)).MetaDataID);
             reading.SetValueFromObject("ModifiedBy", WSVM.LoggedInUserID);
             reading.SetValueFromObject("ModifiedOn", DateTime.Now);

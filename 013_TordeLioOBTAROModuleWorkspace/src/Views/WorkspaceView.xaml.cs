@@ -50,6 +50,9 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                         wsvm.obtaroData = signedIn;
                         wsvm.OnPropertyChanged("Stops");
                         wsvm.OnPropertyChanged("ObjReadings");
+                        // New tickets and events are stamped with these two through the view's attached properties.
+                        wsvm.OnPropertyChanged("LoggedInUserID");
+                        wsvm.OnPropertyChanged("RdngsStartDate");
                     }
                     // A sync or restore while the view was hidden replaced the shown readings.
                     else if (wsvm.SelectedStopObject != null)
