@@ -122,12 +122,12 @@ namespace TordeLio.OBTARO.Tests
         [Fact]
         public void RestoreStoresMasterDataAndTheAssignedRoutesWithStopsAndObjects()
         {
-            SignInAndRestore();
+            var (info, _) = SignInAndRestore();
             using (var ctx = new mainEntities())
             {
                 Assert.Equal(new[] { "Equipment", "Meter", "Tank", "Well" }, ctx.ObjectType.Select(o => o.Name).OrderBy(n => n).ToArray());
                 Assert.Contains(ctx.ReadingType.ToList(), r => r.EntityRealName == "WellReading" && r.ObjectTypeID == 1);
-                Assert.Equal(9, ctx.AttributeInfo.Count());
+                Assert.Equal(26, ctx.AttributeInfo.Count());
                 Assert.True(ctx.MetaData.Count() > 0);
                 Assert.Equal(new[] { "North Loop", "South Loop" }, ctx.Route.Select(r => r.RouteName).OrderBy(n => n).ToArray());
                 Assert.Equal(new long?[] { 1001, 1002, 1003, 2001, 2002 }, ctx.Stop.Select(s => s.StopID).OrderBy(i => i).ToArray());
@@ -146,6 +146,13 @@ namespace TordeLio.OBTARO.Tests
                     Assert.Contains(kind, metaBL.GetMetadaForAType("TankType").Result.First(m => m.MetaDataID == tank.ObjectSubTypeID).MetaDataName.ToLower());
                     Assert.Contains(kind, metaBL.GetMetadaForAType("ProductSubType").Result.First(m => m.MetaDataID == tank.ProductSubTypeID).MetaDataName.ToLower());
                 }
+                // The well reading's Events button names "Well Event" (its pick-list option's Code): that type is opened by
+                // the button only, not listed among the well's own reading types.
+                Assert.Equal(new long?[] { 1 }, ctx.ReadingType.Where(r => r.EntityDisplayName == "Well Event").Select(r => r.IsChildViaButton).ToArray());
+                IFDGData data = Session(info);
+                DataEntities.StopObject well = data.LocalStopObjects.Single(o => o.StopObjectID == 5001);
+                var types = StopObjectUtils.GetAllReadingTypesForObject(5001, well.StopObjectType, well.StopObjectTypeID.Value, well.ObjectSubTypeID.Value, data);
+                Assert.Equal(new[] { "Well Reading", "Well Test", "Downtime", "Chemical Check" }, types.Select(t => t.EntityDisplayName).ToArray());
             }
         }
 

@@ -363,7 +363,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls {
 								tbtn.Foreground = color;
 								tbtn.UpdateLayout();
 							}
-						} else if (attr.AttributeTypeName.Equals("String", StringComparison.CurrentCultureIgnoreCase)) {
+						} else if (attr.AttributeTypeName.Equals("String", StringComparison.CurrentCultureIgnoreCase) && AttrsItemsControl.FindChildByTag<ToggleButton>(attr.AttributeName) != null) {
+							// A String shown in a text box (AttributeEditorConverter's "text") is filled by the text box branch below.
 							ToggleButton tbtn = AttrsItemsControl.FindChildByTag<ToggleButton>(attr.AttributeName);
 							if (tbtn != null) {
 								if (vm != null && vm.eItem != null) {
