@@ -313,6 +313,18 @@ namespace TordeLio.OBTARO.Tests
         }
 
         [Fact]
+        public void ASavedNewRunTicketIsNumberedAndListedAgainForItsTank()
+        {
+            DatabaseFixture.SaveRoutes();
+            var bl = new RunTicketObjectBL();
+            // As the popup's Save & Close stores a ticket added with ReadingNumber -1.
+            Assert.True(bl.CreateMany(new List<TankRunTicket> { new TankRunTicket { TankID = 102, StopID = 11, TicketID = 7, TicketNumber = "T7", ReadingNumber = -1, TicketDate = Day1.AddHours(9) } }).Success);
+
+            var stored = bl.GetMany(new RequestContext { StopObjectIDs = new List<long?> { 102 } }).Result.Single();
+            Assert.Equal(("T7", 1L), (stored.TicketNumber, stored.ReadingNumber.Value));
+        }
+
+        [Fact]
         public void ValidationFormulaRejectsABadValueAndAcceptsAGoodOne()
         {
             IFDGData data = SessionWithWellReadings();

@@ -77,7 +77,8 @@ namespace TordeLio.OBTARO.BL.Impls
         }
 
         /// <summary>
-        /// Creates many tickets with no renumbering, unlike UpdateMany. The restore, sync and
+        /// Creates many tickets, numbering those at zero or below by list position as UpdateMany
+        /// does (every reading query keeps only ReadingNumber > 0). The restore, sync and
         /// destination flags are passed straight through to the data layer.
         /// </summary>
         public OBTAROApiResult<IEnumerable<TankRunTicket>> CreateMany(IEnumerable<TankRunTicket> objs, bool isFromRestore = false, bool isFromSync = false,bool isDestinationTicket = false)
@@ -87,6 +88,13 @@ namespace TordeLio.OBTARO.BL.Impls
             ITank_RunTicketReadingDAL lrunTicketDAL = new RunTicketDAL();
             try
             {
+                int lnewRdngnum = 1;
+                foreach (TankRunTicket robj in objs)
+                {
+                    if (robj.ReadingNumber <= 0)
+                        robj.ReadingNumber = lnewRdngnum;
+                    lnewRdngnum++;
+                }
                 ValidationDetailedInfo lInInfo = ValidateCreateInput(objs);
                 if (lInInfo.Result)
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics;
 using System.Linq;
@@ -107,8 +108,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
         }
 
         /// <summary>
-        /// A row's delete button: deletes the ticket through the run ticket BL and drops it from the
-        /// tank's tickets; the save then updates the tank reading of its day.
+        /// A row's delete button: deletes the ticket through the run ticket BL, drops it from the
+        /// tank's tickets and updates the tank reading of the popup's day as the save does.
         /// </summary>
         private void DeleteTicket_Click(object sender, RoutedEventArgs e)
         {
@@ -121,6 +122,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 AttachedProperties.GetReadingObj(this).TankLists.TankRunTickets.Remove(ticket);
                 _anyTicketsUpdatedInThisSession = true;
                 SetItemsSource();
+                UpdateReadingRows(new[] { AttachedProperties.GetReadingDate(this).Date });
             }
             catch (Exception ex)
             {
@@ -147,14 +149,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     CustomMessageBoxView.Show(Properties.Resources.WSVM_PleaseCorrectRdngTxt, Properties.Resources.Alert_Btn, MessageBoxButton.OK, Properties.Resources.WSDP_Ok_Btn, -1, Properties.Resources.Cancel_Btn);
                     return false;
                 }
-                var toggle = VisualTreeHelpers.FindChild<ToggleButton>(VisualTreeHelpers.FindAncestor_Popup<Popup>(this).Parent, "TankRunTicket");
-                var rows = VisualTreeHelpers.FindAncestor<ItemsControl>(toggle, "WSDataGrid").FindVisualChildren<Grid>("ItemGrid").ToList();
-                foreach (var date in tickets.Where(x => x.TicketDate.HasValue).Select(x => x.TicketDate.Value.Date).Append(AttachedProperties.GetReadingDate(this).Date).Distinct())
-                {
-                    var row = rows.FirstOrDefault(x => ((DateTime)ObjReflectionHelper.GetValueForProperty(x.DataContext, "ReadingDate")).Date == date);
-                    if (row != null)
-                        SetValuesToInventory(row, date);
-                }
+                UpdateReadingRows(tickets.Where(x => x.TicketDate.HasValue).Select(x => x.TicketDate.Value.Date).Append(AttachedProperties.GetReadingDate(this).Date));
                 var route = AttachedProperties.GetRouteID(this);
                 if (route != null)
                     new RouteBL().SetCountsForSubReadings(route.RouteID.Value);
@@ -165,6 +160,19 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
             {
                 Logger.Log("Exception saving run tickets", EventLogEntryType.Error, ex);
                 return false;
+            }
+        }
+
+        /// <summary>Updates the workspace grid's tank reading of each of these days from its tickets (count, totals).</summary>
+        private void UpdateReadingRows(IEnumerable<DateTime> dates)
+        {
+            var toggle = VisualTreeHelpers.FindChild<ToggleButton>(VisualTreeHelpers.FindAncestor_Popup<Popup>(this).Parent, "TankRunTicket");
+            var rows = VisualTreeHelpers.FindAncestor<ItemsControl>(toggle, "WSDataGrid").FindVisualChildren<Grid>("ItemGrid").ToList();
+            foreach (var date in dates.Distinct())
+            {
+                var row = rows.FirstOrDefault(x => ((DateTime)ObjReflectionHelper.GetValueForProperty(x.DataContext, "ReadingDate")).Date == date);
+                if (row != null)
+                    SetValuesToInventory(row, date);
             }
         }
     }

@@ -236,19 +236,19 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                 {
                     inst.TicketTypeList.Visibility = Visibility.Collapsed;
                     inst.DefaultTicketTypeList.Visibility = Visibility.Visible;
-                    // Each default button is shown only when its exact key is in optionsToShow, so
-                    // the keys must match "Oil", "Water", "OilTransfer" and "WaterTransfer"
-                    // exactly.
-                    inst.OilTypeBtn.Visibility = optionsToShow.Contains("Oil")
+                    // Each default button is shown when its caption (the text AddTicket_Click
+                    // passes) is in optionsToShow; the button still returns its key ("Oil",
+                    // "Water", "OilTransfer" or "WaterTransfer").
+                    inst.OilTypeBtn.Visibility = optionsToShow.Contains(Properties.Resources.WSDP_OilTktTxt)
                         ? Visibility.Visible
                         : Visibility.Collapsed;
-                    inst.WaterTypeBtn.Visibility = optionsToShow.Contains("Water")
+                    inst.WaterTypeBtn.Visibility = optionsToShow.Contains(Properties.Resources.WSDP_WaterTktTxt)
                         ? Visibility.Visible
                         : Visibility.Collapsed;
-                    inst.OilTransferTypeBtn.Visibility = optionsToShow.Contains("OilTransfer")
+                    inst.OilTransferTypeBtn.Visibility = optionsToShow.Contains(Properties.Resources.WSDP_OilTransferTktTxt)
                         ? Visibility.Visible
                         : Visibility.Collapsed;
-                    inst.WaterTransferTypeBtn.Visibility = optionsToShow.Contains("WaterTransfer")
+                    inst.WaterTransferTypeBtn.Visibility = optionsToShow.Contains(Properties.Resources.WSDP_WaterTransferTktTxt)
                         ? Visibility.Visible
                         : Visibility.Collapsed;
                     inst.singleDayView.Visibility = Visibility.Visible;
