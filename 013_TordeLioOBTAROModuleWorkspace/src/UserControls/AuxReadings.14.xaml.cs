@@ -82,6 +82,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 _attrDataStatus.Remove(ticket.ReadingID.Value);
                 anyTicketsDeleted = true;
                 _anyTicketsDeletedInThisSession = true;
+                // The row's button counts the day's tickets left (a save with none left updates no count).
+                UpdateTicketsCount(AttachedProperties.GetReadingDate(this), OperationType.Edit, VisualTreeHelpers.FindAncestor_Popup<Popup>(this).Parent.FindChild<ToggleButton>("AuxReadings"));
                 eventGridData = null;
                 SetItemsSource();
             }

@@ -194,8 +194,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
                                 DecimalReading rd = fullRdngs.CustomReadings.DecimalReadings.FirstOrDefault(x => x.ReadingID.Value == readingID && x.AttributeID.Value == attr.AttributeID.Value);
 
-                                // If no matching custom entry exists, readingVal is not assigned
-                                // here and keeps whatever it held before.
+                                // If no matching custom entry exists, the reading has no gauge
+                                // (not the value of the reading the popup showed before).
+                                readingVal = null;
                                 if (rd != null && rd.Value.HasValue)
                                 {
                                     readingVal = rd.Value.Value;

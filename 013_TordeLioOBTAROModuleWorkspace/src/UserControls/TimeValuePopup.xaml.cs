@@ -243,7 +243,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                         reading = ed.Value.Value;
                                     }
                                 }
-                                else if (attr.AttributeTypeName.ToLower().Equals("integer"))
+                                // A Time attribute of data type int is kept, as the events popup stores it, among the IntegerReadings.
+                                else if (attr.AttributeTypeName.ToLower().Equals("integer") || string.Equals(attr.AttributeDataType, "int", StringComparison.CurrentCultureIgnoreCase))
                                 {
                                     IntegerReading ei = fullRdngs.CustomReadings.IntegerReadings.FirstOrDefault(x => x.ReadingID.Value == readingID && x.AttributeID.Value == attr.AttributeID.Value);
                                     if (ei != null && ei.Value != null && ei.Value.HasValue)
@@ -422,7 +423,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                         ed.ColorCode = 4;
                                     }
                                 }
-                                else if (attr.AttributeTypeName.ToLower().Equals("integer"))
+                                else if (attr.AttributeTypeName.ToLower().Equals("integer") || string.Equals(attr.AttributeDataType, "int", StringComparison.CurrentCultureIgnoreCase))
                                 {
                                     IntegerReading ei = fullRdngs.CustomReadings.IntegerReadings.FirstOrDefault(x => x.ReadingID.Value == readingID && x.AttributeID.Value == attr.AttributeID.Value);
                                     if (ei == null)
