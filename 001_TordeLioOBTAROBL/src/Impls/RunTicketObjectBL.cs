@@ -29,30 +29,8 @@ namespace TordeLio.OBTARO.BL.Impls
             ITank_RunTicketReadingDAL lrunTicketDAL = new RunTicketDAL();
             try
             {
-                // The counter follows list position, not the count of renumbered items. For
-                // reading numbers [5, 0, -1] the result is [5, 2, 3]. A ticket keeps any positive
-                // number it already has.
-                int lnewRdngnum = 1;
-                List<TankRunTicket> lobjs = new List<TankRunTicket>();
-                // Renumbering runs only if at least one ticket has ReadingNumber zero or below. A
-                // null objs throws here and comes back as a failed result from the catch.
-                if (objs.Where(x => x.ReadingNumber <= 0).ToList().Count > 0)
-                {
-                    foreach (TankRunTicket robj in objs)
-                    {
-                        if (robj.ReadingNumber <= 0)
-                        {
-                            // This changes the caller's objects in place, so the new numbers stay
-                            // on them even if validation then fails.
-                            robj.ReadingNumber = lnewRdngnum;
-                        }
-                        lobjs.Add(robj);
-                        lnewRdngnum++;
-                    }
-                    // objs now points at the materialized list, so validation and the data layer
-                    // both see the same renumbered items.
-                    objs = lobjs.AsEnumerable();
-                }
+                // A null objs throws here and comes back as a failed result from the catch.
+                objs = NumberNewTickets(objs);
 
                 // This reuses the create validation, so an update is accepted on the same TankID
                 // rule as a create.
@@ -77,6 +55,24 @@ namespace TordeLio.OBTARO.BL.Impls
         }
 
         /// <summary>
+        /// Numbers the tickets at zero or below by list position, not by the count of renumbered
+        /// items: reading numbers [5, 0, -1] become [5, 2, 3], and a ticket keeps any positive
+        /// number it already has. This changes the caller's objects in place, so the new numbers
+        /// stay on them even if validation then fails; the materialized list is returned, so
+        /// validation and the data layer both see the same renumbered items.
+        /// </summary>
+        private static List<TankRunTicket> NumberNewTickets(IEnumerable<TankRunTicket> objs)
+        {
+            List<TankRunTicket> lobjs = objs.ToList();
+            for (int i = 0; i < lobjs.Count; i++)
+            {
+                if (lobjs[i].ReadingNumber <= 0)
+                    lobjs[i].ReadingNumber = i + 1;
+            }
+            return lobjs;
+        }
+
+        /// <summary>
         /// Creates many tickets, numbering those at zero or below by list position as UpdateMany
         /// does (every reading query keeps only ReadingNumber > 0). The restore, sync and
         /// destination flags are passed straight through to the data layer.
@@ -88,13 +84,7 @@ namespace TordeLio.OBTARO.BL.Impls
             ITank_RunTicketReadingDAL lrunTicketDAL = new RunTicketDAL();
             try
             {
-                int lnewRdngnum = 1;
-                foreach (TankRunTicket robj in objs)
-                {
-                    if (robj.ReadingNumber <= 0)
-                        robj.ReadingNumber = lnewRdngnum;
-                    lnewRdngnum++;
-                }
+                objs = NumberNewTickets(objs);
                 ValidationDetailedInfo lInInfo = ValidateCreateInput(objs);
                 if (lInInfo.Result)
                 {

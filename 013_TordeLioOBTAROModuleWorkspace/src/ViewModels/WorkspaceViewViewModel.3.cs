@@ -466,8 +466,6 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                 }
                 SelectedReadingType = ReadingTypes.Where(x => !x.EntityRealName.ToLower().Contains("ticket") && !(x.IsChildViaButton == 1))
                     .OrderBy(x => x.SequenceNumber).FirstOrDefault();
-                // A sync or restore while the workspace was hidden changed the stop's totals too.
-                LoadStopTotals();
             }
             catch (Exception ex)
             {
@@ -664,7 +662,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
 
         #region Stop totals
 
-        private void LoadStopTotals()
+        internal void LoadStopTotals()
         {
             if (SelectedStop != null)
             {

@@ -54,9 +54,13 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                         wsvm.OnPropertyChanged("LoggedInUserID");
                         wsvm.OnPropertyChanged("RdngsStartDate");
                     }
-                    // A sync or restore while the view was hidden replaced the shown readings.
-                    else if (wsvm.SelectedStopObject != null)
-                        wsvm.OnSelectedCriteriaChanged();
+                    // A sync or restore while the view was hidden replaced the shown readings and the stop's totals.
+                    else
+                    {
+                        if (wsvm.SelectedStopObject != null)
+                            wsvm.OnSelectedCriteriaChanged();
+                        wsvm.LoadStopTotals();
+                    }
                     // The Shell's save-on-close and notification popup check for this view name.
                     wsvm.obtaroData.CurrentView = "Workspace";
                     wsvm.OnPropertyChanged("Routes");
