@@ -76,6 +76,7 @@ namespace TordeLio.OBTAROModule.Workspace
 
         /// <summary>The gauge value in inches that GaugeValuePopup hands back to its host.</summary>
         public static readonly DependencyProperty InchValueProperty = Reg<decimal>("InchValue");
+        public static decimal GetInchValue(DependencyObject obj) => (decimal)obj.GetValue(InchValueProperty);
         public static void SetInchValue(DependencyObject obj, decimal value) => obj.SetValue(InchValueProperty, value);
     }
 }

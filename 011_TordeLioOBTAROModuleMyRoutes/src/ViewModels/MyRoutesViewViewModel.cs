@@ -1927,6 +1927,8 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
             var userId = obtaroData.ObjReadings.UsersList.FirstOrDefault(a => a.Value.ToString().Equals(LoginSession.Username, StringComparison.CurrentCultureIgnoreCase)).Key;
 
             routeReqContext.UserID = userId;
+            // The Workspace stamps what the user enters with this id, also on routes restored at an earlier sign-in.
+            obtaroData.LoggedInUser = userId;
 
             // streams and routes available to user
             _serverAPI.GetAllRoutes(routeReqContext, LoginSession.TeamID != null ? long.Parse(LoginSession.TeamID.ToString()) : -1);

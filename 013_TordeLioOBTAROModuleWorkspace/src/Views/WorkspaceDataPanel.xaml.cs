@@ -178,6 +178,23 @@ namespace TordeLio.OBTAROModule.Workspace.Views
             MarkEntered(popup, popup.DataContext, AttachedProperties.GetAttributeInfo(popup));
         }
 
+        private object shownTime;
+
+        /// <summary>
+        /// The grid's time popup writes a valid time when it is hidden or saved (it marks and recomputes
+        /// only in the ticket popup; its own handler runs first): a value changed while shown is taken up as entered.
+        /// </summary>
+        private void TimeContent_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var popup = VisualTreeHelpers.FindAncestor_Popup<Popup>((DependencyObject)sender);
+            var attr = AttachedProperties.GetAttributeInfo(popup);
+            var value = ReadValue(popup.DataContext, attr);
+            if ((bool)e.NewValue)
+                shownTime = value;
+            else if (!Equals(shownTime, value))
+                MarkEntered(popup, popup.DataContext, attr);
+        }
+
         /// <summary>Marks the row's reading as entered by hand and recomputes the attributes calculated from the entered one.</summary>
         private void MarkEntered(FrameworkElement ctrl, object reading, AttributeInfo attr)
         {

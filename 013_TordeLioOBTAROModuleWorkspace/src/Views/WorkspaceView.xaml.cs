@@ -50,9 +50,6 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                         wsvm.obtaroData = signedIn;
                         wsvm.OnPropertyChanged("Stops");
                         wsvm.OnPropertyChanged("ObjReadings");
-                        // New tickets and events are stamped with these two through the view's attached properties.
-                        wsvm.OnPropertyChanged("LoggedInUserID");
-                        wsvm.OnPropertyChanged("RdngsStartDate");
                     }
                     // A sync or restore while the view was hidden replaced the shown readings and the stop's totals.
                     else
@@ -61,6 +58,9 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                             wsvm.OnSelectedCriteriaChanged();
                         wsvm.LoadStopTotals();
                     }
+                    // New tickets and events are stamped with these two through the view's attached properties (a restore can change them).
+                    wsvm.OnPropertyChanged("LoggedInUserID");
+                    wsvm.OnPropertyChanged("RdngsStartDate");
                     // The Shell's save-on-close and notification popup check for this view name.
                     wsvm.obtaroData.CurrentView = "Workspace";
                     wsvm.OnPropertyChanged("Routes");
