@@ -325,6 +325,22 @@ namespace TordeLio.OBTARO.Tests
         }
 
         [Fact]
+        public void ARunTicketWhoseDateChangesIsStoredOnceOnTheNewDate()
+        {
+            DatabaseFixture.SaveRoutes();
+            var bl = new RunTicketObjectBL();
+            var ticket = new TankRunTicket { TankID = 102, StopID = 11, TicketID = 7, TicketNumber = "T7", ReadingNumber = 1, TicketDate = Day1.AddHours(9) };
+            Assert.True(bl.CreateMany(new List<TankRunTicket> { ticket }).Success);
+
+            // As the popup saves its tickets again after the stored ticket's date moved a day back.
+            ticket.TicketDate = Day1.AddDays(-1).AddHours(9);
+            Assert.True(bl.CreateMany(new List<TankRunTicket> { ticket }).Success);
+
+            var stored = bl.GetMany(new RequestContext { StopObjectIDs = new List<long?> { 102 } }).Result;
+            Assert.Equal(new[] { Day1.AddDays(-1).AddHours(9) }, stored.Select(x => x.TicketDate.Value).ToArray());
+        }
+
+        [Fact]
         public void ValidationFormulaRejectsABadValueAndAcceptsAGoodOne()
         {
             IFDGData data = SessionWithWellReadings();

@@ -60,14 +60,15 @@ namespace TordeLio.OBTARO.DAL.Impls
                         appEntry.ColorCodeBlob = JsonConvert.SerializeObject(appEntry.ColorCodeDict);
 
                         TankRunTicket dbEntry = null;
-                        // Destination tickets match on TicketID, others on PK, both with the same
-                        // date and tank.
+                        // Destination tickets match on TicketID with the same date and tank. Others
+                        // match on PK and tank, and on the date only when syncing: a stored ticket
+                        // whose date changed is updated in place.
                         if (isDestinationTicket)
                             dbEntry = dbTktsByTank.FirstOrDefault(x => x.TicketDate.Value == appEntry.TicketDate.Value && x.TicketID == appEntry.TicketID && x.TankID == appEntry.TankID);
                         else
                         {
                             if (!isFromSync)
-                                dbEntry = dbTktsByTank.FirstOrDefault(x => x.TicketDate.Value == appEntry.TicketDate.Value && x.PK == appEntry.PK && x.TankID == appEntry.TankID);
+                                dbEntry = db.TankRunTicket.AsNoTracking().FirstOrDefault(x => x.PK == appEntry.PK && x.TankID == appEntry.TankID);
                             else
                             {
                                 if (isFromSync)
