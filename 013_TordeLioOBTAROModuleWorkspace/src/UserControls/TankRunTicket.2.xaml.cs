@@ -248,11 +248,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 }
             }
 
-            // Close does not save: tickets added and never stored (PK 0) leave the tank's tickets.
-            var tankTkts = AttachedProperties.GetReadingObj(this).TankLists.TankRunTickets;
-            foreach (var trt in tankTkts.Where(x => x.PK == 0).ToList())
-                tankTkts.Remove(trt);
-
+            // Close does not save: hiding the popup drops the tickets never stored (PK 0).
             var popup = VisualTreeHelpers.FindAncestor_Popup<Popup>(this);
             if (popup != null)
             {

@@ -195,6 +195,17 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         SetItemsSource();
                 }
             }
+            else
+            {
+                // Closed by Close or by the row's Tickets button (which bypasses Close): tickets
+                // added and never stored (PK 0) leave the tank's tickets, taken from the view model
+                // as Save & Close refreshes the grid rows before closing, and the popup no longer
+                // counts as open.
+                var tankTkts = wsvvm.ObjReadings.TankLists.TankRunTickets;
+                foreach (var trt in tankTkts.Where(x => x.PK == 0).ToList())
+                    tankTkts.Remove(trt);
+                wsvvm.IsTicketPopupOpen = false;
+            }
         }
 
         bool IsEditableReadingDay(RunTicketEntity tankRunTicket = null)
