@@ -195,7 +195,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         SetItemsSource();
                 }
             }
-            else
+            else if (wsvvm != null)
             {
                 // Closed by Close or by the row's Tickets button (which bypasses Close): tickets
                 // added and never stored (PK 0) leave the tank's tickets, taken from the view model
