@@ -39,25 +39,24 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
             // before any stop object type check.
             if (currRdngType.IsCustom.Value == 1)
             {
-                // The merge and previous-reading lookup run only when some loaded custom reading
-                // for this entity belongs to another stop; otherwise the stop's current list is
-                // returned unchanged.
+                // The merge and previous-reading lookup run when the stored readings of the
+                // object's day hold one of this entity (whatever its stop); otherwise the current
+                // list is returned unchanged.
                 if (readingsInfo.CustomReadings.CustomReadings.Any(
                     x => x.ObjectTypeID == currRdngType.ObjectTypeID.Value &&
-                         x.ReadingEntityID == currRdngType.EntityID.Value &&
-                         x.StopID != stpObj.StopID))
+                         x.ReadingEntityID == currRdngType.EntityID.Value))
                 {
                     var cntExist =
-                        objReadingInfo.CustomReadings.CustomReadings.Where(x => x.ObjectTypeID == currRdngType.ObjectTypeID.Value)
+                        objReadingInfo.CustomReadings.CustomReadings.Where(x => x.ObjectTypeID == currRdngType.ObjectTypeID.Value && x.StopObjectID == stpObj.StopObjectID && x.ReadingDate.Date == rdngDate)
                             .Count(x => x.ReadingEntityID == currRdngType.EntityID.Value);
 
                     var cntDB =
                         readingsInfo.CustomReadings.CustomReadings.Where(x => x.ObjectTypeID == currRdngType.ObjectTypeID.Value)
                             .Count(x => x.ReadingEntityID == currRdngType.EntityID.Value);
 
-                    // The merge runs only when the stop's count of readings for this entity
-                    // differs from the loaded count; equal counts are taken to mean the merge
-                    // already happened, so repeated calls add nothing.
+                    // The merge runs only when the object's day's count of readings for this
+                    // entity differs from the loaded count; equal counts are taken to mean the
+                    // merge already happened, so repeated calls add nothing.
                     if (cntExist != cntDB)
                     {
                         foreach (
@@ -72,15 +71,11 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                             // the one added below.
                             existingReading.StopID = stpObj.StopID;
 
-                            // A reading counts as already present when entity type, entity and
-                            // occurrence all match; the stop is not compared, so one reading per
-                            // occurrence is kept.
+                            // A reading counts as already present when its ReadingID is listed
+                            // (ReadingNumber is numbered per object and day, so it is not compared).
                             if (
                                 !objReadingInfo.CustomReadings.CustomReadings.Any(
-                                    x =>
-                                        x.ObjectTypeID == existingReading.ObjectTypeID &&
-                                        x.ReadingEntityID == existingReading.ReadingEntityID &&
-                                        x.ReadingNumber == existingReading.ReadingNumber))
+                                    x => x.ReadingID == existingReading.ReadingID))
                             {
                                 objReadingInfo.CustomReadings.CustomReadings.Add(existingReading);
 
@@ -186,10 +181,11 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     }
                 }
 
-                // Custom readings are filtered by entity type only, so the result can include the
-                // previous reading and readings for other entities of the same type.
+                // Only this entity's readings of the object's day are listed (not the previous
+                // reading, nor another object's or day's).
                 return objReadingInfo.CustomReadings.CustomReadings.Where(
-                    x => x.ObjectTypeID == currRdngType.ObjectTypeID.Value);
+                    x => x.ObjectTypeID == currRdngType.ObjectTypeID.Value && x.ReadingEntityID == currRdngType.EntityID.Value &&
+                         x.StopObjectID == stpObj.StopObjectID && x.ReadingDate.Date == rdngDate);
             }
 
             #endregion Custom Reading

@@ -257,6 +257,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     HelperFunctions.RemoveAll<BitReading>(rdngInfo.CustomReadings.BitReadings, a => readingIDs.IndexOf(a.ReadingID) >= 0);
                     HelperFunctions.RemoveAll<DecimalReading>(rdngInfo.CustomReadings.DecimalReadings, a => readingIDs.IndexOf(a.ReadingID) >= 0);
                     HelperFunctions.RemoveAll<CustomReading>(rdngInfo.CustomReadings.CustomReadings, a => readingIDs.IndexOf(a.ReadingID) >= 0);
+                    // Their validation entries go too (as a deleted ticket's do): a dropped event is not listed again.
+                    readingIDs.ForEach(x => _attrDataStatus.Remove(x.Value));
                 }
             }
         }

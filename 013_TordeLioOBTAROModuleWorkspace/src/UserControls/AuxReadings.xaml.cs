@@ -128,6 +128,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
               
 
             }
+            // Closed by the row's button too (without Close_Click): the screen's events leave the
+            // reading object, as Close does.
+            clearCurrentEvents();
             AuxRdngTypes.SelectedIndex = -1;
             return;
         }
