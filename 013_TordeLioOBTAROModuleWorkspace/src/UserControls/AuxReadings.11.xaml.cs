@@ -73,9 +73,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
             if (sender is ToggleButton)
             {
                 var val = (sender as ToggleButton).IsChecked;
-                // An indeterminate (null) state triggers no recalculation.
+                // An indeterminate (null) state triggers no recalculation. The state is stored as 1 or 0.
                 if (val != null)
-                    DoColorCodesAndFormulae(sender, val);
+                    DoColorCodesAndFormulae(sender, val.Value ? 1 : 0);
             }
         }
 
