@@ -87,6 +87,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
             if ((sender as Grid).DataContext != null)
             {
                 var item = (sender as Grid).DataContext;
+                // The editors are built again (the converter reads only its parameter), so none keeps the previous event's value.
+                AttrsItemsControl.GetBindingExpression(ItemsControl.ItemsSourceProperty).UpdateTarget();
                 // A reading just added is selected before the list has made its row: the fill waits for the layout.
                 Dispatcher.BeginInvoke(new Action(() => FillUIItems(item)), System.Windows.Threading.DispatcherPriority.ContextIdle);
             }
