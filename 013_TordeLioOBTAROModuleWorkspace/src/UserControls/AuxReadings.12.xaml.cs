@@ -230,6 +230,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 Popup parentPopup = VisualTreeHelpers.FindAncestor_Popup<Popup>(this);
 
                 var viewModel = AttachedProperties.GetWSVM(this);
+                // The events are stored as Save stores them (the row's count follows), so closing
+                // the bulk view without applying keeps them.
+                SaveEvents();
                 // Finalizing the readings on screen must run before the bulk view opens so it
                 // receives the extracted data.
                 GetEventsData(viewModel);
