@@ -129,8 +129,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
             }
             // Closed by the row's button too (without Close_Click): the screen's events leave the
-            // reading object, as Close does.
+            // reading object and the popup is no longer counted open, as Close does.
             clearCurrentEvents();
+            AttachedProperties.GetWSVM(this).IsTicketPopupOpen = false;
             AuxRdngTypes.SelectedIndex = -1;
             return;
         }
