@@ -157,6 +157,24 @@ namespace TordeLio.OBTARO.Tests
         }
 
         [Fact]
+        public void AMassCarryForwardFillsTheNextBlankWellReadingFromTheLastManualOneWithTheRestoredInputMethods()
+        {
+            var (info, _) = SignInAndRestore();
+            IFDGData data = Session(info);
+            // As the Workspace's carry-forward panel calls it: the restored well reading type and its selected attributes
+            // (casing pressure "Standard", tubing pressure "Auto"), from the last manual reading to the next day's blank one.
+            ReadingType wellType = data.ReadingTypes.Single(t => t.EntityRealName == "WellReading");
+            var attrs = data.AllAttrs.Where(x => x.ReadingTypeID == wellType.EntityID && x.EntityViewID == wellType.EntityViewID && x.IsSelected == 1).ToList();
+            long? manual = data.DataInpMethods.Single(m => m.MetaDataName == "Manual").MetaDataID, system = data.CalculationTypes.Single(m => m.MetaDataName == "System").MetaDataID;
+            var source = new WellReading { WellID = 5002, ReadingDate = DateTime.Now.Date.AddDays(-1), ReadingTime = "08:00:00", ShouldSync = 1, DataInputMethodID = manual, CalculationTypeID = system, CasingPressure = 100m, TubingPressure = 50m };
+            var target = new WellReading { WellID = 5002, ReadingDate = DateTime.Now.Date, ReadingTime = "08:00:00", ShouldSync = -1, DataInputMethodID = manual, CalculationTypeID = system, ColorCodeDict = new Dictionary<string, byte>() };
+
+            Assert.True(data.FIBL.CarryForward(source, target, wellType, data, new ReadingInfo(), overrideExisting: true, isMassCF: true, allAttrs: attrs));
+            // The server names the input method "CarryForward".
+            Assert.Equal((100m, 50m, "CarryForward"), (target.CasingPressure.Value, target.TubingPressure.Value, data.DataInpMethods.Single(m => m.MetaDataID == target.DataInputMethodID).MetaDataName));
+        }
+
+        [Fact]
         public void EveryRestoredRouteStaysLoadedWhenTheSessionReloadsItsEntities()
         {
             var (info, _) = SignInAndRestore();

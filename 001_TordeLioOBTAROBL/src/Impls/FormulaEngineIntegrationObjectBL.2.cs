@@ -42,7 +42,7 @@ namespace TordeLio.OBTARO.BL.Impls
 
             // First throws if no "carryforward" input method exists, so that metadata is a
             // precondition of every call.
-            MetaData CarryForwardText = obtaroData.DataInpMethods.First(x => x.MetaDataName.Equals("carryforward"));
+            MetaData CarryForwardText = obtaroData.DataInpMethods.First(x => x.MetaDataName.Equals("carryforward", StringComparison.OrdinalIgnoreCase));
 
             // Get the Calculation type for source reading
             long srcCalcType = (long)ObjReflectionHelper.GetValueForProperty(SourceReading, "CalculationTypeID");
