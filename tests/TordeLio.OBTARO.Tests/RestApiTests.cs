@@ -322,14 +322,14 @@ namespace TordeLio.OBTARO.Tests
             SignIn();
             var helper = new PushMessagesHelper();
             List<UserNotification> messages = helper.GetNotificationsForRoutes(1).Result.ToList();
-            Assert.Equal(new long?[] { 1, 2 }, messages.Select(m => m.MessageID).OrderBy(i => i));
+            Assert.Equal(new long?[] { 1, 2, 4 }, messages.Select(m => m.MessageID).OrderBy(i => i));
             UserNotification first = messages.Single(m => m.MessageID == 1);
             Assert.Equal(("Casing pressure above limit on Smith 1H", 0L), (first.Message, first.IsDismissed.Value));
 
             first.IsDismissed = 1;
             Assert.Equal(new List<long> { 1 }, helper.PostNotifications(new[] { first }).Result);
             messages = helper.GetNotificationsForRoutes(1).Result.ToList();
-            Assert.Equal(new long?[] { 1, 0 }, messages.OrderBy(m => m.MessageID).Select(m => m.IsDismissed));
+            Assert.Equal(new long?[] { 1, 0, 0 }, messages.OrderBy(m => m.MessageID).Select(m => m.IsDismissed));
         }
 
         [Fact]
