@@ -127,7 +127,7 @@ namespace TordeLio.OBTARO.Tests
             {
                 Assert.Equal(new[] { "Equipment", "Meter", "Tank", "Well" }, ctx.ObjectType.Select(o => o.Name).OrderBy(n => n).ToArray());
                 Assert.Contains(ctx.ReadingType.ToList(), r => r.EntityRealName == "WellReading" && r.ObjectTypeID == 1);
-                Assert.Equal(26, ctx.AttributeInfo.Count());
+                Assert.Equal(29, ctx.AttributeInfo.Count());
                 Assert.True(ctx.MetaData.Count() > 0);
                 Assert.Equal(new[] { "North Loop", "South Loop" }, ctx.Route.Select(r => r.RouteName).OrderBy(n => n).ToArray());
                 Assert.Equal(new long?[] { 1001, 1002, 1003, 2001, 2002 }, ctx.Stop.Select(s => s.StopID).OrderBy(i => i).ToArray());
