@@ -178,7 +178,8 @@ namespace TordeLio.OBTAROModule.Workspace.Views
             MarkEntered(popup, popup.DataContext, AttachedProperties.GetAttributeInfo(popup));
         }
 
-        private object shownTime;
+        /// <summary>The value of each open time popup's cell when it was shown (the popups stay open side by side).</summary>
+        private readonly Dictionary<object, object> shownTimes = new Dictionary<object, object>();
 
         /// <summary>
         /// The grid's time popup writes a valid time when it is hidden or saved (it marks and recomputes
@@ -190,8 +191,8 @@ namespace TordeLio.OBTAROModule.Workspace.Views
             var attr = AttachedProperties.GetAttributeInfo(popup);
             var value = ReadValue(popup.DataContext, attr);
             if ((bool)e.NewValue)
-                shownTime = value;
-            else if (!Equals(shownTime, value))
+                shownTimes[sender] = value;
+            else if (shownTimes.Remove(sender, out var shown) && !Equals(shown, value))
                 MarkEntered(popup, popup.DataContext, attr);
         }
 
