@@ -30,6 +30,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls {
 			FormulaEngineIntegrationObjectBL fbBL = new FormulaEngineIntegrationObjectBL();
 			var vm = AttachedProperties.GetWSVM(this);
 			var currRdngType = AuxRdngTypes.SelectedItem as ReadingType;			
+			// A fill queued for a reading that is no longer the selected one of a selected type (the popup was hidden or its list replaced) does nothing.
+			if (currRdngType == null || rdng != TankTkts.SelectedItem) return;
 			ReadingInfo readingObj = AttachedProperties.GetReadingObj(this);
 			// Custom readings are merged into the reading object before any list below is queried.
 			ConcatCustomReadings(ref readingObj);
