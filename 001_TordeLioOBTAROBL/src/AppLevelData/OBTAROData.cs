@@ -270,6 +270,10 @@ namespace TordeLio.OBTARO.BL.AppLevelData
                 // On failure the previous route collection is kept.
                 LocalRoutes = new ObservableCollection<Route>(result.Result.Distinct());
             }
+            else if (LocalRoutes == null)
+            {
+                LocalRoutes = new ObservableCollection<Route>();
+            }
 
 
             AllAttrs = new List<AttributeInfo>(); //all available attributes in the system
@@ -383,8 +387,10 @@ namespace TordeLio.OBTARO.BL.AppLevelData
             }
 
             var rdtypeResult = _readingTypeBL.GetAllReadingTypes();
-            // Unlike the other loads, the result here is used without checking Success.
-            ReadingTypes = new ObservableCollection<ReadingType>(rdtypeResult.Result);
+            // Unlike the other loads, the result here is used without checking Success. A null
+            // result keeps the previous reading types.
+            if (rdtypeResult.Result != null)
+                ReadingTypes = new ObservableCollection<ReadingType>(rdtypeResult.Result);
 
             // Error readings use a fresh context without the session ID or any of the filters set
             // above.
