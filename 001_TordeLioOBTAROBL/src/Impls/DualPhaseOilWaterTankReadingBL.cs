@@ -86,15 +86,16 @@ namespace TordeLio.OBTARO.BL.Impls
             try
             {
                 // A reading with a ReadingNumber of zero or less takes its 1-based position in the
-                // batch. For numbers {3, 0, 0} the result is {3, 2, 3}, so duplicates are
-                // possible. The readings are changed in place.
+                // batch, skipping numbers already in use. For numbers {3, 0, 0} the result is
+                // {3, 2, 4}. The readings are changed in place.
                 int rdngSeqNumber = 1; List<DualPhaseOilWaterTankReading> lstMechTankMsrmntUpdtd = new List<DualPhaseOilWaterTankReading>();
                 //Set ID with Auto Generated SerialNo column
                 if (objs.Where(x => x.ReadingNumber <= 0).ToList().Count > 0)
                 {
+                    HashSet<int> usedNumbers = new HashSet<int>(objs.Where(x => x.ReadingNumber > 0).Select(x => (int)x.ReadingNumber));
                     foreach (var objToadd in objs)
                     {
-                        if (objToadd.ReadingNumber <= 0) { objToadd.ReadingNumber = rdngSeqNumber; }
+                        if (objToadd.ReadingNumber <= 0) { while (usedNumbers.Contains(rdngSeqNumber)) { rdngSeqNumber++; } objToadd.ReadingNumber = rdngSeqNumber; usedNumbers.Add(rdngSeqNumber); }
                         lstMechTankMsrmntUpdtd.Add(objToadd);
                         rdngSeqNumber++;
                     }
@@ -135,9 +136,10 @@ namespace TordeLio.OBTARO.BL.Impls
                 //Set ID with Auto Generated SerialNo column
                 if (objs.Where(x => x.ReadingNumber <= 0).ToList().Count > 0)
                 {
+                    HashSet<int> usedNumbers = new HashSet<int>(objs.Where(x => x.ReadingNumber > 0).Select(x => (int)x.ReadingNumber));
                     foreach (var objToadd in objs)
                     {
-                        if (objToadd.ReadingNumber <= 0) { objToadd.ReadingNumber = rdngSeqNumber; }
+                        if (objToadd.ReadingNumber <= 0) { while (usedNumbers.Contains(rdngSeqNumber)) { rdngSeqNumber++; } objToadd.ReadingNumber = rdngSeqNumber; usedNumbers.Add(rdngSeqNumber); }
                         lstMechTankMsrmntCrtd.Add(objToadd);
                         rdngSeqNumber++;
                     }
