@@ -88,9 +88,9 @@ namespace TordeLio.OBTARO.BL.Impls
                 }
                 else
                 {
-                    // Unlike CreateMany, a failed check here still passes true as the first
+                    // As in CreateMany, a failed check here passes false as the first
                     // argument; the error text sits next to a null payload.
-                    objApiResult = ApiResultHelper.GetResult<Equipment>(true, string.Empty, objValidationResult.LErrorMsg, lobj, 0, 0);
+                    objApiResult = ApiResultHelper.GetResult<Equipment>(false, string.Empty, objValidationResult.LErrorMsg, lobj, 0, 0);
                 }
             }
             catch (Exception ex)
