@@ -196,8 +196,8 @@ namespace TordeLio.OBTARO.BL.Impls
                 }
                 else
                 {
-                    // A failed check still passes true here, the same as EquipmentObjectBL.Create.
-                    objApiResult = ApiResultHelper.GetResult<EquipmentReading>(true, string.Empty, objValidationResult.LErrorMsg, lobj, 0, 0);
+                    // A failed check passes false here.
+                    objApiResult = ApiResultHelper.GetResult<EquipmentReading>(false, string.Empty, objValidationResult.LErrorMsg, lobj, 0, 0);
                 }
             }
             catch (Exception ex)
