@@ -230,10 +230,10 @@ namespace TordeLio.OBTARO.BL.Impls
                             || (!ts.EffectiveTo.HasValue && ts.EffectiveFrom.Value.Date <= readingDate.Date)).ToList();
                     }
 
-                    AttributeInfo tankAttrObj = allAttrs.FirstOrDefault(x => x.AttributeName.ToLower().Equals(EntityName.ToLower()));
+                    AttributeInfo tankAttrObj = allAttrs?.FirstOrDefault(x => x.AttributeName.ToLower().Equals(EntityName.ToLower()));
                     // A hidden default level is always converted as a double before the strapping
                     // lookup.
-                    if (tankAttrObj.IsSelected == (long)OBTARO.Common.Utils.Enumerations.YesNo.Yes && tankAttrObj.IsHidden == (long)OBTARO.Common.Utils.Enumerations.YesNo.Yes && !string.IsNullOrWhiteSpace(tankAttrObj.DefaultValue))
+                    if (tankAttrObj != null && tankAttrObj.IsSelected == (long)OBTARO.Common.Utils.Enumerations.YesNo.Yes && tankAttrObj.IsHidden == (long)OBTARO.Common.Utils.Enumerations.YesNo.Yes && !string.IsNullOrWhiteSpace(tankAttrObj.DefaultValue))
                     {
                         returnValue = Convert.ToDouble(tankAttrObj.DefaultValue);
                     }
@@ -246,7 +246,7 @@ namespace TordeLio.OBTARO.BL.Impls
                             // conversion is done.
                             long rdngID = (long)ObjReflectionHelper.GetValueForProperty(ReadingObj, "ReadingID");
 
-                            if (fullReadings != null && fullReadings.CustomReadings != null && fullReadings.CustomReadings.DecimalReadings != null)
+                            if (tankAttrObj != null && fullReadings != null && fullReadings.CustomReadings != null && fullReadings.CustomReadings.DecimalReadings != null)
                             {
                                 var tnkValue = fullReadings.CustomReadings.DecimalReadings.FirstOrDefault(x => x.ReadingID.Value == rdngID && x.AttributeID.Value == tankAttrObj.AttributeID.Value);
                                 if (tnkValue != null)
@@ -272,31 +272,31 @@ namespace TordeLio.OBTARO.BL.Impls
                 }
                 else if (PropName.ToLower().Equals("name"))
                 {
-                    attrObj = allAttrs.FirstOrDefault(x => x.AttributeName.ToLower().Equals(EntityName.ToLower()));
+                    attrObj = allAttrs?.FirstOrDefault(x => x.AttributeName.ToLower().Equals(EntityName.ToLower()));
 
                     // -1 is the pick-list id used when no value is found. A hidden default is
                     // parsed as Int64 and overrides any value in the reading.
                     var picklistVal = (object)-1;
-                    if (attrObj.IsSelected == (long)OBTARO.Common.Utils.Enumerations.YesNo.Yes && attrObj.IsHidden == (long)OBTARO.Common.Utils.Enumerations.YesNo.Yes && !string.IsNullOrWhiteSpace(attrObj.DefaultValue))
+                    if (attrObj != null && attrObj.IsSelected == (long)OBTARO.Common.Utils.Enumerations.YesNo.Yes && attrObj.IsHidden == (long)OBTARO.Common.Utils.Enumerations.YesNo.Yes && !string.IsNullOrWhiteSpace(attrObj.DefaultValue))
                     {
                         picklistVal = Convert.ToInt64(attrObj.DefaultValue);
                     }
                     else if (ReadingTypeMeta.IsCustom.HasValue && ReadingTypeMeta.IsCustom.Value == (long)OBTARO.Common.Utils.Enumerations.YesNo.No)
                     {
-                        if (isFromValidation)
+                        if (isFromValidation && EntityName.ToLower().Equals(AttrInfo.AttributeName.ToLower()))
                             picklistVal = cellValue;
                         else
                             picklistVal = ObjReflectionHelper.GetValueForProperty(ReadingObj, EntityName);
                     }
                     else
                     {
-                        if (isFromValidation)
+                        if (isFromValidation && EntityName.ToLower().Equals(AttrInfo.AttributeName.ToLower()))
                             picklistVal = cellValue;
                         else
                         {
                             long rdngID = (long)ObjReflectionHelper.GetValueForProperty(ReadingObj, "ReadingID");
 
-                            if (fullReadings != null && fullReadings.CustomReadings != null && fullReadings.CustomReadings.IntegerReadings != null)
+                            if (attrObj != null && fullReadings != null && fullReadings.CustomReadings != null && fullReadings.CustomReadings.IntegerReadings != null)
                             {
                                 var picklistValT = fullReadings.CustomReadings.IntegerReadings.FirstOrDefault(x => x.ReadingID.Value == rdngID && x.AttributeID.Value == attrObj.AttributeID.Value);
                                 if (picklistValT != null)
@@ -395,12 +395,11 @@ namespace TordeLio.OBTARO.BL.Impls
                             AttributeInfo attrObj2 = null;
 
                             // Without a preloaded attribute list the attribute is fetched by
-                            // property name; with one it is matched by entity name, so the two
-                            // paths match on different parts of the name.
+                            // property name; with one it is matched by property name as well.
                             if (allAttrs == null)
                                 attrObj2 = this._AttrInfoDAL.GetManyByReadingTypeID(new RequestContext { ReadingTypeID = ReadingTypeMeta.EntityID, ReadingViewID = AttrInfo.EntityViewID }).Where(x => x.AttributeName == PropName).FirstOrDefault();
                             else
-                                attrObj2 = allAttrs.FirstOrDefault(x => (x.ReadingTypeID == ReadingTypeMeta.EntityID && (x.EntityViewID == AttrInfo.EntityViewID)) && x.AttributeName.ToLower() == EntityName.ToLower());
+                                attrObj2 = allAttrs.FirstOrDefault(x => (x.ReadingTypeID == ReadingTypeMeta.EntityID && (x.EntityViewID == AttrInfo.EntityViewID)) && x.AttributeName.ToLower() == PropName.ToLower());
 
                             returnValue = this._GetCoreAttributeValue(ReadingObj, attrObj2, ReadingTypeMeta, fullReadings);
                         }
