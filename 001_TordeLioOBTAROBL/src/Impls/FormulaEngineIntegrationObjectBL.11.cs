@@ -142,26 +142,20 @@ namespace TordeLio.OBTARO.BL.Impls
             else
             {
                 // When a property name is given, values come from the stored readings for the
-                // first loaded header's day and site rather than from the loaded collections, and
-                // are matched to that header's ReadingID.
-                var criDt = fullReadings.CustomReadings.CustomReadings != null && fullReadings.CustomReadings.CustomReadings.Count > 0
-                                    ? fullReadings.CustomReadings.CustomReadings.FirstOrDefault().ReadingDate : DateTime.MinValue;
+                // given reading's day and site rather than from the loaded collections, and
+                // are matched to the given reading's ReadingID.
+                var criDt = crHdr.ReadingDate;
                 // Every stored-reading lookup below is bounded to this single day, so a header
                 // without a real date has nothing to match and yields null.
                 if (criDt.Equals(DateTime.MinValue)) return null;
 
 
-                long StopObjectId = fullReadings.CustomReadings.CustomReadings != null && fullReadings.CustomReadings.CustomReadings.Count > 0
-                                    ? fullReadings.CustomReadings.CustomReadings.FirstOrDefault().StopObjectID
-                                    : -1;
-                long StopObjectTypeId = fullReadings.CustomReadings.CustomReadings != null && fullReadings.CustomReadings.CustomReadings.Count > 0
-                                    ? fullReadings.CustomReadings.CustomReadings.FirstOrDefault().ObjectTypeID
-                                    : -1;
+                long StopObjectId = crHdr.StopObjectID;
+                long StopObjectTypeId = crHdr.ObjectTypeID;
 
-                // ReadingID is dereferenced with .Value, so the first header must carry a
+                // ReadingID is dereferenced with .Value, so the given reading must carry a
                 // ReadingID here or this throws.
-                long ReadingID = fullReadings.CustomReadings.CustomReadings != null && fullReadings.CustomReadings.CustomReadings.Count > 0
-                        ? fullReadings.CustomReadings.CustomReadings.FirstOrDefault().ReadingID.Value : -1;
+                long ReadingID = crHdr.ReadingID.Value;
 
 
                 if (DestAttrInfo.AttributeDataType.Equals("nvarchar"))
