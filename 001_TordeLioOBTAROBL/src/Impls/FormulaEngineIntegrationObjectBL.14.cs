@@ -590,7 +590,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 }
 
                 // String Pattern
-                const String pattern = "\\b(average|variance|sum)\\b\\s*\\((.*)\\)";
+                const String pattern = "\\b(average|variance|sum)\\b\\s*\\(([^()]*)\\)";
 
                 // Replace the formula with values
                 var matches = Regex.Matches(formulaExpression, pattern, RegexOptions.IgnoreCase);
