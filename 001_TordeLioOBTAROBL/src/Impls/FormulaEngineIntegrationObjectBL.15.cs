@@ -38,11 +38,11 @@ namespace TordeLio.OBTARO.BL.Impls
                 if (currAttr.AttributeEntityName.ToLower().Equals("wellreading"))
                 {
                     long objID = (long)ObjReflectionHelper.GetValueForProperty(ReadingObj, "WellID");
-                    // The filter compares the date part only, but the ordering uses date plus
+                    // The filter and the ordering both use date plus
                     // time. Results come newest first and can include the current reading itself.
                     var reading = fullReadings.WellLists.Wells
                         .Where(x => x.WellID.Value.Equals(objID) &&
-                            x.ReadingDate.Value <= startDate)
+                            DateUtils.GetRdngDateWithTimePortion(x.ReadingDate.Value, x.ReadingTime) <= startDate)
                         .OrderByDescending(x => DateUtils.GetRdngDateWithTimePortion(x.ReadingDate.Value, x.ReadingTime))
                         .Take(num_rows)
                         .ToList();
