@@ -54,7 +54,7 @@ namespace TordeLio.OBTARO.BL.Impls
             long manualCalcType = obtaroData.CalculationTypes.FirstOrDefault(x => x.MetaDataName.ToLower() == "manual").MetaDataID.Value;
 
             bool isDispForManualRdng = false;
-            long dispInputMethodID = (long)ObjReflectionHelper.GetValueForProperty(TargetReading, "DatainputmethodID");
+            long? dispInputMethodID = (long?)ObjReflectionHelper.GetValueForProperty(TargetReading, "DatainputmethodID");
             // The target already showing carry forward as its input method affects the auto-only
             // skip below.
             isDispForManualRdng = dispInputMethodID == CarryForwardText.MetaDataID.Value;
@@ -97,6 +97,11 @@ namespace TordeLio.OBTARO.BL.Impls
                 if (!allAttributesToCF.Any(x => x.AttributeID == attrToCF.AttributeID))
                 {
                     allAttributesToCF.Add(attrToCF);
+                }
+
+                if (allAttrs == null)
+                {
+                    allAttrs = _AttrInfoDAL.GetManyByReadingTypeID(new RequestContext() { ReadingTypeID = readingType.EntityID, ReadingViewID = readingType.EntityViewID }).ToList();
                 }
             }
 
@@ -143,7 +148,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     // forward, an attribute whose carry forward formula refers to itself is
                     // skipped. Re-evaluating it would feed it its own previous result.
                     if (onlyAuto && !isTargetReadingNew && attrInfo.CarryForwardTypeName.ToLower().Equals("auto") && !isDispForManualRdng &&
-                        attrInfo.CarryForwardFormula.ToLower().Contains('[' + attrInfo.AttributeName.ToLower() + ']'))
+                        attrInfo.CarryForwardFormula != null && attrInfo.CarryForwardFormula.ToLower().Contains('[' + attrInfo.AttributeName.ToLower() + ']'))
                     {
                         continue;
                     }
@@ -253,8 +258,6 @@ namespace TordeLio.OBTARO.BL.Impls
                         if (CheckIfDependentAttribute(attrInfo, Enumerations.FormulaLocations.CALCULATION, allAttrs))
                         {
                             // Only attributes of the same entity view are passed to the cascade.
-                            // allAttrs is null here when a single attrToCF is given without
-                            // allAttrs, and that would throw.
                             this.CalculateCascadingFormulae(attrInfo, TargetReading, allAttrs.Where(x => x.EntityViewID.Value == attrInfo.EntityViewID.Value).ToList(), obtaroData, fullReadings, allRdngTypes, isFromOverwriteCF, true, sobj: sobj);
                         }
                     }
