@@ -74,9 +74,8 @@ namespace TordeLio.OBTARO.BL.Impls
                             {
                                 // A true value here marks that the source reading came from
                                 // outside the window. The check before the carry-forward loop then
-                                // makes the method return false without carrying anything forward,
-                                // even though the detail rows below have already been added to
-                                // fullReadings.
+                                // adds the source reading to the readings to carry forward, using
+                                // the detail rows added below to fullReadings.
                                 retVal = true;
                                 //It can so happen a source reading be there, but the sRF contain no CR at all for this reading type.Then, we should add the reading level details of source reading,
                                 //so that the CF works right. Else, the CF will not at all work, since source reading will be outside window, and so not there in the list, then nothing can be done
@@ -134,7 +133,7 @@ namespace TordeLio.OBTARO.BL.Impls
                                 .OrderByDescending(x => x.ReadingDate.Value.GetRdngDateWithTimePortion(x.ReadingTime)).FirstOrDefault();
                                 // This is set to true whenever the outside-window search runs,
                                 // whether or not it finds a reading. If it finds none, the method
-                                // still returns false at the check after the switch.
+                                // still returns false because no readings are collected.
                                 retVal = true;
                             }
                             //we could be doing CF for an empty well reading.IE one that just has default values, but no real well reading
@@ -142,8 +141,8 @@ namespace TordeLio.OBTARO.BL.Impls
                             if (sourceReading != null)
                             {
                                 // The range is taken from fullReadings only. A source found
-                                // outside the window therefore is not in this list, but that path
-                                // has already set retVal and returns before the list is used.
+                                // outside the window therefore is not in this list; that path
+                                // has set retVal and the source is added after the switch.
                                 subReadings = fullReadings.WellLists.Wells
                                 .Where(x => (x.WellID == reading.WellID)
                                             && x.ReadingDate.Value.GetRdngDateWithTimePortion(x.ReadingTime) >= ((TordeLio.OBTARO.DataEntities.WellReading)sourceReading).ReadingDate.Value.GetRdngDateWithTimePortion(((TordeLio.OBTARO.DataEntities.WellReading)sourceReading).ReadingTime)
@@ -305,11 +304,11 @@ namespace TordeLio.OBTARO.BL.Impls
                         break;
                     }
             }
-            // Any branch that searched outside the window ends here with false. No pairwise
-            // carry-forward and no push happen, and nothing is logged.
-            if (retVal)
+            // Any branch that found its source outside the window adds that source here, since
+            // it is not in the list taken from fullReadings.
+            if (retVal && sourceReading != null && !subReadings.Contains(sourceReading))
             {
-                return false;
+                subReadings.Add(sourceReading);
             }
             // An empty list means no source was found, so nothing is carried, pushed or logged.
             if (subReadings.Count > 0)
