@@ -62,7 +62,7 @@ namespace TordeLio.OBTARO.BL.Impls
                         // comparing. The other reading types compare ReadingDate directly.
                         nextReading = (from x in fullReadings.WellLists.Wells
                                         where (x.WellID == (long)ObjReflectionHelper.GetValueForProperty(currentReading, "WellID"))
-                                          && ((x.ReadingDate.Value.CompareTo(sourceDate) > 0) && (x.ShouldSync.HasValue && x.ShouldSync != -1))
+                                          && ((x.ReadingDate.HasValue && x.ReadingDate.Value.CompareTo(sourceDate) > 0) && (x.ShouldSync.HasValue && x.ShouldSync != -1))
                                         select x).OrderByDescending(x => x.ReadingDate).ThenByDescending(y => y.CreatedOn).LastOrDefault();
                     }
                     else if (rdngType.EntityRealName.Equals("DualPhaseOilWaterTankReading", StringComparison.CurrentCultureIgnoreCase))
