@@ -401,7 +401,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 if (isDowntimeFormula)
                 {
                     var dTimeObj = formulaPropValPairs[formulaPropValPairs.Keys.First(x => x.ToLower().Equals("downtime"))];
-                    if (result.ToString() == "0")
+                    if (result != null && result.ToString() == "0")
                     {
                         if (dTimeObj == null || dTimeObj.ToString() != "0")
                             result = null;
