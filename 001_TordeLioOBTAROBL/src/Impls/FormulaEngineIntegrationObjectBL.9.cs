@@ -49,7 +49,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 else if (readingType.ObjectTypeName.Equals("Tank"))
                 {
                     // Run tickets below compare TicketDate by its date part, because a ticket can
-                    // carry a time of day. A ticket with a null TicketDate throws in that
+                    // carry a time of day. A ticket with a null TicketDate is skipped in that
                     // comparison.
                     if (readingType.EntityRealName.Equals("SinglePhaseOilTankReading"))
                         dReadingValue = allReadings.TankLists.SinglePhaseOilTankReadings.Where(x => x.ReadingDate == dateTime && StopNStopObjects[stopID].Contains(x.TankID)).Sum(x => (decimal?)ObjReflectionHelper.GetValueForProperty(x, attrInfo.AttributeName)) ?? decimal.Zero;
@@ -58,7 +58,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     else if (readingType.EntityRealName.Equals("DualPhaseOilWaterTankReading"))
                         dReadingValue = allReadings.TankLists.DualPhaseOilWaterTankReadings.Where(x => x.ReadingDate == dateTime && StopNStopObjects[stopID].Contains(x.TankID)).Sum(x => (decimal?)ObjReflectionHelper.GetValueForProperty(x, attrInfo.AttributeName)) ?? decimal.Zero;
                     else if (readingType.EntityRealName.Equals("TankRunTicket"))
-                        dReadingValue = allReadings.TankLists.TankRunTickets.Where(x => x.TicketDate.Value.Date == dateTime.Date && x.IsDeleted != (long)TruthValue.True && StopNStopObjects[stopID].Contains(x.TankID)).Sum(x => (decimal?)ObjReflectionHelper.GetValueForProperty(x, attrInfo.AttributeName)) ?? decimal.Zero;
+                        dReadingValue = allReadings.TankLists.TankRunTickets.Where(x => x.TicketDate.HasValue && x.TicketDate.Value.Date == dateTime.Date && x.IsDeleted != (long)TruthValue.True && StopNStopObjects[stopID].Contains(x.TankID)).Sum(x => (decimal?)ObjReflectionHelper.GetValueForProperty(x, attrInfo.AttributeName)) ?? decimal.Zero;
                 }
                 else if (readingType.ObjectTypeName.Equals("Meter"))
                 {
@@ -71,7 +71,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     else if (readingType.EntityRealName.Equals("LACTMeterReading"))
                         dReadingValue = allReadings.MeterLists.LACTMeters.Where(x => x.ReadingDate == dateTime && StopNStopObjects[stopID].Contains(x.MeterID)).Sum(x => (decimal?)ObjReflectionHelper.GetValueForProperty(x, attrInfo.AttributeName)) ?? decimal.Zero;
                     else if (readingType.EntityRealName.Equals("MeterLACTTicket"))
-                        dReadingValue = allReadings.MeterLists.LACTTickets.Where(x => x.TicketDate.Value.Date == dateTime.Date && x.IsDeleted != (long)TruthValue.True && StopNStopObjects[stopID].Contains(x.MeterID)).Sum(x => (decimal?)ObjReflectionHelper.GetValueForProperty(x, attrInfo.AttributeName)) ?? decimal.Zero;
+                        dReadingValue = allReadings.MeterLists.LACTTickets.Where(x => x.TicketDate.HasValue && x.TicketDate.Value.Date == dateTime.Date && x.IsDeleted != (long)TruthValue.True && StopNStopObjects[stopID].Contains(x.MeterID)).Sum(x => (decimal?)ObjReflectionHelper.GetValueForProperty(x, attrInfo.AttributeName)) ?? decimal.Zero;
                 }
                 else if (readingType.EntityRealName.Equals("EquipmentReading"))
                     dReadingValue = allReadings.EquipmentLists.EquipmentReadings.Where(x => x.ReadingDate == dateTime && StopNStopObjects[stopID].Contains(x.EquipmentID)).Sum(x => (decimal?)ObjReflectionHelper.GetValueForProperty(x, attrInfo.AttributeName)) ?? decimal.Zero;
