@@ -178,10 +178,13 @@ namespace TordeLio.OBTARO.BL.Impls
             List<AttributeInfo> computedAttrs = new List<AttributeInfo>();
 
             var defParentAttr = attr;
+            // The attributes whose change led to each pushed attribute.
+            Dictionary<AttributeInfo, HashSet<AttributeInfo>> causes = new Dictionary<AttributeInfo, HashSet<AttributeInfo>>() { { defParentAttr, new HashSet<AttributeInfo>() } };
 
             // Depth-first cascade: each attribute whose value changed is pushed back onto the
-            // stack, so that attributes depending on it are recalculated in turn. There is no
-            // visited set. A cycle of formulas stops only once the values no longer change.
+            // stack, so that attributes depending on it are recalculated in turn. An attribute
+            // changed by its own change is not pushed again, so a cycle of formulas ends after
+            // one round.
             parAttrStack.Push(defParentAttr);
 
             while (parAttrStack.Count > 0)
@@ -217,7 +220,14 @@ namespace TordeLio.OBTARO.BL.Impls
                                 // An attribute that changes in more than one step of the cascade
                                 // appears more than once in the result.
                                 computedAttrs.Add(dependentAtr);
-                                parAttrStack.Push(dependentAtr);
+                                if (!causes[parAttr].Contains(dependentAtr))
+                                {
+                                    if (!causes.ContainsKey(dependentAtr))
+                                        causes[dependentAtr] = new HashSet<AttributeInfo>();
+                                    causes[dependentAtr].UnionWith(causes[parAttr]);
+                                    causes[dependentAtr].Add(parAttr);
+                                    parAttrStack.Push(dependentAtr);
+                                }
                             }
                         });
                     }
@@ -372,12 +382,12 @@ namespace TordeLio.OBTARO.BL.Impls
             bool isFromFill = false, bool isFromCarryForward = false, List<AttributeInfo> attrInfos = null, List<ReadingType> allRdngTypes = null, Boolean isFromOverwriteCF = false, Boolean isFromAuto = false, StopObject sobj = null, bool fromInterpolation = false)
         {
             // Both lookups throw if obtaroData.CalculationTypes has no "system" or "manual" entry or
-            // its MetaDataID is null. The reading must also expose a non-null CalculationTypeID
-            // property, because it is read before the null check on ReadingObj below.
+            // its MetaDataID is null. A null reading or CalculationTypeID is treated as not
+            // manual.
             var calcTypeIDSystem = obtaroData.CalculationTypes.FirstOrDefault(a => a.MetaDataName.Equals("system", StringComparison.CurrentCultureIgnoreCase)).MetaDataID.Value;
             var calcTypeIDManual = obtaroData.CalculationTypes.FirstOrDefault(a => a.MetaDataName.Equals("manual", StringComparison.CurrentCultureIgnoreCase)).MetaDataID.Value;
             bool isManual = false;
-            if (ObjReflectionHelper.GetValueForProperty(ReadingObj, "CalculationTypeID").ToString().Equals(calcTypeIDManual.ToString()))
+            if (ReadingObj != null && String.Equals(ObjReflectionHelper.GetValueForProperty(ReadingObj, "CalculationTypeID")?.ToString(), calcTypeIDManual.ToString()))
             {
                 isManual = true;
             }
