@@ -34,8 +34,9 @@ namespace TordeLio.OBTARO.BL.Impls
             IMeter_LactMeterReadingDAL daoMTur = new LACTMeterReadingDAL();
             try
             {
-                // Numbering starts at 1 and advances once per element in enumeration order, even
-                // for elements that keep their own number. With numbers {5, 0, 0} the result is
+                // Numbering starts at 1 and advances at least once per element in enumeration order,
+                // even for elements that keep their own number, and skips numbers kept by another
+                // element. With numbers {5, 0, 0} the result is
                 // {5, 2, 3}, so the gap left by a kept number is never reused.
                 int lnCount = 1;
                 List<LactMeterReading> lReadings = new List<LactMeterReading>();
@@ -49,6 +50,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     {
                         if (lReading.ReadingNumber <= 0)
                         {
+                            while (objs.Any(x => x.ReadingNumber == lnCount)) lnCount++;
                             lReading.ReadingNumber = lnCount;
                         }
                         lReadings.Add(lReading);
@@ -111,6 +113,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     {
                         if (lReading.ReadingNumber <= 0)
                         {
+                            while (objs.Any(x => x.ReadingNumber == lnCount)) lnCount++;
                             lReading.ReadingNumber = lnCount;
                         }
                         lReadings.Add(lReading);
