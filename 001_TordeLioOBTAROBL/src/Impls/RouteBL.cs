@@ -45,7 +45,7 @@ namespace TordeLio.OBTARO.BL.Impls
           result = ApiResultHelper.GetResult(true, string.Empty, string.Empty, resultData, 0, 1);
         }
         else
-          result = ApiResultHelper.GetResult(true, string.Empty, valinfo.LErrorMsg, resultData, 0, 0);
+          result = ApiResultHelper.GetResult(false, string.Empty, valinfo.LErrorMsg, resultData, 0, 0);
       }
       catch (Exception ex)
       {
@@ -276,9 +276,9 @@ namespace TordeLio.OBTARO.BL.Impls
         // Routed through DeleteMany so a single delete gets the same validation and DAL path as a
         // batch.
         resultCnt = DeleteMany(objs);
-        // DeleteMany already catches its own exceptions, so the count here is taken from its
-        // result even if it failed; the success flag passed up is always true.
-        result = ApiResultHelper.GetResult(true, string.Empty, string.Empty, resultCnt.Result, 0, 0);
+        // DeleteMany already catches its own exceptions, so its result, including the count and
+        // the success flag, is passed up as is.
+        result = resultCnt;
       }
       catch (Exception ex)
       {
