@@ -242,11 +242,11 @@ namespace TordeLio.OBTARO.BL.Impls
                 itemIds.Add(obj);
 
                 // DeleteMany catches its own exceptions, so a failed delete comes back here as a
-                // result object, not as an exception. Its Result, -1 when the data layer threw, is
-                // then passed on under a true flag.
+                // result object, not as an exception. That result, with its flag and error
+                // details, is passed on as it is.
                 intermRes = DeleteMany(itemIds);
 
-                result = ApiResultHelper.GetResult<int>(true, string.Empty, string.Empty, intermRes.Result, 0, 0);
+                result = intermRes;
             }
             catch (Exception ex)
             {
