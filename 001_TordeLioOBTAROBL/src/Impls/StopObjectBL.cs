@@ -54,7 +54,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     // The data passed here is still null, because the DAL was never called. The
                     // validation messages travel in place of the error text.
-                    ret = ApiResultHelper.GetResult<StopObject>(true, string.Empty, lbool.LErrorMsg, lstopdObj, 0, 0);
+                    ret = ApiResultHelper.GetResult<StopObject>(false, string.Empty, lbool.LErrorMsg, lstopdObj, 0, 0);
                 }
             }
             catch (Exception ex)
@@ -95,7 +95,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 }
                 else
                 {
-                    ret = ApiResultHelper.GetResult<IEnumerable<StopObject>>(true, string.Empty, lbool.LErrorMsg, lstopdObj, 0, 0);
+                    ret = ApiResultHelper.GetResult<IEnumerable<StopObject>>(false, string.Empty, lbool.LErrorMsg, lstopdObj, 0, 0);
                 }
             }
             catch (Exception ex)
@@ -271,9 +271,9 @@ namespace TordeLio.OBTARO.BL.Impls
                 lids.Add(obj);
 
                 lstopdObj = DeleteMany(lids);
-                // The success flag here is always true once DeleteMany returns. The outcome of the
-                // inner call shows only through the number it carries.
-                ret = ApiResultHelper.GetResult<int>(true, string.Empty, string.Empty, lstopdObj.Result, 0, 0);
+                // The result of DeleteMany is returned as it is, so its success flag, error and
+                // number all reach the caller.
+                ret = lstopdObj;
             }
             catch (Exception ex)
             {
