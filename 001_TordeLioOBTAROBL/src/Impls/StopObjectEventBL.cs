@@ -50,13 +50,18 @@ namespace TordeLio.OBTARO.BL.Impls
             IStopObjectEventManagementDAL oDAL = new StopObjectEventDAL();
             try
             {
-                // A failed batch validation still produces a success result with null data,
-                // because the result below is built regardless of vInfo.Result and the error
-                // messages are discarded.
+                // A failed batch validation produces a failed result carrying the validation
+                // error messages.
                 ValidationDetailedInfo vInfo = ValidateCreateInput(objs);
                 if (vInfo.Result)
-                { robjs = oDAL.CreateMany(objs); }
-                result = ApiResultHelper.GetResult<IEnumerable<StopObjectEvent>>(true, string.Empty, string.Empty, robjs, 0, 0);
+                {
+                    robjs = oDAL.CreateMany(objs);
+                    result = ApiResultHelper.GetResult<IEnumerable<StopObjectEvent>>(true, string.Empty, string.Empty, robjs, 0, 0);
+                }
+                else
+                {
+                    result = ApiResultHelper.GetResult<IEnumerable<StopObjectEvent>>(false, string.Empty, vInfo.LErrorMsg, robjs, 0, 0);
+                }
             }
             catch (Exception ex)
             {
@@ -140,9 +145,9 @@ namespace TordeLio.OBTARO.BL.Impls
                 rtIDs = new List<int>();
                 rtIDs.Add(obj);
                 // Single delete is a one-element DeleteMany; an error from the data layer arrives
-                // as a failed rDel, yet this still wraps it as a success carrying rDel.Result.
+                // as a failed rDel, which is returned as it is.
                 rDel = this.DeleteMany(rtIDs);
-                result = ApiResultHelper.GetResult<int>(true, string.Empty, string.Empty, rDel.Result, 0, 0);
+                result = rDel;
             }
             catch (Exception ex)
             {
@@ -203,7 +208,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 if (reqCxt.RequestLevel == "Route" && (!(reqCxt.RouteID != null) || (reqCxt.RouteID < 0))) { LErrMsgs.Add(Resources.BL_InvalidRouteIDCtxTxt); }
                 else if (reqCxt.RequestLevel == "Stop" && (!(reqCxt.StopID != null) || (reqCxt.StopID < 0))) { LErrMsgs.Add(Resources.BL_InvalidStpIDCtxTxt); }
                 else if (reqCxt.RequestLevel == "Sync" && (!(reqCxt.RouteID != null) || (reqCxt.RouteID < 0))) { LErrMsgs.Add(Resources.BL_InvalidRouteIDCtxTxt); }
-                else if (reqCxt.RequestLevel != "All" && (!(reqCxt.StopObjectID != null) || (reqCxt.StopObjectID < 0))) { LErrMsgs.Add("Invalid/Missing StopObject ID in cotext"); }
+                else if (reqCxt.RequestLevel != "All" && reqCxt.RequestLevel != "Route" && reqCxt.RequestLevel != "Stop" && reqCxt.RequestLevel != "Sync" && (!(reqCxt.StopObjectID != null) || (reqCxt.StopObjectID < 0))) { LErrMsgs.Add("Invalid/Missing StopObject ID in cotext"); }
                 if (LErrMsgs.Count > 0) { vInfo.Result = false; vInfo.LErrorMsg = LErrMsgs; }
             }
             return vInfo;
