@@ -45,7 +45,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 }
                 else
                 {
-                    apiRes = ApiResultHelper.GetResult(true, string.Empty, validationResult.LErrorMsg, objRes);
+                    apiRes = ApiResultHelper.GetResult(false, string.Empty, validationResult.LErrorMsg, objRes);
                 }
             }
             catch (System.Exception ex)
@@ -478,7 +478,7 @@ namespace TordeLio.OBTARO.BL.Impls
                                     attrs.Exists(a => x.AttributeName.ToLower().Equals(a))), y => y.AttributeID.Value);
                             var attrDecimals = attr.Where(x => x.AttributeDataType.ToLower().Equals("decimal"));
                             var attrInts = attr.Where(x => x.AttributeDataType.ToLower().Equals("int"));
-                            string attrDecimalAggregatedIds = attrDecimals.Select(a => a.AttributeID.ToString()).Distinct().Aggregate((x, y) => x + ',' + y);
+                            string attrDecimalAggregatedIds = string.Join(",", attrDecimals.Select(a => a.AttributeID.ToString()).Distinct());
                             string query = "select rt.stopid, rt.readingdate, dr.attributeID, dr.value from CustomReading rt \r\n" +
                                     "                                                    join DecimalReading dr on rt.readingid = dr.readingid\r\n" +
                                     "                                                    where rt.readingentityid = " + rt.EntityID.Value +
@@ -505,6 +505,10 @@ namespace TordeLio.OBTARO.BL.Impls
                                 }
                                 foreach (AttributeInfo attr1 in attr)
                                 {
+                                    if (Convert.ToInt64(dr["attributeID"]) != attr1.AttributeID.Value)
+                                    {
+                                        continue;
+                                    }
                                     double val = 0;
                                     {
                                         double? val2 = dr.Field<double?>("value");
