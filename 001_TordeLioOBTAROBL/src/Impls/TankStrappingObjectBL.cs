@@ -45,10 +45,9 @@ namespace TordeLio.OBTARO.BL.Impls
                 }
                else
                 {
-                    // Invalid input still reports success true, with the validation messages as
-                    // the error list and a null payload; callers must check the errors, not only
-                    // the flag.
-                    obtaroApiResult = ApiResultHelper.GetResult<IEnumerable<TankStrapping>>(true, string.Empty, validationOutput.LErrorMsg, lstTankStrapping, 0, 0);
+                    // Invalid input reports success false, with the validation messages as
+                    // the error list and a null payload.
+                    obtaroApiResult = ApiResultHelper.GetResult<IEnumerable<TankStrapping>>(false, string.Empty, validationOutput.LErrorMsg, lstTankStrapping, 0, 0);
                 }
             }
             catch (Exception exception)
@@ -83,9 +82,9 @@ namespace TordeLio.OBTARO.BL.Impls
                 }
                 else
                 {
-                    // As in CreateMany, a rejected record yields success true with the messages
+                    // As in CreateMany, a rejected record yields success false with the messages
                     // and a null payload.
-                    obtaroApiResult = ApiResultHelper.GetResult<TankStrapping>(true, string.Empty, validationOutput.LErrorMsg, tankStrapping, 0, 0);
+                    obtaroApiResult = ApiResultHelper.GetResult<TankStrapping>(false, string.Empty, validationOutput.LErrorMsg, tankStrapping, 0, 0);
                 }
             }
             catch (Exception exception)
