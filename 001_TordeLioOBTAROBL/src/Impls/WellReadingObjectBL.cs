@@ -88,10 +88,8 @@ namespace TordeLio.OBTARO.BL.Impls
 
                 // Renumbering happens only when at least one reading lacks a positive number.
                 // Otherwise the batch is passed through untouched and stored numbers are not
-                // consulted. A null ReadingNumber does not match the <= 0 test, so a batch whose
-                // only gaps are nulls skips numbering and fails the ReadingNumber check in
-                // validation.
-                if (objs.Where(x => x.ReadingNumber <= 0).ToList().Count > 0)
+                // consulted. A null ReadingNumber also counts as lacking a number.
+                if (objs.Where(x => x.ReadingNumber <= 0 || x.ReadingNumber == null).ToList().Count > 0)
                 {
                     // The stored readings are fetched only for the WellID of the first item. A
                     // batch that mixes wells is numbered against the first well's stored readings.
