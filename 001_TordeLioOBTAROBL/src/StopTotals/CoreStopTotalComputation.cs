@@ -162,7 +162,7 @@ namespace TordeLio.OBTARO.BL.StopTotals
                     {
                         var attrsOfRType = CollectionUtils.DistinctBy(stpTotalParams.AllAttrs.Where(x => x.AttributeEntityName.ToLower().Equals(rtKey) && attrs.Exists(a=>x.AttributeName.ToLower().Equals(a))), y=>y.AttributeID.Value);
                         var attrsOfRTypeDecimal = attrsOfRType.Where(x => x.AttributeDataType.ToLower().Equals("decimal"));
-                        var attrIDsConcatDecimal = attrsOfRTypeDecimal.Select(a => a.AttributeID.ToString()).Distinct().Aggregate((x, y) => x + "," + y);
+                        var attrIDsConcatDecimal = string.Join(",", attrsOfRTypeDecimal.Select(a => a.AttributeID.ToString()).Distinct());
                         string queryDecimals = "select rt.stopid, rt.readingdate, dr.attributeID, dr.value from CustomReading rt \r\n                                                    join DecimalReading dr on rt.readingid = dr.readingid\r\n                                                    where rt.readingentityid = " + rdngType.EntityID.Value.ToString() + " and dr.AttributeID in (" + attrIDsConcatDecimal +
                             ") and (rt.isDeleted is null or rt.isdeleted = 0) and " + dateConditionLocal + stpTotalParams.StopIDCondition.Replace("so.", "rt.");
 
