@@ -260,6 +260,10 @@ namespace TordeLio.OBTARO.BL.StopTotals
                                 + stpTotalParams.StopIDCondition.Replace("so.", "rt.") + stopObjCondition.Replace("so.", "rt.");
                                 query += queryToFetchValIds2;
                             }
+                            if (query.Length == 0)
+                            {
+                                continue;
+                            }
                             DataTable dt = helperDAL.GetMany(query);
                             foreach (DataRow row in dt.Rows)
                             {
