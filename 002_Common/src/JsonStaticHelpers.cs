@@ -11,7 +11,7 @@ public static class JsonStaticHelpers
 	public static T GetValue<T>(this JToken jToken, string key, T defaultValue = default(T)) {
 		dynamic strVal = jToken[key];
 		var nullStr = strVal == null;
-		if (nullStr || strVal.Value == null) {
+		if (nullStr || (strVal is JValue && ((JValue)strVal).Value == null)) {
 			return defaultValue;
 		}
 		if (strVal is JObject) {
