@@ -318,7 +318,7 @@ namespace TordeLio.OBTARO.Common.Utils
                     w.WriteLine(rollBack);
 
                     //Once done we should relaunch the OBTARO windows executable
-                    w.WriteLine(appExe);
+                    w.WriteLine("start \"\" " + appExe);
                     // Keeps the popup visible while the app starts.
                     w.WriteLine(waiting);
                     w.WriteLine(closeHTA);
