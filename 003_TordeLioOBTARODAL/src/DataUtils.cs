@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
+using System.Globalization;
 using System.Data;
 using Devart.Data.SQLite;
 using System.Reflection;
@@ -246,9 +248,10 @@ namespace TordeLio.OBTARO.DAL
             }
             catch (Exception ex)
             {
-                // An exception in the loop skips Commit, so the whole batch is rolled back and
-                // only logged.
+                // An exception in the loop skips Commit, so the whole batch is rolled back,
+                // logged and rethrown.
                 Logger.Log("ex", EventLogEntryType.Error, ex);
+                throw;
             }
         }
         /// <summary>
@@ -278,6 +281,7 @@ namespace TordeLio.OBTARO.DAL
                     {
                         string command = commandText.ToString();
                         List<string> nonexisthings = new List<string>();
+                        Dictionary<string, string> fieldValues = new Dictionary<string, string>();
                         //Iterate through the each record and set it's each property value in the command text.
                         foreach (var message in records)
                         {
@@ -303,10 +307,10 @@ namespace TordeLio.OBTARO.DAL
                                         // literal. Example: O'Neil becomes 'O''Neil'.
                                         val = "'" + ((string)val).Replace("'", "''") + "'";
                                     }
-                                    // Other types are written with ToString under the current
-                                    // culture. Replace also hits any placeholder that starts with
-                                    // this name, e.g. "@Name" inside "@NameX".
-                                    command = command.Replace("@" + field.Name, val.ToString());
+                                    // Other types are written with ToString under the invariant
+                                    // culture. Each value is kept by property name and put in its
+                                    // placeholder once all fields are read.
+                                    fieldValues[field.Name] = Convert.ToString(val, CultureInfo.InvariantCulture);
                                 }
                                 else
                                 {
@@ -317,8 +321,9 @@ namespace TordeLio.OBTARO.DAL
                             // values are in.
                             foreach (var cm in nonexisthings)
                             {
-                                command = command.Replace("@" + cm, "null");
+                                fieldValues[cm] = "null";
                             }
+                            command = Regex.Replace(command, @"@(\w+)", m => fieldValues[m.Groups[1].Value]);
                             // Each statement ends with ";", so the whole batch can run as one
                             // script.
                             commandBuilder.AppendLine(command + ";");
@@ -339,6 +344,7 @@ namespace TordeLio.OBTARO.DAL
             catch (Exception ex)
             {
                 Logger.Log("ex", EventLogEntryType.Error, ex);
+                throw;
             }
         }
 

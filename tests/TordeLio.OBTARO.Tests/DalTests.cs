@@ -108,8 +108,8 @@ namespace TordeLio.OBTARO.Tests
             Assert.Equal(("TubingPressure", 0.5, 40L), (rows[1].AttributeName, rows[1].MinValue.Value, rows[1].ReadingTypeID.Value));
             Assert.Equal(new[] { "CasingPressure", "TubingPressure" }, dal.GetAttributesForReading(40, 4).Select(x => x.AttributeName));
 
-            // A failing batch is rolled back and logged, not thrown.
-            DataUtils.BulkInsert(new[] { new AttributeInfo { AttributeID = 9 } }, "NoSuchTable");
+            // A failing batch is rolled back, logged and thrown.
+            Assert.ThrowsAny<Exception>(() => DataUtils.BulkInsert(new[] { new AttributeInfo { AttributeID = 9 } }, "NoSuchTable"));
             Assert.Equal(3, new AttributeInfoDAL().GetAllAttributes().Count());
         }
 
