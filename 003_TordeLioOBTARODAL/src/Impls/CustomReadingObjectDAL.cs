@@ -48,7 +48,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                         // are used to scope the lookup for the whole batch, so mixed batches only
                         // match rows for that first pair.
                         var firstItem = objs.OrderBy(x => x.ReadingDate).First();
-                        DateTime beginDate = firstItem.ReadingDate;
+                        DateTime beginDate = firstItem.ReadingDate.Date;
                         long rdngEntityID = firstItem.ReadingEntityID;
                         // Loads every stored row for that entity and stop from the earliest date
                         // onward in one query, so the per-item matching below runs in memory
