@@ -40,11 +40,11 @@ namespace TordeLio.OBTARO.DAL.Impls
                         // Optimizing: We only get the entries with dates >= min date in the list that we are importing.
                         OdoMeterReading minDateEntry = objs.OrderBy(x => x.ReadingDate).First();
                         DateTime beginDate = minDateEntry.ReadingDate;
-                        long eqID = minDateEntry.MeterID;
-                        // Only rows for the earliest entry's meter and on or after its date are
-                        // loaded, so the lookup below matches existing readings of that meter
-                        // only, and an entry for any other meter is always added as new.
-                        existings = ctx.OdoMeterReading.AsNoTracking().Where(x => x.MeterID == eqID && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
+                        var eqIDs = objs.Select(x => x.MeterID).Distinct().ToList();
+                        // Only rows for the meters in the list and on or after the earliest date
+                        // are loaded, so the lookup below matches existing readings of those
+                        // meters.
+                        existings = ctx.OdoMeterReading.AsNoTracking().Where(x => eqIDs.Contains(x.MeterID) && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
                     }
                     foreach (OdoMeterReading appEntry in objs)
                     {
