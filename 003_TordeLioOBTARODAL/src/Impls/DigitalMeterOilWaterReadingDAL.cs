@@ -73,7 +73,15 @@ namespace TordeLio.OBTARO.DAL.Impls
                             // Copying the stored key makes the save an update of that row rather
                             // than a new insert.
                             appEntry.PK = dbEntry.PK;
-                            ctx.Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
+                            var tracked = ctx.DigitalMeterOilWaterReading.Local.FirstOrDefault(x => x.PK == dbEntry.PK);
+                            if (tracked != null)
+                            {
+                                ctx.Entry(tracked).CurrentValues.SetValues(appEntry);
+                            }
+                            else
+                            {
+                                ctx.Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
+                            }
                         } else
                         {
                             ctx.Entry(appEntry).State = System.Data.Entity.EntityState.Added;
