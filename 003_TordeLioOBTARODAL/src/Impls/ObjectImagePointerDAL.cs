@@ -67,10 +67,10 @@ namespace TordeLio.OBTARO.DAL.Impls
                     {
                         if (isFromSync)
                         {
-                            // The match is looked up in TicketImagePointer and compares
+                            // The match is looked up in ObjectImagePointer and compares
                             // StopObjectType case-insensitively; its PK is then applied to the
                             // ObjectImagePointer entry.
-                            TicketImagePointer ticketPointer = context.TicketImagePointer.AsNoTracking().FirstOrDefault(x => x.RouteID == appEntry.RouteID && x.StopID == appEntry.StopID && x.StopObjectID == appEntry.StopObjectID && x.StopObjectType.ToLower().Equals(appEntry.StopObjectType.ToLower()));
+                            ObjectImagePointer ticketPointer = context.ObjectImagePointer.AsNoTracking().FirstOrDefault(x => x.RouteID == appEntry.RouteID && x.StopID == appEntry.StopID && x.StopObjectID == appEntry.StopObjectID && x.StopObjectType.ToLower().Equals(appEntry.StopObjectType.ToLower()));
                             if (ticketPointer != null)
                             {
                                 appEntry.PK = ticketPointer.PK;
