@@ -124,7 +124,8 @@ namespace TordeLio.OBTARO.DAL.Impls
 
             // The count query runs only when the reading can carry tickets or events. Otherwise
             // the sub count lists stay empty.
-            if (DoesRdngHaveTicketsOrEvents(lstReadingAttr, reqCxt.StopObjectTypeID.Value))
+            if (reqCxt.StopObjectTypeID != null && lstReadingAttr.Count > 0
+                && DoesRdngHaveTicketsOrEvents(lstReadingAttr, reqCxt.StopObjectTypeID.Value))
                 lstSubCounts = ticketCountDAL.GetMany(reqCxt).ToList();
 
             //AttributeRead
