@@ -92,8 +92,10 @@ namespace TordeLio.OBTARO.DAL.Impls
             {
                 // AsNoTracking keeps the lookup row out of the context, so curobj can then be
                 // attached as Modified under the same key without a tracking conflict.
-                if (context.Route.AsNoTracking().FirstOrDefault(x => x.RouteID.Value.Equals(curobj.RouteID.Value)) != null)
+                var storedRoute = context.Route.AsNoTracking().FirstOrDefault(x => x.RouteID.Value.Equals(curobj.RouteID.Value));
+                if (storedRoute != null)
                 {
+                     curobj.PK = storedRoute.PK;
                      context.Entry<Route>(curobj).State = System.Data.Entity.EntityState.Modified;
                 }
                 else
