@@ -33,12 +33,12 @@ namespace TordeLio.OBTARO.DAL.Impls
                     var queryList = new List<DataEntities.SinglePhaseWaterTankReading>();
                     if (!isFromSync)
                     {
-                        // The earliest reading date and its tank bound one prefetch, so each entry
+                        // The earliest reading date and the batch's tanks bound one prefetch, so each entry
                         // is matched in memory instead of by a query per entry.
                         var begin = objs.OrderBy(x => x.ReadingDate).First();
                         DateTime beginDate = begin.ReadingDate;
-                        long eqID = begin.TankID;
-                        queryList = db.SinglePhaseWaterTankReading.AsNoTracking().Where(x => x.TankID == eqID && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
+                        List<long> eqIDs = objs.Select(x => x.TankID).Distinct().ToList();
+                        queryList = db.SinglePhaseWaterTankReading.AsNoTracking().Where(x => eqIDs.Contains(x.TankID) && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
                     }
                     foreach (var appEntry in objs)
                     {
