@@ -165,7 +165,7 @@ namespace TordeLio.OBTARO.DAL.Impls
         }
 
         /// <summary>
-        /// The IDs are matched against StopID, not PK. SaveChanges runs once per removed stop, so
+        /// The IDs are matched against StopID, not PK. SaveChanges runs once per matched ID, so
         /// retVal is the count from the last save and stays 0 if no ID matched.
         /// </summary>
         public int Delete(IEnumerable<int> lIDs)
@@ -175,11 +175,11 @@ namespace TordeLio.OBTARO.DAL.Impls
             {
                 foreach (int curID in lIDs)
                 {
-                    // This throws if a StopID appears on more than one route.
-                    var curObj = context.Stop.SingleOrDefault(p => p.StopID.Value.Equals(curID));
-                    if(curObj != null)
+                    // Every stop with this StopID is removed, on whichever route it appears.
+                    var curObjs = context.Stop.Where(p => p.StopID.Value.Equals(curID)).ToList();
+                    if(curObjs.Count > 0)
                     {
-                        context.Stop.Remove(curObj);
+                        context.Stop.RemoveRange(curObjs);
                         retVal = context.SaveChanges();
                     }
                 }                
