@@ -289,10 +289,9 @@ namespace TordeLio.OBTARO.DAL.Impls
             var routeName = string.Empty;
             using (var ctx = new mainEntities())
             {
-                // Matches when the stored type is empty or equals objType ignoring case. First
-                // throws when nothing matches, so the null check below never fails; a missing
-                // object raises rather than returning null.
-                var currStopObj = ctx.StopObject.Where(x => x.StopObjectID.Value.Equals(objectId) && (x.StopObjectType.Equals(string.Empty) || x.StopObjectType.ToUpper().Equals(objType.ToUpper()))).Distinct().First();
+                // Matches when objType is empty or equals the stored type ignoring case. When
+                // nothing matches, FirstOrDefault yields null and the method returns null.
+                var currStopObj = ctx.StopObject.Where(x => x.StopObjectID.Value.Equals(objectId) && (objType.Equals(string.Empty) || x.StopObjectType.ToUpper().Equals(objType.ToUpper()))).Distinct().FirstOrDefault();
 
                 if (currStopObj != null)
                 {
