@@ -215,11 +215,11 @@ group by c.stopobjectid,c.stopid,ai.attributename", routeID, "'" + forDate.ToStr
                 var StopGroupings = stopLevelValues.GroupBy(x => new { x.StopObjectID, x.StopID});
                 foreach (var curGrp in StopGroupings)
                 {
-                    // Only the "24hour…" names are matched here. Rows under the "24hr…" names the
-                    // query also returns are left out, so those values come back as NaN.
-                    var wellOil = curGrp.FirstOrDefault(x => x.AttributeName.Equals("24houroil", StringComparison.CurrentCultureIgnoreCase));
-                    var wellWater = curGrp.FirstOrDefault(x => x.AttributeName.Equals("24hourwater", StringComparison.CurrentCultureIgnoreCase));
-                    var wellGas = curGrp.FirstOrDefault(x => x.AttributeName.Equals("24hourgas", StringComparison.CurrentCultureIgnoreCase));
+                    // Both the "24hour…" names and the shorter "24hr…" names the query returns
+                    // are matched here.
+                    var wellOil = curGrp.FirstOrDefault(x => x.AttributeName.Equals("24houroil", StringComparison.CurrentCultureIgnoreCase) || x.AttributeName.Equals("24hroil", StringComparison.CurrentCultureIgnoreCase));
+                    var wellWater = curGrp.FirstOrDefault(x => x.AttributeName.Equals("24hourwater", StringComparison.CurrentCultureIgnoreCase) || x.AttributeName.Equals("24hrwater", StringComparison.CurrentCultureIgnoreCase));
+                    var wellGas = curGrp.FirstOrDefault(x => x.AttributeName.Equals("24hourgas", StringComparison.CurrentCultureIgnoreCase) || x.AttributeName.Equals("24hrgas", StringComparison.CurrentCultureIgnoreCase));
                     // The tuple order is StopID, StopObjectID, oil, water, gas. A missing volume
                     // is NaN.
                     casingTuble.Add(new Tuple<long, long, double, double, double>(curGrp.Key.StopID, curGrp.Key.StopObjectID, (wellOil != null ? wellOil.AvgVal : Double.NaN),
