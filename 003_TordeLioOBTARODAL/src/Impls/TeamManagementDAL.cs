@@ -15,6 +15,7 @@ namespace TordeLio.OBTARO.DAL.Impls
             IEnumerable<Teams> objsResp = null;
 
             using (OBTARO.Model.Model.mainEntities ctx = new OBTARO.Model.Model.mainEntities())
+            using (System.Data.Entity.DbContextTransaction tx = ctx.Database.BeginTransaction())
             {
                 // Every stored team is removed and saved first, so CreateMany replaces the whole
                 // table rather than appending.
@@ -22,8 +23,8 @@ namespace TordeLio.OBTARO.DAL.Impls
                 {
                     ctx.Teams.Remove(curObj);
                 }
-                // This first save commits the removal on its own; if inserting fails later, the
-                // table stays empty.
+                // This first save runs inside the transaction; if inserting fails later, the
+                // removal is rolled back.
                 ctx.SaveChanges();
 
                 foreach (Teams curObj in objs.ToList())
@@ -37,6 +38,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                 {
                     objsResp = objs;
                 }
+                tx.Commit();
             }
             return objsResp;
         }
