@@ -77,8 +77,8 @@ namespace TordeLio.OBTARO.DAL.Impls
                     foreach (var appEntry in objs)
                     {
                         TicketImagePointer curObj = null;
-                        // When neither restore nor sync is set, nothing is attached here and the
-                        // final save writes no rows, so null is returned.
+                        // When sync is not set, or no stored row matches, the entry is added as a
+                        // new row below.
                         if (isFromSync)
                         {
                             // AsNoTracking keeps the found row out of the context, so attaching
@@ -94,6 +94,10 @@ namespace TordeLio.OBTARO.DAL.Impls
                                 appEntry.ShouldSync = null;
                                 context.Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
                             }
+                        }
+                        if (curObj == null)
+                        {
+                            context.TicketImagePointer.Add(appEntry);
                         }
                     }
                 }
