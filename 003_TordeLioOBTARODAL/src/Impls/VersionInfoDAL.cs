@@ -64,7 +64,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                 returnObj = contextIns
                             .Version
                             .OrderByDescending(x => x.UpdateNotifyTime)
-                            .First();
+                            .FirstOrDefault();
             }
 
             return returnObj;
