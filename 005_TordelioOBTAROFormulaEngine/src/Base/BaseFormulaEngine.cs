@@ -11,6 +11,8 @@ using Tordelio.OBTARO.FormulaEngine.Impl;
 
 using System.Linq;
 
+using System.Text.RegularExpressions;
+
 using Tordelio.OBTARO.FormulaEngine.Utils;
 
 
@@ -27,11 +29,11 @@ namespace Tordelio.OBTARO.FormulaEngine.Base
     {
 
         /// <summary>
-        /// Characters that split a formula into tokens for validation. '&amp;' is not in this list,
-        /// so "&amp;&amp;" stays inside a token, which is why IsValid lets through tokens that
-        /// start with "&amp;&amp;" or "||".
+        /// Characters that split a formula into tokens for validation. '&amp;' is in this list,
+        /// so "&amp;&amp;" is split away from its neighbouring operands; IsValid still lets through
+        /// tokens that start with "&amp;&amp;" or "||".
         /// </summary>
-        private static char[] Operators = { '!', '%', '^', '*', '(', ')', '-', '+', '=', '{', '}', '|', '/', ';', ':', '\"', '\'', '?', '<', '>', ',' };
+        private static char[] Operators = { '!', '%', '^', '&', '*', '(', ')', '-', '+', '=', '{', '}', '|', '/', ';', ':', '\"', '\'', '?', '<', '>', ',' };
 
         private Expression exp;
 
@@ -150,9 +152,10 @@ namespace Tordelio.OBTARO.FormulaEngine.Base
 
             }
 
-            string[] argData = expression.Split(Operators);
+            // Text in single quotes is a string literal, not a token to check.
+            string[] argData = Regex.Replace(expression, "'[^']*'", "''").Split(Operators);
 
-            for (int j = 0; j < argData.Length && !String.IsNullOrEmpty(argData[j]); j++)
+            for (int j = 0; j < argData.Length; j++)
 
             {
 
@@ -160,7 +163,7 @@ namespace Tordelio.OBTARO.FormulaEngine.Base
                 // number, a constant, null, or days_from_lastreading. Anything else must be a
                 // known function. ValidateFunctionName throws rather than returning false, so an
                 // unknown name reports the function message and not the syntax message.
-                if (!argData[j].StartsWith("&&") && !argData[j].StartsWith("||") && !ValidateVariable(argData[j]) && !argData[j].ToLower().Contains("days_from_lastreading") && !ValidateFunctionName(argData[j]))
+                if (!String.IsNullOrEmpty(argData[j]) && !argData[j].StartsWith("&&") && !argData[j].StartsWith("||") && !ValidateVariable(argData[j]) && !argData[j].ToLower().Contains("days_from_lastreading") && !ValidateFunctionName(argData[j]))
 
                 {
 
@@ -367,8 +370,8 @@ namespace Tordelio.OBTARO.FormulaEngine.Base
 
             str = objectName + StringUtils.UnderScoreChar + propertyName;
 
-            // Replace rewrites every occurrence of the same reference at once.
-            exp = exp.Replace(exp.Substring(start, i - start), (StringUtils.SquareBracketOpenChar.ToString() + str + StringUtils.SquareBracketCloseChar.ToString()));
+            // Only this occurrence is rewritten; later references are reached by the scan.
+            exp = exp.Substring(0, start) + StringUtils.SquareBracketOpenChar.ToString() + str + StringUtils.SquareBracketCloseChar.ToString() + exp.Substring(i);
 
             // When the context holds the key "[Obj].Prop", its value is copied under "Obj_Prop" so
             // that the rewritten name still resolves. A key that already exists under that name is
