@@ -91,8 +91,10 @@ namespace Tordelio.OBTARO.FormulaEngine.Impl
 
             LoadParameters(exp, newContext, expression, isFromStoptotal);
 
-            // The handler is attached on every call, including when an existing expression is
-            // passed in.
+            // A handler left by an earlier call is removed first, so it is attached once, also
+            // when an existing expression is passed in.
+            exp.EvaluateFunction -= new EvaluateFunctionHandler(exp_EvaluateFunction);
+
             exp.EvaluateFunction += new EvaluateFunctionHandler(exp_EvaluateFunction);
 
             return exp.Evaluate();
