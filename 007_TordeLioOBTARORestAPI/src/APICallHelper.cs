@@ -71,9 +71,9 @@ namespace TordeLio.OBTARO.RestAPI
             var response = new HttpResponseMessage();
             if (isAuthenticationEnabled)
             {
-                // The same content instance is passed on every attempt, so a retry reuses the
-                // HttpContent already sent once.
-                _httpRequestRetrPolicy.Execute((() => { response = Instance.PostAsync(url, content).Result; }));
+                // The content is buffered once and a fresh copy of it is sent on every attempt.
+                var body = content?.ReadAsByteArrayAsync().Result;
+                _httpRequestRetrPolicy.Execute((() => { response = Instance.PostAsync(url, CopyContent(body, content)).Result; }));
             }
             else
             {
@@ -100,9 +100,9 @@ namespace TordeLio.OBTARO.RestAPI
             var response = new HttpResponseMessage();
             if (isAuthenticationEnabled)
             {
-                // The same content instance is passed on every attempt, so a retry reuses the
-                // HttpContent already sent once.
-                _httpRequestRetrPolicy.Execute((() => { response = Instance.PutAsync(url, content).Result; }));
+                // The content is buffered once and a fresh copy of it is sent on every attempt.
+                var body = content?.ReadAsByteArrayAsync().Result;
+                _httpRequestRetrPolicy.Execute((() => { response = Instance.PutAsync(url, CopyContent(body, content)).Result; }));
             }
             else
             {
@@ -140,6 +140,20 @@ namespace TordeLio.OBTARO.RestAPI
             Logger.Log(string.Format("URL : {0} | Response size in bytes : {1} | Time Taken in ms : {2}", response.RequestMessage.RequestUri?.ToString(), response.Content.Headers.ContentLength.ToString(), requestStopWatch.ElapsedMilliseconds.ToString()), EventLogEntryType.Information);
 
             return response;
+        }
+
+        private static HttpContent CopyContent(byte[] body, HttpContent source)
+        {
+            if (source == null)
+            {
+                return null;
+            }
+            var copy = new ByteArrayContent(body);
+            foreach (var header in source.Headers)
+            {
+                copy.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            }
+            return copy;
         }
 
     }
