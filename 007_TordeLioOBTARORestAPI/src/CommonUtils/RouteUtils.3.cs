@@ -56,7 +56,7 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
                         // Sorted newest first. Within equal timestamps the higher ReadingNumber
                         // comes first, so FirstOrDefault is the latest reading.
                         var rdngs = ObjReadings.CustomReadings.CustomReadings.Where(x => x.StopObjectID.Equals(currStopObject.StopObjectID.Value)
-                                                                                        && x.ObjectTypeID.Equals(currStopObject.StopObjectID.Value)
+                                                                                        && x.ObjectTypeID.Equals(currStopObject.StopObjectTypeID)
                                                                                             && x.ReadingEntityID.Equals(rdngType.EntityID.Value)).OrderByDescending(x => x.ReadingDate).ThenByDescending(x => x.ReadingNumber.Value);
                         CustomReading lastFilledRdng = rdngs.FirstOrDefault();
 
