@@ -49,11 +49,11 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
                     if (apiResult.Success)
                     {
                         well = apiResult.Result;
-                        // The fetched well is cached only outside the first load, and VisitedWells
-                        // must be non-null at that point. If allWells is passed and the well is
+                        // The fetched well is cached only outside the first load, and only when
+                        // VisitedWells exists. If allWells is passed and the well is
                         // missing from it, the fetched well is still added here, so repeated calls
                         // can add duplicates.
-                        if (!isFirstLoad)
+                        if (!isFirstLoad && obtaroData.VisitedWells != null)
                         {
                             obtaroData.VisitedWells.Add(well);
                         }
