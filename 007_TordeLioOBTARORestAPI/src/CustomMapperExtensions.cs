@@ -55,9 +55,9 @@ namespace TordeLio.OBTARO.RestAPI
         /// <returns></returns>
         public static IEnumerable<T> MapListToIEnumerable<T>(List<T> source) where T : class
         {
-            // A null source throws here because Count is read first. A non-empty source is copied
+            // A null source yields an empty list rather than null. A non-empty source is copied
             // into a new list, never returned as the same instance.
-            return source.Count > 0 ? source.ToList() : new List<T>();
+            return source != null && source.Count > 0 ? source.ToList() : new List<T>();
         }
     }
 }
