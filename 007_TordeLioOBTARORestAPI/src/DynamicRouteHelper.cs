@@ -231,9 +231,9 @@ namespace TordeLio.OBTARO.RestAPI
             }
             catch (Exception e)
             {
-                // The success flag stays true on an exception; callers must check the message to
-                // detect failure.
-                stopApiResult = ApiResultHelper.GetResult(true, e.Message, e.Message, stopApiResult?.Result, 0, 0);
+                // The success flag is false on an exception; the message carries the
+                // error.
+                stopApiResult = ApiResultHelper.GetResult(false, e.Message, e.Message, stopApiResult?.Result, 0, 0);
             }
 
             return stopApiResult;
@@ -270,9 +270,9 @@ namespace TordeLio.OBTARO.RestAPI
             }
             catch (Exception e)
             {
-                // The success flag stays true on an exception; callers must check the message to
-                // detect failure.
-                stopObjectApiResult = ApiResultHelper.GetResult(true, e.Message, e.Message, stopObjectApiResult?.Result, 0, 0);
+                // The success flag is false on an exception; the message carries the
+                // error.
+                stopObjectApiResult = ApiResultHelper.GetResult(false, e.Message, e.Message, stopObjectApiResult?.Result, 0, 0);
             }
 
             return stopObjectApiResult;
@@ -320,9 +320,9 @@ namespace TordeLio.OBTARO.RestAPI
             }
             catch (Exception e)
             {
-                // The success flag stays true on an exception; a null Status on any event throws
+                // The success flag is false on an exception; a null Status on any event throws
                 // and aborts the whole batch before CreateMany runs.
-                stopObjectEventApiResult = ApiResultHelper.GetResult(true, e.Message, e.Message, stopObjectEventApiResult?.Result, 0, 0);
+                stopObjectEventApiResult = ApiResultHelper.GetResult(false, e.Message, e.Message, stopObjectEventApiResult?.Result, 0, 0);
             }
 
             return stopObjectEventApiResult;
