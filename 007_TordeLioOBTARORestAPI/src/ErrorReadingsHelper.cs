@@ -59,7 +59,7 @@ namespace TordeLio.OBTARO.RestAPI
                 // result.
                 apiStr = apiStr +
                          "?routeIDs=" + ctx.RouteIDsString +
-                         "&forDate=" + ctx.FromDate.Value.Date.ToString("MM/dd/yyyy") +
+                         "&forDate=" + ctx.FromDate.Value.Date.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) +
                          "&forDays=" + ctx.NumDays + optionalParams;
                 APICallHelper apiCallHelper = new APICallHelper();
                 HttpResponseMessage apiResp = apiCallHelper.AsyncGetCall(apiStr);
