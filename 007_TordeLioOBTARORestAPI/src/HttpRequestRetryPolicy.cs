@@ -67,8 +67,8 @@ namespace TordeLio.OBTARO.RestAPI
 
         public void Execute(Action operation)
         {
-            _refreshTokenPolicy
-                .Wrap(_refreshTokenPolicy)
+            _waitAndRetryPolicy
+                .Wrap(_httpExceptionPolicy.Wrap(_refreshTokenPolicy))
                 .Execute(() => operation());
         }
         public TResult Execute<TResult>(Func<TResult> operation)
