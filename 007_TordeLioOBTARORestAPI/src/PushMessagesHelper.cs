@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -77,9 +78,9 @@ namespace TordeLio.OBTARO.RestAPI
             try {
 
              
-                // ToShortDateString follows the current culture, so the date format sent depends
-                // on the client's regional settings.
-                var myURI = $"{VirtualRestPath}/api/rpc/PushNotification/OBTAROMessages?id={userID}&fromDate={forDate.Value.ToShortDateString()}";
+                // The date is formatted with the invariant culture and escaped, so the format sent
+                // does not depend on the client's regional settings.
+                var myURI = $"{VirtualRestPath}/api/rpc/PushNotification/OBTAROMessages?id={userID}&fromDate={Uri.EscapeDataString(forDate.Value.ToString("d", CultureInfo.InvariantCulture))}";
 
                 var pm = new APICallHelper();
                 HttpResponseMessage response = pm.AsyncGetCall(myURI);
@@ -96,9 +97,8 @@ namespace TordeLio.OBTARO.RestAPI
                 //Casting only the result object from the Json response
                  try
                 {
-                // Select is deferred, so the JSON is mapped each time the sequence is enumerated,
-                // after this try/catch has exited; a malformed record throws in the caller, not
-                // here, and each pass stamps fresh DateTime.Now fallbacks.
+                // The mapping is materialized here, so a malformed record throws inside this
+                // try/catch and the DateTime.Now fallbacks are stamped once.
                 userNotifications = json.SelectToken("Result")
                   .Select(pushMessageResult => new UserNotification
                   {
@@ -120,7 +120,7 @@ namespace TordeLio.OBTARO.RestAPI
                       .Equals(DateTime.MinValue) ? DateTime.Now : JsonStaticHelpers.GetValue<DateTime>(pushMessageResult, "rcon").ToLocalTime(),
                       CreatedOn = (JsonStaticHelpers.GetValue<DateTime>(pushMessageResult, "cron")).Equals(DateTime.MinValue) ? DateTime.Now : JsonStaticHelpers.GetValue<DateTime>(pushMessageResult, "cron").ToLocalTime(),
                       ModifiedOn = (JsonStaticHelpers.GetValue<DateTime>(pushMessageResult, "mdon")).Equals(DateTime.MinValue) ? DateTime.Now : JsonStaticHelpers.GetValue<DateTime>(pushMessageResult, "mdon").ToLocalTime()
-                  });
+                  }).ToList();
 
                 // create api result response
                 apiResult = ApiResultHelper.GetResult<IEnumerable<UserNotification>>(true, string.Empty, string.Empty, userNotifications);
@@ -139,8 +139,8 @@ namespace TordeLio.OBTARO.RestAPI
             catch (Exception ex)
             {
                 Logger.Log(ex.ToString(), EventLogEntryType.Information);
-                // userNotifications may already hold the unenumerated query here, so a failed
-                // result can still carry data.
+                // userNotifications holds data here only if the failure came after mapping
+                // completed.
                 apiResult = ApiResultHelper.GetResult<IEnumerable<UserNotification>>(false, string.Empty, string.Empty, userNotifications);
 
             }
