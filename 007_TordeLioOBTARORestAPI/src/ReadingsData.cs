@@ -1478,6 +1478,29 @@ item.ToString(),
 
             #endregion
 
+            #region Downtime Event
+
+            if (readingTypes.Result.DownTimeEvents.Count > 0)
+            {
+                IWell_DownTimeEventBL well_DownTimeEventBL = new DownTimeEventBL();
+
+                RestModels.DownTimeEvent[] downtimeEvents = readingTypes.Result.DownTimeEvents.ToArray();
+
+                List<DataEntities.DownTimeEvent> downTimeEventList = new List<DataEntities.DownTimeEvent>();
+
+                for (long i = 0; i < (long)downtimeEvents.LongLength; i++)
+                {
+                    var downTimeEvent = AutoMapper.Mapper.Map<RestModels.DownTimeEvent, DataEntities.DownTimeEvent>(downtimeEvents[i]);
+                    downTimeEvent.PK = i + 1;
+                    downTimeEvent.DownTimeEventCode = downtimeEvents[i].DownTimeEventCode;
+                    downTimeEvent.DownTimeEventID = downtimeEvents[i].DownTimeEventID;
+                    downTimeEventList.Add(downTimeEvent);
+                }
+                well_DownTimeEventBL.CreateMany(downTimeEventList, false);
+            }
+
+            #endregion
+
             #region Single Phase Oil Tank Reading
 
             if (readingTypes.Result.SinglePhaseOilTankReadings.Count > 0)
@@ -1831,6 +1854,62 @@ item.ToString(),
                 }
 
                 stringReadingManagementBL.CreateMany(stringReadings);
+            }
+
+            #endregion
+
+            #region Text Reading
+
+            // Text values are saved with the fixed colour code above.
+            if (readingTypes.Result.TextReadings.Count > 0)
+            {
+                ICustomTextReadingsManagementBL
+                    textReadingManagementBL =
+                    new CustomTextObjectBL();
+
+                var textReadingObjects = readingTypes.Result.TextReadings
+                    .ToArray();
+
+                List<DataEntities.TextReading>
+                    textReadings = new List
+                    <DataEntities.TextReading>();
+                for (long i = 0; i <
+                    (long)textReadingObjects.LongLength; i++)
+                {
+                    var textReadingModel = AutoMapper.Mapper.Map<RestModels.ReadingText,
+                    DataEntities.TextReading>(textReadingObjects[i]);
+                    textReadingModel.ColorCode = colorCode;
+                    textReadings.Add(textReadingModel);
+                }
+
+                textReadingManagementBL.CreateMany(textReadings, false);
+            }
+
+            #endregion
+
+            #region Bit Reading
+
+            // Bit values are saved with the fixed colour code above.
+            if (readingTypes.Result.BitReadings.Count > 0)
+            {
+                ICustomBitReadingsManagementBL
+                    bitReadingManagementBL =
+                    new CustomBitObjectBL();
+
+                var bitReadingObjects = readingTypes.Result.BitReadings
+                    .ToArray();
+
+                List<BitReading> bitReadings = new List<BitReading>();
+                for (long i = 0; i <
+                    (long)bitReadingObjects.LongLength; i++)
+                {
+                    var bitReadingModel = AutoMapper.Mapper.Map<RestModels.ReadingBit,
+                    BitReading>(bitReadingObjects[i]);
+                    bitReadingModel.ColorCode = colorCode;
+                    bitReadings.Add(bitReadingModel);
+                }
+
+                bitReadingManagementBL.CreateMany(bitReadings, false);
             }
 
             #endregion
