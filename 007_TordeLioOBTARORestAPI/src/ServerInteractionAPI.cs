@@ -175,7 +175,7 @@ namespace TordeLio.OBTARO.RestAPI
                     // forDate is today's UTC date, not the request context date. For example, late
                     // evening local time in the Americas can already be the next day in UTC.
                     path = string.Format("{0}{1}{2}{3}{4}{5}", VirtualRestPath, "/api/RouteDetail/", Convert.ToInt32(routeitem),
-                        "?forDate=", DateTime.UtcNow.ToString("yyyy/MM/dd"), teamIdPropertyString);
+                        "?forDate=", DateTime.UtcNow.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture), teamIdPropertyString);
                     var APIHelper = new APICallHelper();
                     var response= APIHelper.AsyncGetCall(path);
 
@@ -361,9 +361,9 @@ namespace TordeLio.OBTARO.RestAPI
             }
             catch (Exception ex)
             {
-                // The failure is still reported with a success flag of true, and only the message
+                // The failure is reported with a success flag of false, and the message
                 // fields show the exception.
-                result = ApiResultHelper.GetResult<TordeLio.OBTARO.DataEntities.Stop>(true, ex.Message, ex.Message, result != null ? result.Result : null, 0, 0);
+                result = ApiResultHelper.GetResult<TordeLio.OBTARO.DataEntities.Stop>(false, ex.Message, ex.Message, result != null ? result.Result : null, 0, 0);
             }
 
             return result;
@@ -397,7 +397,7 @@ namespace TordeLio.OBTARO.RestAPI
             }
             catch (Exception ex)
             {
-                result = ApiResultHelper.GetResult<IEnumerable<DataEntities.Stop>>(true, ex.Message, ex.Message, result != null ? result.Result : null, 0, 0);
+                result = ApiResultHelper.GetResult<IEnumerable<DataEntities.Stop>>(false, ex.Message, ex.Message, result != null ? result.Result : null, 0, 0);
             }
 
             return result;
