@@ -220,7 +220,7 @@ namespace TordeLio.OBTARO.RestAPI
                 }
                 // Save the stop objects, meters, tanks, equipment and wells.
                 if (stopObjectToInsertOrUpdate.Count > 0)
-                    stopObjectBL.CreateMany(updatedStopObjects);
+                    stopObjectBL.CreateMany(stopObjectToInsertOrUpdate);
                 // Each CreateMany is a separate call. If one throws, the ones before it have
                 // already run and the ones after it are skipped.
                 if (meterToInsertOrUpdate.Count > 0)
@@ -232,15 +232,15 @@ namespace TordeLio.OBTARO.RestAPI
                 if (wellToInsertOrUpdate.Count > 0)
                     wellObjBL.CreateMany(wellToInsertOrUpdate);
 
-                if (apiResult != null)
+                if (apiResult == null)
                     apiResult = ApiResultHelper.GetResult<IEnumerable<DataEntities.StopObject>>(true, string.Empty, string.Empty,
-                                                                                                    apiResult.Result);
+                                                                                                    stopObjectToInsertOrUpdate);
             }
             catch (Exception ex)
             {
                 // The exception text is passed as both message arguments.
                 apiResult = ApiResultHelper.GetResult<IEnumerable<TordeLio.OBTARO.DataEntities.StopObject>>(
-                                                                            true,
+                                                                            false,
                                                                             ex.Message,
                                                                             ex.Message,
                                                                             apiResult != null ? apiResult.Result : null);
