@@ -167,7 +167,7 @@ namespace TordeLio.OBTARO.RestAPI
                         // Each ImageURL is made local through GetImagePath, so a name that leads
                         // outside the images folder throws InvalidDataException. ModifiedBy is
                         // always the current UserID and is never read from the response.
-                        ticketPointerSet = from tktImagePointer in dynamicResponse.SelectToken("Result")
+                        ticketPointerSet = (from tktImagePointer in dynamicResponse.SelectToken("Result")
                                            select new TicketImagePointer()
                                            {
                                                RouteID = JsonStaticHelpers.GetValue<long>(tktImagePointer, "RouteID", 0),
@@ -181,7 +181,7 @@ namespace TordeLio.OBTARO.RestAPI
                                                ModifiedBy = UserID,
                                                CreatedOn = JsonStaticHelpers.GetValue<DateTime>(tktImagePointer, "CreatedOn"),
                                                ModifiedOn = JsonStaticHelpers.GetValue<DateTime>(tktImagePointer, "ModifiedOn")
-                                           };
+                                           }).ToList();
                         retVal = ApiResultHelper.GetResult(true, string.Empty, string.Empty, ticketPointerSet);
                     }
                     catch (Exception ex)
