@@ -1286,11 +1286,12 @@ namespace TordeLio.OBTARO.RestAPI
             bool bSyncEntered = false;
 
             Dictionary<DateTime, List<CustomReading>> customAllDateReadings = new Dictionary<DateTime, List<CustomReading>>();
-            // The cutoff is currentDay minus numReadingDays, and only dates strictly earlier are
-            // kept. For example, the 10th with 3 days keeps readings dated the 6th or earlier.
+            // The cutoff is the first day of the window, currentDay's date minus (numReadingDays - 1),
+            // and only dates strictly earlier are kept. For example, the 10th with 3 days keeps
+            // readings dated the 7th or earlier.
             // Grouping uses the full ReadingDate including its time, so two readings on the same
             // day at different times become separate entries.
-            customAllDateReadings = customReadings.Where(a => a.ReadingDate.Date.CompareTo(currentDay.AddDays(-1 * numReadingDays)) == -1).GroupBy(groupKey => groupKey.ReadingDate).OrderBy(order => order.Key).ToDictionary(kv => (kv.Key), v => v.ToList());
+            customAllDateReadings = customReadings.Where(a => a.ReadingDate.Date.CompareTo(currentDay.Date.AddDays(-1 * (numReadingDays - 1))) == -1).GroupBy(groupKey => groupKey.ReadingDate).OrderBy(order => order.Key).ToDictionary(kv => (kv.Key), v => v.ToList());
 
 
             foreach (KeyValuePair<DateTime, List<CustomReading>> item2 in customAllDateReadings)
