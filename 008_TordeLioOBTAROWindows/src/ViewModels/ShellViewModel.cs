@@ -480,13 +480,11 @@ namespace TordeLio.OBTARO.Windows.ViewModels
 
             connection.Start();
 
-            connection.Closed += () =>
+            connection.StateChanged += (change) =>
             {
-                connection = new Client.HubConnection(url, querystring);
-
-                _hub = connection.CreateHubProxy("NotificationHub");
-
-                connection.Start();
+                // A start that fails goes from Connecting to Disconnected as well; only a connection that was up opens again.
+                if (change.NewState == Client.ConnectionState.Disconnected && change.OldState != Client.ConnectionState.Connecting)
+                    ConnectToHub(sessionID);
             };
 
             //Register to receive notifications from server
@@ -918,7 +916,8 @@ namespace TordeLio.OBTARO.Windows.ViewModels
                     unsyncedRecordsCount = unsyncedRecordsCount + Convert.ToInt64(obj);
 
                     readingRequestcontext = new RequestContext() { Mode = "Count", RouteID = rt.RouteID };
-                    unsyncedImageCount = Convert.ToInt64(_readingTypeBL.GetUnSyncedImageCount(readingRequestcontext).Result);
+                    Int64 routeImageCount = Convert.ToInt64(_readingTypeBL.GetUnSyncedImageCount(readingRequestcontext).Result);
+                    unsyncedImageCount = unsyncedImageCount + routeImageCount;
 
                     readingRequestcontext = new RequestContext() { Mode = "NoSync", RouteID = rt.RouteID };
                     List<UnsyncedReadingDetails> readingsNoSync = _readingTypeBL.GetNotReadyForSyncCount(readingRequestcontext).Result;
@@ -940,7 +939,7 @@ namespace TordeLio.OBTARO.Windows.ViewModels
                             }
                         }
                     }
-                    if (Convert.ToInt64(obj) > 0 || unsyncedImageCount > 0 || readingsNoSync.Count > 0)
+                    if (Convert.ToInt64(obj) > 0 || routeImageCount > 0 || readingsNoSync.Count > 0)
                     {
                         unsyncedRoutesList.Add(rt.RouteName.ToString());
                     }
