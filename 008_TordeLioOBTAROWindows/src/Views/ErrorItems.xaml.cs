@@ -142,7 +142,7 @@ namespace TordeLio.OBTARO.Windows.Views
             ShellViewModel svm = this.DataContext as ShellViewModel;
             if (svm != null)
             {
-                if (svm.obtaroDataGlobal.FilteredErrorRecords != null)
+                if (svm.obtaroDataGlobal != null)
                 {
                     // The grid's current filter descriptors are applied to the whole source to
                     // rebuild the filtered list.
