@@ -263,10 +263,10 @@ namespace TordeLio.OBTARO.Windows.Views
             PushMessagesBL pnBl = new PushMessagesBL();
             if (svm.obtaroDataGlobal != null)
             {
-                // IsSeen.Value throws on a null IsSeen, and this runs in Closed, after the window
+                // Notifications with a null IsSeen are skipped, and this runs in Closed, after the window
                 // is gone. Only notifications with IsSeen equal to 1 are passed to Update.
                 IEnumerable<UserNotification> seenAIs = from x in svm.obtaroDataGlobal.ActiveActionItems
-                                                        where x.IsSeen.Value.Equals(1)
+                                                        where x.IsSeen.HasValue && x.IsSeen.Value.Equals(1)
                                                         select x;
                 pnBl.Update(seenAIs);
                 // ForceSaveData is only sent when the current view name is Workspace, ignoring
