@@ -77,7 +77,7 @@ namespace TordeLio.OBTAROModule.Analytics.ViewModels
                 List<string> groupingProps = report.Element("GroupingProps").Value.Split(',').Select(x => x.Trim()).ToList<string>();
                 List<ReportParameter> reportParameters = new List<ReportParameter>();
 
-                MatchCollection queryParamMatches = Regex.Matches(report.Element("Query").Value, @"@[a-z A-Z]*");
+                MatchCollection queryParamMatches = Regex.Matches(report.Element("Query").Value, @"@[a-zA-Z]*");
 
                 if (queryParamMatches != null && queryParamMatches.Count > 0)
                 {
