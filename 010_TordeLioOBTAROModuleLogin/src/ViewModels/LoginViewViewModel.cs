@@ -381,7 +381,7 @@ namespace TordeLio.OBTAROModule.Login.ViewModels
             var adfsUserInfo = _loginAuth.GetAll();
             LoggedInUsers = adfsUserInfo.Result;
 
-            var viewModel = LoggedInUsers.FirstOrDefault(x => x.Username.ToLower().Equals(_username.ToLower()));
+            var viewModel = (LoggedInUsers != null && _username != null) ? LoggedInUsers.FirstOrDefault(x => x.Username.ToLower().Equals(_username.ToLower())) : null;
 
             // true selects "ru-RU" and false selects "en-US". The dialog result is not read, and
             // the choice is only stored, not applied to the running thread; it is read back
