@@ -859,9 +859,8 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
                         ctx.RouteID = currRoute.RouteID;
                         ctx.RequestLevel = "All";
                         var drevtlist = _stopObjectEventBL.GetMany(ctx).Result;
-                        // This is replaced on each route, not appended. Only the events of the
-                        // last route are kept.
-                        syncableDREvents = drevtlist.ToList();
+                        // The events of each route are appended to the list.
+                        syncableDREvents.AddRange(drevtlist);
                     }
                 }
                 catch (Exception e1)
@@ -1018,6 +1017,9 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
                                          drSyncStat.Item2.ToLower().Contains("session"))
                                      {
                                          sessExpFlag = true;
+                                         _syncStatus = Resources.MRM_SessionExpiredErrMsg;
+                                         currRoute.LastSyncDate = DateTime.Now;
+                                         _routeBL.Create(currRoute);
                                          // This break, and the one in the sequence step, leaves
                                          // the route loop, so the later routes are not synced.
                                          break;
@@ -1039,6 +1041,7 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
                                      }
 
                                      _stopObjectEventBL.Update(syncableDREvents);
+                                     syncableDREvents = new List<StopObjectEvent>();
                                  }
                              }
 
@@ -1064,6 +1067,9 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
                                          sqnSyncStat.Item2.ToLower().Contains("session"))
                                      {
                                          sessExpFlag = true;
+                                         _syncStatus = Resources.MRM_SessionExpiredErrMsg;
+                                         currRoute.LastSyncDate = DateTime.Now;
+                                         _routeBL.Create(currRoute);
                                          break;
                                      }
                                      else
@@ -1081,7 +1087,7 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
                              }
 
                              // upload images, only once, after all routes are synced.
-                             if (currRoute.Equals(SelectedRoutes.Last()) && totalUnSyncedImageCount > 0)
+                             if (currRoute.Equals(SelectedRoutes.Last(x => x.LastRestoreDate.HasValue)) && totalUnSyncedImageCount > 0)
                              {
                                  Logger.Log("Starting image data sync ...", EventLogEntryType.Information);
                                  ProgressContent = Resources.MRM_SyncingImageDataTxt;
@@ -1241,6 +1247,22 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
 
         private void SyncBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                Logger.Log("Sync failed => " + e.Error.ToString(), EventLogEntryType.Information);
+                ProgressContent = e.Error.Message;
+                IsBusy = true;
+                ShowLoader = false;
+                CustomMessageBoxView.Show(
+                    e.Error.Message,
+                    "Notification",
+                    MessageBoxButton.OK,
+                    Resources.OKBtn,
+                    -1,
+                    Resources.Cancel_Btn);
+                ShowLoader = true;
+                IsBusy = false;
+            }
         }
 
         #endregion Sync
@@ -1257,6 +1279,7 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
             if (e.Error != null)
             {
                 ProgressContent = "Restore Failed";
+                Messenger.Default.Send(false, "IsRestoreInProgress");
                 var error = e.Error.InnerException != null ? e.Error.InnerException.Message : e.Error.Message;
                 _restoreStatus = error;
             }
@@ -1325,8 +1348,8 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
                 : -1;
 
             System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo(Application.Current.Properties["cultureInfo"].ToString());
-            // This flag is sent as true here and as false only at the very end. A thrown exception
-            // therefore leaves it set.
+            // This flag is sent as true here and as false at the very end. After a thrown
+            // exception, the completed handler sends it as false.
             Messenger.Default.Send(true, "IsRestoreInProgress");
             ProgressValue = 0;
 
