@@ -89,7 +89,7 @@ namespace TordeLio.OBTAROModule.Workspace
                     // standard branch.
                     if (!timeAttrName.ToString().Equals(""))
                     {
-                        var readingTime = ObjReflectionHelper.GetValueForProperty(item, timeAttrName).ToString();
+                        var readingTime = Convert.ToString(ObjReflectionHelper.GetValueForProperty(item, timeAttrName));
                         newAnalyticData[Resources.WSVM_TimestampTxt] = !string.IsNullOrEmpty(readingTime) ? readingTime : readingDate.TimeOfDay.ToString();
                     }
                     // Columns are filled in Sequence order. Data types other than decimal, int,
@@ -460,11 +460,9 @@ namespace TordeLio.OBTAROModule.Workspace
                             foreach (AttributeInfo attr in attrsToShowInChart)
                             {
                                 #region datapoint
-                                // This check matches "integer", but the values above are stored
-                                // for "int". An attribute whose data type is "int" gets a value in
-                                // each row but no series here, so only types matching "decimal" or
-                                // "integer" are plotted.
-                                if (attr.AttributeDataType.ToLower().Equals("decimal") || attr.AttributeDataType.ToLower().Equals("integer"))
+                                // This check matches "decimal" and "int", the same types the
+                                // values above are stored for, so each of them gets a series here.
+                                if (attr.AttributeDataType.ToLower().Equals("decimal") || attr.AttributeDataType.ToLower().Equals("int"))
                                 {
                                     SeriesMapping newPoint = GeneratePoint(attr, isFlowback, seriesItemLabelStyle);
                                     // The first plotted attribute reuses the chart's default Y
@@ -563,7 +561,7 @@ namespace TordeLio.OBTAROModule.Workspace
                     {
                         foreach (AttributeInfo attr in attrsToShowInChart)
                         {
-                            if (attr.AttributeDataType.ToLower().Equals("decimal") || attr.AttributeDataType.ToLower().Equals("integer"))
+                            if (attr.AttributeDataType.ToLower().Equals("decimal") || attr.AttributeDataType.ToLower().Equals("int"))
                             {
                                 SeriesMapping newPoint = GeneratePoint(attr, isFlowback, seriesItemLabelStyle);
 
