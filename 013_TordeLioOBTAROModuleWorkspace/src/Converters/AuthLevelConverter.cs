@@ -45,10 +45,10 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
             }
             catch (Exception e)
             {
-                // Any failure, including an id missing from the pick list, is logged and grants
+                // Any failure, including an id missing from the pick list, is logged and denies
                 // access.
                 Logger.Log("Error at AuthLevel converter ", EventLogEntryType.Error, e);
-                return true;
+                return false;
             }
         }
 
