@@ -140,11 +140,14 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                     }
                     else
                     {
-                        WSVM.BulkAddEventStops.RemoveWhere(x => (CurrStop.StopID.Value.Equals(x.StopID.Value)));
+                        WSVM.BulkAddEventStops.RemoveWhere(x => (CurrStop.StopID.Value.Equals(x.StopID.Value) && CurrStop.RouteID.Value.Equals(x.RouteID.Value)));
                         AllStopObjects.Where(x => (CurrStop.StopID.Value.Equals(x.StopID.Value)));
                         // The set is rebuilt without this stop's objects, so it becomes a new
                         // HashSet instance on the view model.
-                        WSVM.BulkAddEventStopObjects = new HashSet<StopObject>(WSVM.BulkAddEventStopObjects.Where(x => x.StopID.Value != CurrStop.StopID.Value));
+                        if (!(WSVM.BulkAddEventStops.Any(x => x.StopID.Value.Equals(CurrStop.StopID.Value))))
+                        {
+                            WSVM.BulkAddEventStopObjects = new HashSet<StopObject>(WSVM.BulkAddEventStopObjects.Where(x => x.StopID.Value != CurrStop.StopID.Value));
+                        }
                         if (!(WSVM.BulkAddEventStops.Any(x => (x.RouteID.Value.Equals(CurrRoute.RouteID.Value)))))
                         {
                             if (WSVM.BulkAddEventRoutes.Contains(CurrRoute))
@@ -175,9 +178,9 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                     {
                         // Clearing a route removes its stops and their objects, then the route,
                         // with no checks on other picks.
-                        WSVM.BulkAddEventStops.RemoveWhere(x => (AllStops.Any(a => (a.StopID.Value.Equals(x.StopID.Value)))));
+                        WSVM.BulkAddEventStops.RemoveWhere(x => (x.RouteID.Value.Equals(CurrRoute.RouteID.Value) && AllStops.Any(a => (a.StopID.Value.Equals(x.StopID.Value)))));
                         AllStopObjects.Where(x => (AllStops.Any(a => a.StopID.Value == x.StopID.Value)));
-                        WSVM.BulkAddEventStopObjects.RemoveWhere(x => (AllStops.Any(a => a.StopID.Value == x.StopID.Value)));
+                        WSVM.BulkAddEventStopObjects.RemoveWhere(x => (AllStops.Any(a => a.StopID.Value == x.StopID.Value) && !WSVM.BulkAddEventStops.Any(s => s.StopID.Value.Equals(x.StopID.Value))));
                         if (WSVM.BulkAddEventRoutes.Contains(CurrRoute))
                         {
                             WSVM.BulkAddEventRoutes.Remove(CurrRoute);
