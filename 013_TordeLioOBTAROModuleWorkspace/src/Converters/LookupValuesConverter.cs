@@ -39,6 +39,11 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                             currentObjReading.LookupDict.Keys.FirstOrDefault
                                 (
                                     x => x.Item1 == curAttr.LookupSetID.Value
+                                         && (!x.Item2
+                                             || currentObjReading.LookupDict[x].Any(l =>
+                                                 l.CurrentFilterType.Equals("Route", StringComparison.CurrentCultureIgnoreCase)
+                                                     ? x.Item3 == wsvm.SelectedRoute.RouteID.Value
+                                                     : x.Item3 == wsvm.SelectedStop.StopID.Value))
                                 );
 
                         if (availabelInDict == null)
