@@ -98,12 +98,11 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                                 existingCreatedOn = objReading.EquipmentLists.EquipmentReadings.Where(a => a.EquipmentID.Equals(selectedObj.StopObjectID.Value)).OrderByDescending(a => a.CreatedOn).FirstOrDefault().CreatedOn;
                             }
 
-                            // Only the seconds component of the difference is tested, so 12:00:05
-                            // against 12:01:05 gives 0 and shows the border, while 12:00:05
-                            // against 12:00:06 does not. An entity type that matches no branch
-                            // leaves existingCreatedOn null, the cast throws, and the border stays
-                            // hidden.
-                            if ((((DateTime)createdOn) - ((DateTime)existingCreatedOn)).Seconds.Equals(0))
+                            // The whole difference must be under one second, so 12:00:05
+                            // against 12:01:05 or 12:00:06 does not show the border. An entity
+                            // type that matches no branch leaves existingCreatedOn null, the cast
+                            // throws, and the border stays hidden.
+                            if (Math.Abs((((DateTime)createdOn) - ((DateTime)existingCreatedOn)).TotalSeconds) < 1)
                             {
                                 return Visibility.Visible;
                             }
