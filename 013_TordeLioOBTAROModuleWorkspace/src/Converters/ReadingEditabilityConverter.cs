@@ -48,11 +48,11 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                 }
 
 
-                // All four rules must pass; the authority rule is applied only when the admin flag
+                // All four rules must pass; the authority rule is skipped when the admin flag
                 // is true.
                 return CompareDates(values[0], values[1])
                     && ValidateDataInputMethodId(values[2])
-                    && (!isAdmin || ValidateAuthorityLevelID(values[3], values[4]))
+                    && (isAdmin || ValidateAuthorityLevelID(values[3], values[4]))
                     && CompareEditableFromDateAndReadingStartDate(values[0], values[1], values[6], values[7], values[8]);
             }
             catch(Exception ex)
