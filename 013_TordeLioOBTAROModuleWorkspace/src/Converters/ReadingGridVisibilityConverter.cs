@@ -82,6 +82,9 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                     }
                 }
 
+                if (parameter != null && parameter.ToString() == "StopTotalBtnCheck")
+                    return _retVisibility == Visibility.Visible;
+
                 return _retVisibility;
             }
             catch (Exception ex)
