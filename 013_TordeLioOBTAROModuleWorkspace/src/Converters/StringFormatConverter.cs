@@ -100,7 +100,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                     Logger.Log(ex.ToString(), EventLogEntryType.Information);
                     if (values != null)
                     {
-                        return (string)values[0];
+                        return values[0] as string;
                     }
                     return "";
                 }
