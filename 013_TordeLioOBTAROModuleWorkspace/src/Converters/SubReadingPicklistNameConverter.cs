@@ -58,7 +58,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                     // Meter rows without an attribute also match unless the ticket name is
                     // "lactticket". Such a row with a null ticket name throws, and the label is
                     // then returned untruncated.
-                    var ticket = param.WSVM.ObjReadings.MeterLists.MeterSubCounts.FirstOrDefault(x => (((!x.AttributeID.HasValue) && (!x.TicketName.ToLower().Equals("lactticket"))) || (x.AttributeID.Value == param.Attribute.AttributeID.Value)) &&
+                    var ticket = param.WSVM.ObjReadings.MeterLists.MeterSubCounts.FirstOrDefault(x => (((!x.AttributeID.HasValue) && (!x.TicketName.ToLower().Equals("lactticket"))) || (x.AttributeID.HasValue && x.AttributeID.Value == param.Attribute.AttributeID.Value)) &&
                         (x.ObjectID.Value == param.WSVM.SelectedStopObject.StopObjectID.Value) &&
                         (x.ObjectTypeID.Value == param.WSVM.SelectedStopObject.StopObjectTypeID.Value) &&
                         (x.ReadingDate.Value.Date.Equals(param.ReadingDate.Date)));
@@ -78,7 +78,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                 {
                     // Tank rows without an attribute match unless the ticket name is
                     // "tankrunticket".
-                    var call = param.WSVM.ObjReadings.TankLists.TankSubCounts.FirstOrDefault(x => (((!x.AttributeID.HasValue) && (!x.TicketName.ToLower().Equals("tankrunticket"))) || (x.AttributeID.Value == param.Attribute.AttributeID.Value)) &&
+                    var call = param.WSVM.ObjReadings.TankLists.TankSubCounts.FirstOrDefault(x => (((!x.AttributeID.HasValue) && (!x.TicketName.ToLower().Equals("tankrunticket"))) || (x.AttributeID.HasValue && x.AttributeID.Value == param.Attribute.AttributeID.Value)) &&
                         (x.ObjectID.Value == param.WSVM.SelectedStopObject.StopObjectID.Value) &&
                         (x.ObjectTypeID.Value == param.WSVM.SelectedStopObject.StopObjectTypeID.Value) &&
                         (x.ReadingDate.Value.Date.Equals(param.ReadingDate.Date)));
