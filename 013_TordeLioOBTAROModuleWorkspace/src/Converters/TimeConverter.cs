@@ -25,20 +25,20 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
         }
 
         /// <summary>
-        /// ConvertBack returns text rather than a DateTime, and a non-DateTime value gives the
-        /// current time.
+        /// ConvertBack returns "HH:mm:ss" text rather than a DateTime, and a value that cannot be
+        /// read gives the current time.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             try
             {
-                var time = (DateTime)value;
-                return time.ToString("hh:mm tt");
+                var time = value is DateTime ? (DateTime)value : DateTime.Parse(value.ToString(), System.Globalization.CultureInfo.CurrentCulture);
+                return time.ToString("HH:mm:ss");
                 
             }
             catch (Exception ex)
             {
-                return DateTime.Now.ToString("hh:mm tt");
+                return DateTime.Now.ToString("HH:mm:ss");
                 
             }
         }
