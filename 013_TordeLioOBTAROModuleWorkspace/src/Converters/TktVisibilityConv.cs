@@ -155,9 +155,9 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                             }
                         }
 
-                        // With no matching well test type, or no stop or code list, the section
-                        // still shows.
-                        return Visibility.Visible;
+                        // With a matching well test type but no stop or code list, the section
+                        // still shows; with no matching well test type it is collapsed.
+                        return isAtLeastOneWtRT ? Visibility.Visible : Visibility.Collapsed;
                     }
 
                     return Visibility.Collapsed;
