@@ -246,15 +246,14 @@ namespace TordeLio.OBTAROModule.Workspace
                                 if (AttrInfo.MinValue == 0 && AttrInfo.MaxValue == 0)
                                     return new ValidationResult(true, null);
 
-                                // The bounds are nullable, so a null bound makes the comparison
-                                // false and the value fails. The message then reads .Value, which
-                                // throws, and the outer catch turns that into a pass.
-                                if (!(res >= AttrInfo.MinValue && res <= AttrInfo.MaxValue))
+                                // The bounds are nullable, and a null bound leaves that side of
+                                // the range open.
+                                if (!((AttrInfo.MinValue == null || res >= AttrInfo.MinValue) && (AttrInfo.MaxValue == null || res <= AttrInfo.MaxValue)))
                                 {
                                     TryClearToolTip();
                                     return new ValidationResult(false,
                                         Resources.WSDP_MinMaxValidationErrMsg1 +
-                                              AttrInfo.MinValue.Value + Resources.WSDP_MinMaxValidationErrMsg2 + AttrInfo.MaxValue.Value);
+                                              AttrInfo.MinValue + Resources.WSDP_MinMaxValidationErrMsg2 + AttrInfo.MaxValue);
                                 }
                             }
                         }
@@ -308,11 +307,11 @@ namespace TordeLio.OBTAROModule.Workspace
                             
                             if (AttrInfo.MinValue == 0 && AttrInfo.MaxValue == 0)
                                 return new ValidationResult(true, null);
-                            if (!(intRes >= AttrInfo.MinValue && intRes <= AttrInfo.MaxValue))
+                            if (!((AttrInfo.MinValue == null || intRes >= AttrInfo.MinValue) && (AttrInfo.MaxValue == null || intRes <= AttrInfo.MaxValue)))
                             {
                                 TryClearToolTip();
-                                return new ValidationResult(false, Resources.WSDP_MinMaxValidationErrMsg1 + AttrInfo.MinValue.Value +
-                                                 Resources.WSDP_MinMaxValidationErrMsg2 + AttrInfo.MaxValue.Value);
+                                return new ValidationResult(false, Resources.WSDP_MinMaxValidationErrMsg1 + AttrInfo.MinValue +
+                                                 Resources.WSDP_MinMaxValidationErrMsg2 + AttrInfo.MaxValue);
                             }
                         }
                         else if (!string.IsNullOrWhiteSpace(value.ToString()))
