@@ -114,6 +114,7 @@ namespace TordeLio.OBTAROModule.Workspace
                                (dontFilterTicketAttributes || !waterAttributesToBeBanned.Contains(x.AttributeName.ToLower()))).ToList();
                             if (tankToTankFlag && srcAttrInfo != null && destAttrInfo != null && value is TankRunTicket)
                             {
+                                tktToFilter = (TankRunTicket)value;
                                 var srcType = PickListData.TankRunTicketTypes.FirstOrDefault(x => x.MetaDataName.ToLower().Equals("transfer source"));
                                 var destType = PickListData.TankRunTicketTypes.FirstOrDefault(x => x.MetaDataName.ToLower().Equals("transfer destination"));
                                 if (srcType != null && destType != null)
@@ -146,6 +147,7 @@ namespace TordeLio.OBTAROModule.Workspace
                             (dontFilterTicketAttributes || !oilAttributesToBeBanned.Contains(x.AttributeName.ToLower()))).ToList();
                             if (tankToTankFlag && srcAttrInfo != null && destAttrInfo != null && value is TankRunTicket)
                             {
+                                tktToFilter = (TankRunTicket)value;
                                 var srcType = PickListData.TankRunTicketTypes.FirstOrDefault(x => x.MetaDataName.ToLower().Equals("transfer source"));
                                 var destType = PickListData.TankRunTicketTypes.FirstOrDefault(x => x.MetaDataName.ToLower().Equals("transfer destination"));
                                 if (srcType != null && destType != null)
