@@ -218,7 +218,8 @@ namespace TordeLio.OBTAROModule.Workspace
                                     ValidationsHelper.ValidationMarkInvalid(ctrl,
                                         Properties.Resources.WSDP_MinMaxValidationErrMsg1 + attr.MinValue +
                                         Properties.Resources.WSDP_MinMaxValidationErrMsg2 + attr.MaxValue);
-                                    (ctrl as TextBox).Text = valNum.ToString();
+                                    if (ctrl is TextBox)
+                                        (ctrl as TextBox).Text = valNum.ToString();
                                 }
                                 return true;
                             }
@@ -281,7 +282,7 @@ namespace TordeLio.OBTAROModule.Workspace
             {
 
             }
-            return false;
+            return true;
         }
 
         /// <summary>
