@@ -174,22 +174,23 @@ namespace TordeLio.OBTAROModule.Workspace
                         //Time of Day  or no Dat - seconds
                         else if (AttrInfo.AttributeDataType.Equals("int") || AttrInfo.AttributeDataType.Equals("time"))
                         {
-                            // UnitOfMeasure is dereferenced without a null check once the type is
-                            // not "Time". A null unit throws here, and the outer catch accepts the
-                            // entry.
-                            if (AttrInfo.AttributeTypeName.Equals("Time", StringComparison.CurrentCultureIgnoreCase) || AttrInfo.UnitOfMeasure.ToLower().Contains("second") || AttrInfo.UnitOfMeasure.ToLower().Contains("sec"))
+                            // A null UnitOfMeasure is treated as not a seconds unit.
+                            if (AttrInfo.AttributeTypeName.Equals("Time", StringComparison.CurrentCultureIgnoreCase) || (AttrInfo.UnitOfMeasure != null && (AttrInfo.UnitOfMeasure.ToLower().Contains("second") || AttrInfo.UnitOfMeasure.ToLower().Contains("sec"))))
                             {
                                 int hrs = 0;
                                 int mins = 0;
                                 int secs = 0;
                                 string[] arrTime = value.ToString().Split(':');
-                                int.TryParse(arrTime[0], out hrs);
-                                int.TryParse(arrTime[1], out mins);
-                                // Seconds are never parsed, so secs stays 0. For example, "02:15"
-                                // stores 2*3600 + 15*60 = 8100. An entry with no ':' leaves
-                                // arrTime with one element, so arrTime[1] throws and the outer
-                                // catch accepts the value.
-                                value = (hrs * 60 * 60) + (mins * 60) + secs;
+                                if (arrTime.Length > 1)
+                                {
+                                    int.TryParse(arrTime[0], out hrs);
+                                    int.TryParse(arrTime[1], out mins);
+                                    if (arrTime.Length > 2)
+                                        int.TryParse(arrTime[2], out secs);
+                                    // For example, "02:15" stores 2*3600 + 15*60 = 8100. An entry
+                                    // with no ':' is kept as a number of seconds.
+                                    value = (hrs * 60 * 60) + (mins * 60) + secs;
+                                }
                             }
 
                             IntegerReading ir = ri.CustomReadings.IntegerReadings.FirstOrDefault(a => a.ReadingID.Equals(cr.ReadingID) && a.AttributeID.Equals(AttrInfo.AttributeID));
@@ -222,12 +223,22 @@ namespace TordeLio.OBTAROModule.Workspace
                                         ir.Value = Convert.ToInt32((value as Lookup).LookupID);
                                     }
                                 }
+                                else
+                                {
+                                    if (value == null || String.IsNullOrWhiteSpace(value.ToString()))
+                                    {
+                                        ir.Value = null;
+                                    }
+                                    else
+                                    {
+                                        ir.Value = Convert.ToInt32(value);
+                                    }
+                                }
                             }
                             else
                             {
                                 // A new integer row is created only when none exists. Existing
-                                // rows are updated only for Picklist and Lookup types, so other
-                                // integer attributes keep their first stored value.
+                                // rows are updated in place above.
                                 if (value == null)
                                 {
                                     IntegerReading na = new IntegerReading() { AttributeID = AttrInfo.AttributeID, Value = null, ReadingID = cr.ReadingID, CustomReading = 0 };
@@ -235,7 +246,7 @@ namespace TordeLio.OBTAROModule.Workspace
                                 }
                                 else
                                 {
-                                    IntegerReading IR = new IntegerReading() { AttributeID = AttrInfo.AttributeID, Value = Convert.ToInt32(value), ReadingID = cr.ReadingID, CustomReading = 0 };
+                                    IntegerReading IR = new IntegerReading() { AttributeID = AttrInfo.AttributeID, Value = (value is PickList) ? Convert.ToInt32((value as PickList).PickLists.MetaDataID) : Convert.ToInt32(value), ReadingID = cr.ReadingID, CustomReading = 0 };
                                     ri.CustomReadings.IntegerReadings.Add(IR);
                                 }
                             }
@@ -559,10 +570,9 @@ namespace TordeLio.OBTAROModule.Workspace
                         bool isNumeric = double.TryParse(doubleVal, out minmaxCheckVal);
                         if (isNumeric)
                         {
-                            // MinValue and MaxValue are nullable. If only one is null, the
-                            // comparison is false and any number fails, and the message's .Value
-                            // then throws.
-                            if (!(AttrInfo.MinValue == 0 && AttrInfo.MaxValue == 0))
+                            // MinValue and MaxValue are nullable. When either is null no range
+                            // is applied.
+                            if (AttrInfo.MinValue.HasValue && AttrInfo.MaxValue.HasValue && !(AttrInfo.MinValue == 0 && AttrInfo.MaxValue == 0))
                             {
                                 if ((minmaxCheckVal >= AttrInfo.MinValue && minmaxCheckVal <= AttrInfo.MaxValue))
                                 {
