@@ -30,6 +30,13 @@ namespace TordeLio.OBTAROModule.Workspace
                 // Custom readings are matched on the exact timestamp. Built-in types are matched
                 // only on the calendar day through CompareDates.
                 long readingId = readingDataToCalculateEditable.CustomReading.CustomReadings.Single(r => r.ReadingDate.CompareTo(readingDate) == 0).ReadingID.Value;
+                // ReadingDate and TicketDate give the reading's own date, as in
+                // ReadingEditabilityConverter.
+                if (readingType.EditableFromDateAttributeKey.ToString().Equals("ReadingDate", StringComparison.InvariantCultureIgnoreCase) ||
+                    readingType.EditableFromDateAttributeKey.ToString().Equals("TicketDate", StringComparison.InvariantCultureIgnoreCase))
+                {
+                    return readingDate;
+                }
                 if (readingDataToCalculateEditable.CustomReading.DateReadings.Count > 0)
                 {
                     // Date values of a custom reading are kept apart, keyed by reading id and
