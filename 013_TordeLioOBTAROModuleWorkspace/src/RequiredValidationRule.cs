@@ -23,8 +23,8 @@ namespace TordeLio.OBTAROModule.Workspace
             // arrives, such as a new-item row. Such rows are left valid.
             if (_readingObj != null && !_readingObj.GetType().FullName.Equals("MS.Internal.NamedObject"))
             {
-                // Throws if IsRequired is null, because of .Value.
-                if (_attr.IsRequired.Value == 1)
+                // A null IsRequired counts as not required.
+                if (_attr.IsRequired == 1)
                 {
                     var shouldSync = ObjReflectionHelper.GetValueForProperty(_readingObj, "ShouldSync");
                     if (_attr.UnitOfMeasure != null)
