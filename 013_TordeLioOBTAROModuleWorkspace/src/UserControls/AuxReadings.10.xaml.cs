@@ -118,11 +118,12 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls {
 					}
 				}
 				OkButton.IsEnabled = true;
-				// The row button comes from the panel child at the selected item's index, so the
-				// selected ticket must be realised in the virtualizing panel.
+				// The row button comes from the selected item's own container. It is null when no
+				// ticket is selected or the selected ticket is not realised in the panel.
 				var sp1 = TankTkts.FindChild<VirtualizingStackPanel>();
 				int i = TankTkts.Items.IndexOf(TankTkts.SelectedItem);
-				var btn1 = sp1.Children[i].FindChild<Button>();
+				var row1 = TankTkts.SelectedItem == null ? null : TankTkts.ItemContainerGenerator.ContainerFromItem(TankTkts.SelectedItem) as System.Windows.UIElement;
+				var btn1 = row1 == null ? null : row1.FindChild<Button>();
 				// For ReadingDate and TicketDate anchors, the closing date of the host reading
 				// also locks OK, multi-object save and the selected row's button. This is on top
 				// of the caption swap done above.
@@ -132,11 +133,11 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls {
 						if (currentSystemDate.Date.CompareTo(readingClosingDate.Date.AddDays((int)currRdngType.EditableDays)) == 1) {
 							OkButton.IsEnabled = false;
 							SaveAndApplyOnMultipleObjects.IsEnabled = false;
-							btn1.Visibility = System.Windows.Visibility.Collapsed;
+							if (btn1 != null) btn1.Visibility = System.Windows.Visibility.Collapsed;
 						} else {
 							OkButton.IsEnabled = true;
 							SaveAndApplyOnMultipleObjects.IsEnabled = true;
-							btn1.Visibility = System.Windows.Visibility.Visible;
+							if (btn1 != null) btn1.Visibility = System.Windows.Visibility.Visible;
 						}						
 					}
 				}
@@ -206,11 +207,11 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls {
 													if (currentSystemDate.Date.CompareTo(oldDateRdng.Value.Value.Date.AddDays((int)currRdngType.EditableDays)) == 1 && (shld_sync == null || (((long)shld_sync) == 0))) {
 														OkButton.IsEnabled = false;
 														SaveAndApplyOnMultipleObjects.IsEnabled = false;
-														btn1.Visibility = System.Windows.Visibility.Collapsed;
+														if (btn1 != null) btn1.Visibility = System.Windows.Visibility.Collapsed;
 													} else {
 														OkButton.IsEnabled = true;
 														SaveAndApplyOnMultipleObjects.IsEnabled = true;
-														btn1.Visibility = System.Windows.Visibility.Visible;
+														if (btn1 != null) btn1.Visibility = System.Windows.Visibility.Visible;
 													}
 												}
 											}
