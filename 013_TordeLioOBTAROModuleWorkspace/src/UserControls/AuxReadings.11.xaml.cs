@@ -346,6 +346,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 if (eventChartData != null && eventChartData.Count() > 0)
                 {
                     ChartView.ItemsSource = eventChartData;
+                    ChartView.Visibility = System.Windows.Visibility.Visible;
                     ErrorView.Visibility = System.Windows.Visibility.Collapsed;
                 }
                 else
