@@ -315,20 +315,22 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
         void ExtractEventData(List<CustomReading> readingsList, WorkspaceViewViewModel viewModel)
         {
             ReadingInfo currEventReadingInfo = AttachedProperties.GetReadingObj(this);
-            // Readings are handled per entity; each pass overwrites the view model's
-            // CustomEventReading lists, so after the loop they hold only the last entity's
-            // readings.
+            // Readings are handled per entity; each pass sets the view model's
+            // CustomEventReading lists to the readings of every entity handled so far, so after
+            // the loop they hold all entities' readings.
+            var savedViewIDs = new List<long>();
             foreach (long eachViewToSave in readingsList.Select(x => x.ReadingEntityID).Distinct())
             {
+                savedViewIDs.Add(eachViewToSave);
                 // IsCompleted is reset to null on every reading of this entity before its values
                 // are gathered.
                 readingsList.Where(x => x.ReadingEntityID == eachViewToSave).ToList().ForEach(x => x.IsCompleted = null);
 
-                var allRdngIDs = readingsList.Where(x => x.ReadingEntityID == eachViewToSave).Select(x => x.ReadingID.Value).ToList();
+                var allRdngIDs = readingsList.Where(x => savedViewIDs.Any(v => x.ReadingEntityID == v)).Select(x => x.ReadingID.Value).ToList();
 
-                viewModel.CustomEventReading.CustomReadings = readingsList.Where(x => x.ReadingEntityID == eachViewToSave).ToList();
-                // The typed value lists are filtered to this entity's reading ids, so values of
-                // other entities are left out.
+                viewModel.CustomEventReading.CustomReadings = readingsList.Where(x => savedViewIDs.Any(v => x.ReadingEntityID == v)).ToList();
+                // The typed value lists are filtered to the reading ids of the entities handled so
+                // far, so values of other readings are left out.
                 viewModel.CustomEventReading.StringReadings = currEventReadingInfo.CustomReadings.StringReadings.Where(a => allRdngIDs.Contains(a.ReadingID.Value)).ToList();
                 viewModel.CustomEventReading.IntegerReadings = currEventReadingInfo.CustomReadings.IntegerReadings.Where(a => allRdngIDs.Contains(a.ReadingID.Value)).ToList();
                 viewModel.CustomEventReading.DateReadings = currEventReadingInfo.CustomReadings.DateReadings.Where(a => allRdngIDs.Contains(a.ReadingID.Value)).ToList();
