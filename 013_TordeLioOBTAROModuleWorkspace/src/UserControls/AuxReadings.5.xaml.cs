@@ -54,9 +54,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     //Get the readings data to get the latest reading number
                     IEnumerable<CustomReading> currRdngs = rdngInfo.CustomReadings.CustomReadings.Where(x => x.ReadingEntityID.Equals(currRdngType.EntityID.Value) && x.StopObjectID.Equals(sObject.StopObjectID.Value) && x.ObjectTypeID.Equals(sObject.StopObjectTypeID.Value) && x.ReadingDate.Date.Equals(rdngDate.Date));
 
-                    // RecurrenceLimitType is unwrapped with .Value here, so a reading type without
-                    // a recurrence limit throws before any ticket is built.
-                    OBTAROApiResult<MetaData> metaViewOutPut = _metaBL.GetMetadaByID(currRdngType.RecurrenceLimitType.Value);
+                    // RecurrenceLimitType is looked up only when it is set, so a reading type without
+                    // a recurrence limit skips the recurrence check.
+                    OBTAROApiResult<MetaData> metaViewOutPut = currRdngType.RecurrenceLimitType.HasValue ? _metaBL.GetMetadaByID(currRdngType.RecurrenceLimitType.Value) : null;
                     if (currRdngs != null && currRdngs.Count() > 0)
                     {
                         // Ticket number is one past the highest number already used for this
@@ -65,7 +65,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         rdngNo = currRdngs.OrderByDescending(x => x.ReadingNumber.Value).First().ReadingNumber.Value + 1;
                     }
 
-                    if (metaViewOutPut.Result != null)
+                    if (metaViewOutPut != null && metaViewOutPut.Result != null)
                     {
                         string recLimit = metaViewOutPut.Result.MetaDataName.ToLower();
                         // The recurrence check runs against the stored readings for _sObject and
