@@ -140,13 +140,21 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                     {
                                     }
                                 }
-                                // ClearandHide collapses the whole item container. ClearandDisable
-                                // and ClearandEnable both end up disabled and grey here, because
-                                // nothing re-enables after the clear.
+                                // ClearandHide collapses the whole item container. ClearandEnable
+                                // enables the field as Enable does, and ClearandDisable leaves it
+                                // disabled and grey.
                                 if (affectedAtr.Value.ToString().ToLower().Contains("hide"))
                                 {
                                     item.Visibility = Visibility.Collapsed;
 
+                                }
+                                else if (affectedAtr.Value == FormattingFormulaActionType.ClearandEnable && affectedAtr.Key.IsDisabled != 1)
+                                {
+                                    if (!affectedAtr.Key.AttributeTypeName.ToLower().Equals("boolean"))
+                                    {
+                                        (ele as System.Windows.Controls.Control).Background = Brushes.White;
+                                    }
+                                    ele.IsEnabled = true;
                                 }
                                 else
                                 {
