@@ -389,7 +389,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         // Required-field errors are left in place. Only errors passing both checks
                         // are cleared and removed from the invalid set.
                         if (!valErrors.First().ErrorContent.ToString().ToLower().Contains(Properties.Resources.WSDP_ReqFieldErrMsg.ToString().ToLower())
-                           && !obtaroErrorMsgs.Any(x => x.Equals(valErrors.First().ErrorContent.ToString().ToLower())))
+                           && !obtaroErrorMsgs.Any(x => valErrors.First().ErrorContent.ToString().ToLower().Contains(x.ToLower())))
                         {
                             //remove from Invalid attrs
                             if (this._attrDataStatus.ContainsKey(rdngID))
