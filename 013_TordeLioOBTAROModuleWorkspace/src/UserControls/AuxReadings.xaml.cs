@@ -238,6 +238,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
             var wsvm = (AttachedProperties.GetWSVM(this));
             if(_rdngType != null && AttachedProperties.GetStopObject(this)!=null)
             {
+                _sObject = AttachedProperties.GetStopObject(this);
                 string stopObjectName = AttachedProperties.GetStopObject(this).StopObjectName;
                 this.HeaderTxt.Text = AttachedProperties.GetAttributeInfo(this).AttributeDisplayName + " " + Properties.Resources.WSDP_ForTxt + " " + stopObjectName + " - " + AttachedProperties.GetReadingDate(this).Date.ToShortDateString();
                 this.StopObjTxt.Text = stopObjectName;
