@@ -80,6 +80,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
         /// </summary>
         void DowntimePopup_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if ((bool)e.NewValue == true)
+            {
+                FillPopupValues();
+            }
             if ((bool)e.OldValue == true && isCloseClicked == false)
             {
                 if (validateField(hrs, HoursBox.Text) || validateField(min, MinutesBox.Text)
@@ -113,8 +117,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
         /// <summary>
         /// Reads the attached workspace model, attribute and reading, then works out which fields
         /// to show and which are required. It loads the stored downtime and records the snapshot
-        /// used for change detection. It runs once per control instance, from the first layout
-        /// pass.
+        /// used for change detection. It runs from the first layout pass and at each showing, which
+        /// also clears Cancel's flag.
         /// </summary>
         private void FillPopupValues()
         {
@@ -380,7 +384,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
 
             // Metadata may still be unloaded if the fill step had not run or its fetch failed. A
-            // failed fetch here leaves DTAttributeInfos null, and the Any calls below then throw.
+            // failed fetch here leaves DTAttributeInfos null, and the limit checks below are skipped.
             if (this.DTAttributeInfos == null)
             {
                 var result = new AttributeInfoBL().GetManyByReadingType(new RequestContext() { ReadingTypeID = attr.ReadingTypeID, ReadingViewID = attr.EntityViewID });
@@ -392,14 +396,14 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
             // The upper limit applies only to the Decimal attribute named DownTime, and only when
             // it defines MaxValue. The limit is compared in seconds.
-            if (DTAttributeInfos.Any(x => { if (x.AttributeTypeName.Equals("Decimal", StringComparison.CurrentCultureIgnoreCase) && x.AttributeName.Equals("DownTime", StringComparison.CurrentCultureIgnoreCase)) { var t = (double)downtime; return (x.MaxValue ?? 0) < t && x.MaxValue.HasValue; } return false; }))
+            if (DTAttributeInfos != null && DTAttributeInfos.Any(x => { if (x.AttributeTypeName.Equals("Decimal", StringComparison.CurrentCultureIgnoreCase) && x.AttributeName.Equals("DownTime", StringComparison.CurrentCultureIgnoreCase)) { var t = (double)downtime; return (x.MaxValue ?? 0) < t && x.MaxValue.HasValue; } return false; }))
             {
                 ErrorLabel.Content = Properties.Resources.WSDP_DTLimitExceedTxt;
                 return;
             }
 
             // Same rule for the lower limit, using MinValue.
-            if (DTAttributeInfos.Any(x => { if (x.AttributeTypeName.Equals("Decimal", StringComparison.CurrentCultureIgnoreCase) && x.AttributeName.Equals("DownTime", StringComparison.CurrentCultureIgnoreCase)) { var t = (double)downtime; return (x.MinValue ?? 0) > t && x.MinValue.HasValue; } return false; }))
+            if (DTAttributeInfos != null && DTAttributeInfos.Any(x => { if (x.AttributeTypeName.Equals("Decimal", StringComparison.CurrentCultureIgnoreCase) && x.AttributeName.Equals("DownTime", StringComparison.CurrentCultureIgnoreCase)) { var t = (double)downtime; return (x.MinValue ?? 0) > t && x.MinValue.HasValue; } return false; }))
             {
                 ErrorLabel.Content = Properties.Resources.WSDP_DTLessThanMinTxt;
                 return;
@@ -434,7 +438,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
                         foreach (var attribute in this.DTAttributeInfos)
                         {
-                            if (attribute.AttributeTypeName.Equals("Decimal", StringComparison.CurrentCultureIgnoreCase) && attribute.AttributeName.Equals("DownTime", StringComparison.CurrentCultureIgnoreCase))
+                            if (attribute.AttributeTypeName.Equals("Decimal", StringComparison.CurrentCultureIgnoreCase) && attribute.AttributeName.ToLower().Equals(attr.AttributeName.ToLower()))
                             {
                                 var decimalRdng = rdngs.CustomReadings.DecimalReadings.FirstOrDefault(x => x.ReadingID.Value == readingID && x.AttributeID.Value == attribute.AttributeID.Value);
                                 if (decimalRdng != null)
