@@ -244,6 +244,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 bool isCustomVal = false;
 
                 ReadingInfo fullRdngs = (ReadingInfo)this.fullRdngs;
+                if (fullRdngs == null && wsvvm != null)
+                {
+                    fullRdngs = wsvvm.ObjReadings;
+                }
 
                 object gaugeReading = this.DataContext;
                 // If validation fails, nothing is written and the popup stays open with the boxes
