@@ -266,8 +266,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     var ticketDate1 = Convert.ToDateTime(runticketDate[0]);
                     // TicketDate and AccountingDate get the same day and time. TicketTime is
                     // stored separately in 24-hour form.
-                    tmp.TicketDate = DateTime.Parse(ticketDate1.ToString("yyyy-MM-dd") + " " + DateTime.Now.ToString("hh:mm:ss tt"));
-                    tmp.AccountingDate = DateTime.Parse(ticketDate1.ToString("yyyy-MM-dd") + " " + DateTime.Now.ToString("hh:mm:ss tt"));
+                    tmp.TicketDate = DateTime.Parse(ticketDate1.ToString("yyyy-MM-dd") + " " + DateTime.Now.ToString("HH:mm:ss"));
+                    tmp.AccountingDate = DateTime.Parse(ticketDate1.ToString("yyyy-MM-dd") + " " + DateTime.Now.ToString("HH:mm:ss"));
                     tmp.TicketTime = DateTime.Now.ToString("HH:mm:ss");
 
                     tmp.TankID = AttachedProperties.GetStopObject(this).StopObjectID.Value;
