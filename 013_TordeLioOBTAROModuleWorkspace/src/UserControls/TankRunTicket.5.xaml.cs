@@ -117,6 +117,11 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                 // inherit the reading type from an earlier one.
                                 _rdngType = (ticket.EntityViewID != null ? tankTktRdngTypes.Where(x => x.EntityViewID == ticket.EntityViewID).FirstOrDefault() : _rdngType) ?? _rdngType;
 
+                                if (_rdngType == null || attrsIndis == null || !attrsIndis.Keys.Any(x => x.Item1 == _rdngType.EntityID.Value && x.Item2 == _rdngType.EntityViewID.Value))
+                                {
+                                    continue;
+                                }
+
                                 attrsForAButton =
                                      attrsIndis[new Tuple<long, long>(_rdngType.EntityID.Value, _rdngType.EntityViewID.Value)].Where(x => x.AttributeEntityName.ToLower() == "runtickets").ToList();
                             }
@@ -370,7 +375,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
                     // A true result means the formula failed. customValidationFormula is filled
                     // with the message to show.
-                    if (bl.ValidateAgainstCustomFormula(currTkt, attr, wsVM.obtaroData, ref customValidationFormula, currStopObj.StopObjectID.Value, wsVM.ObjReadings, value, false, attrs1.ToList(), null, currStopObj))
+                    if (bl.ValidateAgainstCustomFormula(trtkt ?? currTkt, attr, wsVM.obtaroData, ref customValidationFormula, currStopObj.StopObjectID.Value, wsVM.ObjReadings, value, false, attrs1.ToList(), null, currStopObj))
                     {
                         if (ctrl != null)
                         {
