@@ -242,7 +242,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                     GetValueForProperty(reading,
                                                         varDependantAttrName).ToString();
                             tb.Text = dependantAttrValue;
-                            colorCodeDict[varDependantAttrName] = (byte)ColorCodes.ManuallyChanged;
+                            if (colorCodeDict != null)
+                                colorCodeDict[varDependantAttrName] = (byte)ColorCodes.ManuallyChanged;
                             tb.Foreground = (SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom("#FF8000");
                         }
                     }
