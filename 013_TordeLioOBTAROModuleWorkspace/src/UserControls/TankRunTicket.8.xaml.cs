@@ -140,19 +140,18 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
                 // OK starts enabled and may be turned off by the date checks below.
                 OkButton.IsEnabled = true;
-                // The delete button is looked up in the realized row panel at the ticket's index
-                // in TankTkts. The row for this ticket must be realized at that index.
+                // The delete button is looked up in the realized row panel, in the row whose data
+                // is this ticket. The row for this ticket must be realized.
                 VirtualizingStackPanel preRow = TankTkts.FindChild<VirtualizingStackPanel>();
-                int rowIndex = TankTkts.Items.IndexOf(wt);
-                System.Windows.Controls.Button btnDelete = preRow.Children[rowIndex].FindChild<System.Windows.Controls.Button>();
+                System.Windows.Controls.Button btnDelete = preRow.Children.OfType<FrameworkElement>().FirstOrDefault(r => wt.Equals(r.DataContext)).FindChild<System.Windows.Controls.Button>();
                 // For ReadingDate and TicketDate keys, OK and delete follow the same day limit as
-                // the Cancel button. A null TicketDate leaves them enabled.
+                // the Cancel button. A null or default TicketDate leaves them enabled.
                 if (_rdngType.EditableFromDateAttributeKey.Equals("ReadingDate", StringComparison.InvariantCultureIgnoreCase) || _rdngType.EditableFromDateAttributeKey.Equals("TicketDate", StringComparison.InvariantCultureIgnoreCase))
                 {
                     if (_rdngType.EditableDays != null && _rdngType.EditableDays.Value > 0)
                     {
                         DateTime dt = DateTime.Now;
-                        if (wt.TicketDate != null && dt.Date.CompareTo(wt.TicketDate.Value.Date.AddDays(_rdngType.EditableDays.Value)) == 1)
+                        if (wt.TicketDate != null && wt.TicketDate.Value.Date > DateTime.MinValue.Date && dt.Date.CompareTo(wt.TicketDate.Value.Date.AddDays(_rdngType.EditableDays.Value)) == 1)
                         {
                             OkButton.IsEnabled = false;
                             btnDelete.Visibility = Visibility.Hidden;
@@ -240,7 +239,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                             // A dependent picklist is enabled only when its parent attribute has a
                             // value on the ticket. The parent must be present in the attribute
                             // list, because First throws otherwise.
-                            if (attr.ParentID != 0)
+                            if (attr.ParentID.HasValue && attr.ParentID != 0)
                             {
                                 DE.AttributeInfo parentAttr = attrResources.First(x => x.AttributeID.Value.Equals(attr.ParentID.Value));
                                 ddl.IsEnabled = !(TordeLio.OBTARO.Common.Utils.ObjReflectionHelper.GetValueForProperty(wt, parentAttr.AttributeName) == null);
