@@ -314,9 +314,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                            
                         }
                         // The destination attribute is found by a lookup type whose display name
-                        // contains "destination". If none is found, the loop below dereferences
-                        // null.
+                        // contains "destination". If none is found, no transfers are
+                        // recorded.
                         AttributeInfo _destAttributeInfo = attributesInfo.FirstOrDefault(x => x.AttributeTypeName.ToLower().Equals("lookup") && x.AttributeDisplayName.ToLower().Contains("destination"));
+                        if (_destAttributeInfo != null && ds != null)
                         foreach (RunTicketEntity currentRT in ds)
                         {
 
@@ -379,7 +380,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 IEnumerable<RunTicketEntity> tanktkts =null;
                 // Active tickets are those on the selected reading date, for this tank, and not
                 // flagged deleted (null counts as not deleted).
-                tanktkts = AttachedProperties.GetReadingObj(this).TankLists.TankRunTickets.Where(a => a.TicketDate.Value.Date.Equals(AttachedProperties.GetReadingDate(this).Date) //filter active tickets
+                tanktkts = AttachedProperties.GetReadingObj(this).TankLists.TankRunTickets.Where(a => a.TicketDate != null && a.TicketDate.Value.Date.Equals(AttachedProperties.GetReadingDate(this).Date) //filter active tickets
                 && a.TankID.Equals(AttachedProperties.GetStopObject(this).StopObjectID.Value)
                 && (a.IsDeleted == null || a.IsDeleted != 1));
 
@@ -409,7 +410,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                 // If any ticket is past its editable window, the cancel button becomes a Close
                 // button. Its handler is swapped so the screen closes instead of running the
                 // normal tank-screen cancel. The content check keeps this from running twice.
-                if (_rdngType.EditableFromDateAttributeKey.Equals("ReadingDate", StringComparison.InvariantCultureIgnoreCase) || _rdngType.EditableFromDateAttributeKey.Equals("TicketDate", StringComparison.InvariantCultureIgnoreCase))
+                if (string.Equals(_rdngType.EditableFromDateAttributeKey, "ReadingDate", StringComparison.InvariantCultureIgnoreCase) || string.Equals(_rdngType.EditableFromDateAttributeKey, "TicketDate", StringComparison.InvariantCultureIgnoreCase))
                 {
                     // A null EditableDays compares false here, so no ticket can switch the button
                     // to Close.
@@ -463,6 +464,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
             {
                 // Any failure yields null; SetItemsSource then binds an empty grid instead of
                 // failing.
+                Logger.Log(ex.ToString(), EventLogEntryType.Error);
                 return null;
             }
         }
