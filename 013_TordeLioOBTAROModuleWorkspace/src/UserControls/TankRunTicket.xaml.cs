@@ -90,7 +90,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         (long)datainputMethodIDObj == interpolateID || (long)datainputMethodIDObj == carryForwardID)) ||
                         (wsvm.GlobalConfig.IsTicketGaugeCopyAllowed && datainputMethodIDObj != null &&
                         ((authLevelIDObj != null && (long)authLevelIDObj == masscarryForwardID) ||
-                        (((long)datainputMethodIDObj != scadaID || (long)datainputMethodIDObj != manualID) &&
+                        (((long)datainputMethodIDObj != scadaID && (long)datainputMethodIDObj != manualID) &&
                         ((long)datainputMethodIDObj == interpolateID || (long)datainputMethodIDObj == carryForwardID ||
                         (dataInputMethodID != null && (long)dataInputMethodID == -1))))))
                         {
@@ -98,7 +98,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                             // supplies the gauges; otherwise the most recently modified one does.
                             // If every ticket for the date has been removed, First throws. The
                             // inner catch swallows that, so totals and completion still run.
-                            var trt = wsvm.GlobalConfig.IsTicketGaugeCopyAllowed ? trtList.OrderByDescending(y => y.CreatedOn.Value).First() : trtList.OrderByDescending(y => y.ModifiedOn.Value).First();
+                            var liveTrtList = trtList.Where(x => x.IsDeleted == null || x.IsDeleted != 1);
+                            var trt = wsvm.GlobalConfig.IsTicketGaugeCopyAllowed ? liveTrtList.OrderByDescending(y => y.CreatedOn.Value).First() : liveTrtList.OrderByDescending(y => y.ModifiedOn.Value).First();
                             if (trt != null)
                             {
                                 // Gauge copy allowed gives 2, otherwise 0. The workspace view
@@ -236,6 +237,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                 {
                                     totalValue += Convert.ToDouble(tempTotalValue);
                                 }
+
+                                ObjReflectionHelper.SetValueFromObject(rdng, attr.AttributeName, totalValue);
 
                                 // Formulas depending on this total are rerun recursively, and
                                 // carry-forwards push it to later readings. Both act on the
