@@ -371,7 +371,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                 ObjReflectionHelper.SetValueFromObject(readingObj, "ShouldSync", 1);
                             }
 
-                            if (!oldReadingTime.ToString().Equals(rdglTime.ToString()))
+                            if (oldReadingTime == null || !oldReadingTime.ToString().Equals(rdglTime.ToString()))
                             {
                                 ObjReflectionHelper.SetValueFromObject(readingObj, "ShouldSync", 1);
                             }
