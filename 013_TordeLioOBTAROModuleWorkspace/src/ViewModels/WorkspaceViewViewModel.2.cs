@@ -153,7 +153,7 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                             foreach (CallLog evnt in evnts.Where(x => x.AttributeID != null && buttonAttrs.Contains(x.AttributeID.Value) && x.TicketsCount != null && x.TicketsCount > 0))
                             {
                                 if ((wellrdngsinwindow.Any
-                                    (x => x.ReadingDate.Value.Date == evnt.ReadingDate.Value.Date)) == false)
+                                    (x => x.ReadingDate.HasValue && x.ReadingDate.Value.Date == evnt.ReadingDate.Value.Date)) == false)
                                 {
                                     var newRdng = (WellReading)(GetNewReadingObject(evnt.ReadingDate.Value.Date, SelectedReadingType, SelectedStopObject, SelectedStopObject.StopID.Value, evnt.RouteID.Value, true));
                                     RouteUtils.FillDefaultValues(_readingLevelInfo, SelectedReadingType, obtaroData, newRdng);
