@@ -526,9 +526,9 @@ namespace TordeLio.OBTAROModule.Workspace.ViewModels
                                 var nextReadingSync = (long?)ObjReflectionHelper.GetValueForProperty(prevReading, "ShouldSync");
                                 var nextReadingShouldSync = (long?)ObjReflectionHelper.GetValueForProperty(nextReading, "ShouldSync");
                                 var nextReadingDataInputMethodID = (long?)ObjReflectionHelper.GetValueForProperty(nextReading, "DataInputMethodID");
-                                // This value is also taken from nextReading, so it matches
-                                // nextReadingDataInputMethodID.
-                                var prevReadingDataInputMethodID = (long?)ObjReflectionHelper.GetValueForProperty(nextReading, "DataInputMethodID");
+                                // This value is taken from prevReading, so it is the target's
+                                // input method.
+                                var prevReadingDataInputMethodID = (long?)ObjReflectionHelper.GetValueForProperty(prevReading, "DataInputMethodID");
 
                                 var effectiveLatestReadingDisplayDate = route.LatestReadingDisplayDate.Value;
                                 effectiveLatestReadingDisplayDate = effectiveLatestReadingDisplayDate.Date;
