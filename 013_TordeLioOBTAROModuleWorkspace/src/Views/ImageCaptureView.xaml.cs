@@ -187,6 +187,8 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                     {
                         Logger.Log("Error occurred while saving the image --> " + objImgPtrResult.Message + objImgPtrResult.ToString(), System.Diagnostics.EventLogEntryType.Information);
                         CustomMessageBoxView.Show(Properties.Resources.WSDP_SaveImageFailErrTxt, Properties.Resources.Alert_Btn, System.Windows.MessageBoxButton.OKCancel, Properties.Resources.WSDP_Ok_Btn, -1, Properties.Resources.Cancel_Btn);
+                        inst.DialogResult = false;
+                        return;
                     }
                     else 
                     {
@@ -242,6 +244,8 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                     {
                         Logger.Log("Error occurred while saving the image --> " + tktImgPtrResult.Message + tktImgPtrResult.ToString(), System.Diagnostics.EventLogEntryType.Information);
                         CustomMessageBoxView.Show(Properties.Resources.WSDP_SaveImageFailErrTxt, Properties.Resources.Alert_Btn, System.Windows.MessageBoxButton.OKCancel, Properties.Resources.WSDP_Ok_Btn, -1, Properties.Resources.Cancel_Btn);
+                        inst.DialogResult = false;
+                        return;
                     }
                     else
                     {
@@ -265,8 +269,8 @@ namespace TordeLio.OBTAROModule.Workspace.Views
                     }
                 }
 
-                // This runs on both the success and the failure path of Create. The dialog still
-                // closes with true once the file exists.
+                // This runs only on the success path of Create. The dialog then closes with true
+                // once the file exists.
                 _imgURL = imgFilePath;
                 // Setting DialogResult closes the window and lets Show return.
                 inst.DialogResult = true;
