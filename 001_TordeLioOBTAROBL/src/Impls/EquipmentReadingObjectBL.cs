@@ -50,6 +50,7 @@ namespace TordeLio.OBTARO.BL.Impls
                         if (obj.ReadingNumber <= 0)
                         {
                             // This changes the caller's objects in place, not copies of them.
+                            while (objs.Any(x => x.ReadingNumber == ixx)) ixx++;
                             obj.ReadingNumber = ixx;
                         }
 
@@ -134,6 +135,7 @@ namespace TordeLio.OBTARO.BL.Impls
                         // on, so the next gap-filled one skips that slot.
                         if (obj.ReadingNumber <= 0)
                         {
+                            while (objs.Any(x => x.ReadingDate.Date.Equals(currentDate) && x.ReadingNumber == ixx)) ixx++;
                             obj.ReadingNumber = ixx;
                         }
 
