@@ -44,6 +44,7 @@ namespace TordeLio.OBTARO.BL.Impls
                         {
                             // This mutates the caller's reading objects, and the change stays even
                             // when validation later rejects the batch.
+                            while (objs.Any(x => x.ReadingNumber == lnewRdngnum)) lnewRdngnum++;
                             robj.ReadingNumber = lnewRdngnum;
                         }
                         lobjs.Add(robj);
@@ -91,6 +92,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     {
                         if (robj.ReadingNumber <= 0)
                         {
+                            while (objs.Any(x => x.ReadingNumber == lnewRdngnum)) lnewRdngnum++;
                             robj.ReadingNumber = lnewRdngnum;
                         }
                         lobjs.Add(robj);
