@@ -40,9 +40,9 @@ namespace TordeLio.OBTARO.BL.Impls
                     {
                         if (o.ReadingNumber <= 0)
                         {
-                            // Existing positive numbers are left alone, so a filled-in number can
-                            // collide with a position number given to another reading; nothing
-                            // here checks for duplicates.
+                            // Existing positive numbers are left alone; a position number held
+                            // by another reading is skipped.
+                            while (objs.Any(x => x.ReadingNumber == i)) i++;
                             o.ReadingNumber = i;
                         }
                         fullList.Add(o);
@@ -97,6 +97,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     {
                         if (o.ReadingNumber <= 0)
                         {
+                            while (objs.Any(x => x.ReadingNumber == i)) i++;
                             o.ReadingNumber = i;
                         }
                         fullList.Add(o);
