@@ -35,6 +35,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     foreach (DigitalMeterOilWaterReading lObj in objs)
                     {
+                        while (lObj.ReadingNumber <= 0 && objs.Any(x => x.ReadingNumber == lCurrIdx)) ++lCurrIdx;
                         if (lObj.ReadingNumber <= 0)
                             lObj.ReadingNumber = lCurrIdx;
                         lObjs.Add(lObj);
@@ -87,6 +88,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     foreach (DigitalMeterOilWaterReading lObj in objs)
                     {
+                        while (lObj.ReadingNumber <= 0 && objs.Any(x => x.ReadingNumber == lCurrIdx)) ++lCurrIdx;
                         if (lObj.ReadingNumber <= 0)
                             lObj.ReadingNumber = lCurrIdx;
                         lObjs.Add(lObj);
