@@ -35,6 +35,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     foreach (DigitalMeterGasReading lObj in objs)
                     {
+                        while (lObj.ReadingNumber <= 0 && objs.Any(x => x.ReadingNumber == lCurrIdx)) ++lCurrIdx;
                         if (lObj.ReadingNumber <= 0)
                             lObj.ReadingNumber = lCurrIdx;
                         lObjs.Add(lObj);
@@ -86,6 +87,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     foreach (DigitalMeterGasReading lObj in objs)
                     {
+                        while (lObj.ReadingNumber <= 0 && objs.Any(x => x.ReadingNumber == lCurrIdx)) ++lCurrIdx;
                         if (lObj.ReadingNumber <= 0)
                             lObj.ReadingNumber = lCurrIdx;
                         lObjs.Add(lObj);
