@@ -34,10 +34,10 @@ namespace TordeLio.OBTARO.BL.Impls
                     {
                         if (reading.ReadingNumber <= 0)
                         {
-                            // The number given is the reading's 1-based position in the batch, not
-                            // the next free number, so it may equal a number already held by
-                            // another reading in the batch. Example: numbers 5, 0, 0 become 5, 2,
-                            // 3.
+                            // The number given is the reading's 1-based position in the batch,
+                            // skipping numbers already held by another reading in the batch.
+                            // Example: numbers 2, 0, 0 become 2, 3, 4.
+                            while (objs.Any(x => x.ReadingNumber == i)) i++;
                             reading.ReadingNumber = i;
 
                         }
@@ -96,6 +96,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     {
                         if (reading.ReadingNumber <= 0)
                         {
+                            while (objs.Any(x => x.ReadingNumber == i)) i++;
                             reading.ReadingNumber = i;
 
                         }
