@@ -56,7 +56,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     long objID = (long)ObjReflectionHelper.GetValueForProperty(ReadingObj, "DigitalMeterID");
                     var reading = fullReadings.MeterLists.DigitalMeterGasReadings
                         .Where(x => x.DigitalMeterID.Equals(objID) &&
-                            x.ReadingDate <= startDate)
+                            DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime) <= startDate)
                         .OrderByDescending(x => DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime))
                         .Take(num_rows)
                         .ToList();
@@ -68,7 +68,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     long objID = (long)ObjReflectionHelper.GetValueForProperty(ReadingObj, "DigitalMeterID");
                     var reading = fullReadings.MeterLists.DigitalMeterOilWaterReadings
                         .Where(x => x.DigitalMeterID.Equals(objID) &&
-                            x.ReadingDate <= startDate)
+                            DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime) <= startDate)
                         .OrderByDescending(x => DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime))
                         .Take(num_rows)
                         .ToList();
@@ -80,7 +80,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     long objID = (long)ObjReflectionHelper.GetValueForProperty(ReadingObj, "TankID");
                     var reading = fullReadings.TankLists.DualPhaseOilWaterTankReadings
                         .Where(x => x.TankID.Equals(objID) &&
-                            x.ReadingDate <= startDate)
+                            DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime) <= startDate)
                         .OrderByDescending(x => DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime))
                         .Take(num_rows)
                         .ToList();
@@ -92,7 +92,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     long objID = (long)ObjReflectionHelper.GetValueForProperty(ReadingObj, "EquipmentID");
                     var reading = fullReadings.EquipmentLists.EquipmentReadings
                         .Where(x => x.EquipmentID.Equals(objID) &&
-                            x.ReadingDate <= startDate)
+                            DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime) <= startDate)
                         .OrderByDescending(x => DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime))
                         .Take(num_rows)
                         .ToList();
@@ -104,7 +104,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     long objID = (long)ObjReflectionHelper.GetValueForProperty(ReadingObj, "MeterID");
                     var reading = fullReadings.MeterLists.LACTMeters
                         .Where(x => x.MeterID.Equals(objID) &&
-                            x.ReadingDate <= startDate)
+                            DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime) <= startDate)
                         .OrderByDescending(x => DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime))
                         .Take(num_rows)
                         .ToList();
@@ -116,7 +116,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     long objID = (long)ObjReflectionHelper.GetValueForProperty(ReadingObj, "TankID");
                     var reading = fullReadings.TankLists.SinglePhaseOilTankReadings
                         .Where(x => x.TankID.Equals(objID) &&
-                            x.ReadingDate <= startDate)
+                            DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime) <= startDate)
                         .OrderByDescending(x => DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime))
                         .Take(num_rows)
                         .ToList();
@@ -129,7 +129,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     long objID = (long)ObjReflectionHelper.GetValueForProperty(ReadingObj, "TankID");
                     var reading = fullReadings.TankLists.SinglePhaseWaterTankReadings
                         .Where(x => x.TankID.Equals(objID) &&
-                            x.ReadingDate <= startDate)
+                            DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime) <= startDate)
                         .OrderByDescending(x => DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime))
                         .Take(num_rows)
                         .ToList();
@@ -147,7 +147,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 // This yields the reading IDs of the latest num_rows custom readings. The two
                 // queries below filter by those IDs and by the attribute.
                 var customReadings = fullReadings.CustomReadings.CustomReadings
-                    .Where(x => x.StopObjectID.Equals(stopObjID) && x.ReadingDate <= startDate)
+                    .Where(x => x.StopObjectID.Equals(stopObjID) && DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime) <= startDate)
                     .OrderByDescending(x => DateUtils.GetRdngDateWithTimePortion(x.ReadingDate, x.ReadingTime))
                     .Take(num_rows)
                     .Select(a => a.ReadingID.Value);
