@@ -126,7 +126,8 @@ namespace TordeLio.OBTARO.BL.Impls
             Decimal result = 0;
             // Only the calendar day matters, so the time part is dropped here. Every filter below
             // compares the date part of the reading's date (RecordDate for well tests, TicketDate
-            // for tickets) against this value, and a reading with a null date throws.
+            // for tickets) against this value; a ticket with a null date is skipped, and any other
+            // reading with a null date throws.
             dateTime = dateTime.Date;
 
             // Only an IsCustom value of exactly 0 counts as built-in. A null IsCustom, or any
@@ -215,7 +216,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     else if (readingType.EntityRealName.Equals("TankRunTicket", StringComparison.CurrentCultureIgnoreCase))
                     {
                         var readings = (stopReadingsDict[readingType] as List<TankRunTicket>).Where(x => x.StopID.Equals(stopID) &&
-                                       x.TicketDate.Value.Date == dateTime);
+                                       x.TicketDate.HasValue && x.TicketDate.Value.Date == dateTime);
 
                         foreach (var reading in readings)
                         {
@@ -274,7 +275,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     else if (readingType.EntityRealName.Equals("MeterLACTTicket", StringComparison.CurrentCultureIgnoreCase))
                     {
                         var readings = (stopReadingsDict[readingType] as List<MeterLactTicket>).Where(x => x.StopID.Equals(stopID) &&
-                                        x.TicketDate.Value.Date == dateTime);
+                                        x.TicketDate.HasValue && x.TicketDate.Value.Date == dateTime);
 
                         foreach (var reading in readings)
                         {
