@@ -65,7 +65,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     if (rdngType.EntityRealName.Equals("WellReading", StringComparison.CurrentCultureIgnoreCase))
                     {
                         peekReading = fullReadings.WellLists.Wells.Where(x => x.WellID == ObjReflectionHelper.GetValueForProperty(currentReading, "WellID")
-                                                                && x.ReadingDate.Value.Date.CompareTo(currDate) > 0)
+                                                                && x.ReadingDate.HasValue && x.ReadingDate.Value.Date.CompareTo(currDate) > 0)
                                                                 .OrderByDescending(x => x.ReadingDate)
                                                                 .ThenByDescending(y => y.CreatedOn).LastOrDefault();
                     }
