@@ -115,10 +115,10 @@ namespace TordeLio.OBTARO.BL.Impls
                         {
                             var reading = (TordeLio.OBTARO.DataEntities.WellReading)currentReading;
 
-                            // Well readings have a nullable ReadingDate, and .Value throws for any
-                            // well reading in the list whose date is null.
+                            // Well readings have a nullable ReadingDate; a well reading in the list
+                            // whose date is null is skipped.
                             sourceReading = fullReadings.WellLists.Wells
-                                .Where(x => (x.ReadingDate.Value.GetRdngDateWithTimePortion(x.ReadingTime) < reading.ReadingDate.Value.GetRdngDateWithTimePortion(reading.ReadingTime))
+                                .Where(x => x.ReadingDate.HasValue && (x.ReadingDate.Value.GetRdngDateWithTimePortion(x.ReadingTime) < reading.ReadingDate.Value.GetRdngDateWithTimePortion(reading.ReadingTime))
                                             && (x.WellID == reading.WellID)
                                             && (x.ShouldSync != -1 && x.ShouldSync != 2)
                                             && (x.DataInputMethodID == ManualDinpMetadataID || x.DataInputMethodID == ScadaDinpMetadataID)
@@ -144,7 +144,7 @@ namespace TordeLio.OBTARO.BL.Impls
                                 // outside the window therefore is not in this list; that path
                                 // has set retVal and the source is added after the switch.
                                 subReadings = fullReadings.WellLists.Wells
-                                .Where(x => (x.WellID == reading.WellID)
+                                .Where(x => (x.WellID == reading.WellID) && x.ReadingDate.HasValue
                                             && x.ReadingDate.Value.GetRdngDateWithTimePortion(x.ReadingTime) >= ((TordeLio.OBTARO.DataEntities.WellReading)sourceReading).ReadingDate.Value.GetRdngDateWithTimePortion(((TordeLio.OBTARO.DataEntities.WellReading)sourceReading).ReadingTime)
                                             && x.ReadingDate.Value.GetRdngDateWithTimePortion(x.ReadingTime) <= reading.ReadingDate.Value.GetRdngDateWithTimePortion(reading.ReadingTime)
                                             )
