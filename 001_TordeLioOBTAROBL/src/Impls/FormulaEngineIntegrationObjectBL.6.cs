@@ -88,7 +88,7 @@ namespace TordeLio.OBTARO.BL.Impls
                         sourceReading = fullReadings.WellLists.Wells.Where(x =>
                                 x.WellID == (long)ObjReflectionHelper.GetValueForProperty(currentReading, "WellID")
                                 && x.ShouldSync != -1
-                                && x.ReadingDate.Value.CompareTo(targetDate) < 0
+                                && x.ReadingDate.HasValue && x.ReadingDate.Value.CompareTo(targetDate) < 0
                              ).OrderByDescending(x => x.ReadingDate).ThenByDescending(y => y.CreatedOn.Value).FirstOrDefault();
 
                         if (sourceReading == null && rdngsOutsideWindow != null)
