@@ -126,8 +126,8 @@ namespace TordeLio.OBTARO.BL.Impls
             Decimal result = 0;
             // Only the calendar day matters, so the time part is dropped here. Every filter below
             // compares the date part of the reading's date (RecordDate for well tests, TicketDate
-            // for tickets) against this value; a ticket with a null date is skipped, and any other
-            // reading with a null date throws.
+            // for tickets) against this value; a well reading or ticket with a null date is
+            // skipped, and any other reading with a null date throws.
             dateTime = dateTime.Date;
 
             // Only an IsCustom value of exactly 0 counts as built-in. A null IsCustom, or any
@@ -146,7 +146,7 @@ namespace TordeLio.OBTARO.BL.Impls
                         // through reflection and unboxed as Decimal. A property of any other
                         // runtime type throws, and the caller turns that throw into 0.
                         var readings = (stopReadingsDict[readingType] as List<WellReading>).Where(x => StopNStopObjects[stopID].Contains(x.WellID) && 
-                                       x.ReadingDate.Value.Date == dateTime);
+                                       x.ReadingDate.HasValue && x.ReadingDate.Value.Date == dateTime);
                         foreach (var reading in readings)
                         {
                             var attrbVal = ObjReflectionHelper.GetValueForProperty(reading, attrInfo.AttributeName);
