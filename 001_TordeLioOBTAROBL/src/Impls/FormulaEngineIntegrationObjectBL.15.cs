@@ -41,7 +41,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     // The filter and the ordering both use date plus
                     // time. Results come newest first and can include the current reading itself.
                     var reading = fullReadings.WellLists.Wells
-                        .Where(x => x.WellID.Value.Equals(objID) &&
+                        .Where(x => x.WellID.Value.Equals(objID) && x.ReadingDate.HasValue &&
                             DateUtils.GetRdngDateWithTimePortion(x.ReadingDate.Value, x.ReadingTime) <= startDate)
                         .OrderByDescending(x => DateUtils.GetRdngDateWithTimePortion(x.ReadingDate.Value, x.ReadingTime))
                         .Take(num_rows)
