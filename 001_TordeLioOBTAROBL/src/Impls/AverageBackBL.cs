@@ -51,7 +51,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 for (int i = 0; i < otherReads.Count; i++)
                 {
                     var shSync = ObjReflectionHelper.GetValueForProperty(otherReads[i], "ShouldSync");
-                    var diMeth = (long)ObjReflectionHelper.GetValueForProperty(otherReads[i], "DataInputMethodID");
+                    var diMeth = (long?)ObjReflectionHelper.GetValueForProperty(otherReads[i], "DataInputMethodID");
                     // ShouldSync is unboxed as long, so the property must hold a long when it is
                     // not null.
                     if ((diMeth == manualID || diMeth == scadaID) && (shSync == null || ((long)shSync != -1 && (long)shSync != 2)))
