@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using TordeLio.OBTARO.BL.AppLevelData;
 using TordeLio.OBTARO.BL.Impls;
 using TordeLio.OBTARO.BL.StopTotals;
@@ -252,6 +253,18 @@ namespace TordeLio.OBTARO.Tests
             Assert.Equal(new[] { "FlowlinePressure", "CasingPressure2" }, changed.Select(x => x.AttributeName));
             Assert.Equal(new decimal?[] { 9m, 18m }, new[] { reading.FlowlinePressure, reading.CasingPressure2 });
             Assert.Equal((byte)Common.Constants.ColorCode.COLOR_INTERPOLATION, reading.ColorCodeDict["FlowlinePressure"]);
+            // Two attributes calculated from each other are recalculated once each, not forever.
+            var cycle = new List<AttributeInfo> { Attr(5, "UserDecimal1", "[UserDecimal2] + 1"), Attr(6, "UserDecimal2", "[UserDecimal1] + 1") };
+            reading.UserDecimal1 = 1m;
+            Assert.True(Task.Run(() => data.FIBL.CalculateCascadingFormulae(cycle[0], reading, cycle, data, data.ObjReadings, data.ReadingTypes.ToList(), isFromCarryforward: false)).Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(new decimal?[] { 3m, 2m }, new[] { reading.UserDecimal1, reading.UserDecimal2 });
+            // An attribute reached along two paths is recalculated again for the attributes calculated from it.
+            var twoPaths = new List<AttributeInfo> { attrs[0], Attr(2, "TubingPressure", "[CasingPressure] * 2"), Attr(3, "FlowlinePressure", "[CasingPressure] + [CasingPressure2]"),
+                                                     Attr(4, "CasingPressure2", "[TubingPressure] + 1"), Attr(5, "CasingPressure3", "[FlowlinePressure] * 10") };
+            var both = Well(Day1, 31, 1m, 0m);
+            (both.FlowlinePressure, both.CasingPressure2, both.CasingPressure3) = (0m, 0m, 0m);
+            data.FIBL.CalculateCascadingFormulae(attrs[0], both, twoPaths, data, data.ObjReadings, data.ReadingTypes.ToList(), isFromCarryforward: false);
+            Assert.Equal(new decimal?[] { 2m, 3m, 4m, 40m }, new[] { both.TubingPressure, both.CasingPressure2, both.FlowlinePressure, both.CasingPressure3 });
             // On a manually calculated reading only disabled attributes are recalculated.
             var manual = Well(Day1, 32, 10.5m, 3m);
             Assert.Null(data.FIBL.CalculateDependentAttributes(manual, true, attrs[0], data, data.ObjReadings, attrInfos: attrs, allRdngTypes: data.ReadingTypes.ToList()));
