@@ -403,6 +403,12 @@ namespace TordeLio.OBTARO.Tests
             Assert.True(data.FIBL.ObjectLevelCF(days[2], data.ObjReadings, data, wellType, allAttrs: attrs.Take(1).ToList()));
 
             Assert.Equal(new decimal?[] { 10m, 10m, 10m, 10m, 20m }, days.Select(x => x.CasingPressure));
+            // A manual reading found only before the loaded window is carried as well.
+            var (window, before, current) = (new Model.ModelExt.ReadingInfo(), new Model.ModelExt.ReadingInfo(), Well(Day1.AddDays(1), 31, null, null));
+            window.WellLists.Wells.Add(current);
+            before.WellLists.Wells.Add(Well(Day1, 31, 10m, null));
+            Assert.True(data.FIBL.ObjectLevelCF(current, window, data, wellType, allAttrs: attrs.Take(1).ToList(), rdngsOutsideWindow: before));
+            Assert.Equal(10m, current.CasingPressure);
         }
 
         [Fact]
