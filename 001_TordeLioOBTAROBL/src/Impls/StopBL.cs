@@ -39,9 +39,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 }
                 else
                 {
-                    // The first flag stays true even when validation fails. The failure is carried
-                    // only by the error list and a record count of 0, against 1 on success.
-                    result = ApiResultHelper.GetResult<Stop>(true, string.Empty, valInfo.LErrorMsg, stop, 0, 0);
+                    result = ApiResultHelper.GetResult<Stop>(false, string.Empty, valInfo.LErrorMsg, stop, 0, 0);
                 }
             }
             catch (Exception ex)
@@ -68,13 +66,19 @@ namespace TordeLio.OBTARO.BL.Impls
             try
             {
                 // If validation fails, no exception is raised and nothing is written. The result
-                // still reports success with a null list and no messages, so callers must check
-                // the returned list.
-                if (ValidateCreateInput(objs).Result)
+                // reports failure with a null list and the validation messages.
+                ValidationDetailedInfo valInfo = ValidateCreateInput(objs);
+                if (valInfo.Result)
+                {
                     stop = dal.CreateMany(objs);
 
-                // The count argument stays 0 here even when rows were written, unlike Create.
-                result = ApiResultHelper.GetResult<IEnumerable<Stop>>(true, string.Empty, string.Empty, stop, 0, 0);
+                    // The count argument stays 0 here even when rows were written, unlike Create.
+                    result = ApiResultHelper.GetResult<IEnumerable<Stop>>(true, string.Empty, string.Empty, stop, 0, 0);
+                }
+                else
+                {
+                    result = ApiResultHelper.GetResult<IEnumerable<Stop>>(false, string.Empty, valInfo.LErrorMsg, stop, 0, 0);
+                }
             }
             catch (Exception ex)
             {
