@@ -30,13 +30,14 @@ namespace TordeLio.OBTARO.BL.Impls
 
                 // Unlike CreateMany, this numbering ignores dates and stored readings. It counts
                 // from 1 across the batch in the given order, and each item's position sets its
-                // number. Example: 0, 5, 0 become 1, 5, 3.
+                // number, skipping numbers kept by another item. Example: 0, 5, 0 become 1, 5, 3.
                 if (objs.Where(x => x.ReadingNumber <= 0).ToList().Count > 0)
                 {
                     foreach (var item in objs)
                     {
                         if (item.ReadingNumber <= 0)
                         {
+                            while (objs.Any(x => x.ReadingNumber == readingNum)) readingNum++;
                             item.ReadingNumber = readingNum;
                         }
                         readingList.Add(item);
@@ -119,6 +120,7 @@ namespace TordeLio.OBTARO.BL.Impls
 
                         if (item.ReadingNumber <= 0 || item.ReadingNumber == null)
                         {
+                            while (objs.Any(x => x.ReadingDate.Value.Date == currentDate && x.ReadingNumber == readingNum)) readingNum++;
                             item.ReadingNumber = readingNum;
                         }
                         readingList.Add(item);
