@@ -47,6 +47,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     {
                         if (lReading.ReadingNumber <= 0)
                         {
+                            while (objs.Any(x => x.ReadingNumber == lnCount)) lnCount++;
                             lReading.ReadingNumber = lnCount;
                         }
                         lReadings.Add(lReading);
@@ -105,6 +106,7 @@ namespace TordeLio.OBTARO.BL.Impls
                         // {deleted 0, 0} the result is {1, 2}.
                         if (lReading.ReadingNumber <= 0)
                         {
+                            while (objs.Any(x => x.ReadingNumber == lnCount)) lnCount++;
                             lReading.ReadingNumber = lnCount;
                         }
                         lReadings.Add(lReading);
