@@ -45,18 +45,19 @@ namespace TordeLio.OBTARO.BL.Impls
                 if (negWtst.Count > 0)
                 {
                     // Renumbering happens only when at least one reading is zero or negative. Then
-                    // each such reading gets its 1-based position in the batch, and valid numbers
-                    // stay as they are. For example, 5, 0, 7 becomes 5, 2, 7, which can repeat a
-                    // number already present.
+                    // each such reading gets its 1-based position in the batch, moved past numbers
+                    // already present, and valid numbers stay as they are. For example, 5, 0, 7
+                    // becomes 5, 2, 7.
                     foreach (WellTest objWtst in objs)
                     {
                         if (objWtst.ReadingNumber <= 0)
                         {
+                            while (objs.Any(x => x.ReadingNumber == rdngCnt)) rdngCnt++;
                             objWtst.ReadingNumber = rdngCnt;
                         }
                         lWtst.Add(objWtst);
                         // The counter advances for every item, numbered or not, so the assigned
-                        // value always equals the item's position.
+                        // value is never below the item's position.
                         rdngCnt++;
                     }
                     // The items are the same objects, so the caller's instances now carry the new
@@ -108,6 +109,7 @@ namespace TordeLio.OBTARO.BL.Impls
                         // Once renumbering starts, deleted readings are numbered by position too.
                         if (objWtst.ReadingNumber <= 0 || objWtst.ReadingNumber == null)
                         {
+                            while (objs.Any(x => x.ReadingNumber == rdngCnt)) rdngCnt++;
                             objWtst.ReadingNumber = rdngCnt;
                         }
                         lWtst.Add(objWtst);
