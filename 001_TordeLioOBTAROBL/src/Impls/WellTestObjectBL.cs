@@ -101,7 +101,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 // Readings marked deleted (IsDeleted == 1) do not trigger renumbering. If only
                 // deleted readings lack a number, the batch goes to validation unchanged: a null
                 // number is rejected, while a zero passes because only negatives fail.
-                List<WellTest> negWtst = objs.Where(x => x.ReadingNumber <= 0 && (x.IsDeleted != 1 || x.IsDeleted == null)).ToList();
+                List<WellTest> negWtst = objs.Where(x => (x.ReadingNumber <= 0 || x.ReadingNumber == null) && (x.IsDeleted != 1 || x.IsDeleted == null)).ToList();
                 if (negWtst.Count > 0)
                 {
                     foreach (WellTest objWtst in objs)
