@@ -43,11 +43,12 @@ namespace TordeLio.OBTARO.BL.Impls
                         {
                             // This changes the caller's object in place, so the new number is
                             // visible to the caller even if validation fails afterwards.
+                            while (objs.Any(x => x.ReadingNumber == counter)) counter++;
                             obj.ReadingNumber = counter;
                         }
                         objCustReadingsRn.Add(obj);
                         // The counter advances for every reading, numbered or not, so assigned
-                        // numbers match positions and can collide with numbers already present.
+                        // numbers follow positions, moved past numbers already present.
                         counter++;
                     }
                     objs = objCustReadingsRn.AsEnumerable<CustomReading>();
@@ -122,6 +123,7 @@ namespace TordeLio.OBTARO.BL.Impls
                         }
                         if ((obj.ReadingNumber <= 0) || (obj.ReadingNumber == null))
                         {
+                            while (objs.Any(x => x.ReadingDate.Date == currentDate && x.ReadingNumber == counter)) counter++;
                             obj.ReadingNumber = counter;
                         }
                         objCustReadingsRn.Add(obj);
