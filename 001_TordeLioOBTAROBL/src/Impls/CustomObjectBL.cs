@@ -94,7 +94,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 List<CustomReading> objCustReadingsRn = new List<CustomReading>();
                 // An empty collection skips this block, but a null one throws here and is reported
                 // as a failure.
-                if (objs.Where(x => x.ReadingNumber <= 0).ToList().Count > 0)
+                if (objs.Where(x => x.ReadingNumber <= 0 || x.ReadingNumber == null).ToList().Count > 0)
                 {
                     // The stored-readings lookup uses only the first input's type, stop and
                     // object, so the whole batch is assumed to belong to that one stop object.
