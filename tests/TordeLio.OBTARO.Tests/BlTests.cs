@@ -130,6 +130,17 @@ namespace TordeLio.OBTARO.Tests
             Assert.Equal(new decimal?[] { 30m, 200m }, new[] { Day1, Day1.AddDays(1) }.Select(d => bulk[d].Single(x => x.AttributeID == 5).Value));
             stops[1] = new List<long> { 12 };
             Assert.Empty(new NewStopTotalComputation().ComputeStopTotalsBulk(new RequestContext { FromDate = Day1, ToDate = Day1.AddDays(1), stpsByRoutes = stops }));
+
+            // A custom reading type: each stored value counts for its own attribute only, and an integer-only formula works.
+            Save(x => x.ReadingType, new ReadingType { EntityID = 77, EntityViewID = 77, EntityRealName = "Chem", ObjectTypeName = "Well", ObjectTypeID = 1, IsCustom = 1, IsActive = 1 });
+            Save(x => x.AttributeInfo, new AttributeInfo { AttributeID = 6, AttributeName = "A", AttributeEntityName = "Chem", AttributeDataType = "decimal" }, new AttributeInfo { AttributeID = 7, AttributeName = "B", AttributeEntityName = "Chem", AttributeDataType = "int" });
+            Save(x => x.CustomReading, new CustomReading { ReadingID = 601, ReadingEntityID = 77, ObjectTypeID = 1, StopObjectID = 101, StopID = 11, ReadingDate = Day1, ReadingNumber = 1 });
+            Save(x => x.DecimalReading, new DecimalReading { ReadingID = 601, AttributeID = 6, Value = 4 });
+            Save(x => x.IntegerReading, new IntegerReading { ReadingID = 601, AttributeID = 7, Value = 1 });
+            Save(x => x.StopTotalAttributeInfo, new StopTotalAttributeInfo { StopTotalAttributeID = 4, CalculationFormula = "[Chem].[A] - [Chem].[B]", StopTotalName = "Chem" });
+            Assert.Equal(3m, new StopTotalValueBL().ComputeStopTotals(Day1, Day1).Result.Single(x => x.StopID == 11 && x.AttributeID == 4).Value);
+            var intOnly = new OldStopTotalComputation().ComputeStopTotals(new OldStopTotalParams { StartDate = Day1, EndDate = Day1, StopID = 11, StpTotalFormulae = new List<Tuple<long, string>> { Tuple.Create(4L, "[Chem].[B] * 2") } });
+            Assert.Equal(2m, intOnly.Result.Single().Value);
         }
 
         [Fact]
