@@ -35,12 +35,12 @@ namespace TordeLio.OBTARO.DAL.Impls
                     List<WellReading> EquipReadings = new List<WellReading>();
                     if (!isFromSync)
                     {
-                        // The preload uses the earliest reading's WellID and date only, so the
-                        // batch is assumed to hold a single well. First() throws on an empty list.
+                        // The preload uses the earliest reading's date and every well of the
+                        // batch. First() throws on an empty list.
                         var beginEntity = objs.OrderBy(x => x.ReadingDate).First();
                         var beginDate = beginEntity.ReadingDate;
-                        var eqID = beginEntity.WellID;
-                        EquipReadings = dbContext.WellReadings.AsNoTracking().Where(x => x.WellID.Value == eqID && x.ReadingDate.Value.CompareTo(beginDate.Value) >= 0).ToList();
+                        var eqIDs = objs.Select(x => x.WellID).Distinct().ToList();
+                        EquipReadings = dbContext.WellReadings.AsNoTracking().Where(x => eqIDs.Contains(x.WellID) && x.ReadingDate.Value.CompareTo(beginDate.Value) >= 0).ToList();
                     }
                     foreach (var appEntry in objs)
                     {
@@ -66,6 +66,12 @@ namespace TordeLio.OBTARO.DAL.Impls
                             // Copying the stored PK makes the save update the existing row. The
                             // lookup is untracked, so this does not conflict.
                             appEntry.PK = existingRecord.PK;
+                            // A later reading with the same key replaces the one attached before it.
+                            var tracked = dbContext.WellReadings.Local.FirstOrDefault(x => x.PK == existingRecord.PK);
+                            if (tracked != null)
+                            {
+                                dbContext.Entry(tracked).State = EntityState.Detached;
+                            }
                             dbContext.Entry(appEntry).State = EntityState.Modified;
                         }
                         else
