@@ -33,15 +33,14 @@ namespace TordeLio.OBTARO.DAL.Impls
                     if (!isFromSync)
                     {
                         // Ordering by TicketDate picks the earliest ticket; First throws on an
-                        // empty list, and the meter of that earliest ticket sets the lookup scope
-                        // for every entry in the batch.
+                        // empty list, and the meters of the batch set the lookup scope.
                         MeterLactTicket firstDateEntry = objs.OrderBy(x => x.TicketDate).First();
                         DateTime? beginDate = firstDateEntry.TicketDate;
-                        long eqID = firstDateEntry.MeterID;
+                        var eqIDs = objs.Select(x => x.MeterID).Distinct().ToList();
 
-                        // Preloads this meter's rows on or after the earliest date so the match
+                        // Preloads these meters' rows on or after the earliest date so the match
                         // below runs in memory instead of issuing one query per entry.
-                        listExistingMeterLactTicket = context.MeterLactTicket.AsNoTracking().Where(x => x.MeterID == eqID && x.TicketDate.Value.CompareTo(beginDate.Value) >= 0).ToList();
+                        listExistingMeterLactTicket = context.MeterLactTicket.AsNoTracking().Where(x => eqIDs.Contains(x.MeterID) && x.TicketDate.Value.CompareTo(beginDate.Value) >= 0).ToList();
                     }
                     foreach (var appEntry in objs)
                     {
