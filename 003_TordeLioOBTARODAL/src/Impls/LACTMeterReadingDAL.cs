@@ -29,8 +29,8 @@ namespace TordeLio.OBTARO.DAL.Impls
                     {
                         LactMeterReading firstObj = objs.OrderBy(x => x.ReadingDate).First();
                         DateTime beginDate = firstObj.ReadingDate;
-                        long eqID = firstObj.MeterID;
-                        appEntries = dbContext.LactMeterReading.AsNoTracking().Where(x => x.MeterID == eqID && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
+                        var eqIDs = objs.Select(x => x.MeterID).Distinct().ToList();
+                        appEntries = dbContext.LactMeterReading.AsNoTracking().Where(x => eqIDs.Contains(x.MeterID) && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
                     }
 
                     foreach (LactMeterReading appEntry in objs)
@@ -54,6 +54,12 @@ namespace TordeLio.OBTARO.DAL.Impls
                         if (dbAppEntry != null)
                         {
                             appEntry.PK = dbAppEntry.PK;
+                            // A later reading with the same key replaces the one attached before it.
+                            var tracked = dbContext.LactMeterReading.Local.FirstOrDefault(x => x.PK == dbAppEntry.PK);
+                            if (tracked != null)
+                            {
+                                dbContext.Entry(tracked).State = System.Data.Entity.EntityState.Detached;
+                            }
                             dbContext.Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
                         }
                         else
