@@ -43,16 +43,16 @@ namespace TordeLio.OBTARO.DAL.Impls
                 List<DualPhaseOilWaterTankReading> curOldRecords = new List<DualPhaseOilWaterTankReading>();
                 if (!isFromSync)
                 {
-                    // Only existing rows for the first reading's tank are preloaded, so a batch is
-                    // assumed to hold one tank. First throws on an empty batch. Rows dated before
-                    // the earliest reading in the batch are never candidates for a match.
+                    // Existing rows for the batch's tanks are preloaded. First throws on an empty
+                    // batch. Rows dated before the earliest reading in the batch are never
+                    // candidates for a match.
                     var minEntity = objs.OrderBy(x => x.ReadingDate).First();
                     DateTime beginDate = minEntity.ReadingDate;
-                    long DPOWTID = minEntity.TankID;
+                    var DPOWTIDs = objs.Select(x => x.TankID).Distinct().ToList();
                     // For example, if the batch has readings from the 3rd and the 5th, every
-                    // stored row for that tank on or after the 3rd is loaded once, instead of one
+                    // stored row for those tanks on or after the 3rd is loaded once, instead of one
                     // query per reading.
-                    curOldRecords = db.DualPhaseOilWaterTankReading.AsNoTracking().Where(x => x.TankID == DPOWTID && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
+                    curOldRecords = db.DualPhaseOilWaterTankReading.AsNoTracking().Where(x => DPOWTIDs.Contains(x.TankID) && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
                 }
 
                 foreach (var curObj in objs)
@@ -86,6 +86,12 @@ namespace TordeLio.OBTARO.DAL.Impls
                         // existing row. The lookups use AsNoTracking so the context holds only one
                         // instance with that key.
                         appEntry.PK = cmpObj.PK;
+                        // A later reading with the same key replaces the one attached before it.
+                        var tracked = db.DualPhaseOilWaterTankReading.Local.FirstOrDefault(x => x.PK == cmpObj.PK);
+                        if (tracked != null)
+                        {
+                            (db as DbContext).Entry(tracked).State = System.Data.Entity.EntityState.Detached;
+                        }
                         (db as DbContext).Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
                     }
                 }
