@@ -41,13 +41,12 @@ namespace TordeLio.OBTARO.DAL.Impls
                 List<EquipmentReading> curOldRecords = new List<EquipmentReading>();
                 if (!isFromSync)
                 {
-                    // Existing rows are preloaded only for the earliest reading's equipment and
-                    // from its date onward. A batch spanning several equipment IDs would miss
-                    // matches for the others and insert duplicates. An empty batch throws here.
+                    // Existing rows are preloaded for every equipment ID of the batch, from the
+                    // earliest reading's date onward. An empty batch throws here.
                     var minEntity = objs.OrderBy(x => x.ReadingDate).First();
                     DateTime beginDate = minEntity.ReadingDate;
-                    long eqID = minEntity.EquipmentID;
-                    curOldRecords = db.EquipmentReading.AsNoTracking().Where(x => x.EquipmentID == eqID && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
+                    var eqIDs = objs.Select(x => x.EquipmentID).Distinct().ToList();
+                    curOldRecords = db.EquipmentReading.AsNoTracking().Where(x => eqIDs.Contains(x.EquipmentID) && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
                 }
 
                 foreach (var curObj in objs)
@@ -81,6 +80,12 @@ namespace TordeLio.OBTARO.DAL.Impls
                         // leave no tracked entity with the same key, so the context holds one
                         // instance per key.
                         appEntry.PK = cmpObj.PK;
+                        // A later reading with the same key replaces the one attached before it.
+                        var tracked = db.EquipmentReading.Local.FirstOrDefault(x => x.PK == cmpObj.PK);
+                        if (tracked != null)
+                        {
+                            (db as DbContext).Entry(tracked).State = System.Data.Entity.EntityState.Detached;
+                        }
                         (db as DbContext).Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
                     }
                 }
