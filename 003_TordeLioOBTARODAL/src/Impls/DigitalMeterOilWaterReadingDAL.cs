@@ -38,14 +38,14 @@ namespace TordeLio.OBTARO.DAL.Impls
                     List<DigitalMeterOilWaterReading> dbEntries = new List<DigitalMeterOilWaterReading>();
                     if(!isFromSync)
                     {
-                        // Only the earliest reading's date and meter drive the prefetch, so
-                        // callers must pass readings of one meter; an empty input throws here.
+                        // The earliest reading's date and the batch's meters drive the prefetch; an
+                        // empty input throws here.
                         var firstObj = objs.OrderBy(x => x.ReadingDate).First();
                         DateTime beginDate = firstObj.ReadingDate;
-                        long meterID = firstObj.DigitalMeterID;
-                        // One query loads every stored reading of that meter from the earliest
+                        var meterIDs = objs.Select(x => x.DigitalMeterID).Distinct().ToList();
+                        // One query loads every stored reading of those meters from the earliest
                         // date on, so matching below runs in memory instead of once per reading.
-                        dbEntries = ctx.DigitalMeterOilWaterReading.AsNoTracking().Where(x => x.DigitalMeterID == meterID && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
+                        dbEntries = ctx.DigitalMeterOilWaterReading.AsNoTracking().Where(x => meterIDs.Contains(x.DigitalMeterID) && x.ReadingDate.CompareTo(beginDate) >= 0).ToList();
                     }
                     foreach (DigitalMeterOilWaterReading appEntry in objs)
                     {
