@@ -44,18 +44,18 @@ namespace TordeLio.OBTARO.DAL.Impls
                     if (!isFromSync)
                     {
                         // Throws InvalidOperationException when objs is empty, because First()
-                        // needs at least one item. The entity and stop IDs of the earliest item
-                        // are used to scope the lookup for the whole batch, so mixed batches only
-                        // match rows for that first pair.
+                        // needs at least one item. The entity and stop object IDs of the whole
+                        // batch scope the lookup.
                         var firstItem = objs.OrderBy(x => x.ReadingDate).First();
                         DateTime beginDate = firstItem.ReadingDate.Date;
-                        long rdngEntityID = firstItem.ReadingEntityID;
-                        // Loads every stored row for that entity and stop from the earliest date
-                        // onward in one query, so the per-item matching below runs in memory
-                        // instead of once per item.
+                        var rdngEntityIDs = objs.Select(x => x.ReadingEntityID).Distinct().ToList();
+                        var stopObjectIDs = objs.Select(x => x.StopObjectID).Distinct().ToList();
+                        // Loads every stored row for those entities and stop objects from the
+                        // earliest date onward in one query, so the per-item matching below runs
+                        // in memory instead of once per item.
                         existingObjs = dbContext.CustomReading.AsNoTracking()
-                            .Where(x => x.ReadingEntityID == rdngEntityID
-                                        && x.StopObjectID == firstItem.StopObjectID
+                            .Where(x => rdngEntityIDs.Contains(x.ReadingEntityID)
+                                        && stopObjectIDs.Contains(x.StopObjectID)
                                         && DateTime.Compare(x.ReadingDate, beginDate) >= 0).ToList();
                     }
 
