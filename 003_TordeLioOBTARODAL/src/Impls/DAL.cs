@@ -70,6 +70,12 @@ namespace TordeLio.OBTARO.DAL.Impls
                         if (curObject != null)
                         {
                             appEntry.PK = curObject.PK;
+                            // A later reading with the same key replaces the one attached before it.
+                            var tracked = ctx.OdoMeterReading.Local.FirstOrDefault(x => x.PK == curObject.PK);
+                            if (tracked != null)
+                            {
+                                ctx.Entry(tracked).State = System.Data.Entity.EntityState.Detached;
+                            }
                             ctx.Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
                         }
                         else
