@@ -61,6 +61,12 @@ namespace TordeLio.OBTARO.DAL.Impls
                             // existing row rather than insert a second one for the same tank, date
                             // and number.
                             appEntry.PK = o.PK;
+                            // A later reading with the same key replaces the one attached before it.
+                            var tracked = db.SinglePhaseWaterTankReading.Local.FirstOrDefault(x => x.PK == o.PK);
+                            if (tracked != null)
+                            {
+                                db.Entry(tracked).State = System.Data.Entity.EntityState.Detached;
+                            }
                             // Modified marks every mapped column as changed, so the stored row
                             // takes all values from appEntry.
                             db.Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
