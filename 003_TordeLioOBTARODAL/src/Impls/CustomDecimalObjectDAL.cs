@@ -66,6 +66,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                         //INSERT
                         DataUtils.BulkInsert(newObjList, "DecimalReading");
                     }
+                    result = objs;
                 }
                 else
                 {
