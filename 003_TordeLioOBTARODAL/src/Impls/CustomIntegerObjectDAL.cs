@@ -50,6 +50,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                         DataUtils.BulkUpdate(toUpdate, "IntegerReading");
                     if(toAdd.Count > 0)
                         DataUtils.BulkInsert(toAdd, "IntegerReading");
+                    returnValue = objs;
                 }
                 else
                 {
