@@ -57,8 +57,6 @@ namespace TordeLio.OBTARO.DAL.Impls
                         }
 
                     }
-                    // retVal is left null on this path even when rows were written, so only the
-                    // restore path returns the objects.
                     if (existingList.Count > 0)
                     {
                         //Update data through SQLBulk copy
@@ -69,7 +67,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                         //Insert data through SQLBulk copy
                         DataUtils.BulkInsert(newLst, "StringReading");
                     }
-
+                    retVal = objs;
                 }
                 else
                 {
