@@ -61,11 +61,11 @@ namespace TordeLio.OBTARO.DAL.Impls
 					{
 						DataUtils.BulkInsert<TextReading>(insertAppEntries, "TextReading");
 					}
+					response = objs;
 				}
 				else
 				{
 					// On restore, rows are inserted as given, with no lookup for existing rows.
-					// Only this branch sets response, so the merge path returns null.
 					DataUtils.BulkInsert<TextReading>(objs, "TextReading");
 					response = objs;
 				}				
