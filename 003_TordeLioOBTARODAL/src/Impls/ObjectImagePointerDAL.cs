@@ -53,8 +53,8 @@ namespace TordeLio.OBTARO.DAL.Impls
         }
 
         /// <summary>
-        /// Restore inserts every pointer with an image path made absolute; sync only updates
-        /// pointers matched by route, stop, stop object and type.
+        /// Restore inserts every pointer with an image path made absolute; sync updates pointers
+        /// matched by route, stop, stop object and type. Other pointers are added.
         /// </summary>
         public IEnumerable<ObjectImagePointer> CreateMany(IEnumerable<ObjectImagePointer> objs, bool isFromRestore = false, bool isFromSync = false)
         {
@@ -65,12 +65,13 @@ namespace TordeLio.OBTARO.DAL.Impls
                 {
                     foreach (var appEntry in objs)
                     {
+                        ObjectImagePointer ticketPointer = null;
                         if (isFromSync)
                         {
                             // The match is looked up in ObjectImagePointer and compares
                             // StopObjectType case-insensitively; its PK is then applied to the
                             // ObjectImagePointer entry.
-                            ObjectImagePointer ticketPointer = context.ObjectImagePointer.AsNoTracking().FirstOrDefault(x => x.RouteID == appEntry.RouteID && x.StopID == appEntry.StopID && x.StopObjectID == appEntry.StopObjectID && x.StopObjectType.ToLower().Equals(appEntry.StopObjectType.ToLower()));
+                            ticketPointer = context.ObjectImagePointer.AsNoTracking().FirstOrDefault(x => x.RouteID == appEntry.RouteID && x.StopID == appEntry.StopID && x.StopObjectID == appEntry.StopObjectID && x.StopObjectType.ToLower().Equals(appEntry.StopObjectType.ToLower()));
                             if (ticketPointer != null)
                             {
                                 appEntry.PK = ticketPointer.PK;
@@ -79,6 +80,10 @@ namespace TordeLio.OBTARO.DAL.Impls
                                 context.Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
                             }
 
+                        }
+                        if (ticketPointer == null)
+                        {
+                            context.ObjectImagePointer.Add(appEntry);
                         }
                     }
                 }
@@ -93,8 +98,6 @@ namespace TordeLio.OBTARO.DAL.Impls
                         context.ObjectImagePointer.Add(curObj);
                     }
                 }
-                // Outside restore and sync no entity is tracked, so nothing is written and null is
-                // returned.
                 int status = context.SaveChanges();
                 if (status > 0)
                 {
