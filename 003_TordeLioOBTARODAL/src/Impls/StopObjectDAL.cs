@@ -300,7 +300,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                     stpId = currStopObj.StopID.Value;
 
                     //--get stop
-                    var currStop = ctx.Stop.Join(ctx.Route, x => x.RouteID, r => r.RouteID, (x, r) => new { x, r }).Where(h => h.x.StopID.Value.Equals(stpId)).Select(h => h.x).Distinct().First();
+                    var currStop = ctx.Stop.Join(ctx.Route, x => x.RouteID, r => r.RouteID, (x, r) => new { x, r }).Where(h => h.x.StopID.Value.Equals(stpId)).Select(h => h.x).Distinct().FirstOrDefault();
 
                     if (currStop != null)
                     {
@@ -308,8 +308,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                         rtID = currStop.RouteID.Value;
                     }
 
-                    // If the stop had not set rtID, the -1 default would make First throw here.
-                    var currRt = ctx.Route.Where(x => x.RouteID.Value.Equals(rtID)).Distinct().First();
+                    var currRt = ctx.Route.Where(x => x.RouteID.Value.Equals(rtID)).Distinct().FirstOrDefault();
 
                     if (currRt != null)
                     {
