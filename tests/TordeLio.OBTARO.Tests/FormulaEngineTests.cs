@@ -15,6 +15,7 @@ namespace TordeLio.OBTARO.Tests
             var engine = factory.GetComputationEngine(1);
             var values = new Dictionary<string, object> { { "Tank_Level", 2m }, { "Tank_Factor", 3.5m } };
             Assert.Equal(8m, engine.EvaluateToDecimal("[Tank].Level * [Tank].Factor + 1", values));
+            Assert.Equal(5m, engine.EvaluateToDecimal("[Tank].Level + [Tank].LevelMax", new Dictionary<string, object> { { "Tank_Level", 2m }, { "Tank_LevelMax", 3m } }));
 
             // The stop-total option names join the engine's own: a missing value counts as 0.
             engine.Options = NullHandlingOptions.ReturnZero;
@@ -27,6 +28,7 @@ namespace TordeLio.OBTARO.Tests
             var engine = factory.GetValidationEngine(2);
             Assert.False(engine.EvaluateToBoolean("[level] >= 10", new Dictionary<string, object> { { "level", 5m } }));
             Assert.True(engine.EvaluateToBoolean("[level] >= 10", new Dictionary<string, object> { { "level", 15m } }));
+            Assert.True(engine.EvaluateToBoolean("[level] > 5 && [level] < 20", new Dictionary<string, object> { { "level", 15m } }));
         }
 
         [Fact]
