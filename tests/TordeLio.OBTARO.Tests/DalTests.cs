@@ -58,6 +58,8 @@ namespace TordeLio.OBTARO.Tests
             wellDAL.CreateMany(new[] { Reading(101, Day1, 1, 12.5m), Reading(101, Day2, 0, 13.5m) });
             wellDAL.CreateMany(new[] { Reading(201, Day1, 1, 20m) });
             tankDAL.CreateMany(new[] { new SinglePhaseOilTankReading { TankID = 102, ReadingDate = Day1, ReadingNumber = 1, ShouldSync = 1 } });
+            // Sent again behind another tank's earlier reading, the stored reading is updated, not added twice.
+            tankDAL.CreateMany(new[] { new SinglePhaseOilTankReading { TankID = 104, ReadingDate = Day1.AddHours(-1), ReadingNumber = 1 }, new SinglePhaseOilTankReading { TankID = 102, ReadingDate = Day1, ReadingNumber = 1, ShouldSync = 1 } });
             meterDAL.CreateMany(new[] { new DigitalMeterGasReading { DigitalMeterID = 103, ReadingDate = Day2, ReadingNumber = 1, ShouldSync = 1 } });
 
             // Stop object: the shared StringConsts queries, read back through DataUtils.GetData.
