@@ -40,9 +40,9 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
                     if (obtaroData.LastKnownReading == null)
                         obtaroData.LastKnownReading = new Dictionary<Tuple<long, long, long>, IEnumerable<Tuple<DateTime, long>>>();
 
-                    // Cache key is (StopObjectID, StopObjectID, EntityID). Readers of
+                    // Cache key is (StopObjectID, StopObjectTypeID, EntityID). Readers of
                     // LastKnownReading must build the key the same way.
-                    var key = Tuple.Create(currStopObject.StopObjectID.Value, currStopObject.StopObjectID.Value, rdngType.EntityID.Value);
+                    var key = Tuple.Create(currStopObject.StopObjectID.Value, currStopObject.StopObjectTypeID.Value, rdngType.EntityID.Value);
 
                     // Every branch below appends to this one list in the same order: newest day
                     // first, then stepping back one distinct day at a time.
