@@ -77,7 +77,7 @@ namespace TordeLio.OBTARO.RestAPI
                     // Any field missing from a record falls back to 0 for ids or the helper's
                     // default for strings and dates. IsFixed always starts as 0 for records read
                     // from the service.
-                    errorRecords = from dynamicRouteResult in dynRouteResponse.SelectToken("Result")
+                    errorRecords = (from dynamicRouteResult in dynRouteResponse.SelectToken("Result")
                                    select new ErrorReading
                                    {
                                        RouteID = JsonStaticHelpers.GetValue<long>(dynamicRouteResult, "rutid", 0),
@@ -97,7 +97,7 @@ namespace TordeLio.OBTARO.RestAPI
                                        ReadingID = JsonStaticHelpers.GetValue<long>(dynamicRouteResult, "rid", 0),
                                        ReadingDate = JsonStaticHelpers.GetValue<DateTime>(dynamicRouteResult, "frd"),
                                        IsFixed = 0 
-                                   };
+                                   }).ToList();
                     //Remove Duplicates
                     retVal = ApiResultHelper.GetResult(true, string.Empty, string.Empty, errorRecords.Distinct());
                 }
