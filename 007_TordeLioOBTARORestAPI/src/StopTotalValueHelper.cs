@@ -70,17 +70,15 @@ namespace TordeLio.OBTARO.RestAPI
 
                 try
                 {
-                    // Select runs lazily, so each item is converted only when the returned
-                    // sequence is enumerated. Errors in individual items can therefore appear
-                    // after this method has returned, outside both catches. A missing "Result"
-                    // token is caught here, however.
+                    // The items are converted here, inside the try, so an error in any item is
+                    // caught below, as a missing "Result" token is.
                     notesDetail = ((JToken)stResult).SelectToken("Result").Select(dynamicRouteResult => new e.StopTotalValue()
                     {
                         StopID = JsonStaticHelpers.GetValue<long>(dynamicRouteResult, "StopID", 0),
                         AttributeID = JsonStaticHelpers.GetValue<long>(dynamicRouteResult, "StopTotalCalculationsID", 0),
                         Value = JsonStaticHelpers.GetValue<long>(dynamicRouteResult, "Value", 0),
                         StopTotalDate = JsonStaticHelpers.GetValue<DateTime>(dynamicRouteResult, "Date")
-                    });
+                    }).ToList();
 
                     // Distinct compares StopTotalValue objects with their own equality, which by
                     // default is reference equality.
