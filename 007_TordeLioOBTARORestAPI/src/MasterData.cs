@@ -216,11 +216,9 @@ namespace TordeLio.OBTARO.RestAPI
                 var task = response.Content.ReadAsStringAsync();
                 JObject parsedResponse = JObject.Parse(task.Result.ToString());
 
-                // Select is deferred, so this mapping runs each time the sequence is enumerated.
-                // Each enumeration creates new ReadingType objects, and any exception from a
-                // missing field happens then rather than at this line. Most numeric fields fall
-                // back to 0 when the JSON value is absent. PK comes from the serializer's "$id"
-                // reference number.
+                // The mapping runs here, so an exception from a missing field is caught below. Most
+                // numeric fields fall back to 0 when the JSON value is absent. PK comes from the
+                // serializer's "$id" reference number.
                 readingTypes = parsedResponse.SelectToken("Result").Select(readingType => new ReadingType
                 {
                     PK = JsonStaticHelpers.GetValue<long>(readingType, "$id", 0),
@@ -255,7 +253,7 @@ namespace TordeLio.OBTARO.RestAPI
                                                     (JsonStaticHelpers.GetValue<string>(readingType, "EntityName", null).Equals("MeterLACTTicket") || JsonStaticHelpers.GetValue<string>(readingType, "EntityName", null).Equals("TankRunTicket")) ? "TicketDate" : "ReadingDate"
 
 
-                });
+                }).ToList();
 
                 result = ApiResultHelper.GetResult<IEnumerable<ReadingType>>(true, string.Empty, string.Empty, readingTypes);
             }
@@ -311,7 +309,7 @@ namespace TordeLio.OBTARO.RestAPI
                     IsActive = JsonStaticHelpers.GetValue<bool>(picklist, "IsActive", false),
                     Selectable = JsonStaticHelpers.GetValue<bool>(picklist, "Selectable", false),
                     ParentMetaDataID = JsonStaticHelpers.GetValue<long>(picklist, "ParentPicklistOptionID", 0)
-                });
+                }).ToList();
 
                 result = ApiResultHelper.GetResult<IEnumerable<MetaData>>(true, string.Empty, string.Empty, metaDatas);
             }
@@ -327,8 +325,8 @@ namespace TordeLio.OBTARO.RestAPI
 
         /// <summary>
         /// Downloads picklist set headers. Unlike the other mappers, ID, Name and DisplayName are
-        /// read directly, so a missing or null field throws during enumeration instead of falling
-        /// back to a default.
+        /// read directly, so a missing or null field throws instead of falling back to a
+        /// default.
         /// </summary>
         private OBTAROApiResult<IEnumerable<MetaDataList>> GetDetailPickListSets()
         {
@@ -358,7 +356,7 @@ namespace TordeLio.OBTARO.RestAPI
                     MetaDataName = picklistset["Name"].ToString(),
                     DisplayName = picklistset["DisplayName"].ToString(),
 
-                });
+                }).ToList();
 
                 result = ApiResultHelper.GetResult<IEnumerable<MetaDataList>>(true, string.Empty, string.Empty, metadatasets);
             }
@@ -410,7 +408,7 @@ namespace TordeLio.OBTARO.RestAPI
                     LookupSetID = JsonStaticHelpers.GetValue<long>(lookupSet, "LookUpSetID", 0),
                     LookupSetName = JsonStaticHelpers.GetValue<string>(lookupSet, "LookUpSetName", null),
                     LookupName = JsonStaticHelpers.GetValue<string>(lookupSet, "Name", null)
-                });
+                }).ToList();
 
                 result = ApiResultHelper.GetResult<IEnumerable<Lookup>>(true, string.Empty, string.Empty, lookupSets);
             }
@@ -501,7 +499,7 @@ namespace TordeLio.OBTARO.RestAPI
                     IsForSort = attribute["IsForSort"] == null ? 0 : JsonStaticHelpers.GetValue<long>(attribute, "IsForSort", 0),
                     IsBulkAddEnabled = attribute["AllowBulkEdit"] == null ? 0 : JsonStaticHelpers.GetValue<long>(attribute, "AllowBulkEdit", 0),
                     IsAverageBackEnabled= attribute["IsAverageBackEnabled"] == null ? 0 : JsonStaticHelpers.GetValue<long>(attribute, "IsAverageBackEnabled", 0)
-                });
+                }).ToList();
 
                 result = ApiResultHelper.GetResult<IEnumerable<AttributeInfo>>(true, string.Empty, string.Empty, attributes);
             }
@@ -547,7 +545,7 @@ namespace TordeLio.OBTARO.RestAPI
                     PK = JsonStaticHelpers.GetValue<long>(objtype, "$id", 0),
                     ObjectTypeID = JsonStaticHelpers.GetValue<long>(objtype, "ID", 0),
                     Name = JsonStaticHelpers.GetValue<string>(objtype, "Name", null),
-                });
+                }).ToList();
 
                 result = ApiResultHelper.GetResult<IEnumerable<ObjectType>>(true, string.Empty, string.Empty, purchasers);
             }
@@ -597,7 +595,7 @@ namespace TordeLio.OBTARO.RestAPI
                     IsActive = JsonStaticHelpers.GetValue<bool>(transporter, "IsActive", false),
                     IsForOil = JsonStaticHelpers.GetValue<bool>(transporter, "IsForOil", false),
                     IsForWater = JsonStaticHelpers.GetValue<bool>(transporter, "IsForWater", false)
-                });
+                }).ToList();
 
                 result = ApiResultHelper.GetResult<IEnumerable<TicketTransporter>>(true, string.Empty, string.Empty, transporters);
             }
@@ -643,7 +641,7 @@ namespace TordeLio.OBTARO.RestAPI
                     PurchaserID = JsonStaticHelpers.GetValue<long>(purchase, "ID", 0),
                     PurchaserSourceID = JsonStaticHelpers.GetValue<long>(purchase, "PurchaserSourceID", 0),
                     PurchaserName = JsonStaticHelpers.GetValue<string>(purchase, "Name", null),
-                });
+                }).ToList();
 
                 result = ApiResultHelper.GetResult<IEnumerable<TicketPurchaser>>(true, string.Empty, string.Empty, purchasers);
             }
@@ -894,7 +892,7 @@ namespace TordeLio.OBTARO.RestAPI
                     TeamID = JsonStaticHelpers.GetValue<long>(team, "id", 0),
                     DisplayName = JsonStaticHelpers.GetValue<string>(team, "d", null),
                     Name = JsonStaticHelpers.GetValue<string>(team, "n", null)
-                });
+                }).ToList();
 
                 result = ApiResultHelper.GetResult<IEnumerable<Teams>>(true, string.Empty, string.Empty, teams);
             }
