@@ -154,6 +154,11 @@ namespace TordeLio.OBTARO.Tests
                 var types = StopObjectUtils.GetAllReadingTypesForObject(5001, well.StopObjectType, well.StopObjectTypeID.Value, well.ObjectSubTypeID.Value, data);
                 Assert.Equal(new[] { "Well Reading", "Well Test", "Downtime", "Chemical Check" }, types.Select(t => t.EntityDisplayName).ToArray());
             }
+            // An object sent without its details is stored too, and the save reports success.
+            var bare = new StopObjects().SaveStopObjects(new List<Model.ModelExt.StopObject> { new Model.ModelExt.StopObject { StopID = 1001, StopObjectUniqueID = 99, StopObjectID = 5099, StopObjectTypeID = 1, StopObjectType = "Well", StopObjectName = "Bare 1" } }, new StopObjectBL(), 101);
+            Assert.True(bare.Success);
+            using (var ctx = new mainEntities())
+                Assert.Equal("Bare 1", ctx.StopObject.Single(o => o.StopObjectID == 5099).StopObjectName);
         }
 
         [Fact]
