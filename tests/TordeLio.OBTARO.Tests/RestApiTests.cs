@@ -302,6 +302,19 @@ namespace TordeLio.OBTARO.Tests
             Assert.Equal((3, 3, 2), (blanks.MeterLists.DigitalMeterGasReadings.Count, blanks.EquipmentLists.EquipmentReadings.Count, blanks.TankLists.SinglePhaseOilTankReadings.Count));
             using (var ctx = new mainEntities())
                 Assert.Equal(6, ctx.WellReadings.Count());
+
+            // A custom reading dated the day before the 7-day window goes up with the older entries.
+            using (var ctx = new mainEntities())
+            {
+                ctx.CustomReading.Add(new CustomReading
+                {
+                    UUID = "c-2", ReadingID = 9002, StopObjectID = 5001, StopID = 1001, ObjectTypeID = 1, ReadingEntityID = 50, ReadingEntityViewID = 150, ReadingNumber = 1,
+                    ReadingDate = day.AddDays(-7), ShouldSync = 1, CreatedBy = 1, CreatedOn = DateTime.UtcNow, ModifiedOn = DateTime.UtcNow
+                });
+                ctx.SaveChanges();
+            }
+            Assert.Contains(upload.GetReadingsCollectionData(new DataEntities.Route { RouteID = 101, ReadingDisplayCount = 7, LatestReadingDisplayDate = day }),
+                d => d.PerDayUploadResponse.CustomReadings?.Any(c => c.UUID == "c-2") == true);
         }
 
         [Fact]
