@@ -603,7 +603,7 @@ namespace TordeLio.OBTAROModule.Workspace
                             // Picklist integers are IDs, so the min/max check is skipped for them.
                             if (!AttrInfo.AttributeTypeName.Equals("Picklist", StringComparison.CurrentCultureIgnoreCase))
                             {
-                                if (!(AttrInfo.MinValue == 0 && AttrInfo.MaxValue == 0))
+                                if (AttrInfo.MinValue.HasValue && AttrInfo.MaxValue.HasValue && !(AttrInfo.MinValue == 0 && AttrInfo.MaxValue == 0))
                                 {
                                     if ((convertValue >= AttrInfo.MinValue && convertValue <= AttrInfo.MaxValue))
                                     {
