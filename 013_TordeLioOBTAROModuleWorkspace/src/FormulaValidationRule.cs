@@ -647,9 +647,8 @@ namespace TordeLio.OBTAROModule.Workspace
             {
                 if (ReadingObj != null && !ReadingObj.GetType().FullName.Equals("MS.Internal.NamedObject"))
                 {
-                    // IsRequired.Value throws when IsRequired is null. There is no catch in this
-                    // rule.
-                    if (AttrInfo.IsRequired.Value == 1)
+                    // A null IsRequired counts as not required.
+                    if (AttrInfo.IsRequired == 1)
                     {
                         var shouldSync = ObjReflectionHelper.GetValueForProperty(ReadingObj, "ShouldSync");
                         if (shouldSync != null && (long)shouldSync == (-1))
