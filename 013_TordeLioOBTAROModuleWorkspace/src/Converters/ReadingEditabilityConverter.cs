@@ -149,14 +149,13 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                 return true;
             }
 
-            // An id absent from the list leaves uMeta or rMeta null and the comparison throws,
-            // which the caller turns into editable.
+            // An id absent from the list leaves uMeta or rMeta null, and the row is not editable.
             var meta = PickListData.AuthLevelMeta;
             MetaData uMeta = meta.FirstOrDefault(x => x.MetaDataID.Value == (long)userAuthLevel);
             MetaData rMeta = meta.FirstOrDefault(x => x.MetaDataID.Value == (long)readingAuthLevel);
 
             // Editable only when the user's level value does not exceed the reading's.
-            return uMeta.VALUE.Value <= rMeta.VALUE.Value;
+            return uMeta != null && rMeta != null && uMeta.VALUE.Value <= rMeta.VALUE.Value;
         }
 
         private bool CompareEditableFromDateAndReadingStartDate(object readingStartDate, object readingDate, object editableDays, object editableFromDateKey, object readingDataToCalculateEditableReading)
