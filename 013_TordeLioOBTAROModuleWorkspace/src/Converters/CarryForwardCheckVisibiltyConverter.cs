@@ -117,10 +117,12 @@ namespace TordeLio.OBTAROModule.Workspace.Converters {
                         return new object[] { true };
                     }
                     else {
-                        vm.CarryForwardStops.RemoveWhere( x => currStop.StopID.Value.Equals( x.StopID.Value ) );
+                        vm.CarryForwardStops.RemoveWhere( x => currStop.StopID.Value.Equals( x.StopID.Value ) && currStop.RouteID.Value.Equals( x.RouteID.Value ) );
                         // The set is rebuilt instead of filtered in place, which replaces the
                         // instance the view model holds.
-                        vm.CarryForwardStopObjects = new HashSet<StopObject>( vm.CarryForwardStopObjects.Where( x => x.StopID.Value != currStop.StopID.Value ) );
+                        if ( !vm.CarryForwardStops.Any( x => x.StopID.Value.Equals( currStop.StopID.Value ) ) ) {
+                            vm.CarryForwardStopObjects = new HashSet<StopObject>( vm.CarryForwardStopObjects.Where( x => x.StopID.Value != currStop.StopID.Value ) );
+                        }
                         if ( !vm.CarryForwardStops.Where( x => x.RouteID.Value.Equals( currRoute.RouteID.Value ) ).Any() && vm.CarryForwardRoutes.Contains( currRoute ) ) {
                             vm.CarryForwardRoutes.Remove( currRoute );
                         }
@@ -147,8 +149,8 @@ namespace TordeLio.OBTAROModule.Workspace.Converters {
                     else {
                         // Unchecking a route removes every stop and stop object that belongs to it
                         // before the route itself is removed.
-                        vm.CarryForwardStops.RemoveWhere( x => AllStops.Any( a => a.StopID.Value.Equals( x.StopID.Value ) ) );
-                        vm.CarryForwardStopObjects.RemoveWhere( x => AllStops.Any( a => a.StopID.Value == x.StopID.Value ) );
+                        vm.CarryForwardStops.RemoveWhere( x => x.RouteID.Value.Equals( currRoute.RouteID.Value ) && AllStops.Any( a => a.StopID.Value.Equals( x.StopID.Value ) ) );
+                        vm.CarryForwardStopObjects.RemoveWhere( x => AllStops.Any( a => a.StopID.Value == x.StopID.Value ) && !vm.CarryForwardStops.Any( s => s.StopID.Value.Equals( x.StopID.Value ) ) );
                         if ( vm.CarryForwardRoutes.Contains( currRoute ) ) {
                             vm.CarryForwardRoutes.Remove( currRoute );
                         }
