@@ -63,9 +63,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     var stopObjID = AttachedProperties.GetStopObject(this).StopObjectID.Value;
                     var trtList = objReadings.TankLists.TankRunTickets.Cast<TordeLio.OBTARO.DataEntities.TankRunTicket>();
                     // Tickets are matched to the reading by calendar date only, so time of day is
-                    // ignored. A ticket with no TicketDate throws here; the outer catch logs it
-                    // and the method returns false.
-                    trtList = trtList.Where(x => x.TicketDate.Value.Date.Equals(((DateTime)(ObjReflectionHelper.GetValueForProperty(rdng, "ReadingDate"))).Date));
+                    // ignored. A ticket with no TicketDate is left out.
+                    trtList = trtList.Where(x => x.TicketDate.HasValue && x.TicketDate.Value.Date.Equals(((DateTime)(ObjReflectionHelper.GetValueForProperty(rdng, "ReadingDate"))).Date));
 
                     // Do TktCount action again if user deleted TRT from SMDV from readingInfo DTO
                     ObjReflectionHelper.SetValueFromObject(rdng, "TicketsCount", trtList.Where(x => x.IsDeleted == null || x.IsDeleted != 1).Count());
