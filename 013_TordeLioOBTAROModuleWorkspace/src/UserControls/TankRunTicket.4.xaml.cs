@@ -242,7 +242,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         allowMultipleTickets = (long)_rdngType.AllowMultipleReadingDisplay.Value;
                         if (allowMultipleTickets.Equals(0)) // dont add new ticket
                         {
-                            var ticketsCount = AttachedProperties.GetReadingObj(this).TankLists.TankRunTickets.Where(x => x.TicketDate.Value.Date.Equals(ticketDate.Date)).Count();
+                            var ticketsCount = AttachedProperties.GetReadingObj(this).TankLists.TankRunTickets.Where(x => x.TicketDate.HasValue && x.TicketDate.Value.Date.Equals(ticketDate.Date)).Count();
                             
                             if (ticketsCount > 0)
                             {
