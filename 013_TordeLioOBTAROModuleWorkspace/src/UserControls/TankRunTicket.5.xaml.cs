@@ -265,11 +265,11 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         // are inclusive. For example, with Min 1 and Max 10, the value 10 passes
                         // and 12 fails.
                         if (!(attr.MinValue == 0 && attr.MaxValue == 0)
-                            && !(valueToCheck >= attr.MinValue && valueToCheck <= attr.MaxValue))
+                            && !((attr.MinValue == null || valueToCheck >= attr.MinValue) && (attr.MaxValue == null || valueToCheck <= attr.MaxValue)))
                         {
                             if (ctrl != null)
                             {
-                                ValidationsHelper.ValidationMarkInvalid(ctrl, Properties.Resources.WSDP_MinMaxValidationErrMsg1 + attr.MinValue.Value + " " + Properties.Resources.WSDP_MinMaxValidationErrMsg2 + " " + attr.MaxValue.Value);
+                                ValidationsHelper.ValidationMarkInvalid(ctrl, Properties.Resources.WSDP_MinMaxValidationErrMsg1 + attr.MinValue + " " + Properties.Resources.WSDP_MinMaxValidationErrMsg2 + " " + attr.MaxValue);
                             }
                             return true;
                         }
