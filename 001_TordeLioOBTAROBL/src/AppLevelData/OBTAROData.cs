@@ -100,10 +100,9 @@ namespace TordeLio.OBTARO.BL.AppLevelData
             FIBL            = container.Resolve<FormulaEngineIntegrationObjectBL>();
 
 
-            // In a custom date format the slash is replaced by the current culture's date
-            // separator. ForDate is fixed when this object is created and is not refreshed for the
-            // rest of the session.
-            reqContext = new RequestContext { stat = "All", sssid = loginInfo.SessionID, ForDate = DateTime.Now.ToString("yyyy/MM/dd")   
+            // ForDate is fixed when this object is created and is not refreshed for the rest of
+            // the session.
+            reqContext = new RequestContext { stat = "All", sssid = loginInfo.SessionID, ForDate = DateTime.Now.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture)   
             };
 
             ObjReadings = new ReadingInfo(); // clear when logout

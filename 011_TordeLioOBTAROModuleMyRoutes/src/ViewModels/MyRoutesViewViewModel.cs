@@ -169,7 +169,7 @@ namespace TordeLio.OBTAROModule.MyRoutes.ViewModels
             {
                 stat = "All",
                 sssid = LoginSession.SessionID,
-                ForDate = System.DateTime.Now.ToString("yyyy/MM/dd")
+                ForDate = System.DateTime.Now.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture)
             };
 
             SelectionChangedCommand = new DelegateCommand<object>(PopulateSelectedRoutes);
