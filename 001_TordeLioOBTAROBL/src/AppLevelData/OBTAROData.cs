@@ -75,7 +75,7 @@ namespace TordeLio.OBTARO.BL.AppLevelData
         private List<OrificeCorrectionFactor> _orificeCorrectionLookup;
 
 
-        //#45 - Mark Exceptions based on Authority Level
+        //Mark Exceptions based on Authority Level
         private List<MetaData> _authorityLevels;
         private List<MetaData> _calculationTypes;
         private List<MetaData> _readingRecurrences;

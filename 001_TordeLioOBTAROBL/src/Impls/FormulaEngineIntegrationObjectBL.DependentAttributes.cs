@@ -164,7 +164,7 @@ namespace TordeLio.OBTARO.BL.Impls
                                 }
                                 else
                                 {
-                                    //#US22842 - INVESTIGATION - Midpoint rounding default changed to AwayFromZero for cosistency with normal rounding
+                                    //Midpoint rounding default changed to AwayFromZero for cosistency with normal rounding
                                     calcResult = Math.Round((double)calcResult, (int)decimalPrecision, MidpointRounding.AwayFromZero);
                                 }
                             }

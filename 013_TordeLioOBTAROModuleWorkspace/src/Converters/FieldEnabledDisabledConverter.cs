@@ -14,7 +14,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
     /// </summary>
     public class FieldEnabledDisabledConverter : IMultiValueConverter
     {
-        //Property to set as drop down or SKO #OBTARO-2992
+        //Property to set as drop down or SKO
         public string IsDropDown { get; set; }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                         {
                             return true;
                         }
-                        //#OBTARO-3348: Calculated field in Adhoc WCW account issue
+                        //Calculated field in Adhoc WCW account
                         //Condition to check the AttributeInfo is calculated field or raw value. if it is Calculated then the ReadingConfigForRoute is verified else assume return false
                         if (curAttr.IsCalculated == 1 && (bool)values[1])
                         {
@@ -68,7 +68,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                     }
                     if (parameter != null && parameter.ToString().ToLower().Equals("combo"))
                     {
-                        //#OBTARO-2992: WCW: Need to convert Drop down(combo box) to SKO(auto suggest box) especially Chemical Name drop down
+                        //WCW: Need to convert Drop down(combo box) to SKO(auto suggest box) especially Chemical Name drop down
                         if (curAttr.IsDisabled == 1)
                         {
                             return false;

@@ -79,7 +79,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
             }
         }
 
-        // 06-Dec-2016 Task#12762 If the parent grd, ie. ItemGrid, re-creates the UI by re-creating the DataContext again, coomplete UI items again based on those formulaes...
+        // If the parent grd, ie. ItemGrid, re-creates the UI by re-creating the DataContext again, coomplete UI items again based on those formulaes...
         private void ItemGrid_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             // A null DataContext comes from the grid being cleared; only a real item rebuilds the
@@ -103,7 +103,6 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
             e.Handled = true;
         }
 
-        // 14-Dec-2016 UAT#2468
         private void cmb_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var cmb = sender as RadComboBox;
@@ -149,13 +148,12 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
         private void AuxRdngTypes_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            //13016
             SetItemsSource();
             if (AuxRdngTypes.SelectedItem != null)
             {
                 var viewModel = AttachedProperties.GetWSVM(this);
                 var currRdngType = AuxRdngTypes.SelectedItem as ReadingType;
-                // 20-Dec-2016 Task#15102 - We have AllAttrs loaded already...
+                // We have AllAttrs loaded already...
                 var currAttrs = viewModel.obtaroData.AllAttrs.Where(x => (x.EntityViewID == currRdngType.EntityViewID) && (x.IsSelected == 1));
 
                 //One of the toggles for the attributes of the reading type must be toggled on...
@@ -240,7 +238,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     ObjReflectionHelper.SetValueFromObject(TankTkts.SelectedItem, "CalculationTypeID", sysCalc.MetaDataID);
                     var rdng = AttachedProperties.GetReadingObj(this);
                     IEnumerable<AttributeInfo> attrs = null;
-                    // 20-Dec-2016 Task#15103 - We have AllAttrs loaded already...
+                    // We have AllAttrs loaded already...
                     var tmpDic = AttachedProperties.GetAttrsForRedingTypes(this);
                     var currRdngType = (AuxRdngTypes.SelectedItem as ReadingType);
                     // The key is checked before indexing so a reading type without loaded
@@ -252,7 +250,6 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     {
                         attrs = tmpDic[new Tuple<long, long>(currRdngType.EntityID.Value, currRdngType.EntityViewID.Value)].Where(a => a.EntityViewID.Value.Equals(currRdngType.EntityViewID.Value));
                     }
-                    // End Task#15103 ...
                     if (attrs != null)
                     {
                         var fEISBL = new FormulaEngineIntegrationObjectBL();
