@@ -120,8 +120,6 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls {
 				OkButton.IsEnabled = true;
 				// The row button comes from the selected item's own container. It is null when no
 				// ticket is selected or the selected ticket is not realised in the panel.
-				var sp1 = TankTkts.FindChild<VirtualizingStackPanel>();
-				int i = TankTkts.Items.IndexOf(TankTkts.SelectedItem);
 				var row1 = TankTkts.SelectedItem == null ? null : TankTkts.ItemContainerGenerator.ContainerFromItem(TankTkts.SelectedItem) as System.Windows.UIElement;
 				var btn1 = row1 == null ? null : row1.FindChild<Button>();
 				// For ReadingDate and TicketDate anchors, the closing date of the host reading
