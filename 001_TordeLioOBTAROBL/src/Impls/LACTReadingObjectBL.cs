@@ -31,7 +31,7 @@ namespace TordeLio.OBTARO.BL.Impls
         public OBTAROApiResult<bool> UpdateMany(IEnumerable<LactMeterReading> objs)
         {
             OBTAROApiResult<bool> lsResult = null;
-            IMeter_LactMeterReadingDAL daoMTur = new LACTMeterReadingDAL();
+            IMeter_LactMeterReadingDAL lactMeterReadingDAL = new LACTMeterReadingDAL();
             try
             {
                 // Numbering starts at 1 and advances at least once per element in enumeration order,
@@ -68,7 +68,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 ValidationDetailedInfo lstInterventionStatusesValidationInfo = ValidateCreateInput(objs);
                 if (lstInterventionStatusesValidationInfo.Result)
                 {
-                    daoMTur.UpdateMany(objs);
+                    lactMeterReadingDAL.UpdateMany(objs);
                     // The final argument is 1 on success and 0 on every failure path in this
                     // class, which mirrors the success flag.
                     lsResult = ApiResultHelper.GetResult<bool>(true, string.Empty, string.Empty, true, 0, 1);
@@ -99,7 +99,7 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<IEnumerable<LactMeterReading>> lsResult = null;
             IEnumerable<LactMeterReading> lObjNew = null;
-            IMeter_LactMeterReadingDAL daoMTur = new LACTMeterReadingDAL();
+            IMeter_LactMeterReadingDAL lactMeterReadingDAL = new LACTMeterReadingDAL();
             try
             {
                 // Same numbering rule as UpdateMany: position-based from 1, filling only
@@ -127,7 +127,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     // The restore and sync flags are passed through unchanged. Validation here
                     // does not depend on them.
-                    lObjNew = daoMTur.CreateMany(objs, isFromRestore, isFromSync);
+                    lObjNew = lactMeterReadingDAL.CreateMany(objs, isFromRestore, isFromSync);
                     lsResult = ApiResultHelper.GetResult<IEnumerable<LactMeterReading>>(true, string.Empty, string.Empty, lObjNew, 0, 1);
                 }
                 else
@@ -157,7 +157,7 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<LactMeterReading> lsResult = null;
             LactMeterReading lMeterLact = null;
-            IMeter_LactMeterReadingDAL daoMTur = new LACTMeterReadingDAL();
+            IMeter_LactMeterReadingDAL lactMeterReadingDAL = new LACTMeterReadingDAL();
             try
             {
 
@@ -166,7 +166,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 ValidationDetailedInfo lstInterventionStatusesValidationInfo = ValidateCreateInput(obj);
                 if (lstInterventionStatusesValidationInfo.Result)
                 {
-                    lMeterLact = daoMTur.Create(obj);
+                    lMeterLact = lactMeterReadingDAL.Create(obj);
                     lsResult = ApiResultHelper.GetResult<LactMeterReading>(true, string.Empty, string.Empty, lMeterLact, 0, 1);
                 }
                 else
@@ -192,11 +192,11 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<IEnumerable<LactMeterReading>> lsResult = null;
             IEnumerable<LactMeterReading> lMeterLact = null;
-            IMeter_LactMeterReadingDAL daoMTur = new LACTMeterReadingDAL();
+            IMeter_LactMeterReadingDAL lactMeterReadingDAL = new LACTMeterReadingDAL();
 
             try
             {
-                lMeterLact = daoMTur.GetMany(rctx);
+                lMeterLact = lactMeterReadingDAL.GetMany(rctx);
                 lsResult = ApiResultHelper.GetResult<IEnumerable<LactMeterReading>>(true, string.Empty, string.Empty, lMeterLact, 0, 0);
             }
             catch (Exception lex)
@@ -217,11 +217,11 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<IEnumerable<LactMeterReading>> lsResult = null;
             IEnumerable<LactMeterReading> lMeterLact = null;
-            IMeter_LactMeterReadingDAL daoMTur = new LACTMeterReadingDAL();
+            IMeter_LactMeterReadingDAL lactMeterReadingDAL = new LACTMeterReadingDAL();
 
             try
             {
-                lMeterLact = daoMTur.GetAll();
+                lMeterLact = lactMeterReadingDAL.GetAll();
                 lsResult = ApiResultHelper.GetResult<IEnumerable<LactMeterReading>>(true, string.Empty, string.Empty, lMeterLact, 0, 0);
             }
             catch (Exception lex)
@@ -326,10 +326,10 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<LactMeterReading> lsResult = null;
             LactMeterReading lMeterLact = null;
-            IMeter_LactMeterReadingDAL daoMTur = new LACTMeterReadingDAL();
+            IMeter_LactMeterReadingDAL lactMeterReadingDAL = new LACTMeterReadingDAL();
             try
             {
-                lMeterLact = daoMTur.GetEntityFromDB(obj);
+                lMeterLact = lactMeterReadingDAL.GetEntityFromDB(obj);
                 lsResult = ApiResultHelper.GetResult<LactMeterReading>(true, string.Empty, string.Empty, lMeterLact, 0, 1);
             }
             catch (Exception lex)
@@ -348,10 +348,10 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             // Any exception is swallowed and reported only as false, so the cause of a failed
             // delete is lost to callers.
-            IMeter_LactMeterReadingDAL daoMTur = new LACTMeterReadingDAL();
+            IMeter_LactMeterReadingDAL lactMeterReadingDAL = new LACTMeterReadingDAL();
             try
             {
-                daoMTur.Delete(obj);
+                lactMeterReadingDAL.Delete(obj);
             }
             catch (Exception)
             {

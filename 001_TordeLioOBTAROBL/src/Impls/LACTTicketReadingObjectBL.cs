@@ -31,7 +31,7 @@ namespace TordeLio.OBTARO.BL.Impls
         public OBTAROApiResult<bool> UpdateMany(IEnumerable<MeterLactTicket> objs)
         {
             OBTAROApiResult<bool> lsResult = null;
-            IMeter_LactTicketReadingDAL daoMTur = new MeterLACTTicketReadingDAL();
+            IMeter_LactTicketReadingDAL lactTicketReadingDAL = new MeterLACTTicketReadingDAL();
             try
             {
                 // Numbering starts at 1 and counts every element by position. Existing positive
@@ -61,7 +61,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 ValidationDetailedInfo lstInterventionStatusesValidationInfo = ValidateCreateInput(objs);
                 if (lstInterventionStatusesValidationInfo.Result)
                 {
-                    daoMTur.UpdateMany(objs);
+                    lactTicketReadingDAL.UpdateMany(objs);
                     lsResult = ApiResultHelper.GetResult<bool>(true, string.Empty, string.Empty, true, 0, 1);
                 }
                 else
@@ -88,7 +88,7 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<IEnumerable<MeterLactTicket>> lsResult = null;
             IEnumerable<MeterLactTicket> lObjNew = null;
-            IMeter_LactTicketReadingDAL daoMTur = new MeterLACTTicketReadingDAL();
+            IMeter_LactTicketReadingDAL lactTicketReadingDAL = new MeterLACTTicketReadingDAL();
             try
             {
                 int lnCount = 1;
@@ -120,7 +120,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     // The restore and sync flags go straight to the data layer and do not change
                     // validation.
-                    lObjNew = daoMTur.CreateMany(objs, isFromRestore, isFromSync);
+                    lObjNew = lactTicketReadingDAL.CreateMany(objs, isFromRestore, isFromSync);
                     lsResult = ApiResultHelper.GetResult<IEnumerable<MeterLactTicket>>(true, string.Empty, string.Empty, lObjNew, 0, 1);
                 }
                 else
@@ -148,7 +148,7 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<MeterLactTicket> lsResult = null;
             MeterLactTicket lMeterLact = null;
-            IMeter_LactTicketReadingDAL daoMTur = new MeterLACTTicketReadingDAL();
+            IMeter_LactTicketReadingDAL lactTicketReadingDAL = new MeterLACTTicketReadingDAL();
             try
             {
 
@@ -157,7 +157,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 ValidationDetailedInfo lstInterventionStatusesValidationInfo = ValidateCreateInput(obj);
                 if (lstInterventionStatusesValidationInfo.Result)
                 {
-                    lMeterLact = daoMTur.Create(obj);
+                    lMeterLact = lactTicketReadingDAL.Create(obj);
                     lsResult = ApiResultHelper.GetResult<MeterLactTicket>(true, string.Empty, string.Empty, lMeterLact, 0, 1);
                 }
                 else
@@ -183,11 +183,11 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<IEnumerable<MeterLactTicket>> lsResult = null;
             IEnumerable<MeterLactTicket> lMeterLact = null;
-            IMeter_LactTicketReadingDAL daoMTur = new MeterLACTTicketReadingDAL();
+            IMeter_LactTicketReadingDAL lactTicketReadingDAL = new MeterLACTTicketReadingDAL();
 
             try
             {
-                lMeterLact = daoMTur.GetMany(rctx);
+                lMeterLact = lactTicketReadingDAL.GetMany(rctx);
                 lsResult = ApiResultHelper.GetResult<IEnumerable<MeterLactTicket>>(true, string.Empty, string.Empty, lMeterLact, 0, 0);
             }
             catch (Exception lex)
@@ -273,12 +273,12 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<int> lsResult = null;
             int lnCount = 0;
-            IMeter_LactTicketReadingDAL daoMTur = new MeterLACTTicketReadingDAL();
+            IMeter_LactTicketReadingDAL lactTicketReadingDAL = new MeterLACTTicketReadingDAL();
             try
             {
                 // The count comes from the data layer and is returned as is. Zero still reports
                 // success.
-                lnCount = daoMTur.Delete(obj);
+                lnCount = lactTicketReadingDAL.Delete(obj);
                 lsResult = ApiResultHelper.GetResult<int>(true, string.Empty, string.Empty, lnCount, 0, 1);
             }
             catch (Exception lex)
@@ -300,10 +300,10 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<MeterLactTicket> lsResult = null;
             MeterLactTicket lMeterLact = null;
-            IMeter_LactTicketReadingDAL daoMTur = new MeterLACTTicketReadingDAL();
+            IMeter_LactTicketReadingDAL lactTicketReadingDAL = new MeterLACTTicketReadingDAL();
             try
             {
-                lMeterLact = daoMTur.GetEntityFromDB(obj);
+                lMeterLact = lactTicketReadingDAL.GetEntityFromDB(obj);
                 lsResult = ApiResultHelper.GetResult<MeterLactTicket>(true, string.Empty, string.Empty, lMeterLact, 0, 1);
             }
             catch (Exception lex)
@@ -323,12 +323,12 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<MeterLactTicket> lsResult = null;
             MeterLactTicket lMeterLactTicket = null;
-            IMeter_LactTicketReadingDAL daoMTur = new MeterLACTTicketReadingDAL();
+            IMeter_LactTicketReadingDAL lactTicketReadingDAL = new MeterLACTTicketReadingDAL();
             try
             {
                 // Returns whatever the data layer returns for this meter and date. A null ticket
                 // is still wrapped as success, so callers must null-check the data.
-                lMeterLactTicket = daoMTur.GetPreviousTicket(meterID, ticketDate);
+                lMeterLactTicket = lactTicketReadingDAL.GetPreviousTicket(meterID, ticketDate);
                 lsResult = ApiResultHelper.GetResult<MeterLactTicket>(true, string.Empty, string.Empty, lMeterLactTicket, 0, 1);
             }
             catch (Exception lex)
