@@ -31,7 +31,7 @@ namespace TordeLio.OBTARO.BL.Impls
             IEnumerable<Equipment> lobjs = null;
 
             //Create an instance of the DAL Class
-            IEquipmentManagementDAL objobjDAL = new EquipmentObjectDAL();
+            IEquipmentManagementDAL equipmentDAL = new EquipmentObjectDAL();
 
             // Any exception from validation or the DAL is caught below and turned into a failed
             // result, so callers never see it thrown.
@@ -43,7 +43,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 if (objValidationResult.Result)
                 {
                     // Reached only when every item has a non-null, non-negative EquipmentID.
-                    lobjs = objobjDAL.CreateMany(objs);
+                    lobjs = equipmentDAL.CreateMany(objs);
                     objApiResult = ApiResultHelper.GetResult<IEnumerable<Equipment>>(true, string.Empty, string.Empty, lobjs, 0, 1);
                 }
                 else
@@ -74,7 +74,7 @@ namespace TordeLio.OBTARO.BL.Impls
             Equipment lobj = null;
             
 			//Create an instance of the DAL Class
-            IEquipmentManagementDAL objobjDAL = new EquipmentObjectDAL();
+            IEquipmentManagementDAL equipmentDAL = new EquipmentObjectDAL();
 
             try
             {
@@ -83,7 +83,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 //If the Validation is true, call to the CRUD Method to create a new record
                 if (objValidationResult.Result)
                 {
-                    lobj = objobjDAL.Create(obj);                    
+                    lobj = equipmentDAL.Create(obj);                    
                     objApiResult = ApiResultHelper.GetResult<Equipment>(true, string.Empty, string.Empty, lobj, 0, 1);
                 }
                 else
@@ -113,11 +113,11 @@ namespace TordeLio.OBTARO.BL.Impls
             IEnumerable<Equipment> lobjs = null;
            
 			//Create an instance of the DAL Class
-            IEquipmentManagementDAL objobjDAL = new EquipmentObjectDAL();
+            IEquipmentManagementDAL equipmentDAL = new EquipmentObjectDAL();
 
             try
             {
-                lobjs = objobjDAL.GetMany(rctx);
+                lobjs = equipmentDAL.GetMany(rctx);
                 // An empty list from the DAL is still a success.
                 objApiResult = ApiResultHelper.GetResult<IEnumerable<Equipment>>(true, string.Empty, string.Empty, lobjs, 0, 0);
             }

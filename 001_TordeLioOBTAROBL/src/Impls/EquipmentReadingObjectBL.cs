@@ -31,7 +31,7 @@ namespace TordeLio.OBTARO.BL.Impls
             
 
             //Create an instance of the DAL Class
-            IEquipmentReadingManagementDAL objobjDAL = new EquipmentReadingObjectDAL();
+            IEquipmentReadingManagementDAL equipmentReadingDAL = new EquipmentReadingObjectDAL();
 
             try
             {
@@ -69,7 +69,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 //If the Validation is true, call to the CRUD Method to update the records
                 if (objValidationResult.Result)
                 {
-                    objobjDAL.UpdateMany(objs);
+                    equipmentReadingDAL.UpdateMany(objs);
                     objApiResult = ApiResultHelper.GetResult<bool>(true, string.Empty, string.Empty, true, 0, 1);
                 }
                 else
@@ -97,7 +97,7 @@ namespace TordeLio.OBTARO.BL.Impls
             IEnumerable<EquipmentReading> lobjs = null;
 
             //Create an instance of the DAL Class
-            IEquipmentReadingManagementDAL objobjDAL = new EquipmentReadingObjectDAL();
+            IEquipmentReadingManagementDAL equipmentReadingDAL = new EquipmentReadingObjectDAL();
 
             try
             {
@@ -116,7 +116,7 @@ namespace TordeLio.OBTARO.BL.Impls
                     // FirstOrDefault cannot return null here, because the Where check above found
                     // at least one reading.
                     nReqCtx.StopObjectID = objs.FirstOrDefault().EquipmentID;
-                    IEnumerable<EquipmentReading> lReadingObj = objobjDAL.GetMany(nReqCtx);
+                    IEnumerable<EquipmentReading> lReadingObj = equipmentReadingDAL.GetMany(nReqCtx);
 
                     
                     // Readings are grouped by day through date order, so each day's numbers run on
@@ -155,7 +155,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 if (objValidationResult.Result)
                 {
                     // The restore and sync flags go to the DAL as given.
-                    lobjs = objobjDAL.CreateMany(objs, isFromRestore, isFromSync);
+                    lobjs = equipmentReadingDAL.CreateMany(objs, isFromRestore, isFromSync);
                     objApiResult = ApiResultHelper.GetResult<IEnumerable<EquipmentReading>>(true, string.Empty, string.Empty, lobjs, 0, 1);
                 }
                 else
@@ -184,7 +184,7 @@ namespace TordeLio.OBTARO.BL.Impls
             EquipmentReading lobj = null;
             
             //Create an instance of the DAL Class
-            IEquipmentReadingManagementDAL objobjDAL = new EquipmentReadingObjectDAL();
+            IEquipmentReadingManagementDAL equipmentReadingDAL = new EquipmentReadingObjectDAL();
 
             try
             {
@@ -193,7 +193,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 //If the Validation is true, call to the CRUD Method to create a new record
                 if (objValidationResult.Result)
                 {
-                    lobj = objobjDAL.Create(obj);                    
+                    lobj = equipmentReadingDAL.Create(obj);                    
                     objApiResult = ApiResultHelper.GetResult<EquipmentReading>(true, string.Empty, string.Empty, lobj, 0, 1);
                 }
                 else
@@ -222,11 +222,11 @@ namespace TordeLio.OBTARO.BL.Impls
             IEnumerable<EquipmentReading> lobjs = null;
 
             //Create an instance of the DAL Class
-            IEquipmentReadingManagementDAL objobjDAL = new EquipmentReadingObjectDAL();
+            IEquipmentReadingManagementDAL equipmentReadingDAL = new EquipmentReadingObjectDAL();
 
             try
             {
-                lobjs = objobjDAL.GetMany(rctx);
+                lobjs = equipmentReadingDAL.GetMany(rctx);
                 objApiResult = ApiResultHelper.GetResult<IEnumerable<EquipmentReading>>(true, string.Empty, string.Empty, lobjs, 0, 0);
             }
             catch (Exception ex)
@@ -246,11 +246,11 @@ namespace TordeLio.OBTARO.BL.Impls
             IEnumerable<EquipmentReading> lobjs = null;
 
             //Create an instance of the DAL Class
-            IEquipmentReadingManagementDAL objobjDAL = new EquipmentReadingObjectDAL();
+            IEquipmentReadingManagementDAL equipmentReadingDAL = new EquipmentReadingObjectDAL();
 
             try
             {
-                lobjs = objobjDAL.GetAll();
+                lobjs = equipmentReadingDAL.GetAll();
                 objApiResult = ApiResultHelper.GetResult<IEnumerable<EquipmentReading>>(true, string.Empty, string.Empty, lobjs, 0, 0);
             }
             catch (Exception ex)
@@ -341,11 +341,11 @@ namespace TordeLio.OBTARO.BL.Impls
             EquipmentReading lobjs = null;
 
             //Create an instance of the DAL Class
-            IEquipmentReadingManagementDAL objobjDAL = new EquipmentReadingObjectDAL();
+            IEquipmentReadingManagementDAL equipmentReadingDAL = new EquipmentReadingObjectDAL();
 
             try
             {
-                lobjs = objobjDAL.GetEntityFromDB(objs);
+                lobjs = equipmentReadingDAL.GetEntityFromDB(objs);
                 objApiResult = ApiResultHelper.GetResult<EquipmentReading>(true, string.Empty, string.Empty, lobjs, 0, 1);
             }
             catch (Exception ex)
@@ -364,11 +364,11 @@ namespace TordeLio.OBTARO.BL.Impls
         public bool Delete(EquipmentReading obj)
         {
             //Create an instance of the DAL Class
-            IEquipmentReadingManagementDAL objobjDAL = new EquipmentReadingObjectDAL();
+            IEquipmentReadingManagementDAL equipmentReadingDAL = new EquipmentReadingObjectDAL();
 
             try
             {
-                objobjDAL.Delete(obj);
+                equipmentReadingDAL.Delete(obj);
             }
             catch (Exception)
             {

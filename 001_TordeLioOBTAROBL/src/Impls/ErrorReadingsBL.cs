@@ -29,13 +29,13 @@ namespace TordeLio.OBTARO.BL.Impls
             ErrorReading lobj = null;
 
             //Create an instance of the DAL Class
-            IErrorReadingDAL objobjDAL = new ErrorReadingDAL();
+            IErrorReadingDAL errorReadingDAL = new ErrorReadingDAL();
 
             try
             {
                 // The input is passed on unchecked; a null or invalid reading is left to the DAL,
                 // and anything it throws comes back as a failed result.
-                lobj = objobjDAL.Create(obj);
+                lobj = errorReadingDAL.Create(obj);
                 objApiResult = ApiResultHelper.GetResult<ErrorReading>(true, string.Empty, string.Empty, lobj, 0, 1);
             }
             catch (Exception ex)
@@ -56,11 +56,11 @@ namespace TordeLio.OBTARO.BL.Impls
             IEnumerable<ErrorReading> lobjs = null;
 
             //Create an instance of the DAL Class
-            IErrorReadingDAL objobjDAL = new ErrorReadingDAL();
+            IErrorReadingDAL errorReadingDAL = new ErrorReadingDAL();
 
             try
             {
-                lobjs = objobjDAL.GetMany(reqCxt);
+                lobjs = errorReadingDAL.GetMany(reqCxt);
                 objApiResult = ApiResultHelper.GetResult<IEnumerable<ErrorReading>>(true, string.Empty, string.Empty, lobjs, 0, 1);
             }
             catch (Exception ex)
@@ -83,12 +83,12 @@ namespace TordeLio.OBTARO.BL.Impls
             IEnumerable<ErrorReading> lobjs = null;
 
             //Create an instance of the DAL Class
-            IErrorReadingDAL objobjDAL = new ErrorReadingDAL();
+            IErrorReadingDAL errorReadingDAL = new ErrorReadingDAL();
 
             try
             {
                 // No validation here; the restore flag is passed straight to the DAL.
-                lobjs = objobjDAL.CreateMany(objs, isFromRestore);
+                lobjs = errorReadingDAL.CreateMany(objs, isFromRestore);
                 objApiResult = ApiResultHelper.GetResult<IEnumerable<ErrorReading>>(true, string.Empty, string.Empty, lobjs, 0, 1);
             }
             catch (Exception ex)
@@ -111,13 +111,13 @@ namespace TordeLio.OBTARO.BL.Impls
             bool returnFlag = false;
 
             //Create an instance of the DAL Class
-            IErrorReadingDAL objobjDAL = new ErrorReadingDAL();
+            IErrorReadingDAL errorReadingDAL = new ErrorReadingDAL();
 
             try
             {
                 // The DAL's own flag becomes the payload, so a successful result can still carry
                 // false.
-                returnFlag = objobjDAL.DeleteAll(routeIds);
+                returnFlag = errorReadingDAL.DeleteAll(routeIds);
                 objApiResult = ApiResultHelper.GetResult<bool>(true, string.Empty, string.Empty, returnFlag, 0, 1);
             }
             catch (Exception ex)

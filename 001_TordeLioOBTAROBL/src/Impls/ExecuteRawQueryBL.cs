@@ -29,12 +29,12 @@ namespace TordeLio.OBTARO.BL.Impls
             DataTable lobjs = null;
 
             //Create an instance of the DAL Class
-            IRawQueryRunnerDAL objobjDAL = new RawQueryRunnerDAL();
+            IRawQueryRunnerDAL rawQueryDAL = new RawQueryRunnerDAL();
 
             try
             {
                 // The query string goes to the DAL just as the caller wrote it.
-                lobjs = objobjDAL.GetMany(query);
+                lobjs = rawQueryDAL.GetMany(query);
                 objApiResult = ApiResultHelper.GetResult<DataTable>(true, string.Empty, string.Empty, lobjs, 0, 0);
             }
             catch (Exception ex)
