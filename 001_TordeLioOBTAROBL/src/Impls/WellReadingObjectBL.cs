@@ -22,7 +22,7 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<bool> res = null;            
             // A new DAL instance is created on each call instead of being injected.
-            IWell_WellReadingDAL WellReadngibjDAL = new WellReadingObjectDAL();
+            IWell_WellReadingDAL wellReadingDAL = new WellReadingObjectDAL();
             try
             {
                 int readingNum = 1;
@@ -52,7 +52,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 ValidationDetailedInfo validationInfo = ValidateCreateInput(objs);
                 if (validationInfo.Result)
                 {                    
-                    WellReadngibjDAL.UpdateMany(objs);
+                    wellReadingDAL.UpdateMany(objs);
 
                     // Build the response message
                     res = ApiResultHelper.GetResult<bool>(true, string.Empty, string.Empty, true, 0, 1);
@@ -79,7 +79,7 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<IEnumerable<WellReading>> res = null;
             IEnumerable<WellReading> resLst = null;
-            IWell_WellReadingDAL WellReadngibjDAL = new WellReadingObjectDAL();
+            IWell_WellReadingDAL wellReadingDAL = new WellReadingObjectDAL();
             
             try
             {
@@ -101,7 +101,7 @@ namespace TordeLio.OBTARO.BL.Impls
                         StopObjectID = objs.FirstOrDefault().WellID,
                     };
 
-                    var wellReadingEntities = WellReadngibjDAL.GetMany(rCtx);
+                    var wellReadingEntities = wellReadingDAL.GetMany(rCtx);
                     // Readings are taken in date order so that readings sharing a calendar date
                     // get consecutive numbers. ReadingDate.Value throws when a date is null, and
                     // the catch below turns that into a failed result before anything is stored.
@@ -135,7 +135,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 ValidationDetailedInfo validationInfo = ValidateCreateInput(objs);
                 if (validationInfo.Result)
                 {
-                    resLst = WellReadngibjDAL.CreateMany(objs, isFromRestore, isFromSync);
+                    resLst = wellReadingDAL.CreateMany(objs, isFromRestore, isFromSync);
 
                     // Build the response message
                     res = ApiResultHelper.GetResult<IEnumerable<WellReading>>(true, string.Empty, string.Empty, resLst, 0, 1);
@@ -162,13 +162,13 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<WellReading> res = null;
             WellReading resObj = null;
-            IWell_WellReadingDAL WellReadngibjDAL = new WellReadingObjectDAL();
+            IWell_WellReadingDAL wellReadingDAL = new WellReadingObjectDAL();
             try
             {
                 ValidationDetailedInfo validationInfo = ValidateCreateInput(obj);
                 if (validationInfo.Result)
                 {
-                    resObj = WellReadngibjDAL.Create(obj);
+                    resObj = wellReadingDAL.Create(obj);
 
                     // Build the response message
                     res = ApiResultHelper.GetResult<WellReading>(true, string.Empty, string.Empty, resObj, 0, 1);
@@ -333,10 +333,10 @@ namespace TordeLio.OBTARO.BL.Impls
         {
             OBTAROApiResult<WellReading> res = null;
             WellReading resObj = null;
-            IWell_WellReadingDAL WellReadngibjDAL = new WellReadingObjectDAL();
+            IWell_WellReadingDAL wellReadingDAL = new WellReadingObjectDAL();
             try
             {
-                resObj = WellReadngibjDAL.GetEntityFromDB(obj);
+                resObj = wellReadingDAL.GetEntityFromDB(obj);
 
                 // Build the response message
                 res = ApiResultHelper.GetResult<WellReading>(true, string.Empty, string.Empty, resObj, 0, 1);
