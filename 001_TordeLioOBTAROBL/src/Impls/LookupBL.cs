@@ -128,19 +128,19 @@ namespace TordeLio.OBTARO.BL.Impls
             OBTAROApiResult<long> rslt = null;
             // -1 is the value carried in the result when the data-layer call throws before any
             // assignment.
-            long taneKId = -1;
+            long tankId = -1;
             ILookupDAL lookupDAL = new LookupDAL();
             try
             {
                 // The cast to long throws if the data layer returns a null nullable value or an
                 // incompatible boxed object. That exception is caught below, and the failure
                 // result then carries -1.
-                taneKId = (long)lookupDAL.GetTankIDFromLookup(lookupID);
+                tankId = (long)lookupDAL.GetTankIDFromLookup(lookupID);
 
                 rslt = ApiResultHelper.GetResult(true
                                                  , string.Empty
                                                  , string.Empty
-                                                 , taneKId
+                                                 , tankId
                                                  , 0
                                                  , 0);
 
@@ -150,7 +150,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 rslt = ApiResultHelper.GetResult(false
                                                  , string.Empty
                                                  , ex
-                                                 , taneKId
+                                                 , tankId
                                                  , 0
                                                  , 0);
             }
