@@ -40,9 +40,9 @@ namespace TordeLio.OBTARO.BL.Impls
             {
                 // Validation runs inside the try block, so an exception thrown while validating is
                 // also returned as a failed result instead of escaping to the caller.
-                ValidationDetailedInfo lbool = ValidateCreateInput(obj);
+                ValidationDetailedInfo validation = ValidateCreateInput(obj);
 
-                if (lbool.Result == true)
+                if (validation.Result == true)
                 {
                     // The DAL is only reached when both ids pass validation.
                     lstopdObj = ldaStopObject.Create(obj);
@@ -54,7 +54,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     // The data passed here is still null, because the DAL was never called. The
                     // validation messages travel in place of the error text.
-                    ret = ApiResultHelper.GetResult<StopObject>(false, string.Empty, lbool.LErrorMsg, lstopdObj, 0, 0);
+                    ret = ApiResultHelper.GetResult<StopObject>(false, string.Empty, validation.LErrorMsg, lstopdObj, 0, 0);
                 }
             }
             catch (Exception ex)
@@ -84,9 +84,9 @@ namespace TordeLio.OBTARO.BL.Impls
             {
                 // Each item in the collection is checked before any of them is written, so one bad
                 // item stops the whole batch from being created.
-                ValidationDetailedInfo lbool = ValidateCreateInput(objs);
+                ValidationDetailedInfo validation = ValidateCreateInput(objs);
 
-                if (lbool.Result == true)
+                if (validation.Result == true)
                 {
                     // The DAL receives the same enumerable that was validated, so it is enumerated
                     // a second time here.
@@ -95,7 +95,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 }
                 else
                 {
-                    ret = ApiResultHelper.GetResult<IEnumerable<StopObject>>(false, string.Empty, lbool.LErrorMsg, lstopdObj, 0, 0);
+                    ret = ApiResultHelper.GetResult<IEnumerable<StopObject>>(false, string.Empty, validation.LErrorMsg, lstopdObj, 0, 0);
                 }
             }
             catch (Exception ex)
@@ -121,15 +121,15 @@ namespace TordeLio.OBTARO.BL.Impls
 
             // Validation runs before the try block, so an exception thrown here reaches the caller
             // rather than being wrapped in a result.
-            ValidationDetailedInfo lbool = ValidateInput(reqCxt);
+            ValidationDetailedInfo validation = ValidateInput(reqCxt);
             List<string> lstr = null;
 
             IStopObjectManagementDAL ldaStopObject = new StopObjectDAL();
 
             // A failed check returns right away with a null payload, and the DAL is never queried.
-            if (lbool.Result == false)
+            if (validation.Result == false)
             {
-                lstr = lbool.LErrorMsg;
+                lstr = validation.LErrorMsg;
                 ret = ApiResultHelper.GetResult<StopObject>(false, string.Empty, lstr, lstopdObj, 0, 0);
                 return ret;
             }
@@ -160,14 +160,14 @@ namespace TordeLio.OBTARO.BL.Impls
 
             // The same rules apply as for GetStopObject: StopID is required unless RequestLevel is
             // exactly "All".
-            ValidationDetailedInfo lbool = ValidateInput(reqCxt);
+            ValidationDetailedInfo validation = ValidateInput(reqCxt);
             List<string> lstr = null;
 
             IStopObjectManagementDAL ldaStopObject = new StopObjectDAL();
 
-            if (lbool.Result == false)
+            if (validation.Result == false)
             {
-                lstr = lbool.LErrorMsg;
+                lstr = validation.LErrorMsg;
                 ret = ApiResultHelper.GetResult<IEnumerable<StopObject>>(false, string.Empty, lstr, lstopdObj, 0, 0);
                 return ret;
             }

@@ -38,9 +38,9 @@ namespace TordeLio.OBTARO.BL.Impls
             {
                 // Every tank is validated before any is written, so one bad TankID rejects the
                 // whole batch.
-                ValidationDetailedInfo lbool = ValidateCreateInput(objs);
+                ValidationDetailedInfo validation = ValidateCreateInput(objs);
 
-                if (lbool.Result == true)
+                if (validation.Result == true)
                 {
                     ltanksObjs = ldaInst.CreateMany(objs);
                     // Only a successful create passes 1 as the last argument. Every other outcome
@@ -51,7 +51,7 @@ namespace TordeLio.OBTARO.BL.Impls
                 {
                     // A validation failure is reported with a false success flag, and the list of
                     // validation messages is attached.
-                    ret = ApiResultHelper.GetResult<IEnumerable<Tank>>(false, string.Empty, lbool.LErrorMsg, ltanksObjs, 0, 0);
+                    ret = ApiResultHelper.GetResult<IEnumerable<Tank>>(false, string.Empty, validation.LErrorMsg, ltanksObjs, 0, 0);
                 }
             }
             catch (Exception ex)
@@ -77,16 +77,16 @@ namespace TordeLio.OBTARO.BL.Impls
 
             try
             {
-                ValidationDetailedInfo lbool = ValidateCreateInput(obj);
+                ValidationDetailedInfo validation = ValidateCreateInput(obj);
 
-                if (lbool.Result == true)
+                if (validation.Result == true)
                 {
                     ltanksObj = ldaInst.Create(obj);
                     ret = ApiResultHelper.GetResult<Tank>(true, string.Empty, string.Empty, ltanksObj, 0, 1);
                 }
                 else
                 {
-                    ret = ApiResultHelper.GetResult<Tank>(false, string.Empty, lbool.LErrorMsg, ltanksObj, 0, 0);
+                    ret = ApiResultHelper.GetResult<Tank>(false, string.Empty, validation.LErrorMsg, ltanksObj, 0, 0);
                 }
             }
             catch (Exception ex)
