@@ -1017,15 +1017,15 @@ namespace TordeLio.OBTARO.Windows.ViewModels
                     String vbsPath = batPath.Substring(0, batPath.Length - 3) + "vbs";
                     String hTAPath = batPath.Substring(0, batPath.Length - 3) + "hta";
 
-                    Process mshata = new Process();
+                    Process mshtaProcess = new Process();
                     ProcessStartInfo mshtaInfo = new ProcessStartInfo();
                     mshtaInfo.UseShellExecute = false;
                     mshtaInfo.RedirectStandardOutput = true;
                     mshtaInfo.CreateNoWindow = true;
                     mshtaInfo.FileName = @"mshta.exe";
                     mshtaInfo.Arguments = "\"" + hTAPath + "\" ";
-                    mshata.StartInfo = mshtaInfo;
-                    mshata.Start();
+                    mshtaProcess.StartInfo = mshtaInfo;
+                    mshtaProcess.Start();
 
                     Process script = new Process();
                     ProcessStartInfo scriptInfo = new ProcessStartInfo();
