@@ -53,7 +53,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         // The allowed attribute names are the public property names of the reading
                         // entity. An attribute is kept when CanShowAttr accepts it against at
                         // least one of those names.
-                        List<string> xyz = typeof(WellReading).GetProperties().Select(a => a.Name).ToList();
+                        List<string> propertyNames = typeof(WellReading).GetProperties().Select(a => a.Name).ToList();
                         // Downtime handling depends on whether any configured attribute is named
                         // "Downtime", compared case-insensitively. The flag is passed to
                         // CanShowAttr for every attribute.
@@ -61,7 +61,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         orgAttributes.Any(x => x.AttributeName.Equals("Downtime", StringComparison.CurrentCultureIgnoreCase));
                         foreach (AttributeInfo attribute in orgAttributes)
                         {
-                            if (xyz.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
+                            if (propertyNames.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
                             {
                                 attributes.Add(attribute);
                             }
@@ -75,10 +75,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     {
                         var isdowntimePresent =
                             orgAttributes.Any(x => x.AttributeName.Equals("Downtime", StringComparison.CurrentCultureIgnoreCase));
-                        List<string> xyz = typeof(SinglePhaseOilTankReading).GetProperties().Select(a => a.Name).ToList();
+                        List<string> propertyNames = typeof(SinglePhaseOilTankReading).GetProperties().Select(a => a.Name).ToList();
                         foreach (AttributeInfo attribute in orgAttributes)
                         {
-                            if (xyz.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
+                            if (propertyNames.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
                             {
                                 attributes.Add(attribute);
                             }
@@ -86,12 +86,12 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     }
                     else if (rdType.Equals(ReadingObjectType.SINGLE_PHASE_WATER.ToString(), StringComparison.CurrentCultureIgnoreCase))
                     {
-                        List<string> xyz = typeof(SinglePhaseWaterTankReading).GetProperties().Select(a => a.Name).ToList();
+                        List<string> propertyNames = typeof(SinglePhaseWaterTankReading).GetProperties().Select(a => a.Name).ToList();
                         var isdowntimePresent =
                             orgAttributes.Any(x => x.AttributeName.Equals("Downtime", StringComparison.CurrentCultureIgnoreCase));
                         foreach (AttributeInfo attribute in orgAttributes)
                         {
-                            if (xyz.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
+                            if (propertyNames.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
                             {
                                 attributes.Add(attribute);
                             }
@@ -101,10 +101,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     {
                         var isdowntimePresent =
                         orgAttributes.Any(x => x.AttributeName.Equals("Downtime", StringComparison.CurrentCultureIgnoreCase));
-                        List<string> xyz = typeof(TankRunTicket).GetProperties().Select(a => a.Name).ToList();
+                        List<string> propertyNames = typeof(TankRunTicket).GetProperties().Select(a => a.Name).ToList();
                         foreach (AttributeInfo attribute in orgAttributes)
                         {
-                            if (xyz.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
+                            if (propertyNames.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
                             {
                                 attributes.Add(attribute);
                             }
@@ -112,12 +112,12 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     }
                     else if (!isCustom)
                     {
-                        List<string> xyz = typeof(DualPhaseOilWaterTankReading).GetProperties().Select(a => a.Name).ToList();
+                        List<string> propertyNames = typeof(DualPhaseOilWaterTankReading).GetProperties().Select(a => a.Name).ToList();
                         var isdowntimePresent =
                         orgAttributes.Any(x => x.AttributeName.Equals("Downtime", StringComparison.CurrentCultureIgnoreCase));
                         foreach (AttributeInfo attribute in orgAttributes)
                         {
-                            if (xyz.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
+                            if (propertyNames.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
                             {
                                 attributes.Add(attribute);
                             }
@@ -134,10 +134,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     // stays empty and an empty list is cached for this asset and view.
                     if (rdType.Equals(ReadingObjectType.GAS_LACT.ToString(), StringComparison.CurrentCultureIgnoreCase))
                     {
-                        List<string> xyz = typeof(LactMeterReading).GetProperties().Select(a => a.Name).ToList();
+                        List<string> propertyNames = typeof(LactMeterReading).GetProperties().Select(a => a.Name).ToList();
                         foreach (AttributeInfo attribute in orgAttributes)
                         {
-                            if (xyz.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
+                            if (propertyNames.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
                             {
                                 attributes.Add(attribute);
                             }
@@ -145,10 +145,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     }
                     else if (rdType.Equals(ReadingObjectType.DIGITAL_METER_GAS.ToString(), StringComparison.CurrentCultureIgnoreCase))
                     {
-                        List<string> xyz = typeof(DigitalMeterGasReading).GetProperties().Select(a => a.Name).ToList();
+                        List<string> propertyNames = typeof(DigitalMeterGasReading).GetProperties().Select(a => a.Name).ToList();
                         foreach (AttributeInfo attribute in orgAttributes)
                         {
-                            if (xyz.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
+                            if (propertyNames.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
                             {
                                 attributes.Add(attribute);
                             }
@@ -156,10 +156,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     }
                     else if (rdType.Equals(ReadingObjectType.DIGITAL_METER_OIL.ToString(), StringComparison.CurrentCultureIgnoreCase))
                     {
-                        List<string> xyz = typeof(DigitalMeterOilWaterReading).GetProperties().Select(a => a.Name).ToList();
+                        List<string> propertyNames = typeof(DigitalMeterOilWaterReading).GetProperties().Select(a => a.Name).ToList();
                         foreach (AttributeInfo attribute in orgAttributes)
                         {
-                            if (xyz.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
+                            if (propertyNames.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
                             {
                                 attributes.Add(attribute);
                             }
@@ -167,10 +167,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                     }
                     else if (rdType.Equals(ReadingObjectType.OIL_LACT_RUN_TICKET.ToString(), StringComparison.CurrentCultureIgnoreCase))
                     {
-                        List<string> xyz = typeof(MeterLactTicket).GetProperties().Select(a => a.Name).ToList();
+                        List<string> propertyNames = typeof(MeterLactTicket).GetProperties().Select(a => a.Name).ToList();
                         foreach (AttributeInfo attribute in orgAttributes)
                         {
-                            if (xyz.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
+                            if (propertyNames.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
                             {
                                 attributes.Add(attribute);
                             }
@@ -187,10 +187,10 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                         orgAttributes.Any(x => x.AttributeName.Equals("Downtime", StringComparison.CurrentCultureIgnoreCase));
                     if (rdType.Equals(ReadingObjectType.EQUIPMENT.ToString(), StringComparison.CurrentCultureIgnoreCase))
                     {
-                        List<string> xyz = typeof(EquipmentReading).GetProperties().Select(a => a.Name).ToList();
+                        List<string> propertyNames = typeof(EquipmentReading).GetProperties().Select(a => a.Name).ToList();
                         foreach (AttributeInfo attribute in orgAttributes)
                         {
-                            if (xyz.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
+                            if (propertyNames.Exists(a => CanShowAttr(attribute.AttributeName, a, isdowntimePresent)))
                             {
                                 attributes.Add(attribute);
                             }
