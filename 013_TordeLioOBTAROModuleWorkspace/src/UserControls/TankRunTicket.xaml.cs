@@ -160,7 +160,7 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
 
                     if (!hasUnderlyingReadingAdded)
                     {
-                        var totalTextics = VisualTreeHelpers.FindVisualChildren<TextBox>(readingGrid, "inpTxt");
+                        var totalTextBoxes = VisualTreeHelpers.FindVisualChildren<TextBox>(readingGrid, "inpTxt");
                         var tktButton = VisualTreeHelpers.FindChild<ToggleButton>(readingGrid, "TankRunTicket");
 
                         //Update runticket count
@@ -176,9 +176,9 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                             }
                         }
 
-                        foreach (var tktTextic in totalTextics)
+                        foreach (var totalTextBox in totalTextBoxes)
                         {
-                            AttributeInfo attr = (AttributeInfo)tktTextic.DataContext;
+                            AttributeInfo attr = (AttributeInfo)totalTextBox.DataContext;
 
                             // Only calculated fields whose formula mentions tankrunticket are
                             // refilled from the tickets. Other inputs keep their values.
@@ -197,8 +197,8 @@ namespace TordeLio.OBTAROModule.Workspace.UserControls
                                     }
                                 });
 
-                                tktTextic.Text = totalValue.ToString();
-                                var inputTextBoxBinding = tktTextic.GetBindingExpression(TextBox.TextProperty);
+                                totalTextBox.Text = totalValue.ToString();
+                                var inputTextBoxBinding = totalTextBox.GetBindingExpression(TextBox.TextProperty);
                                 // Pushes the new total from the text box into the reading through
                                 // its binding. Setting Text alone would change only the display.
                                 inputTextBoxBinding.UpdateSource();
