@@ -24,12 +24,12 @@ namespace TordeLio.OBTARO.DAL.Impls
                 var stopIDs = objs.Select(x => x.StopID).ToList();
                 // One query loads every existing object for the batch's stops, so the duplicate
                 // check below runs in memory instead of once per object.
-                var vitalObjects = ctx.StopObject.AsNoTracking().Where(x => stopIDs.Contains(x.StopID.Value)).ToList();
+                var existingObjects = ctx.StopObject.AsNoTracking().Where(x => stopIDs.Contains(x.StopID.Value)).ToList();
 
                 // An incoming object is dropped when a stored row already has the same StopID,
                 // StopObjectTypeID and StopObjectUniqueID, so a re-sent batch adds nothing twice.
                 // Duplicates inside the batch itself are not checked against each other.
-                objs = objs.Where(x => !vitalObjects.Any(y => x.StopID.Value.Equals(y.StopID.Value)
+                objs = objs.Where(x => !existingObjects.Any(y => x.StopID.Value.Equals(y.StopID.Value)
                                             && x.StopObjectTypeID.Value.Equals(y.StopObjectTypeID.Value)
                                             && x.StopObjectUniqueID.Value.Equals(y.StopObjectUniqueID.Value))).ToList();
 
@@ -206,13 +206,13 @@ namespace TordeLio.OBTARO.DAL.Impls
             using (var ctx = new mainEntities())
             {
                 var stopIDs = objs.Select(x => x.StopID).ToList();
-                var vitalObjects = ctx.StopObject.AsNoTracking().Where(x => stopIDs.Contains(x.StopID.Value)).ToList();
+                var existingObjects = ctx.StopObject.AsNoTracking().Where(x => stopIDs.Contains(x.StopID.Value)).ToList();
 
                 foreach (var updObj in objs)
                 {
                     // The match needs StopObjectID, StopObjectTypeID and StopID to agree; an
                     // object whose stop changed finds no row and is skipped silently.
-                    var currentObj = vitalObjects.SingleOrDefault(p => p.StopObjectID.Value.Equals(updObj.StopObjectID.Value) &&
+                    var currentObj = existingObjects.SingleOrDefault(p => p.StopObjectID.Value.Equals(updObj.StopObjectID.Value) &&
                                                                         p.StopObjectTypeID.Value.Equals(updObj.StopObjectTypeID.Value) &&
                                                                         p.StopID.Value.Equals(updObj.StopID.Value));
                     if (currentObj != null)
