@@ -49,7 +49,7 @@ namespace TordeLio.OBTARO.RestAPI
                 Task<string> apiResponse = _response.Content.ReadAsStringAsync();
 
                 DateTime defaultTime = default(DateTime);
-                DateTime? sensorEndtime;
+                DateTime? effectiveTo;
 
 
                 List<TankStrapping> tankStrappinginput = new List<TankStrapping>();
@@ -61,9 +61,9 @@ namespace TordeLio.OBTARO.RestAPI
                     // A missing or unparsable EffectiveTo comes back as DateTime.MinValue, so that
                     // value is mapped to null to mean the strapping row has no end date.
                     if (JsonStaticHelpers.GetValue<DateTime>(item, "EffectiveTo", defaultTime).CompareTo(defaultTime) == 0)
-                    { sensorEndtime = null; }
+                    { effectiveTo = null; }
                     else
-                    { sensorEndtime = JsonStaticHelpers.GetValue<DateTime>(item, "EffectiveTo", defaultTime); }
+                    { effectiveTo = JsonStaticHelpers.GetValue<DateTime>(item, "EffectiveTo", defaultTime); }
                     tankStrappinginput.Add(new TankStrapping()
                     {
                         RouteID = routeID,
@@ -73,7 +73,7 @@ namespace TordeLio.OBTARO.RestAPI
                         ToHeight = JsonStaticHelpers.GetValue<double>(item, "ToHeight", (double)0),
                         VolumePerInch = JsonStaticHelpers.GetValue<double>(item, "VolumePerInch", (double)0),
                         EffectiveFrom = JsonStaticHelpers.GetValue<DateTime>(item, "EffectiveFrom", defaultTime),
-                        EffectiveTo = sensorEndtime
+                        EffectiveTo = effectiveTo
                     });
                 }
                 input = tankStrappinginput;
