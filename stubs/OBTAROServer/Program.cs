@@ -56,7 +56,7 @@ namespace OBTAROServer
             return await reader.ReadToEndAsync();
         }
 
-        static string Q(HttpRequest req, string key) => req.Query[key].ToString();
+        static string QueryValue(HttpRequest req, string key) => req.Query[key].ToString();
 
         /// <summary>
         /// The user of the session(s) a request presents: the last value of the sssid header (a second login appends
@@ -67,8 +67,8 @@ namespace OBTAROServer
             var ids = new List<string>();
             var header = req.Headers["sssid"].ToString();
             if (header.Length > 0) ids.Add(header.Split(',').Last().Trim());
-            if (Q(req, "sssid").Length > 0) ids.Add(Q(req, "sssid"));
-            if (body is JsonObject o && !string.IsNullOrEmpty(S(o["sssid"]))) ids.Add(S(o["sssid"]));
+            if (QueryValue(req, "sssid").Length > 0) ids.Add(QueryValue(req, "sssid"));
+            if (body is JsonObject o && !string.IsNullOrEmpty(AsString(o["sssid"]))) ids.Add(AsString(o["sssid"]));
             if (ids.Count == 0 || ids.Any(id => !store.Sessions.ContainsKey(id))) return null;
             return store.Sessions[ids[0]];
         }
@@ -86,19 +86,19 @@ namespace OBTAROServer
                 if (body == null) return Results.BadRequest();
                 lock (store.Sync)
                 {
-                    var user = store.Users.FirstOrDefault(u => string.Equals(S(u["UserName"]), S(body["un"]), StringComparison.OrdinalIgnoreCase));
-                    if (user == null || S(user["Password"]) != S(body["pwd"])) return Fail("Either the username or password is incorrect.");
+                    var user = store.Users.FirstOrDefault(u => string.Equals(AsString(u["UserName"]), AsString(body["un"]), StringComparison.OrdinalIgnoreCase));
+                    if (user == null || AsString(user["Password"]) != AsString(body["pwd"])) return Fail("Either the username or password is incorrect.");
                     if (user["IsActive"]?.GetValue<bool>() == false) return Fail("User is inactive.");
                     var sssid = Guid.NewGuid().ToString("N");
                     store.Sessions[sssid] = user.AsObject();
                     var result = new JsonObject
                     {
-                        ["$id"] = store.Sessions.Count.ToString(), ["fn"] = S(user["fn"]), ["ln"] = S(user["ln"]), ["sssid"] = sssid,
-                        ["alid"] = L(user["alid"]), ["tmid"] = L(user["tmid"]), ["CultureInfo"] = S(user["CultureInfo"]) ?? S(body["CultureInfo"]),
+                        ["$id"] = store.Sessions.Count.ToString(), ["fn"] = AsString(user["fn"]), ["ln"] = AsString(user["ln"]), ["sssid"] = sssid,
+                        ["alid"] = AsLong(user["alid"]), ["tmid"] = AsLong(user["tmid"]), ["CultureInfo"] = AsString(user["CultureInfo"]) ?? AsString(body["CultureInfo"]),
                         ["UserRoleNames"] = user["UserRoleNames"]?.DeepClone()
                     };
-                    if (user["ddays"] != null) result["ddays"] = L(user["ddays"]);
-                    if (user["edays"] != null) result["edays"] = L(user["edays"]);
+                    if (user["ddays"] != null) result["ddays"] = AsLong(user["ddays"]);
+                    if (user["edays"] != null) result["edays"] = AsLong(user["edays"]);
                     return Ok(result);
                 }
             });
@@ -108,10 +108,10 @@ namespace OBTAROServer
 
             // App versions: the client takes the last one as the latest.
             app.MapGet("/api/rpc/OBTAROAppVersion/getLatestOBTAROAppVersion", (HttpRequest req) =>
-                Ok(Array(store.AppVersions.OrderBy(v => Version.Parse(S(v["version"]))).Select(v =>
+                Ok(Array(store.AppVersions.OrderBy(v => Version.Parse(AsString(v["version"]))).Select(v =>
                 {
                     var c = v.DeepClone();
-                    if (S(c["url"]).StartsWith("/")) c["url"] = $"{req.Scheme}://{req.Host}{S(c["url"])}";
+                    if (AsString(c["url"]).StartsWith("/")) c["url"] = $"{req.Scheme}://{req.Host}{AsString(c["url"])}";
                     return c;
                 }))));
 
@@ -120,7 +120,7 @@ namespace OBTAROServer
             // OBTARO folder the client's update script copies from.
             app.MapGet("/downloads/{version}/OBTARO.zip", (string version) =>
             {
-                var record = store.AppVersions.FirstOrDefault(v => S(v["version"]) == version);
+                var record = store.AppVersions.FirstOrDefault(v => AsString(v["version"]) == version);
                 if (record == null) return Results.NotFound();
                 using var buffer = new MemoryStream();
                 using (var zip = new ZipArchive(buffer, ZipArchiveMode.Create, true))
@@ -140,27 +140,27 @@ namespace OBTAROServer
             app.MapGet("/api/rpc/MetadataLookup/Lookup/ObjectType", () => Ok(Array(store.Meta["ObjectTypes"].AsArray())));
             app.MapGet("/api/rpc/MetadataLookup/dynamiclookup", (HttpRequest req) =>
             {
-                var routeIds = Q(req, "routeIDs").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(r => r.Trim()).ToList();
-                return Ok(Array(store.Meta["Lookups"].AsArray().Where(l => l["RouteID"] == null || routeIds.Contains(S(l["RouteID"])))));
+                var routeIds = QueryValue(req, "routeIDs").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(r => r.Trim()).ToList();
+                return Ok(Array(store.Meta["Lookups"].AsArray().Where(l => l["RouteID"] == null || routeIds.Contains(AsString(l["RouteID"])))));
             });
             app.MapGet("/api/rpc/MetadataCalculaton/stoptotal", () => Ok(Array(store.Meta["StopTotals"].AsArray())));
             app.MapGet("/api/rpc/MetadataCalculaton/stoptotalformula", (HttpRequest req) =>
             {
                 // One row per stop of the requested routes and stop-total definition.
-                var routeIds = Q(req, "routeIDs").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(r => long.TryParse(r.Trim(), out var id) ? id : -1).ToList();
-                var stops = store.Routes.Where(r => routeIds.Contains(L(r["RouteID"]))).SelectMany(r => r["Stops"].AsArray()).Select(s => L(s["StopID"])).Distinct();
+                var routeIds = QueryValue(req, "routeIDs").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(r => long.TryParse(r.Trim(), out var id) ? id : -1).ToList();
+                var stops = store.Routes.Where(r => routeIds.Contains(AsLong(r["RouteID"]))).SelectMany(r => r["Stops"].AsArray()).Select(s => AsLong(s["StopID"])).Distinct();
                 long n = 0;
                 return Ok(new JsonArray(stops.SelectMany(stop => store.Meta["StopTotals"].AsArray().Select(st => (JsonNode)new JsonObject
                 {
-                    ["$id"] = ++n, ["ID"] = n, ["StopTotalID"] = L(st["ID"]), ["StopID"] = stop, ["ShowInEOR"] = 1,
-                    ["Formula"] = S(st["CalculationFormula"]), ["DisplayName"] = S(st["DisplayName"]), ["Name"] = S(st["Name"])
+                    ["$id"] = ++n, ["ID"] = n, ["StopTotalID"] = AsLong(st["ID"]), ["StopID"] = stop, ["ShowInEOR"] = 1,
+                    ["Formula"] = AsString(st["CalculationFormula"]), ["DisplayName"] = AsString(st["DisplayName"]), ["Name"] = AsString(st["Name"])
                 })).ToArray()));
             });
 
             // Contacts (every active user) and teams.
             app.MapGet("/api/rpc/PushNotification/contacts", () =>
                 Ok(new JsonArray(store.Users.Where(u => u["IsActive"]?.GetValue<bool>() != false)
-                    .Select(u => (JsonNode)new JsonObject { ["UserId"] = L(u["UserId"]), ["UserName"] = S(u["UserName"]) }).ToArray())));
+                    .Select(u => (JsonNode)new JsonObject { ["UserId"] = AsLong(u["UserId"]), ["UserName"] = AsString(u["UserName"]) }).ToArray())));
             app.MapGet("/api/rpc/team/getAllTeams", () => Ok(Array(store.Teams)));
 
             // The routes assigned to the session's user.
@@ -170,18 +170,18 @@ namespace OBTAROServer
                 {
                     var user = SessionUser(store, req);
                     if (user == null) return Results.Unauthorized();
-                    var forDate = QueryDate(Q(req, "forDate")) ?? DateTime.UtcNow.Date;
-                    return Ok(new JsonArray((user["Routes"]?.AsArray() ?? new JsonArray()).Select(a => store.Route(L(a["RouteID"]))).Where(r => r != null).Select(r =>
+                    var forDate = QueryDate(QueryValue(req, "forDate")) ?? DateTime.UtcNow.Date;
+                    return Ok(new JsonArray((user["Routes"]?.AsArray() ?? new JsonArray()).Select(a => store.Route(AsLong(a["RouteID"]))).Where(r => r != null).Select(r =>
                     {
-                        var routeId = L(r["RouteID"]);
-                        var wells = store.StopObjects(routeId).Where(x => S(x.StopObject["StopObjectType"]) == "Well").Select(x => L(x.StopObject["StopObjectID"]));
+                        var routeId = AsLong(r["RouteID"]);
+                        var wells = store.StopObjects(routeId).Where(x => AsString(x.StopObject["StopObjectType"]) == "Well").Select(x => AsLong(x.StopObject["StopObjectID"]));
                         // A well test is pending when the well has none in the 30 days up to the date asked for.
                         var tested = store.Readings.Where(x => x.Table == "LWellTestReading" && ReadingDay(x.Data) is DateTime d && d > forDate.AddDays(-30) && d <= forDate)
-                            .Select(x => L(x.Data["WellID"])).ToHashSet();
+                            .Select(x => AsLong(x.Data["WellID"])).ToHashSet();
                         return (JsonNode)new JsonObject
                         {
-                            ["RouteID"] = routeId, ["RouteName"] = S(r["RouteName"]),
-                            ["PumperAssignedStatus"] = S(user["Routes"].AsArray().First(a => L(a["RouteID"]) == routeId)["PumperAssignedStatus"]),
+                            ["RouteID"] = routeId, ["RouteName"] = AsString(r["RouteName"]),
+                            ["PumperAssignedStatus"] = AsString(user["Routes"].AsArray().First(a => AsLong(a["RouteID"]) == routeId)["PumperAssignedStatus"]),
                             ["NoOfStops"] = r["Stops"].AsArray().Count, ["PendingWellTests"] = wells.Count(w => !tested.Contains(w))
                         };
                     }).ToArray()));
@@ -206,8 +206,8 @@ namespace OBTAROServer
             {
                 lock (store.Sync)
                 {
-                    var fromDate = QueryDate(Q(req, "fromDate")) ?? DateTime.UtcNow.Date;
-                    var routeIds = Q(req, "routeIDs").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(r => long.TryParse(r.Trim(), out var id) ? id : -1);
+                    var fromDate = QueryDate(QueryValue(req, "fromDate")) ?? DateTime.UtcNow.Date;
+                    var routeIds = QueryValue(req, "routeIDs").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(r => long.TryParse(r.Trim(), out var id) ? id : -1);
                     string[] priorities = { "High", "Medium", "Low" };
                     var result = new JsonArray();
                     foreach (var route in routeIds.Select(store.Route).Where(r => r != null))
@@ -220,9 +220,9 @@ namespace OBTAROServer
                                 events = (so["Events"]?.AsArray() ?? new JsonArray()).Where(e => (Date(e["EventStartDate"]) ?? DateTime.MinValue).Date <= fromDate
                                                                                                  && (Date(e["EventEndDate"]) ?? DateTime.MaxValue).Date >= fromDate).ToList()
                             }).ToList();
-                            var open = objects.SelectMany(o => o.events).Where(e => !string.Equals(S(e["Status"]), "archived", StringComparison.OrdinalIgnoreCase)).ToList();
-                            return new { stop, objects, open, score = open.Sum(e => L(e["Score"])) };
-                        }).OrderByDescending(s => s.score).ThenBy(s => L(s.stop["CustomRouteSequence"]) is long c && c > 0 ? c : L(s.stop["RouteSequence"])).ToList();
+                            var open = objects.SelectMany(o => o.events).Where(e => !string.Equals(AsString(e["Status"]), "archived", StringComparison.OrdinalIgnoreCase)).ToList();
+                            return new { stop, objects, open, score = open.Sum(e => AsLong(e["Score"])) };
+                        }).OrderByDescending(s => s.score).ThenBy(s => AsLong(s.stop["CustomRouteSequence"]) is long c && c > 0 ? c : AsLong(s.stop["RouteSequence"])).ToList();
                         var stp = new JsonArray();
                         JsonNode previous = null;
                         for (int i = 0; i < stops.Count; i++)
@@ -230,20 +230,20 @@ namespace OBTAROServer
                             var s = stops[i];
                             stp.Add(new JsonObject
                             {
-                                ["rutid"] = L(route["RouteID"]), ["DynamicRouteIndex"] = i + 1, ["id"] = L(s.stop["StopID"]), ["n"] = S(s.stop["StopName"]),
+                                ["rutid"] = AsLong(route["RouteID"]), ["DynamicRouteIndex"] = i + 1, ["id"] = AsLong(s.stop["StopID"]), ["n"] = AsString(s.stop["StopName"]),
                                 ["lat"] = s.stop["Latitude"].DeepClone(), ["lng"] = s.stop["Longitude"].DeepClone(), ["nobj"] = s.objects.Count,
-                                ["Priority"] = priorities.FirstOrDefault(p => s.open.Any(e => string.Equals(S(e["Priority"]), p, StringComparison.OrdinalIgnoreCase))) ?? "Low",
+                                ["Priority"] = priorities.FirstOrDefault(p => s.open.Any(e => string.Equals(AsString(e["Priority"]), p, StringComparison.OrdinalIgnoreCase))) ?? "Low",
                                 ["StopDistance"] = previous == null ? 0 : Math.Round(Distance(previous, s.stop), 2), ["TotalDuration"] = s.open.Sum(e => Dec(e["Duration"]) ?? 0),
                                 ["TotalScore"] = s.score,
                                 ["stpobj"] = new JsonArray(s.objects.Select(o => (JsonNode)new JsonObject
                                 {
-                                    ["stpid"] = L(s.stop["StopID"]), ["objid"] = L(o.so["StopObjectID"]), ["obtid"] = store.ObjectTypeId(S(o.so["StopObjectType"])),
+                                    ["stpid"] = AsLong(s.stop["StopID"]), ["objid"] = AsLong(o.so["StopObjectID"]), ["obtid"] = store.ObjectTypeId(AsString(o.so["StopObjectType"])),
                                     ["Events"] = Array(o.events)
                                 }).ToArray())
                             });
                             previous = s.stop;
                         }
-                        result.Add(new JsonObject { ["n"] = S(route["RouteName"]), ["id"] = L(route["RouteID"]), ["LastRunDate"] = Iso(DateTime.UtcNow), ["stp"] = stp });
+                        result.Add(new JsonObject { ["n"] = AsString(route["RouteName"]), ["id"] = AsLong(route["RouteID"]), ["LastRunDate"] = Iso(DateTime.UtcNow), ["stp"] = stp });
                     }
                     return Ok(result);
                 }
@@ -254,9 +254,9 @@ namespace OBTAROServer
             {
                 lock (store.Sync)
                 {
-                    var from = QueryDate(Q(req, "lastsyncdate")) ?? DateTime.MinValue;
-                    var to = QueryDate(Q(req, "toDate")) ?? DateTime.MaxValue;
-                    return Ok(store.ReadingsResult(store.ReadingsOf(L(Q(req, "routeID")), from, to).Select(r => (r.Table, r.Data)), false));
+                    var from = QueryDate(QueryValue(req, "lastsyncdate")) ?? DateTime.MinValue;
+                    var to = QueryDate(QueryValue(req, "toDate")) ?? DateTime.MaxValue;
+                    return Ok(store.ReadingsResult(store.ReadingsOf(AsLong(QueryValue(req, "routeID")), from, to).Select(r => (r.Table, r.Data)), false));
                 }
             });
 
@@ -265,28 +265,28 @@ namespace OBTAROServer
             {
                 lock (store.Sync)
                 {
-                    var forDate = QueryDate(Q(req, "forDate"), "mdy") ?? DateTime.UtcNow.Date;
-                    var days = int.TryParse(Q(req, "forDays"), out var n) ? n : 7;
+                    var forDate = QueryDate(QueryValue(req, "forDate"), "mdy") ?? DateTime.UtcNow.Date;
+                    var days = int.TryParse(QueryValue(req, "forDays"), out var n) ? n : 7;
                     var result = new JsonArray();
-                    foreach (var routeId in Q(req, "routeIDs").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(r => long.TryParse(r.Trim(), out var id) ? id : -1))
+                    foreach (var routeId in QueryValue(req, "routeIDs").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(r => long.TryParse(r.Trim(), out var id) ? id : -1))
                         foreach (var r in store.ReadingsOf(routeId, forDate.AddDays(-days), forDate))
                         {
                             var entity = Tables.First(t => t.Table == r.Table).Entity;
                             var (route, stop, so) = store.ObjectOf(r, routeId);
                             if (so == null) continue;
-                            var type = rt.FirstOrDefault(t => string.Equals(S(t["EntityName"]), entity, StringComparison.OrdinalIgnoreCase));
-                            foreach (var attr in store.Meta["Attributes"].AsArray().Where(a => string.Equals(S(a["EntityName"]), entity, StringComparison.OrdinalIgnoreCase)))
+                            var type = rt.FirstOrDefault(t => string.Equals(AsString(t["EntityName"]), entity, StringComparison.OrdinalIgnoreCase));
+                            foreach (var attr in store.Meta["Attributes"].AsArray().Where(a => string.Equals(AsString(a["EntityName"]), entity, StringComparison.OrdinalIgnoreCase)))
                             {
-                                var value = Dec(r.Data[S(attr["AttributeName"])]);
+                                var value = Dec(r.Data[AsString(attr["AttributeName"])]);
                                 var min = Dec(attr["MinValue"]); var max = Dec(attr["MaxValue"]);
                                 if (value == null || (value >= (min ?? value) && value <= (max ?? value))) continue;
                                 result.Add(new JsonObject
                                 {
-                                    ["rutid"] = routeId, ["stpid"] = L(stop["StopID"]), ["objid"] = L(so["StopObjectID"]), ["obtid"] = store.ObjectTypeId(S(so["StopObjectType"])),
-                                    ["eid"] = L(attr["EntityID"]), ["envid"] = L(attr["EntityViewID"]), ["id"] = L(attr["ID"]), ["rutn"] = S(route["RouteName"]),
-                                    ["n"] = S(attr["AttributeDisplayName"]), ["stpn"] = S(stop["StopName"]), ["stpobj"] = S(so["StopObjectName"]),
-                                    ["excpnm"] = value < min ? "Below minimum" : "Above maximum", ["envdn"] = S(type?["EntityDisplayName"]),
-                                    ["excpcd"] = value < min ? 1 : 2, ["rid"] = L(r.Data["ID"] ?? r.Data["TicketID"] ?? r.Data[r.Table.Substring(1) + "ID"]), ["frd"] = Iso(ReadingDay(r.Data).Value)
+                                    ["rutid"] = routeId, ["stpid"] = AsLong(stop["StopID"]), ["objid"] = AsLong(so["StopObjectID"]), ["obtid"] = store.ObjectTypeId(AsString(so["StopObjectType"])),
+                                    ["eid"] = AsLong(attr["EntityID"]), ["envid"] = AsLong(attr["EntityViewID"]), ["id"] = AsLong(attr["ID"]), ["rutn"] = AsString(route["RouteName"]),
+                                    ["n"] = AsString(attr["AttributeDisplayName"]), ["stpn"] = AsString(stop["StopName"]), ["stpobj"] = AsString(so["StopObjectName"]),
+                                    ["excpnm"] = value < min ? "Below minimum" : "Above maximum", ["envdn"] = AsString(type?["EntityDisplayName"]),
+                                    ["excpcd"] = value < min ? 1 : 2, ["rid"] = AsLong(r.Data["ID"] ?? r.Data["TicketID"] ?? r.Data[r.Table.Substring(1) + "ID"]), ["frd"] = Iso(ReadingDay(r.Data).Value)
                                 });
                             }
                         }
@@ -299,15 +299,15 @@ namespace OBTAROServer
             {
                 lock (store.Sync)
                 {
-                    var routeId = L(Q(req, "routeID"));
-                    var readings = store.ReadingsOf(routeId, QueryDate(Q(req, "startDate")) ?? DateTime.MinValue, QueryDate(Q(req, "endDate")) ?? DateTime.MaxValue)
+                    var routeId = AsLong(QueryValue(req, "routeID"));
+                    var readings = store.ReadingsOf(routeId, QueryDate(QueryValue(req, "startDate")) ?? DateTime.MinValue, QueryDate(QueryValue(req, "endDate")) ?? DateTime.MaxValue)
                         .Select(r => (r, stop: store.ObjectOf(r, routeId).Stop)).Where(x => x.stop != null).ToList();
                     var result = new JsonArray();
                     foreach (var def in store.Meta["StopTotals"].AsArray())
-                        foreach (var g in readings.Where(x => Dec(x.r.Data[S(def["SumOf"])]) != null).GroupBy(x => (stop: L(x.stop["StopID"]), day: ReadingDay(x.r.Data).Value)))
+                        foreach (var g in readings.Where(x => Dec(x.r.Data[AsString(def["SumOf"])]) != null).GroupBy(x => (stop: AsLong(x.stop["StopID"]), day: ReadingDay(x.r.Data).Value)))
                             result.Add(new JsonObject
                             {
-                                ["StopID"] = g.Key.stop, ["StopTotalCalculationsID"] = L(def["ID"]), ["Value"] = g.Sum(x => Dec(x.r.Data[S(def["SumOf"])]).Value), ["Date"] = Iso(g.Key.day)
+                                ["StopID"] = g.Key.stop, ["StopTotalCalculationsID"] = AsLong(def["ID"]), ["Value"] = g.Sum(x => Dec(x.r.Data[AsString(def["SumOf"])]).Value), ["Date"] = Iso(g.Key.day)
                             });
                     return Ok(result);
                 }
@@ -316,8 +316,8 @@ namespace OBTAROServer
             // Strapping tables of the route's tanks.
             app.MapGet("/api/TankStrappingDetail/{routeId:long}", (long routeId) =>
             {
-                var ids = store.StopObjects(routeId).Select(x => L(x.StopObject["TankStrappingID"])).Where(id => id != 0).ToHashSet();
-                return Ok(Array(store.Strappings.Where(s => ids.Contains(L(s["TankStrappingID"])))));
+                var ids = store.StopObjects(routeId).Select(x => AsLong(x.StopObject["TankStrappingID"])).Where(id => id != 0).ToHashSet();
+                return Ok(Array(store.Strappings.Where(s => ids.Contains(AsLong(s["TankStrappingID"])))));
             });
 
             // A user's messages (dismissed ones included, flagged) and setting a message's status.
@@ -325,8 +325,8 @@ namespace OBTAROServer
             {
                 lock (store.Sync)
                 {
-                    var from = QueryDate(Q(req, "fromDate"), "mdy");
-                    return Ok(Array(store.Messages.Where(m => L(m["uid"]) == L(Q(req, "id")) && (from == null || Date(m["cron"]).Value.ToLocalTime().Date >= from))));
+                    var from = QueryDate(QueryValue(req, "fromDate"), "mdy");
+                    return Ok(Array(store.Messages.Where(m => AsLong(m["uid"]) == AsLong(QueryValue(req, "id")) && (from == null || Date(m["cron"]).Value.ToLocalTime().Date >= from))));
                 }
             });
             app.MapPost("/api/rpc/PushNotification/updateOBTAROMessage", (HttpRequest req) =>
@@ -335,9 +335,9 @@ namespace OBTAROServer
                 {
                     var user = SessionUser(store, req);
                     if (user == null) return SessionInvalid;
-                    var message = store.Messages.FirstOrDefault(m => L(m["AlertHistoryID"]) == L(Q(req, "msgid")) && L(m["uid"]) == L(user["UserId"]));
+                    var message = store.Messages.FirstOrDefault(m => AsLong(m["AlertHistoryID"]) == AsLong(QueryValue(req, "msgid")) && AsLong(m["uid"]) == AsLong(user["UserId"]));
                     if (message == null) return Results.NotFound();
-                    if (!long.TryParse(Q(req, "statusid"), out var status)) return Results.BadRequest();
+                    if (!long.TryParse(QueryValue(req, "statusid"), out var status)) return Results.BadRequest();
                     message["IsDismissed"] = status;
                     message["mdon"] = Iso(DateTime.UtcNow);
                     return Ok(message.DeepClone());
@@ -365,10 +365,10 @@ namespace OBTAROServer
                     if (SessionUser(store, req) == null) return SessionInvalid;
                     if (body == null) return Results.BadRequest();
                     var changed = 0;
-                    foreach (var item in body.Where(i => !string.IsNullOrEmpty(S(i["id"]))))
-                        foreach (var stop in store.Routes.SelectMany(r => r["Stops"].AsArray()).Where(s => L(s["StopID"]) == L(item["id"])))
+                    foreach (var item in body.Where(i => !string.IsNullOrEmpty(AsString(i["id"]))))
+                        foreach (var stop in store.Routes.SelectMany(r => r["Stops"].AsArray()).Where(s => AsLong(s["StopID"]) == AsLong(item["id"])))
                         {
-                            stop["CustomRouteSequence"] = string.IsNullOrEmpty(S(item["cseqn"])) ? "" : L(item["cseqn"]);
+                            stop["CustomRouteSequence"] = string.IsNullOrEmpty(AsString(item["cseqn"])) ? "" : AsLong(item["cseqn"]);
                             changed++;
                         }
                     return Ok(new JsonObject { ["Count"] = changed });
@@ -386,9 +386,9 @@ namespace OBTAROServer
                     var events = store.StopObjects().SelectMany(x => x.StopObject["Events"]?.AsArray() ?? new JsonArray()).ToList();
                     var changed = 0;
                     foreach (var item in body)
-                        foreach (var e in events.Where(e => L(e["ID"]) == L(item["ID"])))
+                        foreach (var e in events.Where(e => AsLong(e["ID"]) == AsLong(item["ID"])))
                         {
-                            e["Status"] = S(item["Status"]);
+                            e["Status"] = AsString(item["Status"]);
                             e["ModifiedOn"] = Iso(DateTime.UtcNow);
                             changed++;
                         }
@@ -405,7 +405,7 @@ namespace OBTAROServer
                     if (SessionUser(store, req, body?["Reading"]) == null) return SessionInvalid;
                     if (body?["Reading"] is not JsonObject reading) return Results.BadRequest();
                     var added = new List<(string, JsonObject)>();
-                    foreach (var objectId in (body["ObjectIds"] as JsonArray ?? new JsonArray()).Select(L))
+                    foreach (var objectId in (body["ObjectIds"] as JsonArray ?? new JsonArray()).Select(AsLong))
                     {
                         var copy = (JsonObject)reading.DeepClone();
                         var customIds = new Dictionary<long, long>();
@@ -416,11 +416,11 @@ namespace OBTAROServer
                             {
                                 item[t.IdKey] = objectId;
                                 item["UUID"] = Guid.NewGuid().ToString();
-                                if (t.Table == "LCustomEntity") item["ID"] = customIds[L(item["ID"])] = store.NextId();
+                                if (t.Table == "LCustomEntity") item["ID"] = customIds[AsLong(item["ID"])] = store.NextId();
                             }
                         }
                         foreach (var value in CustomKinds.SelectMany(k => copy["LCustomEntity"]?["custo"]?[k] as JsonArray ?? new JsonArray()).OfType<JsonObject>())
-                            if (customIds.TryGetValue(L(value["ReadingID"]), out var newId)) { value["ReadingID"] = newId; value["ID"] = newId; }
+                            if (customIds.TryGetValue(AsLong(value["ReadingID"]), out var newId)) { value["ReadingID"] = newId; value["ID"] = newId; }
                         added.AddRange(store.AddUpload(copy));
                     }
                     return Ok(store.ReadingsResult(added, true));
@@ -435,23 +435,23 @@ namespace OBTAROServer
                 lock (store.Sync)
                 {
                     if (SessionUser(store, req) == null) return SessionInvalid;
-                    var objectId = L(Q(req, "id"));
-                    var fileName = Path.GetFileName(Q(req, "filename").Replace('\\', '/'));
+                    var objectId = AsLong(QueryValue(req, "id"));
+                    var fileName = Path.GetFileName(QueryValue(req, "filename").Replace('\\', '/'));
                     if (fileName.Length == 0 || buffer.Length == 0) return Results.BadRequest();
-                    var (route, stop, so) = store.StopObjects().FirstOrDefault(x => L(x.StopObject["StopObjectID"]) == objectId);
+                    var (route, stop, so) = store.StopObjects().FirstOrDefault(x => AsLong(x.StopObject["StopObjectID"]) == objectId);
                     // The client names the file route_stop_object_objecttype_ticket_tickettype_ticks_WIN.jpg.
                     var parts = Path.GetFileNameWithoutExtension(fileName).Split('_');
-                    long ticketId = parts.Length >= 6 ? L(parts[4]) : 0, ticketTypeId = parts.Length >= 6 ? L(parts[5]) : L(Q(req, "type"));
-                    var tkNumber = Q(req, "tkNumber");
+                    long ticketId = parts.Length >= 6 ? AsLong(parts[4]) : 0, ticketTypeId = parts.Length >= 6 ? AsLong(parts[5]) : AsLong(QueryValue(req, "type"));
+                    var tkNumber = QueryValue(req, "tkNumber");
                     if (ticketId <= 0)
-                        ticketId = L(store.Readings.LastOrDefault(r => r.Table is "LTankRunTicket" or "LMeterLACTTicket" && S(r.Data["TicketNumber"]) == tkNumber
-                                                                       && L(r.Data[r.Table == "LTankRunTicket" ? "TankID" : "MeterID"]) == objectId)?.Data["TicketID"]);
+                        ticketId = AsLong(store.Readings.LastOrDefault(r => r.Table is "LTankRunTicket" or "LMeterLACTTicket" && AsString(r.Data["TicketNumber"]) == tkNumber
+                                                                       && AsLong(r.Data[r.Table == "LTankRunTicket" ? "TankID" : "MeterID"]) == objectId)?.Data["TicketID"]);
                     if (ticketId <= 0) ticketId = store.NextId();
                     store.Images.RemoveAll(i => i.FileName == fileName);
                     var image = new TicketImage
                     {
-                        RouteID = L(route?["RouteID"]), StopID = L(stop?["StopID"]), ObjectID = objectId, ObjectType = S(so?["StopObjectType"]), TicketID = ticketId,
-                        TicketTypeID = ticketTypeId, TicketNumber = tkNumber, FileName = fileName, TicketDate = QueryDate(Q(req, "readingDate")) ?? DateTime.UtcNow.Date,
+                        RouteID = AsLong(route?["RouteID"]), StopID = AsLong(stop?["StopID"]), ObjectID = objectId, ObjectType = AsString(so?["StopObjectType"]), TicketID = ticketId,
+                        TicketTypeID = ticketTypeId, TicketNumber = tkNumber, FileName = fileName, TicketDate = QueryDate(QueryValue(req, "readingDate")) ?? DateTime.UtcNow.Date,
                         CreatedOn = DateTime.UtcNow, ModifiedOn = DateTime.UtcNow, Bytes = buffer.ToArray()
                     };
                     store.Images.Add(image);
@@ -462,9 +462,9 @@ namespace OBTAROServer
             {
                 lock (store.Sync)
                 {
-                    var from = QueryDate(Q(req, "lastsyncdate")) ?? DateTime.MinValue;
-                    var to = QueryDate(Q(req, "todate")) ?? DateTime.MaxValue;
-                    return Ok(new JsonArray(store.Images.Where(i => i.RouteID == L(Q(req, "routeID")) && i.TicketDate >= from && i.TicketDate <= to).Select(i => (JsonNode)new JsonObject
+                    var from = QueryDate(QueryValue(req, "lastsyncdate")) ?? DateTime.MinValue;
+                    var to = QueryDate(QueryValue(req, "todate")) ?? DateTime.MaxValue;
+                    return Ok(new JsonArray(store.Images.Where(i => i.RouteID == AsLong(QueryValue(req, "routeID")) && i.TicketDate >= from && i.TicketDate <= to).Select(i => (JsonNode)new JsonObject
                     {
                         ["RouteID"] = i.RouteID, ["StopID"] = i.StopID, ["ObjectID"] = i.ObjectID, ["ObjectType"] = i.ObjectType, ["TicketID"] = i.TicketID,
                         ["TicketTypeID"] = i.TicketTypeID, ["TicketDate"] = Iso(i.TicketDate), ["ImageURL"] = i.FileName, ["CreatedOn"] = Iso(i.CreatedOn), ["ModifiedOn"] = Iso(i.ModifiedOn)
@@ -475,7 +475,7 @@ namespace OBTAROServer
             {
                 lock (store.Sync)
                 {
-                    var image = store.Images.LastOrDefault(i => i.TicketID == L(Q(req, "ticketId")) && i.TicketTypeID == L(Q(req, "ticketTypeID")));
+                    var image = store.Images.LastOrDefault(i => i.TicketID == AsLong(QueryValue(req, "ticketId")) && i.TicketTypeID == AsLong(QueryValue(req, "ticketTypeID")));
                     return image == null ? Results.NotFound() : Results.Bytes(image.Bytes, "application/octet-stream");
                 }
             });
@@ -488,14 +488,14 @@ namespace OBTAROServer
                 lock (store.Sync)
                 {
                     if (SessionUser(store, req) == null) return SessionInvalid;
-                    var objectId = L(Q(req, "id"));
-                    var fileName = Path.GetFileName(Q(req, "filename").Replace('\\', '/'));
+                    var objectId = AsLong(QueryValue(req, "id"));
+                    var fileName = Path.GetFileName(QueryValue(req, "filename").Replace('\\', '/'));
                     if (fileName.Length == 0 || buffer.Length == 0) return Results.BadRequest();
-                    var (route, stop, so) = store.StopObjects().FirstOrDefault(x => L(x.StopObject["StopObjectID"]) == objectId);
+                    var (route, stop, so) = store.StopObjects().FirstOrDefault(x => AsLong(x.StopObject["StopObjectID"]) == objectId);
                     store.ObjectImages.RemoveAll(i => i.FileName == fileName);
                     store.ObjectImages.Add(new TicketImage
                     {
-                        RouteID = L(route?["RouteID"]), StopID = L(stop?["StopID"]), ObjectID = objectId, ObjectType = S(so?["StopObjectType"]), TicketTypeID = L(Q(req, "type")),
+                        RouteID = AsLong(route?["RouteID"]), StopID = AsLong(stop?["StopID"]), ObjectID = objectId, ObjectType = AsString(so?["StopObjectType"]), TicketTypeID = AsLong(QueryValue(req, "type")),
                         FileName = fileName, CreatedOn = DateTime.UtcNow, ModifiedOn = DateTime.UtcNow, Bytes = buffer.ToArray()
                     });
                     return Ok(new JsonObject { ["ImageURL"] = fileName });
@@ -505,9 +505,9 @@ namespace OBTAROServer
             {
                 lock (store.Sync)
                 {
-                    var from = QueryDate(Q(req, "lastsyncdate")) ?? DateTime.MinValue;
-                    var to = QueryDate(Q(req, "todate")) ?? DateTime.MaxValue;
-                    return Ok(new JsonArray(store.ObjectImages.Where(i => i.RouteID == L(Q(req, "routeID")) && i.CreatedOn.ToLocalTime().Date >= from && i.CreatedOn.ToLocalTime().Date <= to).Select(i => (JsonNode)new JsonObject
+                    var from = QueryDate(QueryValue(req, "lastsyncdate")) ?? DateTime.MinValue;
+                    var to = QueryDate(QueryValue(req, "todate")) ?? DateTime.MaxValue;
+                    return Ok(new JsonArray(store.ObjectImages.Where(i => i.RouteID == AsLong(QueryValue(req, "routeID")) && i.CreatedOn.ToLocalTime().Date >= from && i.CreatedOn.ToLocalTime().Date <= to).Select(i => (JsonNode)new JsonObject
                     {
                         ["RouteID"] = i.RouteID, ["StopID"] = i.StopID, ["ObjectID"] = i.ObjectID, ["ObjectTypeID"] = store.ObjectTypeId(i.ObjectType), ["ObjectType"] = i.ObjectType,
                         ["ImageURL"] = i.FileName, ["CreatedOn"] = Iso(i.CreatedOn), ["ModifiedOn"] = Iso(i.ModifiedOn)
@@ -518,7 +518,7 @@ namespace OBTAROServer
             {
                 lock (store.Sync)
                 {
-                    var image = store.ObjectImages.LastOrDefault(i => i.ObjectID == L(Q(req, "id")) && i.FileName == Q(req, "filename"));
+                    var image = store.ObjectImages.LastOrDefault(i => i.ObjectID == AsLong(QueryValue(req, "id")) && i.FileName == QueryValue(req, "filename"));
                     return image == null ? Results.NotFound() : Results.Bytes(image.Bytes, "application/octet-stream");
                 }
             });

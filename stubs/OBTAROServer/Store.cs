@@ -79,14 +79,14 @@ namespace OBTAROServer
 
         public long NextId() => ++nextId;
 
-        public static string S(JsonNode n) => n == null ? null : n is JsonValue v && v.TryGetValue(out string s) ? s : n.ToJsonString();
-        public static long L(JsonNode n) => long.TryParse(S(n), NumberStyles.Any, CultureInfo.InvariantCulture, out var l) ? l
-            : decimal.TryParse(S(n), NumberStyles.Any, CultureInfo.InvariantCulture, out var d) ? (long)d : 0;
-        public static decimal? Dec(JsonNode n) => decimal.TryParse(S(n), NumberStyles.Any, CultureInfo.InvariantCulture, out var d) ? d : null;
+        public static string AsString(JsonNode n) => n == null ? null : n is JsonValue v && v.TryGetValue(out string s) ? s : n.ToJsonString();
+        public static long AsLong(JsonNode n) => long.TryParse(AsString(n), NumberStyles.Any, CultureInfo.InvariantCulture, out var l) ? l
+            : decimal.TryParse(AsString(n), NumberStyles.Any, CultureInfo.InvariantCulture, out var d) ? (long)d : 0;
+        public static decimal? Dec(JsonNode n) => decimal.TryParse(AsString(n), NumberStyles.Any, CultureInfo.InvariantCulture, out var d) ? d : null;
         public static string Iso(DateTime d) => d.ToString("yyyy-MM-ddTHH:mm:ss" + (d.Kind == DateTimeKind.Utc ? "Z" : ""), CultureInfo.InvariantCulture);
 
         public static DateTime? Date(JsonNode n) =>
-            DateTime.TryParse(S(n), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var d) ? d : null;
+            DateTime.TryParse(AsString(n), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var d) ? d : null;
 
         /// <summary>Parses a date sent in a query whatever the client's date separator: order "ymd" or "mdy".</summary>
         public static DateTime? QueryDate(string text, string order = "ymd")
@@ -102,24 +102,24 @@ namespace OBTAROServer
             new[] { "ReadingDate", "RecordDate", "TicketDate", "ProductionDate", "DownTimeStartDate", "CreatedOn" }.Select(k => Date(r[k])).FirstOrDefault(d => d.HasValue)?.Date;
 
         public IEnumerable<(JsonObject Route, JsonObject Stop, JsonObject StopObject)> StopObjects(long routeId = 0) =>
-            from route in Routes.Select(r => r.AsObject()) where routeId == 0 || L(route["RouteID"]) == routeId
+            from route in Routes.Select(r => r.AsObject()) where routeId == 0 || AsLong(route["RouteID"]) == routeId
             from stop in route["Stops"].AsArray().Select(s => s.AsObject())
             from so in stop["StopObjects"].AsArray().Select(o => o.AsObject())
             select (route, stop, so);
 
-        public JsonObject Route(long routeId) => Routes.Select(r => r.AsObject()).FirstOrDefault(r => L(r["RouteID"]) == routeId);
+        public JsonObject Route(long routeId) => Routes.Select(r => r.AsObject()).FirstOrDefault(r => AsLong(r["RouteID"]) == routeId);
 
         public long ObjectTypeId(string name) =>
-            L(Meta["ObjectTypes"].AsArray().FirstOrDefault(t => string.Equals(S(t["Name"]), name, StringComparison.OrdinalIgnoreCase))?["ID"] ?? 1);
+            AsLong(Meta["ObjectTypes"].AsArray().FirstOrDefault(t => string.Equals(AsString(t["Name"]), name, StringComparison.OrdinalIgnoreCase))?["ID"] ?? 1);
 
         public long EntityId(string entity) =>
-            L(Meta["ReadingTypes"].AsArray().FirstOrDefault(t => string.Equals(S(t["EntityName"]), entity, StringComparison.OrdinalIgnoreCase))?["EntityID"]);
+            AsLong(Meta["ReadingTypes"].AsArray().FirstOrDefault(t => string.Equals(AsString(t["EntityName"]), entity, StringComparison.OrdinalIgnoreCase))?["EntityID"]);
 
         /// <summary>The stop object a stored reading is taken on (null when it is on no route).</summary>
         public (JsonObject Route, JsonObject Stop, JsonObject StopObject) ObjectOf(StoredReading r, long routeId = 0)
         {
             var idKey = Tables.First(t => t.Table == r.Table).IdKey;
-            return StopObjects(routeId).FirstOrDefault(x => L(x.StopObject["StopObjectID"]) == L(r.Data[idKey]));
+            return StopObjects(routeId).FirstOrDefault(x => AsLong(x.StopObject["StopObjectID"]) == AsLong(r.Data[idKey]));
         }
 
         public IEnumerable<StoredReading> ReadingsOf(long routeId, DateTime from, DateTime to) =>
@@ -136,12 +136,12 @@ namespace OBTAROServer
             foreach (var key in data.Where(p => p.Value is JsonValue v && v.TryGetValue(out string s) && s == "").Select(p => p.Key).ToList())
                 data.Remove(key);
             var idKey = table == "LCustomEntity" ? "ID" : table is "LTankRunTicket" or "LMeterLACTTicket" ? "TicketID" : null;
-            if (idKey != null && L(data[idKey]) <= 0) data[idKey] = NextId();
+            if (idKey != null && AsLong(data[idKey]) <= 0) data[idKey] = NextId();
             var now = Iso(DateTime.UtcNow);
             data["CreatedOn"] ??= now;
             data["ModifiedOn"] ??= now;
-            var uuid = S(data["UUID"]);
-            if (!string.IsNullOrEmpty(uuid)) Readings.RemoveAll(r => r.Table == table && S(r.Data["UUID"]) == uuid);
+            var uuid = AsString(data["UUID"]);
+            if (!string.IsNullOrEmpty(uuid)) Readings.RemoveAll(r => r.Table == table && AsString(r.Data["UUID"]) == uuid);
             Readings.Add(new StoredReading { Table = table, RouteID = routeId, Data = data });
             return data;
         }
@@ -150,7 +150,7 @@ namespace OBTAROServer
         {
             foreach (var key in data.Where(p => p.Key != "v" && p.Value is JsonValue v && v.TryGetValue(out string s) && s == "").Select(p => p.Key).ToList())
                 data.Remove(key);
-            CustomValues.RemoveAll(c => c.Kind == kind && L(c.Data["ReadingID"]) == L(data["ReadingID"]) && L(c.Data["attid"]) == L(data["attid"]));
+            CustomValues.RemoveAll(c => c.Kind == kind && AsLong(c.Data["ReadingID"]) == AsLong(data["ReadingID"]) && AsLong(c.Data["attid"]) == AsLong(data["attid"]));
             CustomValues.Add((kind, data));
         }
 
@@ -158,7 +158,7 @@ namespace OBTAROServer
         public List<(string Table, JsonObject Data)> AddUpload(JsonObject body)
         {
             var added = new List<(string, JsonObject)>();
-            var routeId = L(body["RouteID"]);
+            var routeId = AsLong(body["RouteID"]);
             foreach (var t in Tables.Where(t => t.Table != "LCustomEntity"))
                 if (body[t.Table] is JsonArray list)
                     foreach (var item in list.OfType<JsonObject>().ToList())
@@ -196,12 +196,12 @@ namespace OBTAROServer
             var customs = all.Where(r => r.Table == "LCustomEntity").Select(r => (JsonObject)r.Data.DeepClone()).ToList();
             if (customs.Count > 0)
             {
-                var ids = customs.Select(c => L(c["ID"])).ToHashSet();
+                var ids = customs.Select(c => AsLong(c["ID"])).ToHashSet();
                 var custo = new JsonObject();
                 foreach (var kind in CustomKinds)
-                    custo[kind] = new JsonArray(CustomValues.Where(c => c.Kind == kind && ids.Contains(L(c.Data["ReadingID"])))
+                    custo[kind] = new JsonArray(CustomValues.Where(c => c.Kind == kind && ids.Contains(AsLong(c.Data["ReadingID"])))
                         .Select(c => { var v = (JsonObject)c.Data.DeepClone(); if (kind == "txts") Rename(v, "v", "Value"); return (JsonNode)v; }).ToArray());
-                result["LCustomEntity"] = new JsonObject { ["EntityID"] = L(customs[0]["ReadingEntityID"]), ["Readings"] = new JsonArray(customs.ToArray<JsonNode>()), ["custo"] = custo };
+                result["LCustomEntity"] = new JsonObject { ["EntityID"] = AsLong(customs[0]["ReadingEntityID"]), ["Readings"] = new JsonArray(customs.ToArray<JsonNode>()), ["custo"] = custo };
             }
             return result;
         }
