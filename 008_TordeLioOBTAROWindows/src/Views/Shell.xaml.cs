@@ -11,7 +11,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using RadWindow = System.Windows.Window;
 
 namespace TordeLio.OBTARO.Windows.Views
 {
@@ -149,7 +148,7 @@ namespace TordeLio.OBTARO.Windows.Views
             // that, so an exception inside the dialog leaves them set.
             svm.IsBusy = true;
             svm.ShowLoader = false;
-            RadWindow win = new RadWindow()
+            Window win = new Window()
             {
                 WindowStyle = WindowStyle.None,
                 AllowsTransparency = true,
