@@ -5,6 +5,7 @@ using TordeLio.OBTARO.Model;
 using TordeLio.OBTARO.DAL.Interfaces;
 using TordeLio.OBTARO.DAL;
 using TordeLio.OBTARO.DataEntities;
+using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.DAL.Impls
@@ -137,9 +138,9 @@ namespace TordeLio.OBTARO.DAL.Impls
 						{
 							response = true;
 							tReading = reading;
-							if (tReading.ColorCode == 4)
+							if (tReading.ColorCode == (long)Colors.Red)
 							{
-								tReading.ColorCode = 1;
+								tReading.ColorCode = (long)Colors.Green;
 							}
 						}
 

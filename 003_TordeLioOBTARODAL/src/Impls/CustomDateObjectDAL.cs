@@ -4,6 +4,7 @@ using System.Linq;
 using System.Data.Entity;
 using TordeLio.OBTARO.Model.Model;
 using TordeLio.OBTARO.DataEntities;
+using TordeLio.OBTARO.Common;
 using TordeLio.OBTARO.Common.Requests;
 
 namespace TordeLio.OBTARO.DAL.Impls
@@ -131,9 +132,9 @@ namespace TordeLio.OBTARO.DAL.Impls
                         {
                             del = true;
                             itemToDelete = item;
-                            if (itemToDelete.ColorCode == 4)
+                            if (itemToDelete.ColorCode == (long)Colors.Red)
                             {
-                                itemToDelete.ColorCode = 1;
+                                itemToDelete.ColorCode = (long)Colors.Green;
                             }
                         }
                     }

@@ -118,8 +118,8 @@ namespace TordeLio.OBTARO.DAL.Impls
                             obj = curObj;
                             // Only colour code 4 is reset to 1. A matching reading with any other
                             // code still makes the method return true.
-                            if (obj.ColorCode == 4)
-                                obj.ColorCode = 1;
+                            if (obj.ColorCode == (long)Colors.Red)
+                                obj.ColorCode = (long)Colors.Green;
                         }
                     }
                 }
