@@ -262,7 +262,7 @@ namespace TordeLio.OBTARO.RestAPI
                 // The message returned to the caller combines the resource text with the full
                 // exception text, separated by ":->".
                 apiErrDetail = Resources.RA_ReadingTypeTxt + APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<IEnumerable<ReadingType>>(false, apiErrDetail + ":->" + ex.ToString(), refs, readingTypes);
                 return result;
             }
@@ -316,7 +316,7 @@ namespace TordeLio.OBTARO.RestAPI
             catch (Exception ex)
             {
                 apiErrDetail = Resources.RA_PicklistSetTxt + APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<IEnumerable<MetaData>>(false, apiErrDetail + ":-> " + ex.ToString(), refs, metaDatas);
                 return result;
             }
@@ -363,7 +363,7 @@ namespace TordeLio.OBTARO.RestAPI
             catch (Exception ex)
             {
                 apiErrDetail = Resources.RA_PicklistDetailsTxt + APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<IEnumerable<MetaDataList>>(false, apiErrDetail + ":-> " + ex.ToString(), refs, metadatasets);
                 return result;
             }
@@ -415,7 +415,7 @@ namespace TordeLio.OBTARO.RestAPI
             catch (Exception ex)
             {
                 apiErrDetail = Resources.RA_LookupSetDetailsTxt + APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<IEnumerable<Lookup>>(false, apiErrDetail + ":-> " + ex.ToString(), refs, lookupSets);
                 return result;
             }
@@ -506,7 +506,7 @@ namespace TordeLio.OBTARO.RestAPI
             catch (Exception ex)
             {
                 apiErrDetail = Resources.RA_AttrDetailsTxt + APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<IEnumerable<AttributeInfo>>(false, apiErrDetail + ":-> " + ex.ToString(), refs, attributes);
                 return result;
             }
@@ -552,7 +552,7 @@ namespace TordeLio.OBTARO.RestAPI
             catch (Exception ex)
             {
                 apiErrDetail = Resources.RA_ObjectTypesTxt + APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<IEnumerable<ObjectType>>(false, apiErrDetail + ":-> " + ex.ToString(), refs, purchasers);
                 return result;
             }
@@ -602,7 +602,7 @@ namespace TordeLio.OBTARO.RestAPI
             catch (Exception ex)
             {
                 apiErrDetail = Resources.RA_TransporterTxt + APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<IEnumerable<TicketTransporter>>(false, apiErrDetail + ":-> " + ex.ToString(), refs, transporters);
                 return result;
             }
@@ -648,7 +648,7 @@ namespace TordeLio.OBTARO.RestAPI
             catch (Exception ex)
             {
                 apiErrDetail = Resources.RA_PurchasersTxt + APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<IEnumerable<TicketPurchaser>>(false, apiErrDetail + ":-> " + ex.ToString(), refs, purchasers);                
                 return result;
             }
@@ -703,7 +703,7 @@ namespace TordeLio.OBTARO.RestAPI
             catch (Exception ex)
             {
                 apiErrDetail = Resources.RA_StopTotalsTxt+ APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<IEnumerable<StopTotalAttributeInfo>>(false, apiErrDetail + ":-> " + ex.ToString(), refs, stopTotalAttributeInfo);              
                 return result;
             }
@@ -779,7 +779,7 @@ namespace TordeLio.OBTARO.RestAPI
             catch (Exception ex)
             {
                 apiErrDetail = Resources.RA_StopTotalsTxt + APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<IEnumerable<StopTotalInfo>>(false, apiErrDetail + ":-> " + ex.ToString(), refs, stopTotalInfo);
                 return result;
             }
@@ -852,7 +852,7 @@ namespace TordeLio.OBTARO.RestAPI
             catch (Exception ex)
             {
                 apiErrDetail = Resources.RA_UserListTxt + APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<List<KeyValuePair<int, string>>>(false, apiErrDetail + ":-> " + ex.ToString(), users.ToList());                
                 return result;
             }
@@ -900,7 +900,7 @@ namespace TordeLio.OBTARO.RestAPI
             {
                 // This reuses the user list error text for team failures.
                 apiErrDetail = Resources.RA_UserListTxt + APIErr;
-                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), (object)feedbackName);
+                Messenger.Default.Send(Tuple.Create(userName, apiErrDetail, ex), feedbackName);
                 result = ApiResultHelper.GetResult<IEnumerable<Teams>>(false, apiErrDetail + ":-> " + ex.ToString(), teams);
                 return result;
             }
