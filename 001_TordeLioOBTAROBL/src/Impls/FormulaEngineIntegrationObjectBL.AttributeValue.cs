@@ -192,11 +192,11 @@ namespace TordeLio.OBTARO.BL.Impls
                             // Custom reading types keep their stop object in StopObjectID, while
                             // core ones use the tank id property. When IsCustom has no value the
                             // id stays 0.
-                            iStopObjID = int.Parse(((object)ObjReflectionHelper.GetValueForProperty(ReadingObj, "StopObjectID")).ToString());
+                            iStopObjID = int.Parse(ObjReflectionHelper.GetValueForProperty(ReadingObj, "StopObjectID").ToString());
                         }
                         else
                         {
-                            iStopObjID = int.Parse(((object)ObjReflectionHelper.GetValueForProperty(ReadingObj, _TankIDStr)).ToString());
+                            iStopObjID = int.Parse(ObjReflectionHelper.GetValueForProperty(ReadingObj, _TankIDStr).ToString());
                         }
                     }
 
