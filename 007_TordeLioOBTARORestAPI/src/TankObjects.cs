@@ -67,11 +67,11 @@ namespace TordeLio.OBTARO.RestAPI
                     tankStrappinginput.Add(new TankStrapping()
                     {
                         RouteID = routeID,
-                        StrappingID = JsonStaticHelpers.GetValue<long>(item, "ID", (long)0),
-                        TankStrappingID = JsonStaticHelpers.GetValue<long>(item, "TankStrappingID", (long)0),
-                        FromHeight = JsonStaticHelpers.GetValue<double>(item, "FromHeight", (double)0),
-                        ToHeight = JsonStaticHelpers.GetValue<double>(item, "ToHeight", (double)0),
-                        VolumePerInch = JsonStaticHelpers.GetValue<double>(item, "VolumePerInch", (double)0),
+                        StrappingID = JsonStaticHelpers.GetValue<long>(item, "ID", 0),
+                        TankStrappingID = JsonStaticHelpers.GetValue<long>(item, "TankStrappingID", 0),
+                        FromHeight = JsonStaticHelpers.GetValue<double>(item, "FromHeight", 0),
+                        ToHeight = JsonStaticHelpers.GetValue<double>(item, "ToHeight", 0),
+                        VolumePerInch = JsonStaticHelpers.GetValue<double>(item, "VolumePerInch", 0),
                         EffectiveFrom = JsonStaticHelpers.GetValue<DateTime>(item, "EffectiveFrom", defaultTime),
                         EffectiveTo = effectiveTo
                     });
