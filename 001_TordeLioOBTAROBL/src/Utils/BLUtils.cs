@@ -97,9 +97,7 @@ namespace TordeLio.OBTARO.BL.Utils
     {
         public AttributeInfo GetSiblingAttribute(string attrName, AttributeInfo siblingAttr)
         {
-            AttributeInfoDAL aidal = new AttributeInfoDAL();
-
-            return aidal.GetAttrByName(attrName, siblingAttr);
+            return new AttributeInfoDAL().GetAttrByName(attrName, siblingAttr);
         }
     }
     public class OBTARODataWrapper
