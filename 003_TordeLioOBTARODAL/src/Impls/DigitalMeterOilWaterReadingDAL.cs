@@ -73,15 +73,13 @@ namespace TordeLio.OBTARO.DAL.Impls
                             // Copying the stored key makes the save an update of that row rather
                             // than a new insert.
                             appEntry.PK = dbEntry.PK;
+                            // A later reading with the same key replaces the one attached before it.
                             var tracked = ctx.DigitalMeterOilWaterReading.Local.FirstOrDefault(x => x.PK == dbEntry.PK);
                             if (tracked != null)
                             {
-                                ctx.Entry(tracked).CurrentValues.SetValues(appEntry);
+                                ctx.Entry(tracked).State = System.Data.Entity.EntityState.Detached;
                             }
-                            else
-                            {
-                                ctx.Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
-                            }
+                            ctx.Entry(appEntry).State = System.Data.Entity.EntityState.Modified;
                         } else
                         {
                             ctx.Entry(appEntry).State = System.Data.Entity.EntityState.Added;
