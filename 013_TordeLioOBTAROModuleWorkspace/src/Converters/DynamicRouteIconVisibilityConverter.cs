@@ -106,12 +106,7 @@ namespace TordeLio.OBTAROModule.Workspace.Converters
                 {
                     // A null IsCompleted makes the comparison false and so counts as open, which
                     // means an event with no completion value turns the marker orange.
-                    System.Collections.Generic.Dictionary<string, long> objTypes = new System.Collections.Generic.Dictionary<string, long>();
-                    objTypes["Well"] = 1;
-                    objTypes["Meter"] = 2;
-                    objTypes["Tank"] = 3;
-                    objTypes["Equipment"] = 4;
-                    brush = vm.obtaroData.LocalStopObjectEvents.Where(a => a.Key.Item3.Equals(crit.ID) && a.Value.StopObjectTypeID.Value.Equals(objTypes[crit.ObjType])).Any(x => !(x.Value.IsCompleted >= 1)) ? (SolidColorBrush)new BrushConverter().ConvertFrom("#ff9933") : (SolidColorBrush)new BrushConverter().ConvertFrom("#00cfbb");
+                    brush = vm.obtaroData.LocalStopObjectEvents.Where(a => a.Key.Item3.Equals(crit.ID) && a.Value.StopObjectTypeID.Value.Equals((long)(OBTAROStopObjectType)Enum.Parse(typeof(OBTAROStopObjectType), crit.ObjType))).Any(x => !(x.Value.IsCompleted >= 1)) ? (SolidColorBrush)new BrushConverter().ConvertFrom("#ff9933") : (SolidColorBrush)new BrushConverter().ConvertFrom("#00cfbb");
                     return brush;
                 }
                 // A SelectLevel outside 0 to 2 returns a null brush.
