@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using TordeLio.OBTARO.DataEntities;
 using System.Data;
 using TordeLio.OBTARO.Common.Requests;
+using TordeLio.OBTARO.Common.Utils;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -167,7 +168,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                     query = from x in query
                             join so in dbContext.StopObject on (long?)x.MeterID equals so.StopObjectID
                             join s in dbContext.Stop on so.StopID equals s.StopID
-                            where so.StopObjectTypeID == 2
+                            where so.StopObjectTypeID == (long)SLStopObjectTypes.FETMETERMASTER
                                   && (rctx.RouteID == null || s.RouteID == rctx.RouteID)
                                   && (rctx.StopID == null || s.StopID == rctx.StopID)
                             select x;

@@ -8,6 +8,7 @@ using System.Data;
 using System.Collections.Generic;
 using System.Linq;
 using TordeLio.OBTARO.Common.Requests;
+using TordeLio.OBTARO.Common.Utils;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -203,7 +204,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                     query = from x in query
                             join so in dbContext.StopObject on (long?)x.DigitalMeterID equals so.StopObjectID
                             join s in dbContext.Stop on so.StopID equals s.StopID
-                            where so.StopObjectTypeID == 2
+                            where so.StopObjectTypeID == (long)SLStopObjectTypes.FETMETERMASTER
                                   && (rctx.RouteID == null || s.RouteID == rctx.RouteID)
                                   && (rctx.StopID == null || s.StopID == rctx.StopID)
                             select x;

@@ -7,6 +7,7 @@ using TordeLio.OBTARO.DataEntities;
 using TordeLio.OBTARO.Model.Model;
 using Newtonsoft.Json;
 using TordeLio.OBTARO.Common.Requests;
+using TordeLio.OBTARO.Common.Utils;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -186,7 +187,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                     query = from x in query
                             join so in dbContext.StopObject on (long?)x.EquipmentID equals so.StopObjectID
                             join s in dbContext.Stop on so.StopID equals s.StopID
-                            where so.StopObjectTypeID == 4
+                            where so.StopObjectTypeID == (long)SLStopObjectTypes.FETEQUIPMENTMASTER
                                   && (rctx.RouteID == null || s.RouteID == rctx.RouteID)
                                   && (rctx.StopID == null || s.StopID == rctx.StopID)
                             select x;

@@ -10,6 +10,7 @@ using System.Data.Entity;
 using System.Linq.Expressions;
 using Newtonsoft.Json;
 using TordeLio.OBTARO.Common.Requests;
+using TordeLio.OBTARO.Common.Utils;
 
 
 namespace TordeLio.OBTARO.DAL.Impls
@@ -284,7 +285,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                     query = from x in query
                             join so in dbContext.StopObject on (long?)x.TankID equals so.StopObjectID
                             join s in dbContext.Stop on so.StopID equals s.StopID
-                            where so.StopObjectTypeID == 3
+                            where so.StopObjectTypeID == (long)SLStopObjectTypes.FETTANKMASTER
                                   && (rctx.RouteID == null || s.RouteID == rctx.RouteID)
                                   && (rctx.StopID == null || s.StopID == rctx.StopID)
                             select x;

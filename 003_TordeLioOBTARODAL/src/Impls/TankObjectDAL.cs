@@ -7,6 +7,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using TordeLio.OBTARO.Common.Requests;
 using System.ComponentModel;
+using TordeLio.OBTARO.Common.Utils;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -68,7 +69,7 @@ namespace TordeLio.OBTARO.DAL.Impls
         {
             using (OBTARO.Model.Model.mainEntities ctx = new OBTARO.Model.Model.mainEntities())
             {
-                return ctx.StopObject.Any(x => x.StopObjectID == tankID && x.StopObjectTypeID == 3 && x.IsObjectDown == 1);
+                return ctx.StopObject.Any(x => x.StopObjectID == tankID && x.StopObjectTypeID == (long)SLStopObjectTypes.FETTANKMASTER && x.IsObjectDown == 1);
             }
         }
 

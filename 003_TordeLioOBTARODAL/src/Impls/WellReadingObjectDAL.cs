@@ -7,6 +7,7 @@ using TordeLio.OBTARO.DataEntities;
 using System.Data.Entity;
 using Newtonsoft.Json;
 using TordeLio.OBTARO.Common.Requests;
+using TordeLio.OBTARO.Common.Utils;
 
 namespace TordeLio.OBTARO.DAL.Impls
 {
@@ -182,7 +183,7 @@ namespace TordeLio.OBTARO.DAL.Impls
                     query = from x in query
                             join so in dbContext.StopObject on x.WellID equals so.StopObjectID
                             join s in dbContext.Stop on so.StopID equals s.StopID
-                            where so.StopObjectTypeID == 1
+                            where so.StopObjectTypeID == (long)SLStopObjectTypes.FETWELLMASTER
                                   && (rctx.RouteID == null || s.RouteID == rctx.RouteID)
                                   && (rctx.StopID == null || s.StopID == rctx.StopID)
                             select x;

@@ -473,7 +473,7 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
                     var wellIds = filteredWells.Select(w => w.WellID.Value).ToList();
                     // The result is limited to wells that are present in LocalStopObjects as well
                     // stop objects.
-                    objects = obtaroData.LocalStopObjects.Where(so => so.StopObjectTypeID == 1 && wellIds.Contains(so.StopObjectID.Value)).ToList();
+                    objects = obtaroData.LocalStopObjects.Where(so => so.StopObjectTypeID == (long)ObjectTypeIndices.Well && wellIds.Contains(so.StopObjectID.Value)).ToList();
                 }
             }
             else
