@@ -252,6 +252,7 @@ namespace TordeLio.OBTARO.Tests
         [Fact]
         public void FormulaIntegrationCalculatesAnAttributeFromTheOtherReadings()
         {
+            Save(x => x.ReadingType, new ReadingType { EntityID = 50, EntityViewID = 150, EntityRealName = "Ev", ObjectTypeName = "Well", ObjectTypeID = 1, IsCustom = 1, IsActive = 1 });
             IFDGData data = SessionWithWellReadings();
             var attrs = new List<AttributeInfo> { Attr(1, "CasingPressure"), Attr(2, "TubingPressure"), Attr(3, "FlowlinePressure", "[CasingPressure] - [TubingPressure] / 2"),
                                                   Attr(4, "CasingPressure2", "[FlowlinePressure] * 2") };
@@ -280,6 +281,14 @@ namespace TordeLio.OBTARO.Tests
             var manual = Well(Day1, 32, 10.5m, 3m);
             Assert.Null(data.FIBL.CalculateDependentAttributes(manual, true, attrs[0], data, data.ObjReadings, attrInfos: attrs, allRdngTypes: data.ReadingTypes.ToList()));
             Assert.Null(manual.FlowlinePressure);
+            // A custom attribute named with a property reads the stored date value of its reading.
+            var header = new CustomReading { ReadingID = 77, StopObjectID = 101, ObjectTypeID = 1, StopID = 11, ReadingEntityID = 50, ReadingEntityViewID = 150, ReadingNumber = 1, ReadingDate = Day1 };
+            Save(x => x.CustomReading, header);
+            Save(x => x.DateReading, new DateReading { AttributeID = 9, ReadingID = 77, CustomReading = 77, Value = Day1.AddHours(6) });
+            var custom = new List<AttributeInfo> { new AttributeInfo { AttributeID = 9, AttributeName = "Ev", AttributeDataType = "datetime", ReadingTypeID = 50, EntityViewID = 150, IsSelected = 1 },
+                                                   new AttributeInfo { AttributeID = 10, AttributeName = "Copy", AttributeDataType = "datetime", AttributeTypeName = "Date", ReadingTypeID = 50, EntityViewID = 150, IsSelected = 1, CalculationFormula = "[Ev_When]" } };
+            data.ObjReadings.CustomReadings.CustomReadings.Add(header);
+            Assert.Equal(Day1.AddHours(6), data.FIBL.GetValueForDependentAttribute(header, custom[1], data.ObjReadings, data.ReadingTypes.Single(x => x.EntityID == 50), data, attrInfos: custom).Item2);
         }
 
         [Fact]

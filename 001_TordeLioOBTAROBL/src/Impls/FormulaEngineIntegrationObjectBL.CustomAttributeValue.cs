@@ -212,9 +212,9 @@ namespace TordeLio.OBTARO.BL.Impls
                         ReadingValue = ReadingS.Value;
                     }
                 }
-                else if (DestAttrInfo.AttributeDataType.Equals("time"))
+                else if (DestAttrInfo.AttributeDataType.Contains("time"))
                 {
-                    var ReadingS = _CustomIntRDAL.GetMany(new RequestContext
+                    var ReadingS = _CustomDateTimeRDAL.GetMany(new RequestContext
                     {
                         FromDate = criDt,
                         ToDate = criDt,
