@@ -144,6 +144,30 @@ namespace Tordelio.OBTARO.FormulaEngine.Impl
 
                     break;
 
+                case "oilgaugevolume":
+
+                    functions.OilGaugeVolume(args);
+
+                    break;
+
+                case "waterproduction":
+
+                    functions.WaterProduction(args);
+
+                    break;
+
+                case "downtime":
+
+                    functions.Downtime(args);
+
+                    break;
+
+                case "downtimereason":
+
+                    functions.DowntimeReason(args);
+
+                    break;
+
             }
 
         }
