@@ -119,8 +119,8 @@ namespace TordeLio.OBTARO.RestAPI
                                 CreatedOn = JsonStaticHelpers.GetValue<DateTime>(currEvent, "CreatedOn", default(DateTime))
                             }).ToList();
                             // Archived events are excluded from the counts, though they are still
-                            // stored in EventList. A null Status throws here.
-                            eventsCountOnStop = events.Where(x => !x.Status.ToLower().Equals("archived")).ToList().Count;
+                            // stored in EventList. An event without a Status counts as not archived.
+                            eventsCountOnStop = events.Where(x => !"archived".Equals(x.Status?.ToLower())).ToList().Count;
                             Model.ModelExt.StopObject stopObj = new Model.ModelExt.StopObject
                             {
                                 StopID = Convert.ToInt64(stpObj["stpid"].ToString()),
@@ -299,7 +299,7 @@ namespace TordeLio.OBTARO.RestAPI
                     DataEntities.StopObjectEvent updatedStopObjectEventEntity = Mapper.Map<Model.ModelExt.StopObjectEvent, DataEntities.StopObjectEvent>(stopObjectEventModel);
 
                     // Events that are not archived are restored as active
-                    if (!updatedStopObjectEventEntity.Status.ToLower().Equals("archived"))
+                    if (!"archived".Equals(updatedStopObjectEventEntity.Status?.ToLower()))
                     {
                         // IsActive is set only for non-archived events; archived ones keep
                         // whatever value the mapping gave them.
@@ -307,7 +307,7 @@ namespace TordeLio.OBTARO.RestAPI
 
                     }
                     // Archived events are restored as completed
-                    updatedStopObjectEventEntity.IsCompleted = (updatedStopObjectEventEntity.Status.ToLower().Equals("archived")) ? 1 : 0;
+                    updatedStopObjectEventEntity.IsCompleted = "archived".Equals(updatedStopObjectEventEntity.Status?.ToLower()) ? 1 : 0;
 
                     // Adding stop object event information into collection for Sql Bulk Inert
                     stopObjectEventDataList.Add(updatedStopObjectEventEntity);
@@ -320,8 +320,7 @@ namespace TordeLio.OBTARO.RestAPI
             }
             catch (Exception e)
             {
-                // The success flag is false on an exception; a null Status on any event throws
-                // and aborts the whole batch before CreateMany runs.
+                // The success flag is false on an exception.
                 stopObjectEventApiResult = ApiResultHelper.GetResult(false, e.Message, e.Message, stopObjectEventApiResult?.Result, 0, 0);
             }
 

@@ -116,7 +116,7 @@ namespace TordeLio.OBTARO.RestAPI
                 jsonToPost = JsonConvert.SerializeObject(custStopSeqList);
 
                 //TO JSON Convert everything but the SyncData value
-               jsonToPost = jsonToPost.Replace("\\r\\n  \\", "").Replace("\\", "").Replace("rn", "").Replace("\"UploadData\":\"", "").Replace(",]}\"", "]}").Replace("null", "\"\"").Replace("\"SyncData\":\"", "").Replace("\"}]\"", "\"}]");
+               jsonToPost = jsonToPost.Replace("\\r\\n  \\", "").Replace("\\r\\n", "").Replace("\\", "").Replace("\"UploadData\":\"", "").Replace(",]}\"", "]}").Replace("null", "\"\"").Replace("\"SyncData\":\"", "").Replace("\"}]\"", "\"}]");
                 if (jsonToPost[jsonToPost.Length - 2].Equals('"'))
                     jsonToPost = jsonToPost.Remove(jsonToPost.Length - 2, 1);
 
@@ -169,7 +169,7 @@ namespace TordeLio.OBTARO.RestAPI
                 jsonToPost = JsonConvert.SerializeObject(syncableDREventsStatus);
 
                 //TO JSON Convert everything but the SyncData value
-                jsonToPost = jsonToPost.Replace("\\r\\n  \\", "").Replace("\\", "").Replace("rn", "").Replace("\"UploadData\":\"", "").Replace(",]}\"", "]}").Replace("null", "\"\"").Replace("\"SyncData\":\"", "").Replace("\"}]\"", "\"}]");
+                jsonToPost = jsonToPost.Replace("\\r\\n  \\", "").Replace("\\r\\n", "").Replace("\\", "").Replace("\"UploadData\":\"", "").Replace(",]}\"", "]}").Replace("null", "\"\"").Replace("\"SyncData\":\"", "").Replace("\"}]\"", "\"}]");
                 if (jsonToPost[jsonToPost.Length - 2].Equals('"'))
                     jsonToPost = jsonToPost.Remove(jsonToPost.Length - 2, 1);
 
@@ -280,12 +280,10 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                // The break leaves the whole foreach, not just this section. An
-                                // empty section therefore stops the parsing of every later section
-                                // in the reply, and only what was gathered so far is returned.
-                                // This check, and the First call, assume the section has at least
-                                // one child.
-                                if (chld == null || chld.First().HasValues == false) break;
+                                // An empty section is skipped and the later sections are still
+                                // parsed. This check, and the First call, assume the section has
+                                // at least one child.
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 // SingleOrDefault requires exactly one child under the section;
                                 // more than one throws, and the exception is reported as an upload
@@ -305,7 +303,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -322,7 +320,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -343,7 +341,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -360,7 +358,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -377,7 +375,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -394,7 +392,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -423,7 +421,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -440,7 +438,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -457,7 +455,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -474,7 +472,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -491,7 +489,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -508,7 +506,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 var entityId = (long)chld.SingleOrDefault()["EntityID"];
 
@@ -529,7 +527,7 @@ namespace TordeLio.OBTARO.RestAPI
                             {
                                 var chld = resultItem.Children().ToArray();
 
-                                if (chld == null || chld.First().HasValues == false) break;
+                                if (chld == null || chld.First().HasValues == false) continue;
 
                                 chld.SingleOrDefault()["Readings"].ToList().ForEach(item =>
                                 {

@@ -205,6 +205,14 @@ namespace TordeLio.OBTARO.Tests
             }
             Assert.Equal(55m, Load(6003).TankLists.SinglePhaseOilTankReadings.Single().OilProduction);
             Assert.Equal(310.5m, Load(8002).MeterLists.DigitalMeterGasReadings.Single().Volume);
+            // A custom reading is loaded for its own object only.
+            using (var ctx = new mainEntities())
+            {
+                foreach (long well in new long[] { 5001, 5002 })
+                    ctx.CustomReading.Add(new CustomReading { UUID = "c-" + well, ReadingID = well, StopObjectID = well, ObjectTypeID = 1, ReadingEntityID = 50, ReadingEntityViewID = 150, ReadingNumber = 1, ReadingDate = day, CreatedBy = 1, CreatedOn = day });
+                ctx.SaveChanges();
+            }
+            Assert.Equal("c-5002", Load(5002).CustomReadings.CustomReadings.Single().UUID);
         }
 
         [Fact]
@@ -413,6 +421,14 @@ namespace TordeLio.OBTARO.Tests
             Assert.True(new SyncServerAPI().SyncDynamicRoutingEventsStatus(syncable.Select(e => new DynamicRoutingStatus { ID = e.EventID, Status = e.Status }).ToList()).Item1);
             route = helper.GetDynamicRouteDetails(new DynamicRouteRequest { UserID = 1, DynamicRouteForDate = DateTime.Now, RouteIDsCSV = "101", teamId = -1 }).Result.Routes.Single();
             Assert.Equal((0L, 0L), (route.EventsCount.Value, route.StopsList.Single(s => s.StopID == 1001).TotalScore.Value));
+
+            // A status is sent as written, and an event without one is stored as open.
+            Assert.True(new SyncServerAPI().SyncDynamicRoutingEventsStatus(new List<DynamicRoutingStatus> { new DynamicRoutingStatus { ID = 3002, Status = "Returned" } }).Item1);
+            route = helper.GetDynamicRouteDetails(new DynamicRouteRequest { UserID = 1, DynamicRouteForDate = DateTime.Now, RouteIDsCSV = "102", teamId = -1 }).Result.Routes.Single();
+            Assert.Equal("Returned", route.StopsList.SelectMany(s => s.StopObjectList).SelectMany(o => o.EventList).Single().Status);
+            Assert.True(helper.CreateStopObjectEvents(new List<Model.ModelExt.StopObjectEvent> { new Model.ModelExt.StopObjectEvent { EventID = 3009, RouteID = 101, StopID = 1001, EventRuleID = 1, StopObjectID = 5001, StopObjectTypeID = 1 } }, new StopObjectEventBL()).Success);
+            using (var ctx = new mainEntities())
+                Assert.Equal((1L, 0L), ctx.StopObjectEvent.Where(e => e.EventID == 3009).AsEnumerable().Select(e => (e.IsActive.Value, e.IsCompleted.Value)).Single());
         }
 
         [Fact]

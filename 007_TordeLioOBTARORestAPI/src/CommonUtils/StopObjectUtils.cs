@@ -229,11 +229,11 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
             // Core and custom loads both write into the same ReadingInfo but read from disjoint
             // IsCustom subsets, so the order of these two calls does not matter.
             PopulateCoreReadings(readingInfo, readingTypes, objects);
-            PopulateCustomReadings(readingInfo, readingTypes);
+            PopulateCustomReadings(readingInfo, readingTypes, objects);
             return readingInfo;
         }
 
-        private static void PopulateCustomReadings(ReadingInfo stpObjRdngs, List<ReadingType> readingTypes)
+        private static void PopulateCustomReadings(ReadingInfo stpObjRdngs, List<ReadingType> readingTypes, List<StopObject> objects)
         {
             ICustomReadingsManagementBL iCustomReadingsBL = new CustomObjectBL();
             ICustomBitReadingsManagementBL iCustomBitReadingsBL = new CustomBitObjectBL();
@@ -246,11 +246,13 @@ namespace TordeLio.OBTARO.RestAPI.CommonUtils
             // loaders.
             var readingTypeIDs = readingTypes.Where(x => x.IsCustom.Value == 1).Select(x => x.EntityID).Distinct().ToList();
             var context = new RequestContext { ReadingTypeIDs = readingTypeIDs };
-            // The header readings are fetched first because their ReadingIDs scope every
-            // typed-value query below. If the header fetch fails, no typed values are loaded.
+            // The header readings are fetched first, and only those of the given objects are
+            // kept, because their ReadingIDs scope every typed-value query below. If the header
+            // fetch fails, no typed values are loaded.
             var apiResult = iCustomReadingsBL.GetMany(context);
             if (apiResult.Success)
             {
+                apiResult.Result = apiResult.Result.Where(x => objects.Any(o => o.StopObjectID == x.StopObjectID && o.StopObjectTypeID == x.ObjectTypeID)).ToList();
                 stpObjRdngs.CustomReadings.CustomReadings.AddRange(apiResult.Result);
                 // The same context carries both ReadingTypeIDs and ReadingIDs into each typed
                 // fetch. Each typed fetch can fail independently and is then skipped without an
