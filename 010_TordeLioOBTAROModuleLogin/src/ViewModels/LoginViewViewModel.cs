@@ -383,18 +383,18 @@ namespace TordeLio.OBTAROModule.Login.ViewModels
 
             var viewModel = (LoggedInUsers != null && _username != null) ? LoggedInUsers.FirstOrDefault(x => x.Username.ToLower().Equals(_username.ToLower())) : null;
 
-            // true selects "ru-RU" and false selects "en-US". The dialog result is not read, and
-            // the choice is only stored, not applied to the running thread; it is read back
+            // true selects "ru-RU" and false selects "en-US". The choice is stored only when the
+            // dialog is confirmed, and is not applied to the running thread; it is read back
             // through GetUserCultureInfo in Initialize.
             if (val)
             {
-                CustomMessageBoxView.Show(Resources.LGM_LangWarMsg, Resources.Alert_Btn, MessageBoxButton.OKCancel, Resources.OK_Btn, -1, Resources.Cancel_BtnSp);
-                UserCultureInfo.WriteUserCultureInfo("ru-RU");
+                if (CustomMessageBoxView.Show(Resources.LGM_LangWarMsg, Resources.Alert_Btn, MessageBoxButton.OKCancel, Resources.OK_Btn, -1, Resources.Cancel_BtnSp))
+                    UserCultureInfo.WriteUserCultureInfo("ru-RU");
             }
             else
             {
-                CustomMessageBoxView.Show(Resources.LGM_LangWarMsg, Resources.Alert_Btn, MessageBoxButton.OKCancel, Resources.OK_Btn, -1, Resources.Cancel_BtnSp);
-                UserCultureInfo.WriteUserCultureInfo("en-US");
+                if (CustomMessageBoxView.Show(Resources.LGM_LangWarMsg, Resources.Alert_Btn, MessageBoxButton.OKCancel, Resources.OK_Btn, -1, Resources.Cancel_BtnSp))
+                    UserCultureInfo.WriteUserCultureInfo("en-US");
             }
             EORSequenceHelper.ClearSequence();
         }
