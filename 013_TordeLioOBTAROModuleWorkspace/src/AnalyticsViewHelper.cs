@@ -215,10 +215,9 @@ namespace TordeLio.OBTAROModule.Workspace
                     }
 
                     newAnalyticData[Resources.WSSP_DRDateTxt] = readingDate.ToShortDateString();
-                    // The timestamp falls back to the date's time of day only when the time
-                    // value's text is empty. readingTime must not be null here, or ToString
-                    // throws.
-                    newAnalyticData[Resources.WSVM_TimestampTxt] = !string.IsNullOrEmpty(readingTime.ToString()) ? readingTime : readingDate.TimeOfDay.ToString();
+                    // The timestamp falls back to the date's time of day when the time value is
+                    // null or its text is empty.
+                    newAnalyticData[Resources.WSVM_TimestampTxt] = !string.IsNullOrEmpty(Convert.ToString(readingTime)) ? readingTime : readingDate.TimeOfDay.ToString();
                     foreach (AttributeInfo attr in attrsToShowInGrid.OrderBy(x => x.Sequence))
                     {
                         if (attr.AttributeDataType.ToLower().Equals("decimal"))
